@@ -1,0 +1,13 @@
+/// <summary>
+/// None is 0, so a zero or default value means the unit has no ailment.
+/// </summary>
+public enum BadStatus
+{
+	None,
+	Poison,
+	Paralysis,
+	Curse,
+	Petrifaction,
+	Blindness,
+	Silence
+}

@@ -1,0 +1,11 @@
+using UniLinq;
+using UnityEngine;
+
+
+/// <summary>
+/// Response wrapper listing candidate battle partners.
+/// </summary>
+public class BattlePartnersRes : BaseMsgPackDataRes
+{
+    public BattlePartnerModel[] partnerList;
+}

@@ -1,0 +1,15 @@
+/// <summary>
+/// Values are implicit from 0; adding members at the end keeps existing numbers stable.
+/// </summary>
+public enum DamageTextType
+{
+	Normal,
+	Heal,
+	Protect,
+	UpDamage,
+	DownDamage,
+	Critical,
+	Poison,
+	Curse,
+	Miss
+}

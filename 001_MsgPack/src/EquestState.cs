@@ -1,0 +1,9 @@
+/// <summary>
+/// Starts at 1, so a default zero is not a valid quest state.
+/// </summary>
+public enum EquestState
+{
+	New = 1,
+	Trying,
+	Cleared
+}

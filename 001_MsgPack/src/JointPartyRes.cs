@@ -1,0 +1,11 @@
+using UniLinq;
+using UnityEngine;
+
+
+/// <summary>
+/// Response wrapper listing joint parties.
+/// </summary>
+public  class JointPartyRes : BaseMsgPackDataRes
+{
+	public JointPartyModel[] partyList;
+}

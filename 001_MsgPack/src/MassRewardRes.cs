@@ -1,0 +1,11 @@
+using UniLinq;
+using UnityEngine;
+
+
+/// <summary>
+/// Response wrapper carrying a mass reward.
+/// </summary>
+public  class MassRewardRes : BaseMsgPackDataRes
+{
+	public MassRewardModel massReward;
+}

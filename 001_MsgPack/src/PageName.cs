@@ -1,0 +1,10 @@
+/// <summary>
+/// Values are implicit from 0; reordering changes which page an integer selects.
+/// </summary>
+public enum PageName
+{
+	SummonTopPage,
+	UnitTopPage,
+	UnitDetailPage,
+	MateriaPage
+}

@@ -1,0 +1,11 @@
+using UniLinq;
+using UnityEngine;
+
+
+/// <summary>
+/// Response wrapper carrying a summon result.
+/// </summary>
+public  class SummonResultRes : BaseMsgPackDataRes
+{
+	public SummonResultModel summonResult;
+}

@@ -1,0 +1,17 @@
+/// <summary>
+/// Each Upper member lies exactly 5 above its base, e.g. Fire 1 and UpperFire 6.
+/// </summary>
+public enum UnitBattleAttribute
+{
+	None,
+	Fire,
+	Water,
+	Wind,
+	Light,
+	Dark,
+	UpperFire,
+	UpperWater,
+	UpperWind,
+	UpperLight,
+	UpperDark
+}

@@ -1,0 +1,11 @@
+using UniLinq;
+using UnityEngine;
+
+
+/// <summary>
+/// Response wrapper carrying unit evolution detail.
+/// </summary>
+public  class UnitEvolutionDetailRes : BaseMsgPackDataRes
+{
+	public UnitEvolutionDetailModel evolution;
+}

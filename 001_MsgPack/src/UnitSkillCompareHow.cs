@@ -1,0 +1,10 @@
+/// <summary>
+/// Starts at 1, so a zero value names no comparison.
+/// </summary>
+public enum UnitSkillCompareHow
+{
+	GreaterThanOrEquals = 1,
+	LessThanOrEquals,
+	Equals,
+	NotEquals
+}

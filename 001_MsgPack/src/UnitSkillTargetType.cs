@@ -1,0 +1,13 @@
+/// <summary>
+/// Starts at 1, so a zero value names no target.
+/// </summary>
+public enum UnitSkillTargetType
+{
+	Battle = 1,
+	OnlyMyParty,
+	Self,
+	WholeParty,
+	Leader,
+	Enemies,
+	Player
+}

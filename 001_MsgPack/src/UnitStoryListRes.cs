@@ -1,0 +1,11 @@
+using UniLinq;
+using UnityEngine;
+
+
+/// <summary>
+/// Response wrapper listing unit stories.
+/// </summary>
+public  class UnitStoryListRes : BaseMsgPackDataRes
+{
+	public UnitStoryMstModel[] unitStoryList;
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// Player is 0, so a default value reads as Player.
+/// </summary>
+public enum UnitType
+{
+	Player,
+	Enemy
+}

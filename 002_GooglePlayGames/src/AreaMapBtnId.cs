@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// エリアマップボタンマネージャ
+/// </summary>
+public class AreaMapBtnId : MonoBehaviour
+{
+	public AreaMapNode node;
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// ゴブリンチュートリアルの戦闘
+/// </summary>
+public class BattleGoblinTutorial : BattleTutorial
+{
+}

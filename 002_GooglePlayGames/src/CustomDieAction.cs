@@ -1,0 +1,29 @@
+using UnityEngine;
+
+// 死ぬ直前の行動の様々な種別を取り扱う
+public class CustomDieAction : DieActions {
+	 bool _useDieAnimation;
+
+	 /// <summary>
+	 /// Registered as "destroy", while animeNames lists "destory", so InitActions gives "destory"
+	 /// its own empty action.
+	 /// </summary>
+	 protected override void OnInit() {
+		  AddAction("die", new UnitActionHandler(OnStartDie, UnitActionHandler.DoNothing, UnitActionHandler.DoNothing));
+		  AddAction("destroy", new UnitActionHandler(OnFrameDestory));
+		  _useDieAnimation = unit.animationSetting.useDieAnimation;
+	 }
+
+	 protected override void StartAnimation() {
+		  unit.helper.SetAnimatorState(UnitAnimatorState.Die);
+		  unit.voice.PlayDieVoice();
+	 }
+
+	 private void OnStartDie(AnimatorStateInfo info) {
+		  unit.helper.SetAnimatorState(UnitAnimatorState.Idle);
+	 }
+
+	 private void OnFrameDestory() {
+		  DestoryUnit();
+	 }
+}

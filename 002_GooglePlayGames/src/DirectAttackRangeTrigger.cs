@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class DirectAttackRangeTrigger : AttackRangeTrigger 
+{
+	protected override void OnEnable()
+	{
+		Clear();
+	}
+}

@@ -1,0 +1,23 @@
+using UnityEngine;
+
+/// <summary>
+/// Selection page with empty lifecycle hooks.
+/// </summary>
+public class FriendSelectPage : PageRoot {
+	
+	protected override void onOpen(params object[] parameters) {
+	}
+
+	protected override void onClose() {
+	}
+	
+	protected override void onSuspend() {
+
+	}
+	
+	protected override void onResume(params object[] parameters) {
+	}
+
+	void OnGUI() {
+	}
+}

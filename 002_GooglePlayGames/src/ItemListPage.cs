@@ -1,0 +1,24 @@
+using UnityEngine;
+
+/// <summary>
+/// Item list page with empty lifecycle hooks.
+/// </summary>
+public class ItemListPage : PageRoot {
+
+	protected override void onOpen(params object[] parameters) {
+
+	}
+
+	protected override void onClose() {
+	}
+	
+	protected override void onSuspend() {
+
+	}
+	
+	protected override void onResume(params object[] parameters) {
+	}
+
+	void OnGUI() {
+	}
+}

@@ -1,0 +1,25 @@
+using UnityEngine;
+
+/// <summary>
+/// Map page with empty lifecycle hooks.
+/// </summary>
+public class MapPageWorld1 : PageRoot {
+
+	protected override void onOpen(params object[] parameters) {
+		
+	}
+
+	protected override void onClose() {
+	}
+	
+	protected override void onSuspend() {
+
+	}
+	
+	protected override void onResume(params object[] parameters) {
+	}
+
+	void OnGUI() {
+
+	}
+}

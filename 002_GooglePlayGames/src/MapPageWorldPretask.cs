@@ -1,0 +1,11 @@
+using HgModel;
+using UnityEngine;
+
+/// <summary>
+/// Adds no requests or assets of its own.
+/// </summary>
+public class MapPageWorldPretask : ConnectionTask {
+
+    public MapPageWorldPretask() {
+    }
+}

@@ -1,0 +1,20 @@
+using UnityEngine;
+
+/// <summary>
+/// Link page with empty lifecycle hooks.
+/// </summary>
+public class MenuLinkPage : PageRoot {
+
+	protected override void onOpen(params object[] parameters) {
+	}
+	
+	protected override void onClose() {
+	}
+	
+	protected override void onSuspend() {
+	}
+	
+	protected override void onResume(params object[] parameters) {
+	}
+
+}

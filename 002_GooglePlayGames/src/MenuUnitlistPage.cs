@@ -1,0 +1,19 @@
+using UnityEngine;
+
+/// <summary>
+/// Unit list menu page with empty lifecycle hooks.
+/// </summary>
+public class MenuUnitlistPage : PageRoot {
+
+	protected override void onOpen(params object[] parameters) {
+	}
+	
+	protected override void onClose() {
+	}
+	
+	protected override void onSuspend() {
+	}
+	
+	protected override void onResume(params object[] parameters) {
+	}
+}

@@ -1,0 +1,49 @@
+using UnityEngine;
+
+/// <summary>
+/// アニメーション・演出系ユーティリティクラス
+/// </summary>
+public class MyAnimationUtility
+{
+    public MyAnimationUtility()
+    {
+    }
+
+    /// <summary>
+    /// 指定オブジェクトにアルファアニメーションを設定する
+    /// </summary>
+    /// <param name="go"></param>
+    public static void SetTweenAlpha( GameObject go ) {
+
+        if( go.GetComponent<TweenAlpha>() ) {
+            // Destroy is deferred to the end of the frame, so the old component may still be found
+            // until then.
+            GameObject.Destroy( go.GetComponent<TweenAlpha>() );
+        }
+
+        go.AddComponent<TweenAlpha>();
+        go.GetComponent<TweenAlpha>().enabled = false;
+        go.GetComponent<TweenAlpha>().from = 0.0f;
+        go.GetComponent<TweenAlpha>().to = 1.0f;
+        go.GetComponent<TweenAlpha>().style = UITweener.Style.Once;
+
+        // A sprite takes precedence; if the object has neither a sprite nor a label, nothing is
+        // hidden.
+        if( go.GetComponent<UISprite>() ) {
+            go.GetComponent<UISprite>().alpha = 0.0f;
+        }
+        else if( go.GetComponent<UILabel>() ) {
+            go.GetComponent<UILabel>().alpha = 0.0f; 
+        }
+    }
+
+    /// <summary>
+    /// Requires an Animation component holding a clip named animName, otherwise the indexer fails.
+    /// </summary>
+    public static void PlayAnimation ( GameObject go, string animName, float normTime, float speed) {
+
+        go.animation[animName].normalizedTime = normTime;
+        go.animation[animName].speed = speed;
+        go.GetComponent<Animation>().Play();
+    }
+}

@@ -1,0 +1,27 @@
+using UnityEngine;
+
+/// <summary>
+/// Form page with empty lifecycle hooks.
+/// </summary>
+public class SerialFormPage : PageRoot {
+
+	#region methods
+	#endregion
+
+	#region event_methods
+	#endregion
+
+	protected override void onOpen(params object[] parameters) {
+	}
+	
+	protected override void onClose() {
+	}
+	
+	protected override void onSuspend() {
+		
+	}
+	
+	protected override void onResume(params object[] parameters) {
+		
+	}
+}

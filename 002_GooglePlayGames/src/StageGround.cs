@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Marker component for the stage ground object.
+/// </summary>
+public class StageGround : MonoBehaviour {
+}

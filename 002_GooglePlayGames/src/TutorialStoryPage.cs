@@ -1,0 +1,19 @@
+using UnityEngine;
+
+/// <summary>
+/// Plays the field track by name on open.
+/// </summary>
+public class TutorialStoryPage : PageRoot {
+	protected override void onOpen(params object[] parameters) {
+		SoundManager.Instance.PlayBGM("field", true);
+	}
+
+	protected override void onClose() {
+	}
+	
+	protected override void onSuspend() {
+	}
+	
+	protected override void onResume(params object[] parameters) {
+	}
+}

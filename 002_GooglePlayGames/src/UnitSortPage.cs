@@ -1,0 +1,18 @@
+using UnityEngine;
+
+/// <summary>
+/// Sort page with empty lifecycle hooks.
+/// </summary>
+public class UnitSortPage : PageRoot {
+	protected override void onOpen(params object[] parameters) {
+	}
+
+	protected override void onClose() {
+	}
+	
+	protected override void onSuspend() {
+	}
+	
+	protected override void onResume(params object[] parameters) {
+	}
+}
