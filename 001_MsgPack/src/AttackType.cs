@@ -6,5 +6,18 @@ public enum AttackType
 	None,
 	Normal,
 	Skill,
-	UltraSkill
+	UltraSkill,
+	Ground,
+	Air,
+	Land,
+	Single,
+	KATANA,
+	MultiHit,
+	Short,
+	// Other spellings the callers use for the types above.
+	SKILL = Skill,
+	ULTRA_SKILL = UltraSkill,
+	Esoteric = UltraSkill,
+	BasicA = Normal,
+	BasicB = Normal
 }

@@ -9,5 +9,19 @@ public enum BadStatus
 	Curse,
 	Petrifaction,
 	Blindness,
-	Silence
+	Silence,
+	Swoon,
+	Seal,
+	Change,
+	BarrierDisable,
+	Chaos,
+	Ilusion,
+	Interference,
+	Fear,
+	Sleep,
+	Bewitch,
+	Freeze,
+	// Other spellings the callers use for the ailments above.
+	Blind = Blindness,
+	Paralytic = Paralysis
 }

@@ -22,5 +22,25 @@ public enum BossAnimatorState
 	WalkEnd,
 	AllAttack1 = 70,
 	AllAttack2,
-	AllAttack3
+	AllAttack3,
+	// Other spellings the callers use; their attack motions count from 0.
+	STOP = Idle,
+	INACTIVE = ForceIdle,
+	LEFT_ATTACK0 = LeftAttack1,
+	LEFT_ATTACK1 = LeftAttack2,
+	LEFT_ATTACK2 = LeftAttack3,
+	CENTER_ATTACK0 = CenterAttack1,
+	CENTER_ATTACK1 = CenterAttack2,
+	CENTER_ATTACK2 = CenterAttack3,
+	RIGHT_ATTACK0 = RightAttack1,
+	RIGHT_ATTACK1 = RightAttack2,
+	RIGHT_ATTACK2 = RightAttack3,
+	DIE_LEFT = LeftDie,
+	DIE_CENTER = CenterDie,
+	DIE_RIGHT = RightDie,
+	FORWARD = Walk,
+	FORWARD_INTERRUPT = WalkEnd,
+	ALL_ATTACK0 = AllAttack1,
+	ALL_ATTACK1 = AllAttack2,
+	ALL_ATTACK2 = AllAttack3
 }

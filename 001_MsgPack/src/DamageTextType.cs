@@ -11,5 +11,11 @@ public enum DamageTextType
 	Critical,
 	Poison,
 	Curse,
-	Miss
+	Miss,
+	Buff,
+	// Other spellings the callers use for the types above.
+	Attack = Normal,
+	Status = Poison,
+	CurseStatus = Curse,
+	MISS = Miss
 }

@@ -6,5 +6,6 @@ public enum EnemyType
 	Normal,
 	Boss,
 	GaintBoss,
-	EventBoss
+	EventBoss,
+	BOSS = Boss
 }

@@ -5,5 +5,8 @@ public enum EquestLimitType
 {
 	None = 1,
 	PlayTimes,
-	PlayDuration
+	PlayDuration,
+	NONE = None,
+	COUNT = PlayTimes,
+	TIME = PlayDuration
 }

@@ -5,5 +5,7 @@ public enum EquestState
 {
 	New = 1,
 	Trying,
-	Cleared
+	Cleared,
+	QUEST_NEW = New,
+	CLEARED = Cleared
 }

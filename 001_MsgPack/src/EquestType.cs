@@ -6,5 +6,16 @@ public enum EquestType
 	MainStory = 1,
 	UnitQuest,
 	FreeQuest,
-	FreeEventQuest
+	FreeEventQuest,
+	QUEST_TUTORIAL,
+	// Other spellings the callers use for the types above.
+	Main = MainStory,
+	QUEST_STORY = MainStory,
+	Unit = UnitQuest,
+	unit_quest = UnitQuest,
+	MainStoryOpen = UnitQuest,
+	Free = FreeQuest,
+	Event = FreeEventQuest,
+	EventStory = FreeEventQuest,
+	QUEST_EVENT = FreeEventQuest
 }

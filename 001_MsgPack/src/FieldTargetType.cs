@@ -5,5 +5,11 @@ public enum FieldTargetType
 {
 	Enemies,
 	Players,
-	All
+	All,
+	// Other spellings the callers use; Others and Ours name the sides as seen by the players.
+	Enemy = Enemies,
+	Player = Players,
+	Both = All,
+	Others = Enemies,
+	Ours = Players
 }

@@ -9,5 +9,7 @@ public enum FieldType
 	Wind,
 	Lava,
 	HolyLight,
-	GravityForce
+	GravityForce,
+	None = Normal,
+	BlackHole = GravityForce
 }

@@ -6,5 +6,14 @@ public enum FriendType
 	None,
 	Helper,
 	FromParty1,
-	FromParty2
+	FromParty2,
+	Enemy,
+	Active,
+	Skill,
+	ShareHp,
+	SeparateHp,
+	// Other spellings the callers use for the types above.
+	Player = None,
+	General = None,
+	Friend = Helper
 }

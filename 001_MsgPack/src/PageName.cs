@@ -6,5 +6,8 @@ public enum PageName
 	SummonTopPage,
 	UnitTopPage,
 	UnitDetailPage,
-	MateriaPage
+	MateriaPage,
+	None,
+	Null = None,
+	summon_top_page = SummonTopPage
 }

@@ -7,5 +7,6 @@ public enum ResistanceLevel
 	Weak = 1,
 	Middle = 3,
 	Strong = 5,
-	Invalid = 7
+	Invalid = 7,
+	Unavailable = 8
 }

@@ -19,5 +19,17 @@ public enum UnitAnimatorState
 	Damage = 60,
 	DamageMotion,
 	Die = 70,
-	Appear = 80
+	Appear = 80,
+	DamageEnd = 90,
+	// Other spellings the callers use for the states above.
+	Wait = Idle,
+	Move = Forward,
+	PatrolForward = Forward,
+	BackStart = Back,
+	Attack1 = Attack,
+	SKILL = Skill,
+	SkillOnGround = Skill,
+	SkillInAir = SkillAir,
+	UltraSkillAttack = UltraSkill,
+	DamageStart = Damage
 }

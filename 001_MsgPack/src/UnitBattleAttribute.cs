@@ -13,5 +13,13 @@ public enum UnitBattleAttribute
 	UpperWater,
 	UpperWind,
 	UpperLight,
-	UpperDark
+	UpperDark,
+	Earth,
+	// Other spellings the callers use for the attributes above.
+	Darkness = Dark,
+	FireEx = UpperFire,
+	WaterEx = UpperWater,
+	WindEx = UpperWind,
+	LightEx = UpperLight,
+	DarkEx = UpperDark
 }

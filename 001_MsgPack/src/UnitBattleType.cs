@@ -6,5 +6,9 @@ public enum UnitBattleType
 	ShortPhysic = 1,
 	LongPhysic,
 	AttackMagic,
-	HealingMagic
+	HealingMagic,
+	Short = ShortPhysic,
+	Long = LongPhysic,
+	Magic = AttackMagic,
+	Healing = HealingMagic
 }

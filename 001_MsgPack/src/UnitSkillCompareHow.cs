@@ -6,5 +6,9 @@ public enum UnitSkillCompareHow
 	GreaterThanOrEquals = 1,
 	LessThanOrEquals,
 	Equals,
-	NotEquals
+	NotEquals,
+	Equal_Higher = GreaterThanOrEquals,
+	Equal_Lower = LessThanOrEquals,
+	Equal = Equals,
+	NotEqual = NotEquals
 }

@@ -8,5 +8,6 @@ public enum UnitSkillEvaluateProperty
 	ComboCount = 1,
 	JobCount,
 	Attribute,
-	Hp
+	Hp,
+	Combo = ComboCount
 }

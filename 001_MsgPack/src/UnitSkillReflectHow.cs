@@ -7,5 +7,10 @@ public enum UnitSkillReflectHow
 	Subtraction,
 	Multiplication,
 	Division,
-	Assignment
+	Assignment,
+	Add = Addition,
+	Subtract = Subtraction,
+	Multiply = Multiplication,
+	Divide = Division,
+	Override = Assignment
 }

@@ -9,5 +9,9 @@ public enum UnitSkillTargetType
 	WholeParty,
 	Leader,
 	Enemies,
-	Player
+	Player,
+	LeaderWithBattle,
+	Friends = OnlyMyParty,
+	Own = Self,
+	All = WholeParty
 }

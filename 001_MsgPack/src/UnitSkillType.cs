@@ -4,5 +4,7 @@
 public enum UnitSkillType
 {
 	Client = 1,
-	Server
+	Server,
+	OwnUnitParameter,
+	SkillTarget
 }

@@ -4,5 +4,9 @@
 public enum UnitType
 {
 	Player,
-	Enemy
+	Enemy,
+	Competition,
+	PLAYER = Player,
+	Hero = Player,
+	ENEMY = Enemy
 }

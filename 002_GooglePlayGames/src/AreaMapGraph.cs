@@ -17,6 +17,9 @@ public class AreaMapNode : System.IComparable<AreaMapNode>
 	public int massType;
 	public int massStatus;
 
+	// massStatus の値 (-1:off 0:on 1:clear)
+	public enum massEventEndStatus { clear = 1 }
+
 	/// <summary>
 	/// コストの比較
 	/// </summary>

@@ -92,7 +92,7 @@ public class BattleUnit : BattleUnitBase
             _skillCounter.Init(this);
 
             // スキルがいなければ何もしない
-            if (unitContext.initialParameter.skills.IsNullOrEmpty()) return;
+            if (ArrayUtility.IsNullOrEmpty(unitContext.initialParameter.skills)) return;
 
             // スキルの配備
             battleContext.skillGenerator.AddSkills(unitContext.initialParameter.skills, this);

@@ -233,7 +233,7 @@ public abstract class BattleUnitBase : MonoBehaviour
 		if (attackTrigger != null && attackTrigger.IsValid(this))
 		{
 			// ダメージを受けた場合
-			if (attackTrigger.damageType == DamageTextType.DAMAGE)
+			if (attackTrigger.damageType == AttackRangeTrigger.DamageType.Attack)
 			{
 				// 無敵運営機能対応
 				if (_unitContext.parameter.DebugStatus.ReceiveHitInvalid != null)

@@ -154,7 +154,7 @@ public abstract class ConnectionTask
 	/// The request is queued only when the cached model is missing; otherwise onSuccess runs at
 	/// once, synchronously, with the cached value.
 	/// </summary>
-	protected T GetData<T, M>(Action<M> onSuccess, bool inOrder = IN_ORDER) where T : APIRequestBase, new() where M : class
+	protected T GetData<T, M>(Action<M> onSuccess = null, bool inOrder = IN_ORDER) where T : APIRequestBase, new() where M : class
 	{
 		var api = new T();
 		api.SetOnSuccessEvent<M>(onSuccess);

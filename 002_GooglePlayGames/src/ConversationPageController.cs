@@ -870,7 +870,7 @@ public class ConversationPageController : UIControllerBase
 			{
 				//ストーリー終了時の処理。
 				Singleton<PageLoader>.Instance.SetPageActive("conversation_page", false);
-				if (bsm.conversationState == BattleSelectedModel.MapEventType.None)
+				if (bsm.conversationState == BattleSelectedModel.ConversationState.Before)
 				{
 					PageSwitchUtility.GotoBattleScene();
 				}

@@ -348,10 +348,10 @@ public class EventQuestTopPageController : UIControllerBase
 		if(battleEffectModel == null || battleDataModel == null) return;
 		
 		// Only normal, SP and tower quest results can carry a clear or completion reward.
-		if (battleDataModel.battleType != 
+		if ((BattleType)battleDataModel.battleType != 
 			BattleType.NORMAL_QUEST && 
-			battleDataModel.battleType != BattleType.SP_QUEST &&
-			battleDataModel.battleType != BattleType.TOWER_QUEST)                                                      return;         // 対象クエストで無い
+			(BattleType)battleDataModel.battleType != BattleType.SP_QUEST &&
+			(BattleType)battleDataModel.battleType != BattleType.TOWER_QUEST)                                                      return;         // 対象クエストで無い
 		if (battleEffectModel.clearCompReward == null)                                          return;     // 報酬無し
 		if (battleEffectModel.rewardKind == 0)                                      return;     // 報酬無し
 		if (battleEffectModel.clearCompReward.itemType == 0)                        return;     // 報酬アイテムタイプ無し

@@ -36,7 +36,7 @@ public class EvolutionBaseCardSelectionPageController : UIControllerBase
             }
             if (SortButton != null)
             {
-                RegistUIButton(SortButton, "OnSortButtonClicked", 0.5f);
+                RegistUIButton(SortButton, "OnSortButtonClicked", UIButtonMessage.Trigger.OnClick, 0.5f);
             }
         }
     }
@@ -280,7 +280,7 @@ public class EvolutionBaseCardSelectionPageController : UIControllerBase
 
     void enableUnit(GameObject unit)
     {
-        RegistUIButton(unit, "OnBaseSelectButtonClicked", 0.5f);
+        RegistUIButton(unit, "OnBaseSelectButtonClicked", UIButtonMessage.Trigger.OnClick, 0.5f);
         UnitBaseController c = unit.GetComponent<UnitBaseController>();
         c.DisableLabel.text = string.Empty;
         c.DisableSprite.SetActive(false);

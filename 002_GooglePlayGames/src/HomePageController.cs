@@ -764,7 +764,7 @@ public class HomePageController : UIControllerBase
         userDataModel = Singleton<DataBase>.Instance.GetModel<UserDataModel>();
         if (model != null)
         {
-            LabelHomeSerif.text = model.homeSerifText.ReplaceNewLine();
+            LabelHomeSerif.text = UILabelUtility.ReplaceNewLine(model.homeSerifText);
             LabelHomeSerif.text = LabelHomeSerif.text.Replace("<主人公>", userDataModel.name);
 
             TextureModel textureModel = TextureListModel.GetTextureModel("unit/full", model.homeSerifCharaImg + ".png");

@@ -91,7 +91,7 @@ public class ImagePageController : UIControllerBase
         ReturnButton.GetComponent<BoxCollider>().enabled = false;
         if (FrontCamera != null) FrontCamera.GetComponent<UICamera>().eventReceiverMask = 1 << Config.LAYER_NONE;
         if (DragCamera != null) DragCamera.GetComponent<UICamera>().eventReceiverMask = 1 << Config.LAYER_NONE;
-        string returnPage = this.PageRoot.PopHistory();
+        string returnPage = PageRoot.PopHistory();
         // With no history, fall back to the player profile page.
         if(returnPage == null)
             returnPage = "menu_playerinfo_page";

@@ -6,6 +6,8 @@ public class JointPartyEditPageController : UIControllerBase
 {
 	public const int DEFAULT_SETTINGS = 0;
 	public const int MAP_SETTINGS = 1;
+	// JointPartyEditPagePretask "from" value for a return from the unit choice.
+	public const int EDIT_MODE_2 = 2;
 	public int DefaultIndex { get; set; }
 	public UICamera MainCamera;
 	public UICamera Front2DCamera;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using Config;
 
 /// <summary>
 /// Menu page for redeeming a serial code against a chosen event; it also lists the event schedule
@@ -77,7 +76,7 @@ public class MenuSerialCodePageController : UIControllerBase
 		{
 			// Input is limited to the default layer; the popup and pull-down handlers switch this
 			// mask to other layers, so each exit path resets it.
-			NGUICamera.GetComponent<UICamera>().eventReceiverMask = (1 << Config.Config.LAYER_DEFAULT);
+			NGUICamera.GetComponent<UICamera>().eventReceiverMask = (1 << Config.LAYER_DEFAULT);
 		}
 
 		InitData();
@@ -132,7 +131,7 @@ public class MenuSerialCodePageController : UIControllerBase
 		{
 			// Input is blocked while the additive form page is open; ExecuteSortMessage or
 			// ExecuteBackMessage turns it back on.
-			NGUICamera.GetComponent<UICamera>().eventReceiverMask = (1 << Config.Config.LAYER_NONE);
+			NGUICamera.GetComponent<UICamera>().eventReceiverMask = (1 << Config.LAYER_NONE);
 		}
 		PageSwitchManager.Instance.SwitchPage(
 			"serial_form_page",
@@ -150,10 +149,10 @@ public class MenuSerialCodePageController : UIControllerBase
 			if (NGUICamera != null)
 			{
 				NGUICamera.GetComponent<UICamera>().eventReceiverMask =
-					(1 << Config.Config.LAYER_2DPOPUP);
+					(1 << Config.LAYER_2DPOPUP);
 			}
 
-			FooterMenuUtility.SetFooterMenuLayer(Config.Config.LAYER_DEFAULT);
+			FooterMenuUtility.SetFooterMenuLayer(Config.LAYER_DEFAULT);
 
 			PopupWindowButton.CenterReturnButton.SetActive(true);
 			RegistUIButton(PopupWindowButton.CenterReturnButton, "OnPopupButtonClicked");
@@ -171,7 +170,7 @@ public class MenuSerialCodePageController : UIControllerBase
 		{
 			// Input stays blocked until the response arrives; OnReceiveInputSerialCodeRes restores
 			// it.
-			NGUICamera.GetComponent<UICamera>().eventReceiverMask = (1 << Config.Config.LAYER_NONE);
+			NGUICamera.GetComponent<UICamera>().eventReceiverMask = (1 << Config.LAYER_NONE);
 		}
 
 		// シリアルコード記入完了
@@ -191,12 +190,12 @@ public class MenuSerialCodePageController : UIControllerBase
 	{
 		if (NGUICamera != null)
 		{
-			NGUICamera.GetComponent<UICamera>().eventReceiverMask = (1 << Config.Config.LAYER_DEFAULT);
+			NGUICamera.GetComponent<UICamera>().eventReceiverMask = (1 << Config.LAYER_DEFAULT);
 		}
 
 		// On a failed response input is restored but no popup is shown; only the warning is
 		// logged.
-		FooterMenuUtility.SetFooterMenuLayer(Config.Config.LAYER_FOOTERMENU);
+		FooterMenuUtility.SetFooterMenuLayer(Config.LAYER_FOOTERMENU);
 
 		if (res.header.IsSuccess())
 		{
@@ -237,10 +236,10 @@ public class MenuSerialCodePageController : UIControllerBase
 		if (NGUICamera != null)
 		{
 			NGUICamera.GetComponent<UICamera>().eventReceiverMask =
-				(1 << Config.Config.LAYER_2DPOPUP);
+				(1 << Config.LAYER_2DPOPUP);
 		}
 
-		FooterMenuUtility.SetFooterMenuLayer(Config.Config.LAYER_DEFAULT);
+		FooterMenuUtility.SetFooterMenuLayer(Config.LAYER_DEFAULT);
 
 		PopupWindowButton.CenterReturnButton.SetActive(true);
 		RegistUIButton(PopupWindowButton.CenterReturnButton, "OnPopupButtonClicked");
@@ -256,10 +255,10 @@ public class MenuSerialCodePageController : UIControllerBase
 		if (NGUICamera != null)
 		{
 			NGUICamera.GetComponent<UICamera>().eventReceiverMask =
-				(1 << Config.Config.LAYER_DEFAULT);
+				(1 << Config.LAYER_DEFAULT);
 		}
 
-		FooterMenuUtility.SetFooterMenuLayer(Config.Config.LAYER_FOOTERMENU);
+		FooterMenuUtility.SetFooterMenuLayer(Config.LAYER_FOOTERMENU);
 
 		PopupWindow.SetActive(false);
 	}
@@ -277,9 +276,9 @@ public class MenuSerialCodePageController : UIControllerBase
 		if (NGUICamera != null)
 		{
 			NGUICamera.GetComponent<UICamera>().eventReceiverMask =
-				(1 << Config.Config.LAYER_DEFAULT);
+				(1 << Config.LAYER_DEFAULT);
 		}
-		FooterMenuUtility.SetFooterMenuLayer(Config.Config.LAYER_FOOTERMENU);
+		FooterMenuUtility.SetFooterMenuLayer(Config.LAYER_FOOTERMENU);
 
 		StartCoroutine("ActualExecuteSortMessage", param);
 	}
@@ -312,9 +311,9 @@ public class MenuSerialCodePageController : UIControllerBase
 		if (NGUICamera != null)
 		{
 			NGUICamera.GetComponent<UICamera>().eventReceiverMask =
-				(1 << Config.Config.LAYER_DEFAULT);
+				(1 << Config.LAYER_DEFAULT);
 		}
-		FooterMenuUtility.SetFooterMenuLayer(Config.Config.LAYER_FOOTERMENU);
+		FooterMenuUtility.SetFooterMenuLayer(Config.LAYER_FOOTERMENU);
 	}
 
 	#endregion
@@ -358,7 +357,7 @@ public class MenuSerialCodePageController : UIControllerBase
 					(1 << LayerMask.NameToLayer ("2dPOPUP"));
 		}
 
-		FooterMenuUtility.SetFooterMenuLayer(Config.Config.LAYER_DEFAULT);
+		FooterMenuUtility.SetFooterMenuLayer(Config.LAYER_DEFAULT);
 	}
 
 
@@ -393,7 +392,7 @@ public class MenuSerialCodePageController : UIControllerBase
 					(1 << LayerMask.NameToLayer ("2dPOPUP"));
 		}
 
-		FooterMenuUtility.SetFooterMenuLayer(Config.Config.LAYER_DEFAULT);
+		FooterMenuUtility.SetFooterMenuLayer(Config.LAYER_DEFAULT);
 	}
 
 	/// <summary>
@@ -435,7 +434,7 @@ public class MenuSerialCodePageController : UIControllerBase
 					(1 << LayerMask.NameToLayer ("Default"));
 		}
 
-		FooterMenuUtility.SetFooterMenuLayer(Config.Config.LAYER_FOOTERMENU);
+		FooterMenuUtility.SetFooterMenuLayer(Config.LAYER_FOOTERMENU);
 	}
 	#endregion
 }

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Config;
 /// <summary>
 /// Settings page for sound volumes, push toggles and Google Play Games sign-in.
 /// </summary>

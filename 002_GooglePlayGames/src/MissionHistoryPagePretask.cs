@@ -5,7 +5,7 @@ using HgModel;
 /// <summary>
 /// Fetches mission history and queues the reward textures it shows.
 /// </summary>
-public class MissionHistoryPagePretask : ConnectionTask {
+public class MissionHistoryPagePretask : SwitchPagePretask {
 
     /// <summary>
     /// Reward texture names collected without duplicates across all mission lists.

@@ -40,7 +40,7 @@ public class MyAnimationUtility
     /// <summary>
     /// Requires an Animation component holding a clip named animName, otherwise the indexer fails.
     /// </summary>
-    public static void PlayAnimation ( GameObject go, string animName, float normTime, float speed) {
+    public static void PlayAnimation ( GameObject go, string animName, float normTime = 0.0f, float speed = 1.0f) {
 
         go.animation[animName].normalizedTime = normTime;
         go.animation[animName].speed = speed;

@@ -10,6 +10,9 @@ public class PartyEditPageController : UIControllerBase
 	public const int   PARTY_SELECT_SETTINGS = 2;
 	public const int   SEND_TYPE_DEFAULT    = 0;
 	public const int   SEND_TYPE_QUEST_EDIT = 1;
+	// PartyEditPagePretask "from" values: back from the unit choice, and from training.
+	public const int   EDIT_MODE_2          = 2;
+	public const int   EDIT_MODE_3          = 3;
 	private const int  VIEW_TYPE_BASE  = 1;
 	private const int  VIEW_TYPE_CHANGE  = 2;
 

@@ -5,7 +5,7 @@ using UnityEngine;
 /// <summary>
 /// Loads the gift box atlases, background, gift list and the serial search banner if one exists.
 /// </summary>
-public class PresentBoxPagePretask : ConnectionTask {
+public class PresentBoxPagePretask : SwitchPagePretask {
 	public PresentBoxPagePretask () {
 	
 	}

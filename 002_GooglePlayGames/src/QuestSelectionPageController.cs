@@ -315,7 +315,7 @@ public class QuestSelectionPageController : UIControllerBase
 				{
 					Singleton<BasicConnectionUtility>.Instance.StartConnection(api, delegate
 					{
-						Singleton<PageSwitchManager>.Instance.SwitchPage("tutorial_overlay_page");
+						Singleton<PageSwitchManager>.Instance.SwitchPage("tutorial_overlay_page", PageSwitchManager.Effect.None, PageSwitchManager.LoadType.Additional, null, null);
 						StartCoroutine(EnableCamera());
 					});
 				});
@@ -354,7 +354,7 @@ public class QuestSelectionPageController : UIControllerBase
 					}
 					else
 					{
-						Singleton<PageSwitchManager>.Instance.SwitchPage("friend_select_page", PageSwitchManager.Effect.InPageLoading, PageSwitchManager.LoadType.Additional, new FriendSelectPretask(isReturn: true));
+						Singleton<PageSwitchManager>.Instance.SwitchPage("friend_select_page", PageSwitchManager.Effect.InPageLoading, PageSwitchManager.LoadType.Additional, new FriendSelectPretask(noServer: true));
 					}
 					// Cleared so the next enable of the page does not replay the return flow.
 					battleSelectedModel.IsReturn = false;
@@ -389,7 +389,7 @@ public class QuestSelectionPageController : UIControllerBase
 			{
 				NGUICamera.GetComponent<UICamera>().eventReceiverMask = 1 << Config.LAYER_NONE;
 			}
-			Singleton<PageSwitchManager>.Instance.SwitchPage("tutorial_overlay_page");
+			Singleton<PageSwitchManager>.Instance.SwitchPage("tutorial_overlay_page", PageSwitchManager.Effect.None, PageSwitchManager.LoadType.Additional, null, null);
 		}
 		SetAtlasTexture();
 		TextureModel textureModel = TextureListModel.GetTextureModel("quest_selection_page", "AllClear.png");
@@ -413,7 +413,7 @@ public class QuestSelectionPageController : UIControllerBase
 			GameObjectUtility.SetLayerRecursively(AnchorTopRight, Config.LAYER_TUTORIAL);
 			TutorialManager.showingPpt = -1;
 			TutorialManager.ppt_id = 301;
-			Singleton<PageSwitchManager>.Instance.SwitchPage("tutorial_overlay_page");
+			Singleton<PageSwitchManager>.Instance.SwitchPage("tutorial_overlay_page", PageSwitchManager.Effect.None, PageSwitchManager.LoadType.Additional, null, null);
 		}
 	}
 
@@ -611,7 +611,7 @@ public class QuestSelectionPageController : UIControllerBase
 			// Quest taps are disabled while friend select loads; OnSubQuestClickError turns them
 			// back on.
 			SetQuestCollider(enable: false);
-			Singleton<PageSwitchManager>.Instance.SwitchPage("friend_select_page", PageSwitchManager.Effect.InPageLoading, PageSwitchManager.LoadType.Additional, new FriendSelectPretask(isReturn: false));
+			Singleton<PageSwitchManager>.Instance.SwitchPage("friend_select_page", PageSwitchManager.Effect.InPageLoading, PageSwitchManager.LoadType.Additional, new FriendSelectPretask(noServer: false));
 		}
 	}
 
@@ -1021,7 +1021,7 @@ public class QuestSelectionPageController : UIControllerBase
 			GameObjectUtility.SetLayerRecursively(AnchorTopRight, Config.LAYER_TUTORIAL);
 			TutorialManager.showingPpt = -1;
 			TutorialManager.ppt_id = 301;
-			Singleton<PageSwitchManager>.Instance.SwitchPage("tutorial_overlay_page");
+			Singleton<PageSwitchManager>.Instance.SwitchPage("tutorial_overlay_page", PageSwitchManager.Effect.None, PageSwitchManager.LoadType.Additional, null, null);
 		}
 		else
 		{
@@ -1247,7 +1247,7 @@ public class QuestSelectionPageController : UIControllerBase
 	{
 		battleEffectData = Singleton<DataBase>.Instance.GetModel<BattleEffectModel>();
 		battleData = Singleton<DataBase>.Instance.GetModel<BattleDataModel>();
-		if (battleData == null || battleData.battleType == BattleType.Event || battleData.battleType == BattleType.PromotionSoul || battleData.battleType == BattleType.Raid || battleData.questId == 10001 || battleData.questId == 90004 || battleData.questId == 90005)
+		if (battleData == null || (BattleType)battleData.battleType == BattleType.Event || (BattleType)battleData.battleType == BattleType.PromotionSoul || (BattleType)battleData.battleType == BattleType.Raid || battleData.questId == 10001 || battleData.questId == 90004 || battleData.questId == 90005)
 		{
 			return;
 		}

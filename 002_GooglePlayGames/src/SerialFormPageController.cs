@@ -78,7 +78,7 @@ public class SerialFormPageController : UIControllerBase
 						item.name = "b" + i;
 					}
 					item.transform.parent	= UIGridSerialEvent.transform;
-					item.Reset();
+					GameObjectUtility.Reset(item);
 					item.transform.FindChild("Label").gameObject.GetComponent<UILabel>().text = string.Format( "{0}" , temp_array[i].eventName );
 					item.SetActive(true);
 				}
@@ -144,7 +144,7 @@ public class SerialFormPageController : UIControllerBase
 						Singleton<CoroutineUtility>.Instance.WaitAndExecute (state.length, delegate()
 						{
 							// ページ遷移
-							Singleton<PageSwitchManager>.Instance.SwitchPage (page, PageSwitchManager.Effect.Loading);
+							Singleton<PageSwitchManager>.Instance.SwitchPage (page, PageSwitchManager.Effect.Loading, PageSwitchManager.LoadType.Normal);
 							
 							// 自身の履歴を削除して戻っていることが分からないように
 							PageRoot.PopHistory();
@@ -185,7 +185,7 @@ public class SerialFormPageController : UIControllerBase
 						{
 							// ページ遷移
 							Debug.Log("OnSearchButtonClicke : " + page);
-							Singleton<PageSwitchManager>.Instance.SwitchPage (page, PageSwitchManager.Effect.Loading);
+							Singleton<PageSwitchManager>.Instance.SwitchPage (page, PageSwitchManager.Effect.Loading, PageSwitchManager.LoadType.Normal);
 							
 							// 自身の履歴を削除して戻っていることが分からないように
 							PageRoot.PopHistory();

@@ -49,6 +49,11 @@ public partial class ShopTopPagePretask : ConnectionTask {
 		Singleton<PurchaseManager>.Instance.requestProductList ();
 	}
 
+	// The native store now holds the product list, which purchases read their points and prices from.
+	public void OnGetFinishProductListSuccess(string msg) {
+		Debug.Log ("product list: " + msg);
+	}
+
 	public void OnGetFinishProductListError(string msg) {
 	}
 

@@ -353,9 +353,9 @@ public class SummonEffectController : UIControllerBase
 				JewelShineA.SetActive(true);
 
 				int[] changeApiList = { SummonResult.jewelShine[rarityIndex].whiteLightningNone, SummonResult.jewelShine[rarityIndex].whiteLightning };
-				int changeApiResult = RandomUtility.RandomIndexUsingWeight(changeApiList);
+				int lightningResult = RandomUtility.RandomIndexUsingWeight(changeApiList);
 
-				if (changeApiResult == 1)
+				if (lightningResult == 1)
 				{
 					ChangeLT.SetActive(true);
 				}
@@ -365,9 +365,9 @@ public class SummonEffectController : UIControllerBase
 				JewelShineB.SetActive(true);
 
 				int[] changeApiList = { SummonResult.jewelShine[rarityIndex].redLightningNone, SummonResult.jewelShine[rarityIndex].redLightning };
-				int changeApiResult = RandomUtility.RandomIndexUsingWeight(changeApiList);
+				int lightningResult = RandomUtility.RandomIndexUsingWeight(changeApiList);
 
-				if (changeApiResult == 1)
+				if (lightningResult == 1)
 				{
 					ChangeLT.SetActive(true);
 				}

@@ -42,7 +42,7 @@ public class UnitDetail : MonoBehaviour {
     }
 
     if (overwriteAttackHeaderLabels) {
-      if (unitModel.unitMst.battleType == (int)BattleTypeEnum.SUPPORTER) {
+      if (unitModel.unitMst.battleType == (int)UnitBaseController.BattleType.Recovery) {
         // Supporters heal instead of attacking, so the third header is renamed to match.
         HeaderLabels[2].text = "回復統合Lv";
       } else {

@@ -2222,7 +2222,7 @@ public class UnitDetailPageController : UIControllerBase
 		setUnitSkill(1, 0, unit.unitSkill1.name, unit.unitSkill1.statement);
 		setUnitSkill(2, 0, unit.unitSkill2.name, unit.unitSkill2.statement);
 
-		TextureModel textureModel = TextureListModel.GetTextureModel("unit/full", unit.img + ".png");
+		textureModel = TextureListModel.GetTextureModel("unit/full", unit.img + ".png");
         if(textureModel != null){
             TextureUnit.mainTexture = textureModel.Texture;
         }

@@ -42,8 +42,8 @@ namespace UIControllerBaseWithBanners
 				"summon_top_page",
 				PageSwitchManager.Effect.Loading,
 				PageSwitchManager.LoadType.Clean,
-				pretask: CreateSummonTopPagePretask(summon),
-				unloader: null
+				preTask: CreateSummonTopPagePretask(summon),
+				onSuccess: null
 			);
 		}
 
@@ -69,7 +69,7 @@ namespace UIControllerBaseWithBanners
 				"main_scene",
 				"summon_top_page",
 				PageSwitchManager.Effect.Loading,
-				pretask: commonPretask
+				preTask: commonPretask
 			);
 		}
 

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class AbilityConditionDetailModel : ScriptableObject
+{
+	public int conditionType;
+	public int conditionValue;
+}

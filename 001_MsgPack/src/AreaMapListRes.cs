@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class AreaMapListRes : BaseMsgPackDataRes
+{
+	public AreaMapDataModel[] areaMapList;
+	public LatestPositionModel latestPosition;
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class AreaSummonInfoRes : BaseMsgPackDataRes
+{
+	public AreaSummonInfoModel areaSummonInfo;
+}

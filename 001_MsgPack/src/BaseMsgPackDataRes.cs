@@ -1,0 +1,30 @@
+using System.Reflection;
+using UnityEngine;
+
+/// <summary>
+/// Base of every response body: the header plus the public fields of the derived *Res.
+/// </summary>
+public class BaseMsgPackDataRes
+{
+	public MsgPackDataHeader header;
+
+	/// <summary>
+	/// Returns the field of this response whose type is M, and keeps it in DataBase as the cached
+	/// model that ConnectionTask.GetData looks up. method is the receiver, named when none matches.
+	/// </summary>
+	public M convert<M>(MethodInfo method)
+	{
+		foreach (FieldInfo field in GetType().GetFields(BindingFlags.Public | BindingFlags.Instance)) {
+			if (field.FieldType != typeof(M)) {
+				continue;
+			}
+			M model = (M)field.GetValue(this);
+			if (model != null) {
+				Singleton<DataBase>.Instance.SetModel<M>(model);
+			}
+			return model;
+		}
+		Debug.LogWarning(GetType().Name + " has no " + typeof(M).Name + " for " + (method == null ? "(none)" : method.Name));
+		return default(M);
+	}
+}

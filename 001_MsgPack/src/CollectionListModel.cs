@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class CollectionListModel : ScriptableObject
+{
+	public CollectionDetailModel[] collectionList;
+	public UnitMstSortModel[] unitMstSortList;
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class CompetitionEventInfoModel : ScriptableObject
+{
+	public string link;
+	public string title;
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class CompetitionHomeRankingModel : ScriptableObject
+{
+	public CompetitionHomeRankingsModel rankingData;
+}

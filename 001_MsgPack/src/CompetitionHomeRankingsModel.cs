@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class CompetitionHomeRankingsModel : ScriptableObject
+{
+	public CompetitionRankModel[] eventRanking;
+	public CompetitionRankModel[] ranking;
+}

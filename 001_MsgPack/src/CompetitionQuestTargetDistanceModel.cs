@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class CompetitionQuestTargetDistanceModel : ScriptableObject
+{
+	public int distance;
+	public CompetitionQuestDistanceItemModel[] distanceItem;
+}

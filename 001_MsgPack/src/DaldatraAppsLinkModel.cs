@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class DaldatraAppsLinkModel : ScriptableObject
+{
+	public string android;
+	public string ios;
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class EventQuestEnemyDistanceModel : ScriptableObject
+{
+	public EnemyModel[] appearEnemy;
+	public EnemyModel[] forceAppearEnemy;
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class EventQuestGetRankingRewardModel : ScriptableObject
+{
+	public string questName;
+	public int userRanking;
+}

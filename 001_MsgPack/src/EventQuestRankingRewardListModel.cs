@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class EventQuestRankingRewardListModel : ScriptableObject
+{
+	public int lowerDistance;
+	public int upperDistance;
+}

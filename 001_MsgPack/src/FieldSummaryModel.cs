@@ -1,0 +1,15 @@
+using UnityEngine;
+
+public class FieldSummaryModel : ScriptableObject
+{
+	public bool active;
+	public bool available;
+	public string bgm;
+	public int fieldId;
+	public string img;
+	public string info;
+	public bool isCompetition;
+	public bool isEvent;
+	public bool isFirst;
+	public int questNum;
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class FriendApplyCountModel : ScriptableObject
+{
+	public int friendApplyCount;
+}

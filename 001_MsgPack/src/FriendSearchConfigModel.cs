@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class FriendSearchConfigModel : ScriptableObject
+{
+	public UserSearchCategoryModel[] userSearchCategory;
+	public UserSearchValueModel[] userSearchValue;
+}

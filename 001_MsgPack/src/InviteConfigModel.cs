@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class InviteConfigModel : ScriptableObject
+{
+	public string dpend;
+	public string dpstart;
+	public int inviteMaxCount;
+	public string message;
+	public string pageInfo;
+	public InviteValidVersionModel validVersion;
+}

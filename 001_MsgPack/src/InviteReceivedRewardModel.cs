@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class InviteReceivedRewardModel : ScriptableObject
+{
+	public InviteRewardItemModel[] reward;
+}

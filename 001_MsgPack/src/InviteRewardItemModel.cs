@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class InviteRewardItemModel : ScriptableObject
+{
+	public int num;
+	public string txt;
+	public new string name;
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class JointPartyModel : ScriptableObject
+{
+	public int partyDataId;
+	public PartyUnitModel[] partyUnit;
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class LimitBreakResultModel : ScriptableObject
+{
+	public LimitBreakInfoModel limitBreakInfo;
+	public UnitSimpleModel unitData;
+}

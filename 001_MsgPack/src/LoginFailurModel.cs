@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class LoginFailurModel : ScriptableObject
+{
+	public int errorCode;
+}

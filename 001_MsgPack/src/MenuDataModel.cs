@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class MenuDataModel : ScriptableObject
+{
+	public InviteConfigModel inviteConfig;
+	public bool inviteEnabled;
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class MigrationInfoModel : ScriptableObject
+{
+	public MigrationIdModel migrationData;
+	public MigrationIdModel migrationLog;
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class MissionConditionModel : ScriptableObject
+{
+	public int status;
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class MissionRewardReceiveModel : ScriptableObject
+{
+	public bool isComplete;
+	public bool isLevelUp;
+	public bool isLumpGet;
+	public MissionRewardModel[] missionRewardReceivedList;
+}

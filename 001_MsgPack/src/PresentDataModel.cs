@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class PresentDataModel : ScriptableObject
+{
+	public int categoryId;
+	public PresentDetailModel detail;
+	public string message;
+	public int num;
+	public int objectId;
+	public int presentDataId;
+}

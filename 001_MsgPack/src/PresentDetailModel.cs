@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class PresentDetailModel : ScriptableObject
+{
+	public string img;
+	public new string name;
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class PresentReceiveListModel : ScriptableObject
+{
+	public PresentReceiveModel[] receivedPresentList;
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class ProductListDataModel : ScriptableObject
+{
+	public ProductListModel[] productList;
+}

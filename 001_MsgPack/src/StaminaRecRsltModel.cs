@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class StaminaRecRsltModel : ScriptableObject
+{
+	public int afterStamina;
+	public int staminaMax;
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class UnitArmMateriaModel : ScriptableObject
+{
+	public string status;
+	public UnitSimpleModel unitData;
+}

@@ -1,0 +1,16 @@
+using UnityEngine;
+
+public class UnitEffectModel : ScriptableObject
+{
+	public int beforeExp;
+	public int beforeExpRaw;
+	public int beforeLevel;
+	public bool isPartnerUnit;
+	public int unitDataId;
+	public float unitGainExp;
+	public float unitGainExpBoost;
+	public int unitLevel;
+	public int unitLevelMax;
+	public int unitLevelRank;
+	public int unitMstId;
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class UnitLeaderSkillMst : ScriptableObject
+{
+	public string statement;
+	public new string name;
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class UnitMstSortModel : ScriptableObject
+{
+	public int collectionSort;
+}

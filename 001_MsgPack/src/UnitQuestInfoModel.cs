@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class UnitQuestInfoModel : ScriptableObject
+{
+	public string areaName;
+	public string title;
+}

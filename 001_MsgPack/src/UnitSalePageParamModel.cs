@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Whether the sale page was opened from the summon flow.
+/// </summary>
+public class UnitSalePageParamModel : ScriptableObject
+{
+	public bool isSummon;
+}

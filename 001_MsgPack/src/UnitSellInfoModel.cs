@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class UnitSellInfoModel : ScriptableObject
+{
+	public SellPriceModel price;
+	public int unitDataId;
+}

@@ -1,0 +1,42 @@
+using UnityEngine;
+
+public class UnitSimpleModel : ScriptableObject
+{
+	public int attack;
+	public int baseAttack;
+	public int baseDefense;
+	public int baseHp;
+	public string createDate;
+	public int defense;
+	public int evolLevel;
+	public int extendAttackLv;
+	public int extendDefenseLv;
+	public int extendHpLv;
+	public int extendPoint;
+	public int extendTotalLv;
+	public int hp;
+	public bool includeParty;
+	public int isLeader;
+	public bool isVisible;
+	public int limitBreakLevel;
+	public int limitMateriaCount;
+	public int materia;
+	public UnitSimpleModel materiaEffectedUnitData;
+	public MateriaData materiaMst;
+	public int originAttack;
+	public int originDefense;
+	public int originHp;
+	public int protectUnitSkill1;
+	public int protectUnitSkill2;
+	public SellPriceModel sellInfo;
+	public int unitDataId;
+	public int unitEsotericSkillLevel;
+	public int unitExp;
+	public int unitLevel;
+	public UnitMstModel unitMst;
+	public int unitMstId;
+	public UnitStatusMstModel unitStatusMst;
+	public int unitSuperSkillLevel;
+	public string updateDate;
+	public new string name;
+}

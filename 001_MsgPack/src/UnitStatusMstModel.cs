@@ -1,0 +1,19 @@
+using UnityEngine;
+
+public class UnitStatusMstModel : ScriptableObject
+{
+	public int addAttack;
+	public int addDefense;
+	public int addHp;
+	public int addLevel;
+	public int defaultAttack;
+	public int defaultDefense;
+	public int defaultHp;
+	public int defaultMaxLevel;
+	public double growthFactor;
+	public int growthLimitLevel;
+	public int limitBreakLimit;
+	public int maxAttack;
+	public int maxDefense;
+	public int maxHp;
+}

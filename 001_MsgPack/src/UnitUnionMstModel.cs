@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class UnitUnionMstModel : ScriptableObject
+{
+	public int UnionConsumeGrowthPtFactor;
+}

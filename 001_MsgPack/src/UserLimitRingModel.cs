@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class UserLimitRingModel : ScriptableObject
+{
+	public int limitRingMstId;
+	public int status;
+}

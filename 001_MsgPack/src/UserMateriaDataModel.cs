@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class UserMateriaDataModel : ScriptableObject
+{
+	public int restrictedLimitMateriaCount;
+	public MateriaData[] userMateriaData;
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class UserSearchCategoryModel : ScriptableObject
+{
+	public string category;
+	public string label;
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class UserSearchValueListModel : ScriptableObject
+{
+	public string label;
+	public int value;
+}

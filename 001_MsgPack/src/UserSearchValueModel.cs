@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class UserSearchValueModel : ScriptableObject
+{
+	public string category;
+	public UserSearchValueListModel[] valueList;
+}

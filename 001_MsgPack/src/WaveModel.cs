@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class WaveModel : ScriptableObject
+{
+	public EnemyModel[] enemy;
+	public EnemyModel optionalEnemy;
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+// Marks a string field to be edited as a multi-line text in the inspector.
+public class LongTextAttribute : PropertyAttribute
+{
+}

@@ -1,0 +1,337 @@
+// Stands in for the Unity engine's rendering, GUI, animation, particles and audio: blank placeholders that keep their values.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Text;
+
+namespace UnityEngine
+{
+	public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
+	public enum TextureWrapMode { Repeat, Clamp }
+	public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+	public enum WrapMode { Once = 1, Loop = 2, PingPong = 4, Default = 0, ClampForever = 8 }
+
+	public class Camera : Behaviour
+	{
+		public float depth { get; set; }
+		public float fieldOfView { get; set; } = 60f;
+		public bool orthographic { get; set; }
+		public float orthographicSize { get; set; } = 5f;
+		public float aspect { get; set; } = (float)Screen.width / Screen.height;
+		public float nearClipPlane { get; set; } = 0.3f;
+		public int cullingMask { get; set; } = -1;
+		public Color backgroundColor { get; set; }
+		public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
+		public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
+		public float pixelWidth => Screen.width * rect.width;
+		public float pixelHeight => Screen.height * rect.height;
+		// orthographic-style mapping of the screen onto the view, enough for positioning
+		float HalfHeight(float z) => orthographic ? orthographicSize : Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad) * Mathf.Max(z, nearClipPlane);
+		public Vector3 WorldToScreenPoint(Vector3 p)
+		{
+			Vector3 v = transform.InverseTransformPoint(p);
+			float h = HalfHeight(v.z), w = h * aspect;
+			return new Vector3((v.x / w * 0.5f + 0.5f) * pixelWidth, (v.y / h * 0.5f + 0.5f) * pixelHeight, v.z);
+		}
+		public Vector3 ScreenToWorldPoint(Vector3 s)
+		{
+			float h = HalfHeight(s.z), w = h * aspect;
+			return transform.TransformPoint(new Vector3((s.x / pixelWidth - 0.5f) * 2f * w, (s.y / pixelHeight - 0.5f) * 2f * h, s.z));
+		}
+		public Vector3 WorldToViewportPoint(Vector3 p) { Vector3 s = WorldToScreenPoint(p); return new Vector3(s.x / pixelWidth, s.y / pixelHeight, s.z); }
+		public Vector3 ViewportToWorldPoint(Vector3 v) => ScreenToWorldPoint(new Vector3(v.x * pixelWidth, v.y * pixelHeight, v.z));
+	}
+
+	public class Renderer : Component
+	{
+		public bool enabled { get; set; } = true;
+		public Material material { get; set; }
+		public Material sharedMaterial { get => material; set => material = value; }
+		public int sortingOrder { get; set; }
+		public string sortingLayerName { get; set; } = "Default";
+		public bool isVisible => enabled && gameObject.activeInHierarchy;
+	}
+	public class MeshRenderer : Renderer { }
+	public class SpriteRenderer : Renderer
+	{
+		public Sprite sprite { get; set; }
+		public Color color { get; set; } = Color.white;
+	}
+	public class ParticleSystemRenderer : Renderer
+	{
+		public Mesh mesh { get; set; }
+	}
+	public class MeshFilter : Component
+	{
+		public Mesh mesh { get; set; }
+		public Mesh sharedMesh { get => mesh; set => mesh = value; }
+	}
+	public class Mesh : Object
+	{
+		public Vector3[] vertices { get; set; } = new Vector3[0];
+		public void Clear() => vertices = new Vector3[0];
+	}
+
+	public class Shader : Object
+	{
+		public static Shader Find(string name) => new Shader { name = name };
+	}
+	public class Material : Object
+	{
+		readonly Dictionary<string, object> props = new Dictionary<string, object>();
+		public Material(Shader shader) { this.shader = shader; }
+		public Material(Material source) { shader = source.shader; color = source.color; mainTexture = source.mainTexture; foreach (var p in source.props) props[p.Key] = p.Value; name = source.name; }
+		public Shader shader { get; set; }
+		public Color color { get; set; } = Color.white;
+		public Texture mainTexture { get; set; }
+		T Get<T>(string n, T def) => props.TryGetValue(n, out object v) && v is T t ? t : def;
+		public float GetFloat(string n) => Get(n, 0f);
+		public void SetFloat(string n, float v) => props[n] = v;
+	}
+
+	public class Texture : Object
+	{
+		public virtual int width { get; set; }
+		public virtual int height { get; set; }
+		public TextureWrapMode wrapMode { get; set; }
+	}
+	public class Texture2D : Texture
+	{
+		public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
+		public Texture2D(int width, int height, TextureFormat format, bool mipmap) { this.width = width; this.height = height; this.format = format; }
+		public TextureFormat format { get; }
+		public void ReadPixels(Rect source, int destX, int destY) { }
+		public void Apply() { }
+		public void Apply(bool updateMipmaps) { }
+		public byte[] EncodeToPNG() => new byte[0];
+	}
+	public class Sprite : Object
+	{
+		public Texture2D texture { get; set; }
+		public Rect rect { get; set; }
+		public Vector2 pivot { get; set; }
+	}
+	public class TextAsset : Object
+	{
+		public string text { get; set; } = "";
+		public byte[] bytes => Encoding.UTF8.GetBytes(text);
+	}
+	public class Font : Object
+	{
+		public Material material { get; set; }
+	}
+	public class AudioClip : Object
+	{
+		public float length { get; set; }
+	}
+	// keeps what it plays; no sound is made
+	public class AudioSource : Behaviour
+	{
+		public AudioClip clip { get; set; }
+		public float volume { get; set; } = 1f;
+		public float pitch { get; set; } = 1f;
+		public bool loop { get; set; }
+		public bool isPlaying { get; private set; }
+		public void Play() => isPlaying = clip != null;
+		public void Stop() => isPlaying = false;
+		public void Pause() => isPlaying = false;
+		public void PlayOneShot(AudioClip c) { }
+		public void PlayOneShot(AudioClip c, float volumeScale) { }
+	}
+
+	public class GUIStyle
+	{
+		public GUIStyle() { }
+		public GUIStyle(GUIStyle other) { fontSize = other.fontSize; }
+		public int fontSize { get; set; }
+		public GUIStyleState normal { get; set; } = new GUIStyleState();
+	}
+	public class GUIStyleState
+	{
+		public Texture2D background { get; set; }
+	}
+	// immediate-mode GUI: nothing is drawn and nothing is pressed
+	public class GUI
+	{
+		public delegate void WindowFunction(int id);
+		public static bool enabled { get; set; } = true;
+		public static Color color { get; set; } = Color.white;
+		public static void Label(Rect position, string text) { }
+		public static void Label(Rect position, string text, GUIStyle style) { }
+		public static bool Button(Rect position, string text) => false;
+		public static bool Button(Rect position, string text, GUIStyle style) => false;
+		public static string TextArea(Rect position, string text) => text;
+		public static Vector2 BeginScrollView(Rect position, Vector2 scrollPosition, Rect viewRect) => scrollPosition;
+		public static void EndScrollView() { }
+		public static void FocusWindow(int windowID) { }
+	}
+	public class GUILayoutOption { }
+	public class GUIUtility
+	{
+		public static string systemCopyBuffer { get; set; } = "";
+	}
+	public class GUILayout
+	{
+		public static void BeginVertical(params GUILayoutOption[] options) { }
+		public static void EndVertical() { }
+		public static void FlexibleSpace() { }
+		public static bool Button(string text, params GUILayoutOption[] options) => false;
+		public static Rect Window(int id, Rect screenRect, GUI.WindowFunction func, string text, params GUILayoutOption[] options) => screenRect;
+	}
+
+	[Serializable]
+	public struct Keyframe
+	{
+		public float time { get; set; }
+		public float value { get; set; }
+		public float inTangent { get; set; }
+		public float outTangent { get; set; }
+		public Keyframe(float time, float value) : this(time, value, 0f, 0f) { }
+		public Keyframe(float time, float value, float inTangent, float outTangent) { this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent; }
+	}
+	[Serializable]
+	public class AnimationCurve
+	{
+		public Keyframe[] keys;
+		public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
+		public int length => keys.Length;
+		public Keyframe this[int index] => keys[index];
+		// cubic Hermite between keys, clamped outside them
+		public float Evaluate(float t)
+		{
+			if (keys.Length == 0) return 0f;
+			if (t <= keys[0].time) return keys[0].value;
+			for (int i = 1; i < keys.Length; i++)
+			{
+				Keyframe a = keys[i - 1], b = keys[i];
+				if (t > b.time) continue;
+				float dt = b.time - a.time, s = dt > 0f ? (t - a.time) / dt : 1f, s2 = s * s, s3 = s2 * s;
+				return (2f * s3 - 3f * s2 + 1f) * a.value + (s3 - 2f * s2 + s) * a.outTangent * dt + (-2f * s3 + 3f * s2) * b.value + (s3 - s2) * b.inTangent * dt;
+			}
+			return keys[keys.Length - 1].value;
+		}
+	}
+	[Serializable]
+	public class Gradient
+	{
+		public Color Evaluate(float time) => Color.white;
+	}
+
+	public class AnimationClip : Object
+	{
+		public float length { get; set; }
+		public WrapMode wrapMode { get; set; }
+	}
+	public class AnimationState
+	{
+		public string name { get; set; }
+		public AnimationClip clip { get; set; }
+		public bool enabled { get; set; }
+		public float time { get; set; }
+		public float normalizedTime { get; set; }
+		public float speed { get; set; } = 1f;
+		public float weight { get; set; }
+		public float length => clip != null ? clip.length : 0f;
+		public WrapMode wrapMode { get; set; }
+	}
+	// keeps which clip plays; nothing is animated
+	public class Animation : Behaviour, IEnumerable
+	{
+		readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
+		public AnimationClip clip { get; set; }
+		public bool playAutomatically { get; set; } = true;
+		public WrapMode wrapMode { get; set; }
+		public AnimationState this[string name] => states.TryGetValue(name, out AnimationState s) ? s : null;
+		public bool isPlaying { get { foreach (var s in states.Values) if (s.enabled) return true; return false; } }
+		public bool IsPlaying(string name) => this[name]?.enabled ?? false;
+		public void AddClip(AnimationClip c, string name) => states[name] = new AnimationState { name = name, clip = c };
+		public bool Play() => clip != null && Play(clip.name);
+		public bool Play(string name) { Stop(); if (!states.ContainsKey(name)) return false; states[name].enabled = true; states[name].time = 0f; return true; }
+		public void Stop() { foreach (var s in states.Values) s.enabled = false; }
+		public void Stop(string name) { if (states.ContainsKey(name)) states[name].enabled = false; }
+		public void Sample() { }
+		public IEnumerator GetEnumerator() => states.Values.GetEnumerator();
+	}
+
+	public struct AnimatorStateInfo
+	{
+		public int nameHash { get; set; }
+		public float normalizedTime { get; set; }
+		public float length { get; set; }
+		public bool loop { get; set; }
+	}
+	// keeps the state it is told to play and its parameters; time advances the state's normalizedTime
+	public class Animator : Behaviour
+	{
+		readonly Dictionary<int, object> parameters = new Dictionary<int, object>();
+		int state;
+		float startTime;
+		public float speed { get; set; } = 1f;
+		public static int StringToHash(string name)
+		{
+			uint crc = 0xFFFFFFFF;
+			foreach (byte b in Encoding.UTF8.GetBytes(name))
+			{
+				crc ^= b;
+				for (int k = 0; k < 8; k++) crc = (crc & 1) != 0 ? (crc >> 1) ^ 0xEDB88320 : crc >> 1;
+			}
+			return (int)~crc;
+		}
+		public bool IsInTransition(int layerIndex) => false;
+		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo { nameHash = state, normalizedTime = (Time.time - startTime) * speed, length = 1f };
+		public void Play(string stateName, int layer = -1, float normalizedTime = 0f) => Play(StringToHash(stateName.Contains(".") ? stateName : "Base Layer." + stateName), layer, normalizedTime);
+		public void Play(int stateNameHash, int layer = -1, float normalizedTime = 0f) { state = stateNameHash; startTime = Time.time - normalizedTime; }
+		T Get<T>(int id) => parameters.TryGetValue(id, out object v) ? (T)v : default(T);
+		public void SetBool(string name, bool value) => parameters[StringToHash(name)] = value;
+		public void SetInteger(string name, int value) => parameters[StringToHash(name)] = value;
+		public void SetFloat(string name, float value) => parameters[StringToHash(name)] = value;
+		public float GetFloat(string name) => Get<float>(StringToHash(name));
+	}
+
+	// keeps its values; no particle is simulated
+	public class ParticleSystem : Component
+	{
+		public struct Particle
+		{
+			public Vector3 position { get; set; }
+			public Vector3 velocity { get; set; }
+			public float lifetime { get; set; }
+			public float startLifetime { get; set; }
+			public float size { get; set; }
+			public float rotation { get; set; }
+			public Vector3 axisOfRotation { get; set; }
+			public float angularVelocity { get; set; }
+			public Color color { get; set; }
+		}
+		bool playing;
+		Particle[] particles = new Particle[0];
+		bool paused;
+		public bool isPlaying => playing;
+		public bool isPaused => paused;
+		public bool isStopped => !playing && !paused;
+		public bool loop { get; set; }
+		public float duration { get; set; } = 5f;
+		public float startDelay { get; set; }
+		public float startLifetime { get; set; } = 5f;
+		public float startSize { get; set; } = 1f;
+		public Color startColor { get; set; } = Color.white;
+		public bool enableEmission { get; set; } = true;
+		public float emissionRate { get; set; } = 10f;
+		public int particleCount => particles.Length;
+		public float time { get; set; }
+		public void Play() { playing = true; paused = false; }
+		public void Play(bool withChildren) => Play();
+		public void Stop() { playing = false; paused = false; }
+		public void Stop(bool withChildren) => Stop();
+		public void Pause() { paused = playing; playing = false; }
+		public void Clear() => particles = new Particle[0];
+		public void Clear(bool withChildren) => Clear();
+		public void Simulate(float t) => time += t;
+		public void Simulate(float t, bool withChildren) => Simulate(t);
+		public void Simulate(float t, bool withChildren, bool restart) => Simulate(t);
+		public void Emit(Particle particle) { Array.Resize(ref particles, particles.Length + 1); particles[particles.Length - 1] = particle; }
+		public bool IsAlive() => playing;
+		public bool IsAlive(bool withChildren) => playing;
+		public void Emit(int count) { }
+	}
+}
