@@ -1,5 +1,10 @@
+using UniLinq;
 using UnityEngine;
 
+
+/// <summary>
+/// Response wrapper carrying the areas of a field and where the player stands.
+/// </summary>
 public class AreaMapListRes : BaseMsgPackDataRes
 {
 	public AreaMapDataModel[] areaMapList;

@@ -9,8 +9,7 @@ public class BaseMsgPackDataRes
 	public MsgPackDataHeader header;
 
 	/// <summary>
-	/// Returns the field of this response whose type is M, and keeps it in DataBase as the cached
-	/// model that ConnectionTask.GetData looks up. method is the receiver, named when none matches.
+	/// Returns the field of this response whose type is M; method is the receiver, named when none matches.
 	/// </summary>
 	public M convert<M>(MethodInfo method)
 	{
@@ -18,11 +17,7 @@ public class BaseMsgPackDataRes
 			if (field.FieldType != typeof(M)) {
 				continue;
 			}
-			M model = (M)field.GetValue(this);
-			if (model != null) {
-				Singleton<DataBase>.Instance.SetModel<M>(model);
-			}
-			return model;
+			return (M)field.GetValue(this);
 		}
 		Debug.LogWarning(GetType().Name + " has no " + typeof(M).Name + " for " + (method == null ? "(none)" : method.Name));
 		return default(M);

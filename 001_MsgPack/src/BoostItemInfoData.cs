@@ -11,5 +11,5 @@ public class BoostItemInfoData : ScriptableObject
 	public int num;
 	public int possessionLimit;
 	public bool useSimilarEffect;
-	public new string name;
+	public string name;
 }

@@ -1,5 +1,8 @@
 using UnityEngine;
 
+/// <summary>
+/// Texts and icons shown for the boss of a quest step.
+/// </summary>
 public class BossInfoModel : ScriptableObject
 {
 	public string attributeIconLabel;

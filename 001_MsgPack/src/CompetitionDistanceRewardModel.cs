@@ -8,5 +8,5 @@ public class CompetitionDistanceRewardModel : ScriptableObject
 	public bool isGet;
 	public int quantity;
 	public string unitImg;
-	public new string name;
+	public string name;
 }

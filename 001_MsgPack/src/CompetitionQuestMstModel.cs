@@ -1,5 +1,8 @@
 using UnityEngine;
 
+/// <summary>
+/// Master data of the competition event.
+/// </summary>
 public class CompetitionQuestMstModel : ScriptableObject
 {
 	public string dispEventEndDate;

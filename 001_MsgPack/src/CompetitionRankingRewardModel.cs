@@ -8,5 +8,5 @@ public class CompetitionRankingRewardModel : ScriptableObject
 	public int rank;
 	public int rankIconKey;
 	public string unitImg;
-	public new string name;
+	public string name;
 }

@@ -7,5 +7,5 @@ public class EventQuestRankingRewardModel : ScriptableObject
 	public int percentage;
 	public int quantity;
 	public string unitImg;
-	public new string name;
+	public string name;
 }

@@ -6,5 +6,5 @@ public class EvolutionMaterialData : ScriptableObject
 	public int evolutionMaterialMstId;
 	public string img;
 	public int num;
-	public new string name;
+	public string name;
 }

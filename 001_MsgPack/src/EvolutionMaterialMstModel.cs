@@ -1,9 +1,12 @@
 using UnityEngine;
 
+/// <summary>
+/// Master data of an evolution material.
+/// </summary>
 public class EvolutionMaterialMstModel : ScriptableObject
 {
 	public int attribute;
 	public int gold;
 	public int rarity;
-	public new string name;
+	public string name;
 }

@@ -1,5 +1,8 @@
 using UnityEngine;
 
+/// <summary>
+/// Settings of the invitation campaign.
+/// </summary>
 public class InviteConfigModel : ScriptableObject
 {
 	public string dpend;

@@ -4,5 +4,5 @@ public class InviteRewardItemModel : ScriptableObject
 {
 	public int num;
 	public string txt;
-	public new string name;
+	public string name;
 }

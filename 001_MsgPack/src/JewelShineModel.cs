@@ -1,5 +1,8 @@
 using UnityEngine;
 
+/// <summary>
+/// Weights of the summon jewel effects for one rarity.
+/// </summary>
 public class JewelShineModel : ScriptableObject
 {
 	public int lightning;

@@ -1,5 +1,8 @@
 using UnityEngine;
 
+/// <summary>
+/// A unit before and after a limit break, and its price.
+/// </summary>
 public class LimitBreakInfoModel : ScriptableObject
 {
 	public UnitSimpleModel afterUnitDetail;

@@ -8,5 +8,5 @@ public class MateriaData : ScriptableObject
 	public int materiaMstId;
 	public int num;
 	public int type;
-	public new string name;
+	public string name;
 }

@@ -1,5 +1,8 @@
 using UnityEngine;
 
+/// <summary>
+/// Master data of a mission.
+/// </summary>
 public class MissionMstModel : ScriptableObject
 {
 	public string description;

@@ -40,5 +40,41 @@ public class PartyUnitModel : ScriptableObject
 	public string unitSkillMstStatement2;
 	public UnitStatusMstModel unitStatusMst;
 	public int unitUniqueId;
-	public new string name;
+	public string name;
+
+	/// <summary>
+	/// Puts the unit chosen in the party edit into this slot; the slot keeps its id and order.
+	/// </summary>
+	public void updateData(PartyEditRuntimeModel model, bool changedLeader)
+	{
+		UnitSimpleModel unit = model.UnitModel;
+		UnitMstModel mst = unit.unitMst;
+		unitMstId = unit.unitMstId;
+		unitDataId = unit.unitDataId;
+		hp = unit.hp;
+		attack = unit.attack;
+		defense = unit.defense;
+		originHp = unit.originHp;
+		originAttack = unit.originAttack;
+		originDefense = unit.originDefense;
+		unitLevel = unit.unitLevel;
+		limitBreakLevel = unit.limitBreakLevel;
+		evolutionLevel = unit.evolLevel;
+		unitUniqueId = mst.unitUniqueId;
+		name = mst.name;
+		shortName = mst.shortName;
+		teamName = mst.teamName;
+		jobName = mst.jobName;
+		assetName = mst.assetName;
+		img = mst.img;
+		attribute = mst.attribute;
+		rarity = mst.rarity;
+		deckCost = mst.deckCost;
+		battleType = mst.battleType;
+		jobType = mst.jobType;
+		moveType = mst.moveType;
+		leaderSkillName = mst.leaderSkill.name;
+		leaderSkillStatement = mst.leaderSkill.statement;
+		isLeaderUnit = changedLeader || model.IsLeader ? 1 : 0;
+	}
 }

@@ -1,5 +1,8 @@
 using UnityEngine;
 
+/// <summary>
+/// Player rank table row: exp reached at the rank and exp to the next one.
+/// </summary>
 public class PlayerParameterMstModel : ScriptableObject
 {
 	public int accumExp;

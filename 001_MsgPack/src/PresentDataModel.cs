@@ -8,4 +8,12 @@ public class PresentDataModel : ScriptableObject
 	public int num;
 	public int objectId;
 	public int presentDataId;
+
+	/// <summary>
+	/// Category 1 is a unit.
+	/// </summary>
+	public bool IsUnit()
+	{
+		return categoryId == 1;
+	}
 }

@@ -1,7 +1,10 @@
 using UnityEngine;
 
+/// <summary>
+/// Name and image of what a present holds.
+/// </summary>
 public class PresentDetailModel : ScriptableObject
 {
 	public string img;
-	public new string name;
+	public string name;
 }

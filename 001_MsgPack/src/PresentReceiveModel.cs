@@ -13,5 +13,5 @@ public class PresentReceiveModel : ScriptableObject
 	public int isPresent;
 	public int presentDataId;
 	public int rarity;
-	public new string name;
+	public string name;
 }

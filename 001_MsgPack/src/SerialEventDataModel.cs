@@ -2,10 +2,10 @@ using UnityEngine;
 
 public class SerialEventDataModel : ScriptableObject
 {
-	public System.DateTime beginDate;
+	public string beginDate;
 	public int dispBeginDate;
 	public int dispEndDate;
-	public System.DateTime endDate;
+	public string endDate;
 	public int eventId;
 	public string eventName;
 }

@@ -7,5 +7,5 @@ public class ShopViewListModel : ScriptableObject
 	public int maxNum;
 	public int num;
 	public int type;
-	public new string name;
+	public string name;
 }

@@ -1,7 +1,10 @@
 using UnityEngine;
 
+/// <summary>
+/// Name and text of a skill.
+/// </summary>
 public class SkillMstModel : ScriptableObject
 {
 	public string statement;
-	public new string name;
+	public string name;
 }

@@ -38,5 +38,5 @@ public class UnitDetailModel : ScriptableObject
 	public string unitSkillName2;
 	public string unitSkillStatement1;
 	public string unitSkillStatement2;
-	public new string name;
+	public string name;
 }

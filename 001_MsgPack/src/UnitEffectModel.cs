@@ -7,8 +7,8 @@ public class UnitEffectModel : ScriptableObject
 	public int beforeLevel;
 	public bool isPartnerUnit;
 	public int unitDataId;
-	public float unitGainExp;
-	public float unitGainExpBoost;
+	public int unitGainExp;
+	public int unitGainExpBoost;
 	public int unitLevel;
 	public int unitLevelMax;
 	public int unitLevelRank;

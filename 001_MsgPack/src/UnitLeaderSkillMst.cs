@@ -3,5 +3,5 @@ using UnityEngine;
 public class UnitLeaderSkillMst : ScriptableObject
 {
 	public string statement;
-	public new string name;
+	public string name;
 }

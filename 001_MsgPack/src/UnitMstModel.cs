@@ -45,5 +45,5 @@ public class UnitMstModel : ScriptableObject
 	public SkillMstModel unitSkill2;
 	public UnitStatusMstModel unitStatusMst;
 	public int unitUniqueId;
-	public new string name;
+	public string name;
 }

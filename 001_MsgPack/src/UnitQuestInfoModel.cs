@@ -1,5 +1,8 @@
 using UnityEngine;
 
+/// <summary>
+/// The quest where a unit can be found.
+/// </summary>
 public class UnitQuestInfoModel : ScriptableObject
 {
 	public string areaName;

@@ -17,7 +17,7 @@ public class UnitSimpleModel : ScriptableObject
 	public int hp;
 	public bool includeParty;
 	public int isLeader;
-	public bool isVisible;
+	public bool isVisible = true;
 	public int limitBreakLevel;
 	public int limitMateriaCount;
 	public int materia;
@@ -38,5 +38,14 @@ public class UnitSimpleModel : ScriptableObject
 	public UnitStatusMstModel unitStatusMst;
 	public int unitSuperSkillLevel;
 	public string updateDate;
-	public new string name;
+	public string name;
+
+	/// <summary>
+	/// The stored unit list's unit with this id, or null.
+	/// </summary>
+	public static UnitSimpleModel GetByUnitDataId(int unitDataId)
+	{
+		UnitListModel list = Singleton<DataBase>.Instance.GetModel<UnitListModel>();
+		return list == null ? null : list.GetUnitByUnitDataId(unitDataId);
+	}
 }

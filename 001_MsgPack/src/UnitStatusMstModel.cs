@@ -1,5 +1,8 @@
 using UnityEngine;
 
+/// <summary>
+/// Status growth table of a unit: values at level 1 and at the growth limit, and what each limit break adds.
+/// </summary>
 public class UnitStatusMstModel : ScriptableObject
 {
 	public int addAttack;

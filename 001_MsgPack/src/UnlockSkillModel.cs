@@ -4,5 +4,5 @@ public class UnlockSkillModel : ScriptableObject
 {
 	public int skillMstId;
 	public string unitName;
-	public new string name;
+	public string name;
 }

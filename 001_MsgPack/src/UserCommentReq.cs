@@ -1,6 +1,12 @@
-using UnityEngine;
-
-public class UserCommentReq : ScriptableObject
+/// <summary>
+/// Body of /user/saveComment.
+/// </summary>
+public class UserCommentReq
 {
+	public string comment;
 
+	public UserCommentReq(string comment)
+	{
+		this.comment = comment;
+	}
 }

@@ -12,11 +12,11 @@ public class UserDataModel : ScriptableObject
 	public int exp;
 	public int gachaPoint;
 	public int gateKey;
-	public int inviteId;
+	public string inviteId;
 	public int level;
 	public int maxFriend;
 	public int maxUnit;
-	public float medal;
+	public int medal;
 	public bool onEvent;
 	public PlayerParameterMstModel playerParameterMst;
 	public int questId;
@@ -31,5 +31,5 @@ public class UserDataModel : ScriptableObject
 	public int unitGrowthPoint;
 	public string updateDate;
 	public int virtualMoney;
-	public new string name;
+	public string name;
 }

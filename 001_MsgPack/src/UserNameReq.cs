@@ -1,6 +1,12 @@
-using UnityEngine;
-
-public class UserNameReq : ScriptableObject
+/// <summary>
+/// Body of /user/saveName.
+/// </summary>
+public class UserNameReq
 {
+	public string name;
 
+	public UserNameReq(string name)
+	{
+		this.name = name;
+	}
 }

@@ -3,5 +3,5 @@ using UnityEngine;
 public class WaveModel : ScriptableObject
 {
 	public EnemyModel[] enemy;
-	public EnemyModel optionalEnemy;
+	public OptionalEnemy optionalEnemy;
 }

@@ -27,6 +27,7 @@ public class BattleUI : BattleBehaviour
 		context.OnChangeComboCount += OnChangeComboCount;
 		context.OnChangeRewardItemCount += OnChangeRewardItemCount;
 		context.OnFinishWave += OnFinishWave;
+		context.OnStartBossAppearUIEffect += OnStartBossAppearUIEffect;
 		OnChangeComboCount();
 		OnChangeRewardItemCount();
 	}
@@ -64,6 +65,12 @@ public class BattleUI : BattleBehaviour
 	{
 		if (!isWin || context.isRetired || context.startData == null || context.waveNumber >= context.startData.waveCount) return;
 		StartCoroutine(WaveInterval());
+	}
+
+	// ボス登場演出の間はフィーバー時間を止める(登場AIの終了で解除)
+	private void OnStartBossAppearUIEffect()
+	{
+		context.isBossAppearAnimationPlaying = true;
 	}
 
 	private IEnumerator WaveInterval()

@@ -15,6 +15,19 @@ public class CustomUICenterOnChild : MonoBehaviour
 
 	public GameObject centeredObject { get { return mCenteredObject; } }
 
+	// A drag of the panel ends on the nearest child, as with NGUI's UICenterOnChild.
+	void OnEnable()
+	{
+		UIDraggablePanel drag = NGUITools.FindInParents<UIDraggablePanel>(gameObject);
+		if (drag != null) drag.onDragFinished += OnDragFinished;
+	}
+
+	void OnDisable()
+	{
+		UIDraggablePanel drag = NGUITools.FindInParents<UIDraggablePanel>(gameObject);
+		if (drag != null) drag.onDragFinished -= OnDragFinished;
+	}
+
 	/// <summary>
 	/// Centres the child nearest the middle of the panel's clip area.
 	/// </summary>

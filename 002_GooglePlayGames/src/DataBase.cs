@@ -21,6 +21,11 @@ public class DataBase : Singleton<DataBase>
 		models[typeof(T)] = model;
 	}
 
+	public void SetModel(Type type, object model)
+	{
+		models[type] = model;
+	}
+
 	public void DeleteModel<T>()
 	{
 		models.Remove(typeof(T));

@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using MessagePack;
 using UnityEngine;
 
@@ -13,6 +14,9 @@ public class MsgPackDataAPI : APIRequestBase
 	private Type resType = typeof(BaseMsgPackDataRes);
 	private Action<BaseMsgPackDataRes> onReceive;
 	private Action<MsgPackDataHeader> onError;
+
+	// Every model of a successful Res is kept in DataBase under its type before the receiver runs.
+	protected bool KeepsModels { get; set; }
 
 	// Still sent after an app version-up (APIManager skips the others).
 	public bool VersionIndependent { get; set; }
@@ -64,7 +68,17 @@ public class MsgPackDataAPI : APIRequestBase
 	public override void SetOnSuccessEvent<M1, M2>(Action<M1, M2> onSuccess)
 	{
 		SetOnSuccessEvent<M1>(null);
-		onReceive = res => { if (res.header.IsSuccess()) { M1 m1 = res.convert<M1>(onSuccess == null ? null : onSuccess.Method); M2 m2 = res.convert<M2>(onSuccess == null ? null : onSuccess.Method); if (onSuccess != null) onSuccess(m1, m2); } };
+		MethodInfo method = onSuccess == null ? null : onSuccess.Method;
+		onReceive = res => {
+			if (!res.header.IsSuccess()) {
+				return;
+			}
+			M1 m1 = res.convert<M1>(method);
+			M2 m2 = res.convert<M2>(method);
+			if (onSuccess != null) {
+				onSuccess(m1, m2);
+			}
+		};
 	}
 
 	protected override void OnReceive(byte[] body)
@@ -92,6 +106,14 @@ public class MsgPackDataAPI : APIRequestBase
 			}
 			if (onError != null) {
 				onError(res.header);
+			}
+		}
+		if (KeepsModels && !sysError) {
+			foreach (FieldInfo field in resType.GetFields(BindingFlags.Public | BindingFlags.Instance)) {
+				object model = field.GetValue(res);
+				if (model != null && field.Name != "header") {
+					Singleton<DataBase>.Instance.SetModel(field.FieldType, model);
+				}
 			}
 		}
 		if (onReceive != null) {

@@ -39,6 +39,7 @@ public class SceneLoader : Singleton<SceneLoader>
 		}
 		loadPage();
 		while (Singleton<PageLoader>.Instance.Busy) yield return null;
+		Debug.Log("SceneLoader: " + scene + " loaded" + (cached ? " (cached)" : string.Empty));
 		if (OnSceneLoaded != null) OnSceneLoaded(scene, cached);
 	}
 }

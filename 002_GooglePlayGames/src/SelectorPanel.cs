@@ -16,7 +16,7 @@ public class SelectorPanel : MonoBehaviour
 	void Start()
 	{
 		UIDraggablePanel drag = GetComponent<UIDraggablePanel>();
-		if (drag != null) drag.onDragFinished = OnDragFinished;
+		if (drag != null) drag.onDragFinished += OnDragFinished;
 	}
 
 	/// <summary>

@@ -34,12 +34,12 @@ public class UICircle : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Selects item (an active UIRotationPanelContent of this ring) and turns it to the front.
+	/// Selects item (a UIRotationPanelContent of this ring) and turns it to the front.
 	/// </summary>
 	public void Release(GameObject item)
 	{
 		UIRotationPanelContent content = item == null ? null : item.GetComponent<UIRotationPanelContent>();
-		if (content == null || !content.active || content.transform.parent != transform) return;
+		if (content == null || content.transform.parent != transform) return;
 		GameObject previous = selected;
 		selected = item;
 		turnTo(item, contents());

@@ -35,10 +35,12 @@ public class UIRotationPanelContent : MonoBehaviour
 		else if (types.Contains(SwipeTrigger.SwipeType.RIGHT)) select(PreviousItem);
 	}
 
+	// A locked item cannot be picked by touch.
 	private static void select(GameObject item)
 	{
 		UICircle circle = circleOf(item);
-		if (circle != null) circle.Release(item);
+		UIRotationPanelContent content = item == null ? null : item.GetComponent<UIRotationPanelContent>();
+		if (circle != null && content != null && content.active) circle.Release(item);
 	}
 
 	private static UICircle circleOf(GameObject item)

@@ -8,7 +8,7 @@ using System.Text.RegularExpressions;
 
 namespace UnityEngine
 {
-	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11 }
+	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsEditor = 7, IPhonePlayer = 8, Android = 11 }
 	public enum LogType { Error, Assert, Warning, Log, Exception }
 
 	public class AsyncOperation : YieldInstruction
@@ -23,17 +23,11 @@ namespace UnityEngine
 		internal static int LevelIndex(string name) { if (!levels.Contains(name)) levels.Add(name); return levels.IndexOf(name); }
 
 		public static RuntimePlatform platform => RuntimePlatform.Android;
-		public static bool isPlaying => true;
 		public static int targetFrameRate { get; set; } = -1;
 		public static string loadedLevelName { get; internal set; } = "";
 		public static bool isLoadingLevel { get; internal set; }
-		public static string persistentDataPath => Dir("UNITY_PERSISTENT_DATA", "persistent");
-		static string Dir(string env, string sub)
-		{
-			string d = Environment.GetEnvironmentVariable(env) ?? Path.Combine(Path.GetTempPath(), "unityplayer", sub);
-			Directory.CreateDirectory(d);
-			return d;
-		}
+		// the device's app data folder: a folder under the temp path here
+		public static string persistentDataPath => Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "unityplayer")).FullName;
 		public static void OpenURL(string url) => Debug.Log("Application.OpenURL: " + url);
 		public static void Quit() => EngineLoop.Quit();
 
@@ -130,14 +124,12 @@ namespace UnityEngine
 		public static int height { get; set; } = 1136;
 	}
 
-	public enum KeyCode { None = 0, Backspace = 8, Return = 13, Escape = 27, Space = 32, Menu = 319, Mouse0 = 323 }
+	public enum KeyCode { None = 0, Escape = 27 }
 
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 	public struct Touch
 	{
 		public Vector2 position { get; set; }
 		public Vector2 deltaPosition { get; set; }
-		public TouchPhase phase { get; set; }
 	}
 
 	// no device input: no keys, buttons or touches are down
@@ -164,7 +156,7 @@ namespace UnityEngine
 
 	public static class iPhoneSettings
 	{
-		public static string systemVersion => "";
+		public static string systemVersion => "4.4.2";
 	}
 
 	public struct LayerMask

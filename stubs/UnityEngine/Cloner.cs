@@ -88,6 +88,12 @@ namespace UnityEngine
 				for (int i = 0; i < a.Length; i++) r.SetValue(Map(a.GetValue(i), map, depth), i);
 				return r;
 			}
+			if (v is IDictionary d)
+			{
+				var r = (IDictionary)Activator.CreateInstance(v.GetType());
+				foreach (DictionaryEntry e in d) r.Add(e.Key, Map(e.Value, map, depth));
+				return r;
+			}
 			if (v is IList l && v.GetType().IsGenericType)
 			{
 				var r = (IList)Activator.CreateInstance(v.GetType());

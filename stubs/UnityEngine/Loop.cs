@@ -86,6 +86,7 @@ namespace UnityEngine
 		{
 			var sw = Stopwatch.StartNew();
 			int frames = 0;
+			quit = false;
 			while (!done() && !quit && sw.Elapsed.TotalSeconds < seconds)
 			{
 				RunFrame();

@@ -16,7 +16,7 @@ namespace UnityEngine
 		int id = ++nextId;
 		internal void NewId() => id = ++nextId;
 		string _name = "";
-		public virtual string name { get => _name; set => _name = value; }
+		[System.Runtime.Serialization.IgnoreDataMember] public virtual string name { get => _name; set => _name = value; }
 		public int GetInstanceID() => id;
 
 		static bool IsNull(Object o) => (object)o == null || o.destroyed;
@@ -89,7 +89,7 @@ namespace UnityEngine
 		{
 			if (type == typeof(Transform) && transform != null) return transform;
 			foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach (Type req in new[] { rc.m_Type0, rc.m_Type1 }) if (req != null && GetComponent(req) == null) AddComponent(req);
+				if (GetComponent(rc.m_Type0) == null) AddComponent(rc.m_Type0);
 			var c = (Component)Activator.CreateInstance(type, true);
 			c.gameObject = this;
 			comps.Add(c);
@@ -97,11 +97,9 @@ namespace UnityEngine
 			return c;
 		}
 		public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
-		public Component AddComponent(string className) => AddComponent(EngineLoop.FindType(className));
 
 		public Component GetComponent(Type type) => comps.FirstOrDefault(c => !c.destroyed && type.IsInstanceOfType(c));
 		public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
-		public Component GetComponent(string type) => comps.FirstOrDefault(c => !c.destroyed && c.GetType().Name == type);
 		public Component[] GetComponents(Type type) => comps.Where(c => !c.destroyed && type.IsInstanceOfType(c)).ToArray();
 		public T[] GetComponents<T>() => GetComponents(typeof(T)).Cast<T>().ToArray();
 		internal IEnumerable<GameObject> Subtree(bool includeInactive)
@@ -113,7 +111,6 @@ namespace UnityEngine
 		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => Subtree(includeInactive).SelectMany(g => g.GetComponents(type)).ToArray();
 		public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
 		public T[] GetComponentsInChildren<T>(bool includeInactive) => GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray();
-		public void GetComponentsInChildren<T>(bool includeInactive, List<T> result) { result.Clear(); result.AddRange(GetComponentsInChildren<T>(includeInactive)); }
 		public Component GetComponentInChildren(Type type) => GetComponentsInChildren(type).FirstOrDefault();
 		public T GetComponentInChildren<T>() => (T)(object)GetComponentInChildren(typeof(T));
 		public Component GetComponentInParent(Type type)
@@ -199,15 +196,10 @@ namespace UnityEngine
 
 		public Component GetComponent(Type type) => gameObject.GetComponent(type);
 		public T GetComponent<T>() => gameObject.GetComponent<T>();
-		public Component GetComponent(string type) => gameObject.GetComponent(type);
-		public Component[] GetComponents(Type type) => gameObject.GetComponents(type);
 		public T[] GetComponents<T>() => gameObject.GetComponents<T>();
-		public Component GetComponentInChildren(Type type) => gameObject.GetComponentInChildren(type);
 		public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>();
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => gameObject.GetComponentsInChildren(type, includeInactive);
 		public T[] GetComponentsInChildren<T>() => gameObject.GetComponentsInChildren<T>(false);
 		public T[] GetComponentsInChildren<T>(bool includeInactive) => gameObject.GetComponentsInChildren<T>(includeInactive);
-		public void GetComponentsInChildren<T>(bool includeInactive, List<T> result) => gameObject.GetComponentsInChildren(includeInactive, result);
 		public T GetComponentInParent<T>() => gameObject.GetComponentInParent<T>();
 
 		public void SendMessage(string methodName) => gameObject.SendMessage(methodName);

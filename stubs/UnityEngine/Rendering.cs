@@ -6,10 +6,9 @@ using System.Text;
 
 namespace UnityEngine
 {
-	public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
+	public enum CameraClearFlags { Skybox = 1, Color = 2 }
 	public enum TextureWrapMode { Repeat, Clamp }
-	public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
-	public enum WrapMode { Once = 1, Loop = 2, PingPong = 4, Default = 0, ClampForever = 8 }
+	public enum TextureFormat { RGB24 = 3, RGBA32 = 4 }
 
 	public class Camera : Behaviour
 	{
@@ -64,7 +63,6 @@ namespace UnityEngine
 	public class MeshFilter : Component
 	{
 		public Mesh mesh { get; set; }
-		public Mesh sharedMesh { get => mesh; set => mesh = value; }
 	}
 	public class Mesh : Object
 	{
@@ -139,25 +137,13 @@ namespace UnityEngine
 		public void PlayOneShot(AudioClip c, float volumeScale) { }
 	}
 
-	public class GUIStyle
-	{
-		public GUIStyle() { }
-		public GUIStyle(GUIStyle other) { fontSize = other.fontSize; }
-		public int fontSize { get; set; }
-		public GUIStyleState normal { get; set; } = new GUIStyleState();
-	}
-	public class GUIStyleState
-	{
-		public Texture2D background { get; set; }
-	}
+	public class GUIStyle { }
 	// immediate-mode GUI: nothing is drawn and nothing is pressed
 	public class GUI
 	{
 		public delegate void WindowFunction(int id);
 		public static bool enabled { get; set; } = true;
-		public static Color color { get; set; } = Color.white;
 		public static void Label(Rect position, string text) { }
-		public static void Label(Rect position, string text, GUIStyle style) { }
 		public static bool Button(Rect position, string text) => false;
 		public static bool Button(Rect position, string text, GUIStyle style) => false;
 		public static string TextArea(Rect position, string text) => text;
@@ -220,37 +206,51 @@ namespace UnityEngine
 	public class AnimationClip : Object
 	{
 		public float length { get; set; }
-		public WrapMode wrapMode { get; set; }
 	}
+	// a clip's state plays on game time and stops after the clip's length
 	public class AnimationState
 	{
+		float offset, started, _speed = 1f;
+		bool _enabled;
 		public string name { get; set; }
 		public AnimationClip clip { get; set; }
-		public bool enabled { get; set; }
-		public float time { get; set; }
-		public float normalizedTime { get; set; }
-		public float speed { get; set; } = 1f;
 		public float weight { get; set; }
 		public float length => clip != null ? clip.length : 0f;
-		public WrapMode wrapMode { get; set; }
+		public bool enabled { get => _enabled; set { offset = time; started = Time.time; _enabled = value; } }
+		public float time { get => _enabled ? offset + (Time.time - started) * _speed : offset; set { offset = value; started = Time.time; } }
+		public float normalizedTime { get => length > 0f ? time / length : 1f; set => time = value * length; }
+		public float speed { get => _speed; set { time = time; _speed = value; } }
+		internal bool playing => _enabled && time < length;
+		internal void Play() { if (playing) return; float t = _enabled || time >= length ? 0f : time; _enabled = true; offset = t; started = Time.time; }
+		internal void Stop() { _enabled = false; offset = 0f; }
 	}
-	// keeps which clip plays; nothing is animated
+	// keeps its clips' states; nothing is drawn
 	public class Animation : Behaviour, IEnumerable
 	{
 		readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
 		public AnimationClip clip { get; set; }
 		public bool playAutomatically { get; set; } = true;
-		public WrapMode wrapMode { get; set; }
 		public AnimationState this[string name] => states.TryGetValue(name, out AnimationState s) ? s : null;
-		public bool isPlaying { get { foreach (var s in states.Values) if (s.enabled) return true; return false; } }
-		public bool IsPlaying(string name) => this[name]?.enabled ?? false;
+		public bool isPlaying { get { foreach (var s in states.Values) if (s.playing) return true; return false; } }
+		public bool IsPlaying(string name) => this[name]?.playing ?? false;
 		public void AddClip(AnimationClip c, string name) => states[name] = new AnimationState { name = name, clip = c };
-		public bool Play() => clip != null && Play(clip.name);
-		public bool Play(string name) { Stop(); if (!states.ContainsKey(name)) return false; states[name].enabled = true; states[name].time = 0f; return true; }
-		public void Stop() { foreach (var s in states.Values) s.enabled = false; }
-		public void Stop(string name) { if (states.ContainsKey(name)) states[name].enabled = false; }
+		public bool Play()
+		{
+			if (clip == null) return false;
+			if (!states.ContainsKey(clip.name)) AddClip(clip, clip.name);
+			return Play(clip.name);
+		}
+		public bool Play(string name)
+		{
+			if (!states.TryGetValue(name, out AnimationState s)) return false;
+			foreach (var o in states.Values) if (o != s) o.Stop();
+			s.Play();
+			return true;
+		}
+		public void Stop() { foreach (var s in states.Values) s.Stop(); }
+		public void Stop(string name) => this[name]?.Stop();
 		public void Sample() { }
-		public IEnumerator GetEnumerator() => states.Values.GetEnumerator();
+		public IEnumerator GetEnumerator() => new List<AnimationState>(states.Values).GetEnumerator();
 	}
 
 	public struct AnimatorStateInfo
@@ -288,7 +288,7 @@ namespace UnityEngine
 		public float GetFloat(string name) => Get<float>(StringToHash(name));
 	}
 
-	// keeps its values; no particle is simulated
+	// plays on game time: emits for its duration (round and round when it loops), its particles live startLifetime longer; nothing is drawn
 	public class ParticleSystem : Component
 	{
 		public struct Particle
@@ -303,12 +303,11 @@ namespace UnityEngine
 			public float angularVelocity { get; set; }
 			public Color color { get; set; }
 		}
-		bool playing;
 		Particle[] particles = new Particle[0];
-		bool paused;
-		public bool isPlaying => playing;
-		public bool isPaused => paused;
-		public bool isStopped => !playing && !paused;
+		bool playing, paused;
+		float offset, started;
+		float elapsed => playing ? offset + Time.time - started : offset;
+		bool alive => (playing || paused) && (loop || elapsed < duration + startLifetime);
 		public bool loop { get; set; }
 		public float duration { get; set; } = 5f;
 		public float startDelay { get; set; }
@@ -318,20 +317,23 @@ namespace UnityEngine
 		public bool enableEmission { get; set; } = true;
 		public float emissionRate { get; set; } = 10f;
 		public int particleCount => particles.Length;
-		public float time { get; set; }
-		public void Play() { playing = true; paused = false; }
+		public float time { get => loop ? elapsed % duration : Mathf.Min(elapsed, duration); set { offset = value; started = Time.time; } }
+		public bool isPlaying => playing && alive;
+		public bool isPaused => paused;
+		public bool isStopped => !isPlaying && !paused;
+		public void Play() { if (isPlaying) return; if (!paused) offset = 0f; started = Time.time; playing = true; paused = false; }
 		public void Play(bool withChildren) => Play();
-		public void Stop() { playing = false; paused = false; }
+		public void Stop() { playing = paused = false; offset = 0f; }
 		public void Stop(bool withChildren) => Stop();
-		public void Pause() { paused = playing; playing = false; }
+		public void Pause() { if (!playing) return; offset = elapsed; playing = false; paused = true; }
 		public void Clear() => particles = new Particle[0];
 		public void Clear(bool withChildren) => Clear();
-		public void Simulate(float t) => time += t;
-		public void Simulate(float t, bool withChildren) => Simulate(t);
-		public void Simulate(float t, bool withChildren, bool restart) => Simulate(t);
+		public void Simulate(float t) => Simulate(t, true, false);
+		public void Simulate(float t, bool withChildren) => Simulate(t, withChildren, false);
+		public void Simulate(float t, bool withChildren, bool restart) { offset = (restart ? 0f : elapsed) + t; playing = false; paused = true; }
 		public void Emit(Particle particle) { Array.Resize(ref particles, particles.Length + 1); particles[particles.Length - 1] = particle; }
-		public bool IsAlive() => playing;
-		public bool IsAlive(bool withChildren) => playing;
 		public void Emit(int count) { }
+		public bool IsAlive() => alive;
+		public bool IsAlive(bool withChildren) => alive;
 	}
 }

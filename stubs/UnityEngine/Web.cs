@@ -127,10 +127,7 @@ namespace UnityEngine
 	public class AssetBundle : Object
 	{
 		public Object mainAsset => null;
-		public Object Load(string name) => null;
 		public Object Load(string name, Type type) => null;
-		public Object[] LoadAll() => new Object[0];
-		public bool Contains(string name) => false;
 		public void Unload(bool unloadAllLoadedObjects) => EngineLoop.DestroyNow(this);
 	}
 }

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class SkillValueModel : ScriptableObject
+{
+	public int add;
+}
