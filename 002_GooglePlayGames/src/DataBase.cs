@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using UnityEngine;
 
 /// <summary>
 /// このクラスはシングルトンです。Singleton<DataBase>.Instanceを使ってください。
@@ -18,12 +19,13 @@ public class DataBase : Singleton<DataBase>
 
 	public void SetModel<T>(T model)
 	{
-		models[typeof(T)] = model;
+		SetModel(typeof(T), model);
 	}
 
 	public void SetModel(Type type, object model)
 	{
 		models[type] = model;
+		Debug.Log("DataBase: stored " + type.Name);
 	}
 
 	public void DeleteModel<T>()
