@@ -27,14 +27,25 @@ public static class TestGame
 		}
 	}
 
-	// Signs in and opens the title page once; later calls find it done.
+	// Signs in and opens the title page once; later calls find it done. A game that an earlier
+	// test left stuck (a dialog waiting, a switch not over) is dropped and started again.
 	public static void Start()
 	{
 		GameServer s = Server;
+		if (GameObject.Find("GameStart") != null && !Run(Ready, 5)) {
+			foreach (GameObject go in UnityEngine.Object.FindObjectsOfType<GameObject>()) {
+				if (go.transform.parent == null) UnityEngine.Object.DestroyImmediate(go);
+			}
+		}
 		if (GameObject.Find("GameStart") == null) {
 			new GameObject("GameStart").AddComponent<GameStart>();
 		}
-		Assert.True(Run(() => Model<UserDataModel>() != null && GameObject.Find("main_scene") != null && !Singleton<PageSwitchManager>.Instance.IsPageSwitching()));
+		Assert.True(Run(Ready));
+	}
+
+	static bool Ready()
+	{
+		return Model<UserDataModel>() != null && GameObject.Find("main_scene") != null && !Singleton<PageSwitchManager>.Instance.IsPageSwitching();
 	}
 
 	public static T Model<T>() where T : class

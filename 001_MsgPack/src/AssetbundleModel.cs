@@ -57,9 +57,10 @@ public class AssetbundleModel : ScriptableObject
 		return !ignoreDependency && DepandencyChildren.Exists(child => child.Assetbundle == null);
 	}
 
+	// What the coming page reserved (its pretask runs before the unload) stays.
 	public bool IsShouldUnload(bool force)
 	{
-		return force || !isProtected;
+		return !reserved && (force || !isProtected);
 	}
 
 	public void SetAssetbundle(AssetBundle assetbundle)

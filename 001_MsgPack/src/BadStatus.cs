@@ -10,10 +10,6 @@ public enum BadStatus
 	Petrifaction,
 	Blindness,
 	Silence,
-	Swoon,
-	Seal,
-	Change,
-	BarrierDisable,
 	Chaos,
 	Ilusion,
 	Interference,
@@ -23,5 +19,9 @@ public enum BadStatus
 	Freeze,
 	// Other spellings the callers use for the ailments above.
 	Blind = Blindness,
-	Paralytic = Paralysis
+	Paralytic = Paralysis,
+	Swoon = Paralysis,
+	Seal = Silence,
+	Change = Petrifaction,
+	BarrierDisable = Curse
 }

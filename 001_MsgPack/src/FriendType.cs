@@ -8,12 +8,13 @@ public enum FriendType
 	FromParty1,
 	FromParty2,
 	Enemy,
-	Active,
-	Skill,
-	ShareHp,
-	SeparateHp,
 	// Other spellings the callers use for the types above.
 	Player = None,
 	General = None,
-	Friend = Helper
+	Friend = Helper,
+	// The two joint friend parties, by the names the SP mode and partner skill code use.
+	Active = FromParty1,
+	Skill = FromParty2,
+	ShareHp = FromParty1,
+	SeparateHp = FromParty2
 }

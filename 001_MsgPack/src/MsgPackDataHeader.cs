@@ -4,6 +4,8 @@
 public class MsgPackDataHeader
 {
 	public const int STATUS_SUCCESS = 0;
+	// The server is under maintenance: the body is a MaintenanceRes.
+	public const int STATUS_MAINTENANCE = 503;
 
 	public int status;
 	public string errorMessage;

@@ -52,9 +52,10 @@ public class TextureModel : ScriptableObject
 		return reserved && Texture == null;
 	}
 
+	// What the coming page reserved (its pretask runs before the unload) stays.
 	public bool IsShouldUnload(bool force)
 	{
-		return force || !isProtected;
+		return !reserved && (force || !isProtected);
 	}
 
 	// A copy saved by the background download is read instead of the server's.

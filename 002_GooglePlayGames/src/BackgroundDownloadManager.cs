@@ -73,7 +73,7 @@ public class BackgroundDownloadManager {
         this.onFinish = onFinish;
 
         NetUIController nuc = GameObject.FindObjectOfType<NetUIController>();
-        nuc.SetNetUIActive(NetUIController.NetUIType.Download_Type, true);
+        progress = nuc.SetNetUIActive(NetUIController.NetUIType.Download_Type, true).GetComponent<NetUIProgressController>();
         updateProgress();
     }
 

@@ -31,8 +31,8 @@ public class BattleBossBrain : BattleUnitBrainBase
 		unitAIs = new Dictionary<BattleUnitMode, UnitAIBase>();
 		unitAIs[BattleUnitMode.IDLE] = normalAI;
 		unitAIs[BattleUnitMode.INACTIVE] = inactiveAI;
-		unitAIs[BattleUnitMode.Wait] = inactiveAI;
-		unitAIs[BattleUnitMode.OUT] = inactiveAI;
+		// 登場演出は BattleBoss.Start が行うので、その間は停止AI
+		unitAIs[BattleUnitMode.APPEAR] = inactiveAI;
 	}
 
 	public override void StopAnime()

@@ -98,8 +98,8 @@ public class BattleStartData
 		// サーバーは昇順、クライアントは逆順に並べる
 		int partyCount = battleType == BattleType.Joint ? 3 : 4;
 		players = ToParty(model.partyUnit, partyCount, FriendType.General);
-		if (model.friendParty != null && model.friendParty.Length > 0) friendParty1 = ToParty(model.friendParty[0], partyCount, FriendType.SeparateHp);
-		if (model.friendParty != null && model.friendParty.Length > 1) friendParty2 = ToParty(model.friendParty[1], partyCount, FriendType.SeparateHp);
+		if (model.friendParty != null && model.friendParty.Length > 0) friendParty1 = ToParty(model.friendParty[0], partyCount, FriendType.FromParty1);
+		if (model.friendParty != null && model.friendParty.Length > 1) friendParty2 = ToParty(model.friendParty[1], partyCount, FriendType.FromParty2);
 
 		if (model.wave != null)
 		{

@@ -11,7 +11,11 @@ public class GameStart : MonoBehaviour
 {
 	IEnumerator Start()
 	{
-		gameObject.AddComponent<SceneRoot>();
+		// The start object stays for the whole run; the first scene's root goes when main_scene loads.
+		DontDestroyOnLoad(gameObject);
+		// The title's login button resumes the tutorial through the scene's TutorialDebugMode.
+		gameObject.AddComponent<TutorialDebugMode>();
+		new GameObject("first_scene").AddComponent<SceneRoot>();
 		PageSwitchManager pageSwitch = Singleton<PageSwitchManager>.Instance;
 		createNetUI(pageSwitch);
 		foreach (MonoBehaviour manager in new MonoBehaviour[] { Singleton<ConnectionTaskManager>.Instance, Singleton<DataBase>.Instance, Singleton<SoundManager>.Instance, Singleton<TutorialManager>.Instance })
@@ -52,7 +56,12 @@ public class GameStart : MonoBehaviour
 		font.transform.parent = root.transform;
 		NetUIController ui = fill(root.AddComponent<NetUIController>(), font);
 		fill(ui.ErrorUI.AddComponent<NetUIErrorController>(), font);
-		fill(ui.DownloadUI.AddComponent<NetUIProgressController>(), font);
+		NetUIProgressController progress = fill(ui.DownloadUI.AddComponent<NetUIProgressController>(), font);
+		// The last letter's loop, which the download screen reads when a load ends.
+		progress.LastLetterAnimation.AddComponent<Animation>().AddClip(new AnimationClip { length = 1f }, "10gAnimation");
+		// The web view window: frame, loader and the plug-in's view object.
+		fill(ui.WebviewUI.AddComponent<WebviewUIController>(), font).BGPanel.gameObject.AddComponent<Animation>();
+		fill(ui.WebviewUI.AddComponent<WebviewLoader>(), font).DefaultWebviewObject.AddComponent<WebViewObject>();
 		foreach (UIPanel panel in new UIPanel[] { ui.LoadingBGPanel, ui.FadeBGPanel })
 		{
 			Animation anim = panel.gameObject.AddComponent<Animation>();

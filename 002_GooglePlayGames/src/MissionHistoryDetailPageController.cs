@@ -198,10 +198,9 @@ public class MissionHistoryDetailPageController : UIControllerBase
 			// only the first time; later calls find no placeholder and leave the first value.
 			CompleteReward.ItemNumLabel.text = string.Format(CompleteReward.ItemNumLabel.text, rewardModel.num.ToString());
 			ItemIconController itemIcon = CompleteReward.itemIcon.GetComponent<ItemIconController>();
-			// CategoryId is set twice, so dataId overwrites rewardType; only the first complete
-			// reward is shown.
+			// Only the first complete reward is shown.
 			itemIcon.CategoryId = rewardModel.rewardType;
-			itemIcon.CategoryId = rewardModel.dataId;
+			itemIcon.ObjectId = rewardModel.dataId;
 			itemIcon.CardImg = rewardModel.img;
 			
 			itemIcon.Init();
@@ -418,7 +417,7 @@ public class MissionHistoryDetailPageController : UIControllerBase
 					}
 					Init();
 			    } else {
-			    	Singleton<PageSwitchManager>.Instance.SwitchPage("/mission_history", PageSwitchManager.Effect.Loading, PageSwitchManager.LoadType.Normal, new MissionHistoryPagePretask(),null);
+			    	Singleton<PageSwitchManager>.Instance.SwitchPage("mission_history_page", PageSwitchManager.Effect.Loading, PageSwitchManager.LoadType.Normal, new MissionHistoryPagePretask(),null);
 			    }
 			} );
 			Singleton<BasicConnectionUtility>.Instance.StartConnection(connection);

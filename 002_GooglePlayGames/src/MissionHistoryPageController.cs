@@ -554,9 +554,7 @@ public class MissionHistoryPageController : UIControllerBase
                 //item_icon設置
                 var itemIconController = CompleteReward.itemIcon.GetComponent<ItemIconController>(); 
                 itemIconController.CategoryId = missionReward.rewardType;
-                // Both assignments write CategoryId, so the value set from rewardType is replaced
-                // by dataId before Init reads it.
-                itemIconController.CategoryId = missionReward.dataId;
+                itemIconController.ObjectId = missionReward.dataId;
                 itemIconController.CardImg = missionReward.img;
                 itemIconController.Init();
             }

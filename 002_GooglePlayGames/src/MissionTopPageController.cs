@@ -511,7 +511,7 @@ public class MissionTopPageController : UIControllerBase
             // ItemIcon作成
             ItemIconController itemIconController = CompleteReward.itemIcon.GetComponent<ItemIconController>();
             itemIconController.CategoryId = MissionRewardData.rewardType;
-            itemIconController.CategoryId = MissionRewardData.dataId;
+            itemIconController.ObjectId = MissionRewardData.dataId;
             itemIconController.CardImg = MissionRewardData.img;
             itemIconController.Init();
 

@@ -7,7 +7,7 @@ namespace msgpack { }
 
 /// <summary>
 /// A call whose answer is a MessagePack *Res. The receiver gets the decoded Res whatever its status;
-/// a status other than success also marks sysError, which APIManager reports as an API error.
+/// a login failure or an exception status also marks sysError, which APIManager reports as an API error.
 /// </summary>
 public class MsgPackDataAPI : APIRequestBase
 {
@@ -96,11 +96,19 @@ public class MsgPackDataAPI : APIRequestBase
 			sysErrorMessage = "broken response: " + Url;
 			return;
 		}
-		sysError = !res.header.IsSuccess();
+		// Maintenance is no error: the notice is kept and the next page switch turns to the maintenance page.
+		bool maintenance = res.header.status == MsgPackDataHeader.STATUS_MAINTENANCE;
+		if (maintenance) {
+			Singleton<DataBase>.Instance.SetModel<MaintenanceModel>(MessagePackSerializer.Deserialize<MaintenanceRes>(body, Options).maintenance);
+			Singleton<PageSwitchManager>.Instance.isMaintenance = true;
+		}
+		// A refusal (not enough stones, gate keys charged, box full...) is the receiver's to show; only a
+		// login failure or the server's exception status stops the task as an API error.
+		LoginFailurModel loginFail = maintenance || res.header.IsSuccess() ? null : MessagePackSerializer.Deserialize<LoginFailurRes>(body, Options).loginFail;
+		sysError = loginFail != null || res.header.status >= NetUIErrorController.ERROR_API_STATUS;
 		sysErrorStatus = res.header.status;
 		sysErrorMessage = res.header.errorMessage;
-		if (sysError) {
-			LoginFailurModel loginFail = MessagePackSerializer.Deserialize<LoginFailurRes>(body, Options).loginFail;
+		if (!maintenance && !res.header.IsSuccess()) {
 			if (loginFail != null) {
 				Singleton<DataBase>.Instance.SetModel<LoginFailurModel>(loginFail);
 			}
@@ -108,7 +116,7 @@ public class MsgPackDataAPI : APIRequestBase
 				onError(res.header);
 			}
 		}
-		if (KeepsModels && !sysError) {
+		if (KeepsModels && res.header.IsSuccess()) {
 			foreach (FieldInfo field in resType.GetFields(BindingFlags.Public | BindingFlags.Instance)) {
 				object model = field.GetValue(res);
 				if (model != null && field.Name != "header") {

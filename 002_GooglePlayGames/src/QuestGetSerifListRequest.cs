@@ -17,6 +17,6 @@ public class QuestGetSerifListRequest : MsgPackDataAPIRetryable
 	public override void SetOnSuccessEvent<M>(Action<M> onSuccess)
 	{
 		// Decodes as SerifListRes, then converts to the caller's type via the callback's method.
-		setSuccessEvent<SerifListRes>(res => onSuccess(res.convert<M>(onSuccess.Method)));
+		setSuccessEvent<SerifListRes>(res => { if (onSuccess != null) onSuccess(res.convert<M>(onSuccess.Method)); });
 	}
 }

@@ -16,6 +16,6 @@ public class QuestQuestRequest : MsgPackDataAPIRetryable
 
 	public override void SetOnSuccessEvent<M>(Action<M> onSuccess)
 	{
-		setSuccessEvent<QuestListRes>(res => onSuccess(res.convert<M>(onSuccess.Method)));
+		setSuccessEvent<QuestListRes>(res => { if (onSuccess != null) onSuccess(res.convert<M>(onSuccess.Method)); });
 	}
 }

@@ -16,6 +16,6 @@ public class QuestStoryTitleRequest : MsgPackDataAPIRetryable
 	public override void SetOnSuccessEvent<M>(Action<M> onSuccess)
 	{
 		// Decodes as StoryTitleRes and converts to whatever type onSuccess expects.
-		setSuccessEvent<StoryTitleRes>(res => onSuccess(res.convert<M>(onSuccess.Method)));
+		setSuccessEvent<StoryTitleRes>(res => { if (onSuccess != null) onSuccess(res.convert<M>(onSuccess.Method)); });
 	}
 }

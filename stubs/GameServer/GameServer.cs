@@ -133,6 +133,11 @@ public partial class GameServer
 			req.InputStream.CopyTo(body);
 			string path = req.Url.AbsolutePath;
 			byte[] answer;
+			if (Down) {
+				context.Response.StatusCode = 503;
+				context.Response.Close();
+				return;
+			}
 			if (path.StartsWith("/texture/") || path.StartsWith("/assetbundle/")) {
 				answer = path.EndsWith(".png") || path.EndsWith(".jpg") ? BlankPng : new byte[16];
 			} else {
@@ -147,8 +152,13 @@ public partial class GameServer
 		}
 	}
 
+	// Switches a test can set: while Maintenance is set every call answers with its notice; while Down the server answers 503 without a body.
+	public MaintenanceModel Maintenance;
+	public volatile bool Down;
+
 	byte[] Dispatch(Call call)
 	{
+		if (Maintenance != null) return Serialize(new MaintenanceRes { header = new MsgPackDataHeader { status = MsgPackDataHeader.STATUS_MAINTENANCE, errorMessage = Maintenance.message }, maintenance = Maintenance });
 		Route route;
 		if (!routes.TryGetValue(Key(call.Path), out route)) {
 			Console.WriteLine("GameServer: no route for " + call.Path);

@@ -8,6 +8,7 @@ public partial class GameServer
 {
 	readonly Dictionary<string, string> migrations = new Dictionary<string, string>();
 	bool inviteReceived;
+	DateTime migrationIssued;
 
 	void Routes()
 	{
@@ -23,22 +24,25 @@ public partial class GameServer
 		});
 		On<UserDataRes>("/tutorial/save_step", c => { user.tutorialStep = c.Int("step"); return None; });
 		On<TutorialMateriaRes>("/tutorial/enableMateria", null);
-		On<TutorialSerifListRes>("/tutorial/getOtherSerif", null);
+		// A tutorial conversation: lines in order, the last one ends it; the main one (1) has the orders 1 to 193 TutorialManager shows,
+		// the others 50 (the pentagram tutorial plays 31 from the 15th).
+		On<TutorialSerifListRes>("/tutorial/getOtherSerif", c => { int id = c.Int("serif_id"), last = id == 1 ? 193 : 50; return One(new SerifListModel { serifList = Enumerable.Range(1, last).Select(o => new SerifDetailModel { serifId = id, serifOrder = o, serifGoto = o == last ? -1 : 0, speaker = "Luu", serif = "Line " + o }).ToArray() }); });
 		On<EmptyRes>("/UserAgeCertification/execInputAgeRange", c => { c.Int("id"); return None; });
 		On<CreditDataRes>("/menu/getCredits", null);
 		On<InviteDataRes>("/menu/invite", null);
-		provided["InviteDataModel"] = () => new InviteDataModel { inviteId = user.uid.ToString(), inviteCount = 0, receivedReward = new InviteReceivedRewardModel[0] };
+		SeedMenu();
 		On<InviteDataRes>("/menu/receive_invite", c => {
 			int uid;
 			if (!int.TryParse(c.Req<InviteIdReq>().inviteId, out uid) || uid == user.uid || !players.ContainsKey(uid)) throw new Fail(STATUS_BAD, "no such invitation id");
 			if (inviteReceived) throw new Fail(STATUS_BAD, "an invitation was already entered");
 			inviteReceived = true;
-			user.coin += 5;
+			GiveInviteReward();
 			return None;
 		});
 		On<MigrationInfoRes>("/migration/publish", c => Migration());
 		On<MigrationInfoRes>("/migration/reset", c => { migrations.Remove(MigrationId()); return Migration(); });
-		On<MigrationInfoRes>("/migration/set", c => { migrations[MigrationId()] = Text(c.Req<MigrationPasswordReq>().password, 20); return Migration(); });
+		// A password that is not four digits is answered without a log id, which the client reads as refused.
+		On<MigrationInfoRes>("/migration/set", c => { string pw = c.Req<MigrationPasswordReq>().password ?? string.Empty; if (pw.Length == 4 && pw.All(char.IsDigit)) { migrations[MigrationId()] = pw; migrationIssued = DateTime.Today; } return Migration(); });
 		On<EmptyRes>("/migration/exec", c => {
 			MigrationReq req = c.Req<MigrationReq>();
 			string password;
@@ -50,21 +54,28 @@ public partial class GameServer
 		On<HomeDataRes>("/home/getInfoNews", null);
 		On<HomeDataRes>("/present/getCount", null);
 		On<FieldSummaryListRes>("/home/get_field_summary_list", null);
+		provided["CompetitionHomeRankingModel"] = () => new CompetitionHomeRankingModel { rankingData = new CompetitionHomeRankingsModel { ranking = new CompetitionRankModel[0], eventRanking = new CompetitionRankModel[0] } };
+		provided["BannerInfoModel[]"] = () => new[] { new BannerInfoModel { bannerId = 1, img = "bnr_campaign.jpg", link = string.Empty, text = "Campaign", startTime = Now(), endTime = DateTime.Today.AddDays(30).ToString("yyyy-MM-dd HH:mm:ss"), type = 1 } };
 		foreach (string kind in new[] { "total", "friend", "border" }) {
 			foreach (string quest in new[] { "", "_day_quest", "_competition_quest", "_joint_quest" }) On<RealtimeRankingRes>("/realtime_ranking/get_ranking_" + kind + quest, null);
 		}
 
 		// Quests and maps.
-		On<QuestFlashBackQuestListRes>("/quest/flashBackQuestList", null);
-		On<SerifListRes>("/quest/getQuestSerif", null);
-		On<SerifListRes>("/quest/get_serif_list", null);
-		On<AreaMapListRes>("/map/get_area_map", null);
+		On<QuestFlashBackQuestListRes>("/quest/flashBackQuestList", FlashBack);
+		On<SerifListRes>("/quest/getQuestSerif", QuestSerifs);
+		On<SerifListRes>("/quest/get_serif_list", Serifs);
+		On<AreaMapListRes>("/map/get_area_map", AreaMap);
 		On<MassBattlePopupRes>("/mass/popup_mass_battle", null);
 		On<MassRewardRes>("/mass/get_mass_reward", null);
 		On<DayQuestListRes>("/day_quest/get_day_quest", null);
 		On<CompetitionQuestListRes>("/competition/get_competition_quest", null);
 		On<JointQuestListRes>("/joint/get_joint_quest", null);
-		On<JointPartnerPartyRes>("/joint/search_parties", null);
+		// Each other player offers the party led by their leader unit for a joint quest.
+		On<JointPartnerPartyRes>("/joint/search_parties", c => {
+			c.Int("joint_quest_id");
+			return new object[] { N("jointPartyList", players.Values.Select(p => new JointPartnerPartyDataModel { partnerUid = p.userData.uid, userData = p.userData, isFriend = friends.Contains(p.userData.uid), takeBattleGachaPoint = 5, userDistance = p.userData.level * 10,
+				partyList = new[] { new JointPartyModel { partyDataId = 1, partyUnit = new[] { PartyUnit(p.leaderUnitData, 0) } } } }).ToArray()) };
+		});
 		// Status 6 is how the client learns the keys were charged.
 		On<EmptyRes>("/competition/charge_gate_key", c => {
 			Pay(1);
@@ -73,9 +84,14 @@ public partial class GameServer
 		});
 
 		// Parties.
-		On<PartyRes>("/battle/get_parties", null);
+		// The partner chosen before a battle takes each party's partner slot (else its first empty one) until the next choice.
+		On<PartyRes>("/battle/get_parties", c => {
+			players.TryGetValue(c.Int("partner_uid", 0), out partner);
+			return partner == null ? None : new object[] { N("partyList", parties.Select(p => new PartyModel { partyDataId = p.partyDataId, partyName = p.partyName, partyUnit = WithPartner(p.partyUnit) }).ToArray()) };
+		});
 		On<PartyRes>("/party/saveParties", c => {
-			foreach (PartyModel p in Saved(c)) {
+			// Unchanged parties come with empty slots and partyChanged 0: they stay as they are.
+			foreach (PartyModel p in Saved(c).Where(p => p != null && p.partyChanged == 1)) {
 				int i = Array.FindIndex(parties, x => x.partyDataId == p.partyDataId);
 				if (i < 0) throw new Fail(STATUS_BAD, "no party " + p.partyDataId);
 				parties[i] = new PartyModel { partyDataId = p.partyDataId, partyName = p.partyName ?? parties[i].partyName, partyUnit = Members(p) };
@@ -92,7 +108,15 @@ public partial class GameServer
 		// Units.
 		On<UnitListRes>("/unit/get_unit_list", null);
 		On<EntireUnitRes>("/unit/get_entire_unit", c => One(Unit(c.Int("unit_data_id"))));
-		On<UnitStoryListRes>("/unit/get_unit_story_list", null);
+		On<UnitStoryListRes>("/unit/get_unit_story_list", c => One(Stories(c.Int("unit_mst_id"))));
+		// The collection: every unit owned, among all masters.
+		provided["CollectionListModel"] = () => new CollectionListModel {
+			unitMstSortList = masters.Keys.OrderBy(id => id).Select(id => new UnitMstSortModel { collectionSort = id }).ToArray(),
+			collectionList = units.Select(u => masters[u.unitMstId]).Distinct().OrderBy(m => m.unitMstId).Select(m => new CollectionDetailModel { unitDetail = Deep(new UnitDetailModel {
+				unitMstId = m.unitMstId, collectionSort = m.unitMstId, name = m.name, img = m.img, assetName = m.assetName, rarity = m.rarity, attribute = m.attribute, deckCost = m.deckCost, unitLevel = 1,
+				defaultMaxLevel = m.unitStatusMst.defaultMaxLevel, hp = m.unitStatusMst.defaultHp, attack = m.unitStatusMst.defaultAttack, defense = m.unitStatusMst.defaultDefense,
+				defaultHp = m.unitStatusMst.defaultHp, defaultAttack = m.unitStatusMst.defaultAttack, defaultDefense = m.unitStatusMst.defaultDefense }, 0) }).ToArray()
+		};
 		On<UnitSellResultRes>("/unit/sell_unit", c => {
 			UnitSimpleModel[] sold = c.Ints("unit_data_ids").Distinct().Select(Unit).ToArray();
 			if (sold.Any(InParty)) throw new Fail(STATUS_BAD, "a unit in a party cannot be sold");
@@ -106,27 +130,44 @@ public partial class GameServer
 		On<UnitPowerUpRes>("/unit/power_up", c => {
 			UnitSimpleModel u = Unit(c.Int("unit_data_id"));
 			int points = c.Int("unit_growth_point");
+			// Gold costs rarity x points, as the enhancement page shows it.
+			int gold = u.unitMst.rarity * points;
 			if (points <= 0 || points > user.unitGrowthPoint) throw new Fail(STATUS_BAD, "not enough growth points");
+			if (gold > user.virtualMoney) throw new Fail(STATUS_BAD, "not enough gold");
 			user.unitGrowthPoint -= points;
+			user.virtualMoney -= gold;
+			UnitStoryMstModel[] closed = Stories(u.unitMstId).Where(st => st.userQuestState != 3).ToArray();
 			u.unitExp += points;
 			Stats(u);
-			return new object[] { u, user };
+			// A story the new level opens is told with the result.
+			UnitStoryMstModel opened = closed.FirstOrDefault(st => st.openConditionDetail1 <= u.unitLevel);
+			if (opened != null) opened.userQuestState = 3;
+			return new object[] { u, user, N("eventOccurred", opened != null), N("unitStoryMst", opened) };
 		});
 		On<UnitEvolutionDetailRes>("/unit/get_evolution_detail", c => Evolution(Unit(c.Int("unit_data_id")), false));
 		On<UnitEvolutionDetailRes>("/unit/evolution", c => Evolution(Unit(c.Int("unit_data_id")), true));
+		// A union as the unit list counts it: union exp by each material's rarity times its limit breaks plus one,
+		// a limit break (up to 4) for each material of the same unit, growth points of base rarity x materials.
+		provided["UnitUnionMstModel"] = () => unionMst;
 		On<UnitUnionRes>("/unit/union", c => {
 			UnitSimpleModel u = Unit(c.Int("base_unit_data_id"));
 			UnitSimpleModel[] fed = c.Ints("material_unit_data_ids").Distinct().Select(Unit).ToArray();
 			if (fed.Contains(u) || fed.Any(InParty)) throw new Fail(STATUS_BAD, "materials must be other units outside parties");
+			int cost = (int)(u.unitMst.rarity * fed.Length * unionMst.consumeGrowthPtFactor);
+			if (cost > user.unitGrowthPoint) throw new Fail(STATUS_BAD, "not enough growth points");
+			user.unitGrowthPoint -= cost;
 			foreach (UnitSimpleModel m in fed) units.Remove(m);
-			u.extendPoint += fed.Length;
-			u.unitEsotericSkillLevel += fed.Count(m => m.unitMstId == u.unitMstId);
-			return new object[] { u, user };
+			u.extendPoint += fed.Sum(m => unionMst.unionExp[m.unitMst.rarity] * (m.limitBreakLevel + 1));
+			u.limitBreakLevel = Math.Max(u.limitBreakLevel, Math.Min(4, u.limitBreakLevel + fed.Count(m => m.unitMst.unitUniqueId == u.unitMst.unitUniqueId)));
+			Stats(u);
+			return One(new UnitUnionResultModel { afterBaseUnitData = u, successFactor = new SuccessFactorModel { eType = SuccessFactorModel.Type.SUCCESS }, dividedSkillValue = Deep(new DividedSkillValueModel(), 1) });
 		});
 		On<UnitDivideExtendPointRes>("/unit/devide_extend_point_into_status", c => {
 			UnitSimpleModel u = Unit(c.Int("unit_data_id"));
 			int hp = c.Int("add_hp_lv"), attack = c.Int("add_attack_lv"), defense = c.Int("add_defense_lv");
 			if (hp < 0 || attack < 0 || defense < 0 || hp + attack + defense > u.extendPoint) throw new Fail(STATUS_BAD, "not enough extend points");
+			// The three extend levels together stay within the union limit of the unit's rarity.
+			if (u.extendHpLv + u.extendAttackLv + u.extendDefenseLv + hp + attack + defense > unionMst.limitLevel[u.unitMst.rarity]) throw new Fail(STATUS_BAD, "over the union level limit");
 			u.extendPoint -= hp + attack + defense;
 			u.extendHpLv += hp;
 			u.extendAttackLv += attack;
@@ -134,7 +175,12 @@ public partial class GameServer
 			Stats(u);
 			return One(u);
 		});
-		On<LimitBreakRes>("/unit/limitBreak", c => { UnitSimpleModel u = Unit(c.Int("unit_data_id")); Use(c.Int("materia_mst_id")); u.limitBreakLevel++; return One(u); });
+		On<LimitBreakRes>("/unit/limitBreak", c => {
+			UnitSimpleModel u = Unit(c.Int("unit_data_id")), before = Clone(u);
+			Use(c.Int("materia_mst_id"));
+			u.limitBreakLevel++;
+			return One(new LimitBreakResultModel { unitData = u, limitBreakInfo = new LimitBreakInfoModel { beforeUnitDetail = before, afterUnitDetail = u, price = new SellPriceModel() } });
+		});
 		On<UnitArmMateriaRes>("/unit/armMateria", c => {
 			UnitSimpleModel u = Unit(c.Int("unit_data_id"));
 			u.materiaMst = Use(c.Int("materia_mst_id"));
@@ -153,12 +199,24 @@ public partial class GameServer
 			units.Add(u);
 			return new object[] { N("addUnitDetail", u), N("info", "Traded."), user };
 		});
-		On<MedalShopTradeResultRes>("/item/tradeAPReset", null);
+		// Medal shop entry 4: the ability points spent on the pentagram come back and its abilities start over.
+		On<MedalShopTradeResultRes>("/item/tradeAPReset", c => {
+			foreach (UserAbilityDetailModel a in abilities) {
+				if (a.status == 2) user.ap += a.abilityCostAp;
+				a.status = a.abilityConditionList.Any(k => k.conditionType == 6) ? 0 : 1;
+			}
+			return new object[] { N("info", "Ability points reset."), user };
+		});
 		On<PentagramTopRes>("/pentagram/top", null);
+		// Taking an ability spends its AP and opens those whose derived conditions (type 6) are all taken.
 		On<ProcessAbilityRes>("/pentagram/processAbility", c => {
-			if (user.ap <= 0) throw new Fail(STATUS_BAD, "not enough ability points");
-			user.ap--;
-			return One(new UserAbilityDetailModel { userAbilityDataId = c.Int("data_id"), status = 1, abilityConditionList = new AbilityConditionDetailModel[0] });
+			UserAbilityDetailModel a = abilities.FirstOrDefault(x => x.userAbilityDataId == c.Int("data_id")) ?? throw new Fail(STATUS_BAD, "no ability " + c.Int("data_id"));
+			if (a.status != 1) throw new Fail(STATUS_BAD, "this ability cannot be taken");
+			if (user.ap < a.abilityCostAp) throw new Fail(STATUS_BAD, "not enough ability points");
+			user.ap -= a.abilityCostAp;
+			a.status = 2;
+			foreach (UserAbilityDetailModel n in abilities.Where(x => x.status == 0 && x.abilityConditionList.Where(k => k.conditionType == 6).All(k => abilities.Any(t => t.abilityMstId == k.conditionValue && t.status == 2)))) n.status = 1;
+			return One(a);
 		});
 
 		// Shop: only stones already owned are spent; paid purchases go to the billing stand-in, which answers unpaid.
@@ -172,43 +230,42 @@ public partial class GameServer
 
 		// Summon.
 		On<AreaSummonInfoRes>("/summon/get_area_summon_info", null);
+		provided["AreaSummonInfoModel"] = () => new AreaSummonInfoModel { fieldSummaryList = new[] { 1, 2 }.Select(f => new SummonFieldSummaryModel { fieldId = f, active = true, available = true, isEvent = f == 2, img = "summon_field_" + f, info = string.Empty }).ToArray() };
+		// The normal summon is paid with summon points, the others with stones.
 		On<SummonResultRes>("/summon/execSummon", c => {
 			int num = c.Int("num");
 			if (num <= 0) throw new Fail(STATUS_BAD, "wrong num");
-			Pay(SUMMON_COST * num);
-			return Summon(Enumerable.Range(0, num).Select(i => masters.Keys.ElementAt(nextId % masters.Count)).ToArray());
+			if (c.Int("id") != NORMAL_SUMMON_ID) Pay(SUMMON_COST * num);
+			else if (user.gachaPoint < NORMAL_SUMMON_POINTS * num) throw new Fail(STATUS_NOT_ENOUGH_STONE, "Not enough summon points.");
+			else user.gachaPoint -= NORMAL_SUMMON_POINTS * num;
+			return Summon(Enumerable.Range(0, num).Select(i => masters.Keys.ElementAt((nextId + i) % masters.Count)).ToArray());
 		});
 		On<SummonResultRes>("/summon/execTutorialSummon", c => Summon(501));
 
 		// Present box.
 		On<PresentBoxTopRes>("/present", null);
 		On<PresentReceiveRes>("/present/receive_select_ids", c => Receive(c.Ints("present_data_ids").Select(id => presents.FirstOrDefault(p => p.presentDataId == id) ?? throw new Fail(STATUS_BAD, "no present " + id)).Distinct().ToList()));
-		On<PresentReceiveRes>("/present/receive_all", c => Receive(presents.ToList()));
+		// All at once is at most 20, leaving the units the unit box has no room for, as the present box page tells.
+		On<PresentReceiveRes>("/present/receive_all", c => {
+			int room = user.maxUnit - units.Count;
+			return Receive(presents.Where(p => p.categoryId != ItemIconUtility.CATEGORY_UNIT || p.num <= room && (room -= p.num) >= 0).Take(20).ToList());
+		});
 
 		// Missions: rewards go to the present box.
 		On<MissionDataRes>("/mission/top", null);
 		On<MissionDataRes>("/mission/history", null);
-		On<MissionDataRes>("/mission/receive_reward", c => {
-			MissionDataModel[] list = missions.normalMission[0].missionDataList;
-			MissionDataModel[] done = c.Query["mission_id"] == null ? list.Where(m => m.condition.status == 1).ToArray() : list.Where(m => m.missionMst.missionId == c.Int("mission_id")).ToArray();
-			if (done.Length == 0 || done.Any(m => m.condition.status != 1)) throw new Fail(STATUS_BAD, "no reward to receive");
-			if (presents.Count >= PRESENT_MAX) throw new Fail(STATUS_PRESENT_BOX_FULL, "The present box is full.");
-			MissionRewardModel[] rewards = done.SelectMany(m => m.rewardList).ToArray();
-			foreach (MissionDataModel m in done) m.condition.status = 2;
-			foreach (MissionRewardModel r in rewards) presents.Add(new PresentDataModel { presentDataId = ++nextId, categoryId = r.rewardType, objectId = r.dataId, num = r.num, message = "Mission reward", detail = new PresentDetailModel { img = r.img, name = r.itemName } });
-			return One(new MissionRewardReceiveModel { missionRewardReceivedList = rewards, isLumpGet = c.Query["mission_id"] == null, isComplete = list.All(m => m.condition.status == 2) });
-		});
-		On<MissionDataRes>("/mission/receive_event_reward", c => { c.Int("event_id"); throw new Fail(STATUS_BAD, "no event mission"); });
+		On<MissionDataRes>("/mission/receive_reward", c => MissionReward(c, missions.normalMission[0]));
+		On<MissionDataRes>("/mission/receive_event_reward", c => MissionReward(c, missions.eventMission.FirstOrDefault(e => e.eventId == c.Int("event_id")) ?? throw new Fail(STATUS_BAD, "no event mission")));
 
 		// Friends.
 		provided["searchUsersResult"] = () => new FriendDataModel[0];
-		On<FriendNoticeRes>("/friend/get_apply", null);
 		On<ApplyingFriendListRes>("/friend/getApplying", null);
 		On<FriendSearchConfigRes>("/friend/get_search_config", null);
 		On<FriendSearchResultRes>("/friend/search_users", c => {
 			string value = c.Str("value");
 			return new object[] { N("searchUsersResult", players.Values.Where(p => p.userData.uid.ToString() == value || p.userData.name.Contains(value)).ToArray()) };
 		});
+		// The client has no accept call: applying to a player who applied to you makes you friends.
 		On<FriendListRes>("/friend/apply_friend", c => {
 			int uid = Player(c.Int("friend_uid")).userData.uid;
 			if (friends.Contains(uid) || applying.Contains(uid)) throw new Fail(STATUS_BAD, "already a friend or applied");
@@ -217,8 +274,6 @@ public partial class GameServer
 			return None;
 		});
 		On<EmptyRes>("/friend/apply_friend", null);
-		On<FriendListRes>("/friend/accept_friend", c => { int uid = Applied(c); if (friends.Count >= user.maxFriend) throw new Fail(STATUS_BAD, "the friend list is full"); friends.Add(uid); return None; });
-		On<FriendListRes>("/friend/refuse_friend", c => { Applied(c); return None; });
 		On<FriendListRes>("/friend/remove_friend", c => { if (!friends.Remove(c.Int("friend_uid"))) throw new Fail(STATUS_BAD, "not a friend"); return None; });
 
 		// Serial codes: each known code once.
@@ -234,9 +289,27 @@ public partial class GameServer
 		});
 
 		// Battle.
-		// Story quests and their tutorial battles; the other kinds have no quests in this state.
-		On<BattleDataRes>("/battle/get_battle_data", c => StartBattle(c.Query["type"] == "tutorial" ? c.Int("quest_id") * 10 + 1 : c.Int("quest_step_id"), c.Int("party_data_id", 1)));
+		// Story (and tutorial), daily, competition and joint battles; a mass battle is not served.
+		On<BattleDataRes>("/battle/get_battle_data", c => {
+			string type = c.Query["type"];
+			object[] started = type == "joint" ? JointBattle(c.Int("joint_quest_id"), c.Int("partner_uid1"), c.Int("partner_uid2"))
+				: type == "day_quest" ? DayQuestBattle(c.Int("day_quest_id"), c.Int("day_quest_difficulty"), c.Int("party_data_id"))
+				: type == "competition" ? CompetitionBattle(c.Int("competition_quest_id"), c.Int("party_data_id"))
+				: StartBattle(type == "tutorial" ? c.Int("quest_id") * 10 + 1 : c.Int("quest_step_id"), c.Int("party_data_id", 1));
+			// Boost items chosen on the party page ("3:7") are used up by the battle.
+			foreach (string id in (c.Query["use_boost_item_list"] ?? string.Empty).Split(new[] { ':' }, StringSplitOptions.RemoveEmptyEntries)) {
+				BoostItemInfoData b = boostItems.FirstOrDefault(x => x.boostItemMstId.ToString() == id && x.num > 0);
+				if (b != null) b.num--;
+			}
+			return started;
+		});
+		// The party page asks first whether the battle can start; nothing is taken yet.
+		On<EmptyRes>("/battle/can_play_battle", c => StartBattle(c.Int("quest_step_id"), c.Int("party_data_id"), false));
 		On<BattleEffectRes>("/battle/battle_result", c => Result(c.Req<BattleResultReq>().battleResult));
+		// The tip shown while a battle loads.
+		provided["LoadingTipsModel"] = () => new LoadingTipsModel { titleText = "Attributes", descriptionText = "Water beats fire,<br>fire beats wood.", imageName = "tips_1" };
+		// The partner of the last battle, for a friend request from the result page: none when already a friend.
+		provided["battlePartner"] = () => partner == null || friends.Contains(partner.userData.uid) ? null : new BattlePartnerModel { userData = partner.userData, leaderUnit = PartyUnit(partner.leaderUnitData, 0), takeBattleGachaPoint = 5 };
 		On<BattleContinueRes>("/battle/get_continue_info", null);
 		On<BattleNormalSubmitRes>("/battle/can_submit_normal_ss", null);
 		On<BattleNormalSubmitRes>("/battle/completed_normal_ss", null);
@@ -244,14 +317,53 @@ public partial class GameServer
 		provided["PendingBattleModel"] = () => new PendingBattleModel { finishTime = string.Empty };
 	}
 
+	PartyUnitModel[] WithPartner(PartyUnitModel[] slots)
+	{
+		int i = Array.FindIndex(slots, m => m.isPartnerUnit == 1);
+		if (i < 0) i = Array.FindIndex(slots, m => m.unitDataId == 0);
+		PartyUnitModel[] with = (PartyUnitModel[])slots.Clone();
+		if (i >= 0) {
+			with[i] = PartyUnit(partner.leaderUnitData, i);
+			with[i].isLeaderUnit = 0;
+			with[i].isPartnerUnit = 1;
+		}
+		return with;
+	}
+
 	PartyModel[] Saved(Call c) => c.Req<SavePartiesReq>().parties ?? throw new Fail(STATUS_BAD, "no parties");
 
-	// A saved party's members, checked against the units owned.
+	// A saved party's five slots, checked against the units owned (a partner's slot stays empty); the leader is the slot marked so, else the first filled one.
 	PartyUnitModel[] Members(PartyModel p)
 	{
-		PartyUnitModel[] members = (p.partyUnit ?? new PartyUnitModel[0]).Where(m => m != null && m.unitDataId != 0).ToArray();
-		if (members.Length == 0 || members.Select(m => m.unitDataId).Distinct().Count() != members.Length) throw new Fail(STATUS_BAD, "a party needs distinct units");
-		return members.Select((m, n) => PartyUnit(Unit(m.unitDataId), n)).ToArray();
+		PartyUnitModel[] slots = (p.partyUnit ?? new PartyUnitModel[0]).Concat(new PartyUnitModel[5]).Take(5).Select(m => m != null && m.unitDataId != 0 && m.isPartnerUnit != 1 ? m : null).ToArray();
+		int[] ids = slots.Where(m => m != null).Select(m => m.unitDataId).ToArray();
+		if (ids.Length == 0 || ids.Distinct().Count() != ids.Length) throw new Fail(STATUS_BAD, "a party needs distinct units");
+		int leader = Array.FindIndex(slots, m => m != null && m.isLeaderUnit == 1);
+		if (leader < 0) leader = Array.FindIndex(slots, m => m != null);
+		PartyUnitModel[] saved = slots.Select((m, i) => m == null ? new PartyUnitModel { unitOrder = i } : PartyUnit(Unit(m.unitDataId), i)).ToArray();
+		foreach (PartyUnitModel m in saved) m.isLeaderUnit = m.unitOrder == leader ? 1 : 0;
+		return saved;
+	}
+
+	// Two stories a unit: the first opens at level 1, the second at level 5 (state 3: open) of an owned unit of it.
+	UnitStoryMstModel[] Stories(int mst)
+	{
+		int level = units.Where(u => u.unitMstId == mst).Select(u => u.unitLevel).DefaultIfEmpty(0).Max();
+		return new[] { 1, 5 }.Select((need, i) => Deep(new UnitStoryMstModel { questId = 9000 + mst * 10 + i, title = "Story " + (i + 1), openConditionType1 = 1, openConditionDetail1 = need, userQuestState = level >= need ? 3 : 0 }, 0)).ToArray();
+	}
+
+	// The parties with each slot showing its unit as it is now (level, evolution).
+	PartyModel[] Current()
+	{
+		foreach (PartyModel p in parties) {
+			p.partyUnit = p.partyUnit.Select(m => {
+				if (m.unitDataId == 0) return m;
+				PartyUnitModel now = PartyUnit(Unit(m.unitDataId), m.unitOrder);
+				now.isLeaderUnit = m.isLeaderUnit;
+				return now;
+			}).ToArray();
+		}
+		return parties;
 	}
 
 	static readonly object[] None = new object[0];
@@ -271,13 +383,6 @@ public partial class GameServer
 		return p;
 	}
 
-	int Applied(Call c)
-	{
-		int uid = c.Int("friend_uid");
-		if (!applied.Remove(uid)) throw new Fail(STATUS_BAD, "no application from " + uid);
-		return uid;
-	}
-
 	void Pay(int stones)
 	{
 		if (user.coin < stones) throw new Fail(STATUS_NOT_ENOUGH_STONE, "Not enough summon stones.");
@@ -295,7 +400,7 @@ public partial class GameServer
 
 	string MigrationId() => "M" + user.uid.ToString("D8");
 
-	object[] Migration() => One(new MigrationInfoModel { migrationData = new MigrationIdModel { migrationId = migrations.ContainsKey(MigrationId()) ? MigrationId() : string.Empty }, migrationLog = new MigrationIdModel { migrationId = string.Empty } });
+	object[] Migration() => One(new MigrationInfoModel { migrationData = new MigrationIdModel { migrationId = migrations.ContainsKey(MigrationId()) ? MigrationId() : string.Empty }, migrationLog = new MigrationIdModel { migrationId = migrations.ContainsKey(MigrationId()) && migrationIssued == DateTime.Today ? MigrationId() : string.Empty } });
 
 	static T Clone<T>(T o) => MessagePackSerializer.Deserialize<T>(MessagePackSerializer.Serialize(o, APIRequestBase.Options), APIRequestBase.Options);
 
@@ -304,25 +409,56 @@ public partial class GameServer
 		UnitMstModel next;
 		if (!masters.TryGetValue(u.unitMst.evolutionUnitId, out next)) throw new Fail(STATUS_BAD, "this unit does not evolve");
 		UnitSimpleModel before = Clone(u), after = run ? u : Clone(u);
+		// The materials the master lists are used up, and their gold paid, as the material page counts them.
+		UnitEvolutionMaterialDataModel[] need = u.unitMst.unitLostEvolutionMaterial ?? new UnitEvolutionMaterialDataModel[0];
+		Func<int, EvolutionMaterialData> stock = id => evoMaterials.FirstOrDefault(m => m.evolutionMaterialMstId == id);
 		if (run) {
+			int gold = need.Sum(m => m.num * m.evolutionMaterialMst.gold);
 			if (u.unitLevel < u.unitMst.evolutionableLevel) throw new Fail(STATUS_BAD, "level " + u.unitMst.evolutionableLevel + " needed");
-			if (user.virtualMoney < 1000 * next.rarity) throw new Fail(STATUS_BAD, "not enough gold");
-			user.virtualMoney -= 1000 * next.rarity;
+			if (need.Any(m => stock(m.evolutionMaterialMstId) == null || stock(m.evolutionMaterialMstId).num < m.num)) throw new Fail(STATUS_BAD, "not enough evolution materials");
+			if (user.virtualMoney < gold) throw new Fail(STATUS_BAD, "not enough gold");
+			user.virtualMoney -= gold;
+			foreach (UnitEvolutionMaterialDataModel m in need) stock(m.evolutionMaterialMstId).num -= m.num;
 		}
 		after.unitMstId = next.unitMstId;
 		after.unitMst = next;
+		after.unitStatusMst = next.unitStatusMst;
 		after.name = next.name;
 		after.evolLevel = next.evolutionLevel;
 		Stats(after);
-		return new object[] { N("unitData", before), N("unitDataAfterEvolution", after), user };
+		UnitEvolutionMaterialDataModel[] owned = evoMaterials.Select(m => new UnitEvolutionMaterialDataModel { evolutionMaterialMstId = m.evolutionMaterialMstId, num = m.num }).ToArray();
+		return new object[] { N("unitData", before), N("unitDataAfterEvolution", after), N("userEvolutionMaterialList", owned), user };
 	}
 
 	object[] Summon(params int[] mstIds)
 	{
-		UnitSimpleModel[] got = mstIds.Select(NewUnit).ToArray();
-		units.AddRange(got);
+		// Each result is its master copied with the new unit's id (sellInfo) and whether it is new to the user.
+		UnitMstModel[] got = mstIds.Select(id => {
+			UnitSimpleModel u = NewUnit(id);
+			UnitMstModel m = Clone(masters[id]);
+			m.isNew = !units.Any(x => x.unitMstId == id);
+			m.sellInfo = new UnitSellInfoModel { unitDataId = u.unitDataId, price = u.sellInfo };
+			units.Add(u);
+			return m;
+		}).ToArray();
 		Achieve(3);
-		return One(new SummonResultModel { summonResultUnitList = got.Select(u => u.unitMst).ToArray(), jewelShine = got.Select(u => new JewelShineModel()).ToArray(), detailButtonClickedCount = new Dictionary<string, int>(), richAnimLookedCount = new Dictionary<string, int>() });
+		// The jewel effect weights per rarity, from rarity 3 up to 7: the higher, the more red and lightning.
+		JewelShineModel[] shine = Enumerable.Range(3, 5).Select(r => new JewelShineModel { white = 8 - r, red = r - 2, lightningNone = 8 - r, lightning = r - 2, lightningNoneWhite = 8 - r, lightningWhite = 8 - r, lightningRed = r - 2, whiteLightningNone = 8 - r, whiteLightning = r - 2, redLightningNone = 8 - r, redLightning = r - 2 }).ToArray();
+		return One(new SummonResultModel { summonResultUnitList = got, jewelShine = shine, detailButtonClickedCount = new Dictionary<string, int>(), richAnimLookedCount = new Dictionary<string, int>() });
+	}
+
+	// The cleared missions of a group (one with mission_id, else all) move their rewards to the present box, and the group's complete reward when all are received.
+	object[] MissionReward(Call c, MissionInfoModel info)
+	{
+		bool lump = c.Query["mission_id"] == null;
+		MissionDataModel[] done = info.missionDataList.Where(m => m.condition.status == 1 && (lump || m.missionMst.missionId == c.Int("mission_id"))).ToArray();
+		if (done.Length == 0) throw new Fail(STATUS_BAD, "no reward to receive");
+		if (presents.Count >= PRESENT_MAX) throw new Fail(STATUS_PRESENT_BOX_FULL, "The present box is full.");
+		MissionRewardModel[] rewards = done.SelectMany(m => m.rewardList).ToArray();
+		foreach (MissionDataModel m in done) m.condition.status = 2;
+		bool complete = info.missionDataList.All(m => m.condition.status == 2);
+		foreach (MissionRewardModel r in complete ? rewards.Concat(info.compRewardList) : rewards) presents.Add(new PresentDataModel { presentDataId = ++nextId, categoryId = r.rewardType, objectId = r.dataId, num = r.num, message = "Mission reward", detail = new PresentDetailModel { img = r.img, name = r.itemName } });
+		return One(new MissionRewardReceiveModel { missionRewardReceivedList = rewards, isLumpGet = lump, isComplete = complete });
 	}
 
 	object[] Receive(List<PresentDataModel> list)
@@ -339,42 +475,124 @@ public partial class GameServer
 		return One(new PresentReceiveListModel { receivedPresentList = got.ToArray() });
 	}
 
-	object[] StartBattle(int questStepId, int partyDataId)
+	object[] StartBattle(int questStepId, int partyDataId, bool run = true)
 	{
 		QuestDataModel quest = quests.FirstOrDefault(q => q.steps.Any(s => s.questStepId == questStepId)) ?? throw new Fail(STATUS_BAD, "no quest step " + questStepId);
 		QuestStepDataModel step = quest.steps.First(s => s.questStepId == questStepId);
+		if (!quest.canPlay) throw new Fail(STATUS_BAD, "this quest cannot be played");
+		UnitSimpleModel[] members = Fighters(partyDataId);
+		if (!run) return Stamina(step.useStamina, false);
+		Stamina(step.useStamina, true);
+		battle = NewBattle(step.difficulty, members);
+		battle.questId = quest.questId;
+		battle.questStepId = questStepId;
+		battle.partyDataId = partyDataId;
+		battle.questName = quest.questName;
+		battle.stageName = "stage_" + quest.areaId;
+		battle.isLastStage = step.difficulty == quest.totalStep;
+		return One(battle);
+	}
+
+	// The units of a party with the partner chosen for the battle.
+	UnitSimpleModel[] Fighters(int partyDataId)
+	{
 		PartyModel party = parties.FirstOrDefault(p => p.partyDataId == partyDataId) ?? throw new Fail(STATUS_BAD, "no party " + partyDataId);
-		if (!quest.canPlay || party.partyUnit.Length == 0) throw new Fail(STATUS_BAD, "this quest cannot be played");
-		if (step.useStamina > user.staminaMax) throw new Fail(STATUS_STAMINA_MAX, "Maximum stamina is too low.");
-		if (step.useStamina > user.stamina) throw new Fail(STATUS_NOT_ENOUGH_STONE, "Not enough stamina.");
-		user.stamina -= step.useStamina;
-		int d = step.difficulty;
-		battle = new BattleDataModel {
-			battleId = ++nextId, questId = quest.questId, questStepId = questStepId, partyDataId = partyDataId, questName = quest.questName,
-			stageCategory = "stage", stageName = "stage_" + quest.areaId, bgmCategory = "bgm", bgmName = "battle", bossBgmName = string.Empty, stageBgNormal = string.Empty, stageBgFever = string.Empty,
-			playerGainExp = 20 * d, unitGainExp = 50 * d, gainGold = 200 * d, strengthenPoint = 30 * d, isLastStage = step.difficulty == quest.totalStep,
+		if (party.partyUnit.All(m => m.unitDataId == 0)) throw new Fail(STATUS_BAD, "this quest cannot be played");
+		return party.partyUnit.Where(m => m.unitDataId != 0).Select(m => Unit(m.unitDataId)).Concat(partner == null ? new UnitSimpleModel[0] : new[] { partner.leaderUnitData }).ToArray();
+	}
+
+	object[] Stamina(int use, bool take)
+	{
+		if (use > user.staminaMax) throw new Fail(STATUS_STAMINA_MAX, "Maximum stamina is too low.");
+		if (use > user.stamina) throw new Fail(STATUS_NOT_ENOUGH_STONE, "Not enough stamina.");
+		if (take) user.stamina -= use;
+		return None;
+	}
+
+	// A daily quest's battle at the difficulty chosen, for its stamina.
+	object[] DayQuestBattle(int dayQuestId, int difficulty, int partyDataId)
+	{
+		DayQuestDataModel q = dayQuests.FirstOrDefault(d => d.dayQuestId == dayQuestId) ?? throw new Fail(STATUS_BAD, "no daily quest " + dayQuestId);
+		DayQuestDifficultyModel level = q.difficulties.FirstOrDefault(d => d.dayQuestDifficulty == difficulty) ?? throw new Fail(STATUS_BAD, "no difficulty " + difficulty);
+		UnitSimpleModel[] members = Fighters(partyDataId);
+		Stamina(level.useStamina, true);
+		battle = NewBattle(difficulty, members);
+		battle.battleType = (int)BattleType.Daily;
+		battle.dayQuestId = dayQuestId;
+		battle.dayQuestDifficulty = difficulty;
+		battle.partyDataId = partyDataId;
+		battle.questName = q.dayQuestName;
+		battle.stageName = "stage_day";
+		return One(battle);
+	}
+
+	// A competition battle, for the quest's gate keys: the distance run is its score.
+	object[] CompetitionBattle(int competitionQuestId, int partyDataId)
+	{
+		CompetitionQuestDataModel q = competitionQuests.FirstOrDefault(j => j.competitionQuestId == competitionQuestId) ?? throw new Fail(STATUS_BAD, "no competition quest " + competitionQuestId);
+		UnitSimpleModel[] members = Fighters(partyDataId);
+		if (user.gateKey < q.useGateKey) throw new Fail(STATUS_BAD, "Not enough gate keys.");
+		user.gateKey -= q.useGateKey;
+		battle = NewBattle(1, members);
+		battle.battleType = (int)BattleType.Competition;
+		battle.competitionQuestId = competitionQuestId;
+		battle.partyDataId = partyDataId;
+		battle.questName = q.competitionQuestName;
+		battle.stageName = "stage_competition";
+		battle.distance = q.targetDistance;
+		return One(battle);
+	}
+
+	// A joint battle: the user's joint party beside the two partners' parties, for the quest's gate keys.
+	object[] JointBattle(int jointQuestId, int uid1, int uid2)
+	{
+		JointQuestDataModel q = jointQuests.FirstOrDefault(j => j.jointQuestId == jointQuestId) ?? throw new Fail(STATUS_BAD, "no joint quest " + jointQuestId);
+		FriendDataModel[] mates = { Player(uid1), Player(uid2) };
+		if (uid1 == uid2) throw new Fail(STATUS_BAD, "choose two partners");
+		if (user.gateKey < q.useGateKey) throw new Fail(STATUS_BAD, "Not enough gate keys.");
+		user.gateKey -= q.useGateKey;
+		battle = NewBattle(1, jointParties[1].partyUnit.Where(m => m.unitDataId != 0).Select(m => Unit(m.unitDataId)));
+		battle.battleType = (int)BattleType.Joint;
+		battle.jointQuestId = jointQuestId;
+		battle.questName = q.jointQuestName;
+		battle.stageName = "stage_joint";
+		battle.distance = q.targetDistance;
+		battle.friendParty = mates.Select(m => new FriendPartyModel { friendUnit = Details(new[] { m.leaderUnitData }) }).ToArray();
+		return One(battle);
+	}
+
+	static PartyUnitDetailModel[] Details(IEnumerable<UnitSimpleModel> members) => members.Select((u, i) => new PartyUnitDetailModel {
+		unitMstId = u.unitMstId, unitDataId = u.unitDataId, isLeaderUnit = i == 0, category = "unit", name = u.unitMst.assetName, unitLevel = u.unitLevel, unitExp = u.unitExp,
+		attribute = u.unitMst.attribute, rarity = u.unitMst.rarity, hp = u.hp, attack = u.attack, defense = u.defense, speed = 3, skillCommands = new SkillCommandsModel[0]
+	}).ToArray();
+
+	// A battle of difficulty d for these units: two waves of two enemies.
+	BattleDataModel NewBattle(int d, IEnumerable<UnitSimpleModel> members)
+	{
+		return new BattleDataModel {
+			battleId = ++nextId, stageCategory = "stage", bgmCategory = "bgm", bgmName = "battle", bossBgmName = string.Empty, stageBgNormal = string.Empty, stageBgFever = string.Empty,
+			playerGainExp = 20 * d, unitGainExp = 50 * d, gainGold = 200 * d, strengthenPoint = 30 * d,
 			player = new PlayerModel { uid = user.uid, name = user.name, stamina = user.stamina, staminaMax = user.staminaMax, exp = user.exp, level = user.level, deckCost = user.deckCost, maxFriend = user.maxFriend, ap = user.ap, friendCount = friends.Count, skillCommands = new SkillCommandsModel[0] },
-			partyUnit = party.partyUnit.Select(m => Unit(m.unitDataId)).Select((u, i) => new PartyUnitDetailModel {
-				unitMstId = u.unitMstId, unitDataId = u.unitDataId, isLeaderUnit = i == 0, category = "unit", name = u.unitMst.assetName, unitLevel = u.unitLevel, unitExp = u.unitExp,
-				attribute = u.unitMst.attribute, rarity = u.unitMst.rarity, hp = u.hp, attack = u.attack, defense = u.defense, speed = 100, skillCommands = new SkillCommandsModel[0]
-			}).ToArray(),
-			wave = Enumerable.Range(1, 2).Select(w => new WaveModel { enemy = Enumerable.Range(1, 2).Select(e => new EnemyModel {
-				enemyMstId = w * 10 + e, category = "enemy", name = "enemy_" + e, enemyname = "Enemy " + e, tip = string.Empty, level = d * w, exp = 10 * d, attribute = e, hp = 200 * d * w, attack = 40 * d, defense = 20 * d, speed = 80,
+			partyUnit = Details(members),
+			wave = Enumerable.Range(1, 2).Select(w => new WaveModel { optionalEnemy = new OptionalEnemy(), enemy = Enumerable.Range(1, 2).Select(e => new EnemyModel {
+				enemyMstId = w * 10 + e, category = "enemy", name = "enemy_" + e, enemyname = "Enemy " + e, tip = string.Empty, level = d * w, exp = 10 * d, attribute = e, hp = 200 * d * w, attack = 40 * d, defense = 20 * d, speed = 2,
 				dropItem = new[] { new DropItemModel { dropItemMstId = w * 10 + e, itemType = ItemIconUtility.CATEGORY_MATERIA, itemId = 11, dropRate = 100, unitImg = string.Empty } }
 			}).ToArray() }).ToArray(),
 			setting = new BattleSettingModel { attackDamageFactor = 1, defendDamageFactor = 0.5, randomFactorFrom = 0.9, randomFactorTo = 1.1, baseDamageFactor = 1, criticalDamageFactor = 1.5, attributeUpFactor = 1.5, attributeDownFactor = 0.75,
-				attributeUpperUpFactor = 2, attributeUpperDownFactor = 0.5, attributeSameTypeUpFactor = 1, attributeSameTypeDownFactor = 1, damageCoefficientAlpha = 1, damageCoefficientBeta = 0, damageMinWhenValueIsMinus = 1, damageMaxWhenValueIsMinus = 10,
+				attributeUpperUpFactor = 2, attributeUpperDownFactor = 0.5, attributeSameTypeUpFactor = 1, attributeSameTypeDownFactor = 1, damageCoefficientAlpha = 1000, damageCoefficientBeta = 0.93, damageMinWhenValueIsMinus = 1, damageMaxWhenValueIsMinus = 10,
 				comboFactorThreshold = 10, comboFactorCoefficientAlpha = 0.01, comboFactorCoefficientBeta = 1, comboFactorExponent = 1 },
 			plainePartyUnit = new PartyUnitDetailModel[0], battleAchievement = new BattleAchievementModel[0], distance = new CompetitionQuestTargetDistanceModel[0], enemyAppearDistance = new EventQuestEnemyDistanceModel[0],
 			friendDistance = new FriendDistanceModel[0], friendParty = new FriendPartyModel[0], powerItemDropProbability = 0.1, powerItemDropMax = 3, hpItemDropProbability = 0.05, feverItemDropProbability = 0.05, feverItemDurationTime = 10, feverItemIntervalTime = 1, feverItemAttackFactor = 1.5
 		};
-		return One(battle);
 	}
 
 	// Exp, gold and drops of a won battle; the rank follows the clear time and the damage taken.
 	object[] Result(BattleResultModel r)
 	{
 		if (r == null || battle == null || r.battleId != battle.battleId) throw new Fail(STATUS_BAD, "no such battle");
+		// Each encrypted value must decrypt to its plain one, as the client's CryptUtility wrote it.
+		string[][] sent = { new[] { r.competitionQuestIdEnc, r.competitionQuestId.ToString() }, new[] { r.competitionDistanceEnc, r.competitionDistance.ToString() }, new[] { r.feverEnc, r.fever.ToString() }, new[] { r.enemySubjugationEnc, r.enemySubjugation.ToString() } };
+		if (sent.Any(v => string.IsNullOrEmpty(v[0]) || CryptUtility.GetDecryptString(v[0]).TrimEnd('\0') != v[1])) throw new Fail(STATUS_BAD, "the battle result does not match");
 		BattleDataModel b = battle;
 		battle = null;
 		PlayerEffectModel before = PlayerEffect();
@@ -400,12 +618,21 @@ public partial class GameServer
 				Give(d.itemType, d.itemId, 1);
 				drops.Add(new RewardItemEffectModel { dropItemMstId = d.dropItemMstId, itemType = d.itemType, itemId = d.itemId, unitImg = d.unitImg, name = "Materia" + d.itemId });
 			}
-			QuestDataModel quest = quests.First(q => q.questId == b.questId);
-			QuestStepDataModel step = quest.steps.First(s => s.questStepId == b.questStepId);
-			step.stepStatus = 1;
-			step.stepRank = string.CompareOrdinal(scoreRank, step.stepRank) > 0 || string.IsNullOrEmpty(step.stepRank) ? scoreRank : step.stepRank;
-			quest.ongoingStep = Math.Min(quest.totalStep, Math.Max(quest.ongoingStep, step.difficulty + 1));
-			if (step.difficulty == quest.totalStep) foreach (QuestDataModel q in quests.Where(q => q.questId == quest.questId + 1)) q.canPlay = true;
+			// A joint or competition battle adds its distance to the quest's, a daily one clears its difficulty, a story one its step.
+			foreach (JointQuestDataModel j in jointQuests.Where(j => b.jointQuestId != 0 && j.jointQuestId == b.jointQuestId)) j.userDistance += Math.Max(0, r.jointDistance);
+			foreach (CompetitionQuestDataModel j in competitionQuests.Where(j => b.competitionQuestId != 0 && j.competitionQuestId == b.competitionQuestId)) j.userDistance += Math.Max(0, r.competitionDistance);
+			foreach (DayQuestDifficultyModel d in dayQuests.Where(q => q.dayQuestId == b.dayQuestId).SelectMany(q => q.difficulties).Where(d => d.dayQuestDifficulty == b.dayQuestDifficulty)) {
+				d.status = DayQuestDifficultyModel.STATUS_CLEARED;
+				d.rank = string.CompareOrdinal(scoreRank, d.rank) > 0 || string.IsNullOrEmpty(d.rank) ? scoreRank : d.rank;
+			}
+			QuestDataModel quest = quests.FirstOrDefault(q => b.battleType == (int)BattleType.Normal && q.questId == b.questId);
+			if (quest != null) {
+				QuestStepDataModel step = quest.steps.First(s => s.questStepId == b.questStepId);
+				step.stepStatus = 1;
+				step.stepRank = string.CompareOrdinal(scoreRank, step.stepRank) > 0 || string.IsNullOrEmpty(step.stepRank) ? scoreRank : step.stepRank;
+				quest.ongoingStep = Math.Min(quest.totalStep, Math.Max(quest.ongoingStep, step.difficulty + 1));
+				if (step.difficulty == quest.totalStep) foreach (QuestDataModel q in quests.Where(q => q.questId == quest.questId + 1)) q.canPlay = true;
+			}
 			Achieve(2);
 		}
 		long score = r.win ? 1000 + r.combo * 10 + Math.Max(0, 600 - (long)r.clearTime) * 5 + (r.damage == 0 ? 500 : 0) : 0;

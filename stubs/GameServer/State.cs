@@ -7,6 +7,8 @@ using System.Reflection;
 public partial class GameServer
 {
 	UserDataModel user;
+	// The user record, for tests to set the app version and ban record the server answers with.
+	public UserDataModel User => user;
 	readonly Dictionary<int, UnitMstModel> masters = new Dictionary<int, UnitMstModel>();
 	readonly List<UnitSimpleModel> units = new List<UnitSimpleModel>();
 	PartyModel[] parties;
@@ -17,38 +19,54 @@ public partial class GameServer
 	MissionListModel missions;
 	QuestDataModel[] quests;
 	readonly List<MateriaData> materia = new List<MateriaData>();
+	// Pentagram abilities: status 0 closed, 1 can be taken, 2 taken.
+	readonly List<UserAbilityDetailModel> abilities = new List<UserAbilityDetailModel>();
 	readonly List<EvolutionMaterialData> evoMaterials = new List<EvolutionMaterialData>();
 	readonly List<string> usedSerials = new List<string>();
 	BattleDataModel battle;
+	FriendDataModel partner;
+	readonly List<BoostItemInfoData> boostItems = new List<BoostItemInfoData> { new BoostItemInfoData { boostItemMstId = 1, name = "Exp boost", note = string.Empty, img = "boost_1", num = 3, possessionLimit = 99, effectTarget = 1 } };
 	int nextId = 1000;
 
 	// What a Res field is answered with when the handler gives nothing: by field name, else by type name.
 	readonly Dictionary<string, Func<object>> provided = new Dictionary<string, Func<object>>();
 
-	const int GATE_KEY_MAX = 5, SUMMON_COST = 5, PRESENT_MAX = 100, UNIT_MAX_LEVEL = 50;
+	// Union tables by rarity; each extend level costs one union point and adds the seeded per-level stats.
+	static readonly UnitUnionMstModel unionMst = new UnitUnionMstModel {
+		growupValue = new GrowupValueModel { hp = 30, attack = 10, defense = 5 }, consumeGrowthPtFactor = 10, limitLevel = new[] { 0, 10, 15, 20, 25, 30 }, unionExp = new[] { 0, 1, 2, 3, 4, 5 },
+		unionSkillUpProbability = new double[] { 0, 0.1, 0.2, 0.3, 0.4, 0.5 }, lvAverageProficiencySubtractionRate = new double[] { 1, 0.8, 0.6, 0.4, 0.2 },
+		extendCostMst = Enumerable.Range(1, 3).SelectMany(t => Enumerable.Range(1, 30).Select(l => new UnitExtendCostMstModel { type = (UnitExtendCostMstModel.TYPE)t, level = l, exp = 1 })).ToArray()
+	};
+
+	const int GATE_KEY_MAX = 5, SUMMON_COST = 5, PRESENT_MAX = 100, UNIT_MAX_LEVEL = 50, NORMAL_SUMMON_ID = 2, NORMAL_SUMMON_POINTS = 10;
 
 	void Seed()
 	{
 		user = new UserDataModel {
-			uid = 1, name = "Player", comment = string.Empty, level = 1, exp = 0, coin = 10, virtualMoney = 5000, medal = 0,
+			uid = 1, name = "Player", comment = string.Empty, level = 1, exp = 0, coin = 10, virtualMoney = 20000, medal = 0,
 			gachaPoint = 100, unitGrowthPoint = 3000, stamina = 20, staminaMax = 20, staminaRecoveryIntervalSec = 300, staminaRecoveryVal = 1,
-			gateKey = GATE_KEY_MAX, deckCost = 50, maxFriend = 20, maxUnit = 100, ap = 3, tutorialStep = 9999, questId = 1,
+			gateKey = 2, deckCost = 50, maxFriend = 20, maxUnit = 100, ap = 3, tutorialStep = 9999, questId = 1,
 			playerParameterMst = new PlayerParameterMstModel(), updateDate = Now()
 		};
 		Level();
 		int[][] mst = { new[] { 101, 3, 1, 102 }, new[] { 102, 4, 1, 0 }, new[] { 201, 3, 2, 0 }, new[] { 301, 3, 3, 0 }, new[] { 401, 4, 4, 0 }, new[] { 501, 5, 5, 0 } };
 		foreach (int[] m in mst) {
 			UnitMstModel u = Deep(new UnitMstModel {
-				unitMstId = m[0], name = "Unit" + m[0], shortName = "U" + m[0], rarity = m[1], attribute = m[2], evolutionUnitId = m[3],
-				evolutionLevel = m[0] % 100 - 1, evolutionableLevel = 5, unitLevelRank = m[1], deckCost = m[1] * 3, img = "unit_" + m[0], assetName = "unit_" + m[0],
+				unitMstId = m[0], name = "Unit" + m[0], shortName = "U" + m[0], rarity = m[1], attribute = m[2], evolutionUnitId = m[3], unitUniqueId = m[0] / 100,
+				evolutionLevel = m[0] % 100 - 1, evolutionableLevel = 3, unitLevelRank = m[1], deckCost = m[1] * 3, img = "unit_" + m[0], assetName = "unit_" + m[0],
 				unitStatusMst = new UnitStatusMstModel { defaultHp = 300 * m[1], defaultAttack = 100 * m[1], defaultDefense = 50 * m[1], addHp = 30, addAttack = 10, addDefense = 5, defaultMaxLevel = UNIT_MAX_LEVEL, maxHp = 9999, maxAttack = 9999, maxDefense = 9999 }
 			}, 2);
 			masters[u.unitMstId] = u;
 		}
-		foreach (int id in new[] { 101, 201, 301, 101, 401 }) units.Add(NewUnit(id));
-		parties = Enumerable.Range(1, 3).Select(p => new PartyModel {
+		// Evolving uses up two crests of 500 gold each.
+		foreach (UnitMstModel m in masters.Values.Where(m => m.evolutionUnitId != 0)) {
+			m.unitLostEvolutionMaterial = new[] { new UnitEvolutionMaterialDataModel { evolutionMaterialMstId = 1, num = 2, evolutionMaterialMst = new EvolutionMaterialMstModel { name = "Fire crest", attribute = 1, rarity = 1, gold = 500 } } };
+		}
+		foreach (int id in new[] { 101, 201, 301, 101, 401, 201, 201, 301, 301 }) units.Add(NewUnit(id));
+		// Five parties of five slots, as the party pages read them; an empty slot has unitDataId 0.
+		parties = Enumerable.Range(1, 5).Select(p => new PartyModel {
 			partyDataId = p, partyName = "Party " + p,
-			partyUnit = p == 1 ? units.Take(3).Select((u, i) => PartyUnit(u, i)).ToArray() : new PartyUnitModel[0]
+			partyUnit = Slots(p == 1 ? units.Take(3).Select((u, i) => PartyUnit(u, i)) : new PartyUnitModel[0])
 		}).ToArray();
 		jointParties[1] = new JointPartyModel { partyDataId = 1, partyUnit = parties[0].partyUnit };
 		for (int uid = 2; uid <= 6; uid++) {
@@ -63,28 +81,36 @@ public partial class GameServer
 		presents.Add(new PresentDataModel { presentDataId = ++nextId, categoryId = ItemIconUtility.CATEGORY_UNIT, objectId = 201, num = 1, message = "A new ally", detail = new PresentDetailModel { img = "unit_201", name = "Unit201" } });
 		presents.Add(new PresentDataModel { presentDataId = ++nextId, categoryId = ItemIconUtility.CATEGORY_VIRTUAL_MONEY, num = 1000, message = "Gold", detail = new PresentDetailModel { img = "item_gold", name = "Gold" } });
 		missions = new MissionListModel {
-			normalMission = new[] { new MissionInfoModel { missionLevel = 1, isOpen = true, eventName = string.Empty, compRewardList = new MissionRewardModel[0], nextMissionDataList = new MissionDataModel[0],
+			normalMission = new[] { new MissionInfoModel { missionLevel = 1, isOpen = true, eventName = string.Empty, compRewardList = CompleteReward(), nextMissionDataList = new MissionDataModel[0],
 				missionDataList = new[] { Mission(1, "Log in", 1), Mission(2, "Win a battle", 0), Mission(3, "Summon a unit", 0) } } },
-			eventMission = new MissionInfoModel[0]
+			eventMission = new[] { new MissionInfoModel { eventId = 1, missionLevel = 1, isOpen = true, eventName = "Spring event", dispDate = "~" + DateTime.Today.AddDays(30).ToString("MM/dd"), endDate = DateTime.Today.AddDays(30).ToString("yyyy-MM-dd HH:mm:ss"), compRewardList = CompleteReward(), nextMissionDataList = new MissionDataModel[0],
+				missionDataList = new[] { Mission(11, "Join the event", 1, 1), Mission(12, "Clear an event quest", 0, 1) } } }
 		};
 		quests = new[] { 1, 2 }.Select(q => new QuestDataModel {
-			questId = q, areaId = 1, areaName = "Area 1", questName = "Quest " + q, canPlay = q == 1, totalStep = 2, ongoingStep = 1,
+			questId = q, areaId = 1, areaName = "Area 1", questName = "Quest " + q, clearCompReward = new RewardItemEffectModel { unitImg = string.Empty }, canPlay = q == 1, totalStep = 2, ongoingStep = 1,
 			steps = new[] { 1, 2 }.Select(s => new QuestStepDataModel { questStepId = q * 10 + s, difficulty = s, useStamina = 5 * s, stepRank = string.Empty, obtainableItem = new RewardDataModel[0], obtainedItem = new RewardDataModel[0] }).ToArray()
 		}).ToArray();
-		materia.Add(new MateriaData { materiaMstId = 11, name = "Water materia", img = "materia_11", num = 1, capableRank = 1, description = string.Empty });
+		// The item list shows a materia's name up to "マテリア"; type 2 arms a unit, type 1 breaks its limit.
+		materia.Add(new MateriaData { materiaMstId = 11, name = "Waterマテリア", img = "materia_11", num = 2, type = 2, capableRank = 1, description = string.Empty });
+		materia.Add(new MateriaData { materiaMstId = 21, name = "Limitマテリア", img = "materia_21", num = 2, type = 1, capableRank = 1, description = string.Empty });
 		evoMaterials.Add(new EvolutionMaterialData { evolutionMaterialMstId = 1, name = "Fire crest", img = "fire_1", num = 3, description = string.Empty });
+		SeedQuests();
 
 		provided["UserDataModel"] = () => { user.unitCount = units.Count; return user; };
 		provided["UnitListModel"] = () => { units.ForEach(u => u.includeParty = InParty(u)); return new UnitListModel { unitList = units.ToArray() }; };
-		provided["PartyModel[]"] = () => parties;
+		provided["PartyModel[]"] = Current;
 		provided["friendList"] = () => Players(friends);
 		provided["applyFriendList"] = () => Players(applied);
 		provided["applyingFriendList"] = () => Players(applying);
 		provided["friendApplyCount"] = () => applied.Count;
 		provided["maxFriendApplyCount"] = provided["maxFriendApplyingCount"] = () => 10;
 		provided["PresentBoxTopModel"] = () => new PresentBoxTopModel { presentList = presents.ToArray(), unitCount = units.Count, user = user, presentDeleteInfo = new PresentDeleteInfoModel() };
-		provided["MissionListModel"] = () => missions;
+		abilities.Add(new UserAbilityDetailModel { abilityMstId = 1, userAbilityDataId = 501, area = 1, status = 1, abilityCostAp = 1, abilityName = "Flame claw I", abilityStatement = "Fire units attack +30", abilityImg = "btn_fire", positiony = 150, abilityConditionList = new[] { new AbilityConditionDetailModel { conditionType = 1, conditionValue = 1 } } });
+		abilities.Add(new UserAbilityDetailModel { abilityMstId = 41, userAbilityDataId = 502, area = 1, status = 0, abilityCostAp = 1, abilityName = "Flame gift I", abilityStatement = "Fire units HP +50", abilityImg = "btn_fire", positiony = 250, abilityConditionList = new[] { new AbilityConditionDetailModel { conditionType = 6, conditionValue = 1 } } });
+		provided["PentagramTopModel"] = () => new PentagramTopModel { userAbilityDetailList = abilities.ToArray(), userAttributeData = Enumerable.Range(1, 5).Select(a => new UserAttributeDetailModel { attribute = a, attributeLevel = 1 }).ToArray(), userLimitRingList = new UserLimitRingModel[0] };
+		provided["MissionListModel"] = () => { missions.isPresentBoxMaxLimit = presents.Count >= PRESENT_MAX; return missions; };
 		provided["QuestDataModel[]"] = () => quests;
+		provided["MateriaMstListModel"] = () => new MateriaMstListModel { materiaMstList = materia.ToArray() };
 		provided["UserMateriaDataModel"] = () => new UserMateriaDataModel { userMateriaData = materia.ToArray() };
 		provided["UserEvolutionMaterialDataModel"] = () => new UserEvolutionMaterialDataModel { userEvolutionMaterialData = evoMaterials.ToArray() };
 		provided["HomeDataModel"] = () => new HomeDataModel { presentNumOnCircle = presents.Count, rank = user.level, staminaMax = user.staminaMax, homeSerifText = string.Empty, homeSerifCharaImg = string.Empty };
@@ -94,12 +120,38 @@ public partial class GameServer
 		provided["ProductListDataModel"] = () => new ProductListDataModel { productList = Products() };
 		provided["SerialEventDataModel[]"] = () => new[] { new SerialEventDataModel { eventId = 1, eventName = "Campaign", beginDate = DateTime.Today.AddDays(-1).ToString("yyyy-MM-dd HH:mm:ss"), endDate = DateTime.Today.AddDays(30).ToString("yyyy-MM-dd HH:mm:ss") } };
 		provided["BattleDataModel"] = () => battle;
+		provided["BoostItemInfoDataModel"] = () => new BoostItemInfoDataModel { boostItemInfoData = boostItems.ToArray() };
 		provided["UnitSimpleModel"] = Leader;
 		provided["LevelMstListModel"] = () => new LevelMstListModel { levelMstList = Enumerable.Range(1, 5).SelectMany(rank => Enumerable.Range(1, UNIT_MAX_LEVEL).Select(level => new LevelMstModel { unitLevelRank = rank, level = level, exp = UnitExp(level) })).ToArray() };
+		provided["loginBonusResult"] = LoginBonus;
 		provided["PartnerDataModel[]"] = () => players.Values.Select(p => new PartnerDataModel { userData = p.userData, leaderUnit = PartyUnit(p.leaderUnitData, 0), isFriend = friends.Contains(p.userData.uid), takeBattleGachaPoint = friends.Contains(p.userData.uid) ? 10 : 5 }).ToArray();
 	}
 
 	static string Now() => DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+
+	// Another player applies to the user (a test's switch), as the friend notice page then shows.
+	public void ApplyFrom(int uid)
+	{
+		lock (gate) applied.Add(uid);
+	}
+
+	// Days the server's calendar is moved on (a test's switch); the login bonus follows it.
+	public int DaysLater;
+	DateTime loginBonusDay;
+	int loginBonusCount;
+
+	// One step of a 7-day sheet on each new day, sent to the present box; none once today's is given.
+	LoginBonusResultModel LoginBonus()
+	{
+		if (DateTime.Today.AddDays(DaysLater) <= loginBonusDay) return null;
+		loginBonusDay = DateTime.Today.AddDays(DaysLater);
+		LoginBonusMstModel[] sheet = Enumerable.Range(1, 7).Select(s => new LoginBonusMstModel {
+			sheet = loginBonusCount / 7 + 1, step = s, rewardType = s == 7 ? ItemIconUtility.CATEGORY_PURCASE_MONEY : ItemIconUtility.CATEGORY_VIRTUAL_MONEY, rewardNum = s == 7 ? 5 : 500 * s, rewardName = s == 7 ? "Summon stone" : "Gold"
+		}).ToArray();
+		LoginBonusMstModel got = sheet[loginBonusCount++ % 7];
+		presents.Add(new PresentDataModel { presentDataId = ++nextId, categoryId = got.rewardType, num = got.rewardNum, message = "Login bonus day " + got.step, detail = new PresentDetailModel { img = got.step == 7 ? "item_summonblock" : "item_gold", name = got.rewardName } });
+		return new LoginBonusResultModel { loginBonusList = sheet, loginBonusToday = got, loginBonusNext = sheet[loginBonusCount % 7], loginSpecialRewardToday = new LoginSpecialRewardMstModel[0] };
+	}
 
 	// Null class fields of a master record become blank records, so nested reads find something.
 	static T Deep<T>(T o, int depth)
@@ -152,6 +204,8 @@ public partial class GameServer
 		unitStatusMst = u.unitStatusMst, limitBreakLevel = u.limitBreakLevel
 	};
 
+	static PartyUnitModel[] Slots(IEnumerable<PartyUnitModel> members) => members.Concat(Enumerable.Range(0, 5).Select(i => new PartyUnitModel { unitOrder = i })).Take(5).ToArray();
+
 	UnitSimpleModel Unit(int unitDataId) => units.FirstOrDefault(u => u.unitDataId == unitDataId) ?? throw new Fail(STATUS_BAD, "no unit " + unitDataId);
 
 	UnitSimpleModel Leader()
@@ -162,11 +216,14 @@ public partial class GameServer
 
 	FriendDataModel[] Players(IEnumerable<int> uids) => uids.Select(uid => players[uid]).ToArray();
 
-	static MissionDataModel Mission(int id, string name, int status) => new MissionDataModel {
-		missionMst = new MissionMstModel { missionId = id, missionName = name, missionLevel = 1, description = string.Empty },
+	static MissionDataModel Mission(int id, string name, int status, int eventId = 0) => new MissionDataModel {
+		missionMst = new MissionMstModel { missionId = id, eventId = eventId, missionName = name, missionLevel = 1, description = string.Empty },
 		condition = new MissionConditionModel { status = status },
 		rewardList = new[] { new MissionRewardModel { dataId = id, rewardType = ItemIconUtility.CATEGORY_PURCASE_MONEY, itemName = "Summon stone", img = "item_summonblock", num = 1 } }
 	};
+
+	// What a mission group gives once all its missions are received.
+	static MissionRewardModel[] CompleteReward() => new[] { new MissionRewardModel { rewardType = ItemIconUtility.CATEGORY_PURCASE_MONEY, itemName = "Summon stone", img = "item_summonblock", num = 5 } };
 
 	// Marks a mission achieved when its action happened.
 	void Achieve(int missionId)
@@ -177,7 +234,7 @@ public partial class GameServer
 	}
 
 	static ProductListModel[] Products() => new[] {
-		new ProductListModel { productId = "stone_5", title = "5 summon stones", price = 120, point = 5, img = "item_summonblock", outline = string.Empty, releaseEndDate = string.Empty, marketPointItemList = new MarketPointItemListModel[0] }
+		new ProductListModel { productId = "stone_5", title = "5 summon stones", price = 120, point = 5, img = "item_summonblock", outline = string.Empty, releaseEndDate = string.Empty, marketPointItemList = new[] { new MarketPointItemListModel { typeId = 3, num = 5, icon = "item_summonblock" } } }
 	};
 
 	// Gives one present's or reward's contents to the user.
@@ -190,7 +247,7 @@ public partial class GameServer
 		case ItemIconUtility.CATEGORY_GACHA_POINT: user.gachaPoint += num; break;
 		case ItemIconUtility.CATEGORY_MEDAL: user.medal += num; break;
 		case ItemIconUtility.CATEGORY_UNIT_GROWTH_POINT: user.unitGrowthPoint += num; break;
-		case ItemIconUtility.CATEGORY_MATERIA: Stock(materia, m => m.materiaMstId == objectId, () => new MateriaData { materiaMstId = objectId, name = "Materia" + objectId, img = "materia_" + objectId, description = string.Empty }).num += num; break;
+		case ItemIconUtility.CATEGORY_MATERIA: Stock(materia, m => m.materiaMstId == objectId, () => new MateriaData { materiaMstId = objectId, name = "Materia" + objectId + "マテリア", img = "materia_" + objectId, description = string.Empty }).num += num; break;
 		case ItemIconUtility.CATEGORY_EVO_MATERIA: Stock(evoMaterials, m => m.evolutionMaterialMstId == objectId, () => new EvolutionMaterialData { evolutionMaterialMstId = objectId, name = "Crest" + objectId, img = "fire_" + objectId, description = string.Empty }).num += num; break;
 		}
 	}

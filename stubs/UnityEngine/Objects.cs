@@ -41,10 +41,14 @@ namespace UnityEngine
 
 		public static Object FindObjectOfType(Type type) => FindObjectsOfType(type).FirstOrDefault();
 		public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
+		// As the engine's, the array is of the type asked for, so callers may cast it to that.
 		public static Object[] FindObjectsOfType(Type type)
 		{
-			if (typeof(GameObject).IsAssignableFrom(type)) return GameObject.all.Where(g => g.activeInHierarchy).ToArray();
-			return GameObject.all.Where(g => g.activeInHierarchy).SelectMany(g => g.comps).Where(c => !c.destroyed && type.IsInstanceOfType(c)).ToArray();
+			Object[] found = typeof(GameObject).IsAssignableFrom(type) ? GameObject.all.Where(g => g.activeInHierarchy).ToArray()
+				: GameObject.all.Where(g => g.activeInHierarchy).SelectMany(g => g.comps).Where(c => !c.destroyed && type.IsInstanceOfType(c)).ToArray();
+			Object[] typed = (Object[])Array.CreateInstance(type, found.Length);
+			Array.Copy(found, typed, found.Length);
+			return typed;
 		}
 		public static T[] FindObjectsOfType<T>() where T : Object => FindObjectsOfType(typeof(T)).Cast<T>().ToArray();
 	}

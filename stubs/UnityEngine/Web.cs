@@ -32,6 +32,8 @@ namespace UnityEngine
 		{
 			try
 			{
+				// file:// reads a local copy, as Unity's WWW does
+				if (url.StartsWith("file://")) { body = File.ReadAllBytes(new Uri(url).LocalPath); downloaded = 1f; done = true; return; }
 				var req = (HttpWebRequest)WebRequest.Create(url);
 				req.Method = postData != null ? "POST" : "GET";
 				if (headers != null)

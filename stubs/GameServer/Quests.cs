@@ -1,0 +1,72 @@
+// Stands in for the game's server (not rebuilt): the area map, story lines, and the daily, competition and joint quests.
+using System;
+using System.Linq;
+
+public partial class GameServer
+{
+	AreaMapDataModel[] areaMaps;
+	DayQuestDataModel[] dayQuests;
+	CompetitionQuestDataModel[] competitionQuests;
+	JointQuestDataModel[] jointQuests;
+
+	void SeedQuests()
+	{
+		// Field 1, world 1: the road from area 1 to area 2 passes a cleared battle mass and an unopened event mass; area 3 is the way round.
+		areaMaps = new[] {
+			Area(1, 0, 0, Road(2, Mass(11, 1, 1, 100, 0), Mass(12, 2, 0, 200, 0)), Road(3)),
+			Area(2, 300, 0),
+			Area(3, 0, 300, Road(2))
+		};
+		areaMaps[1].nextIconOnFlag = 1;
+		string end = DateTime.Today.AddDays(7).ToString("yyyy-MM-dd HH:mm:ss");
+		dayQuests = new[] { Deep(new DayQuestDataModel {
+			dayQuestId = 1, dayQuestName = "Materia trial", dayQuestType = 8, rewardKind = 1, endDate = end,
+			clearCompReward = new RewardItemEffectModel { itemType = ItemIconUtility.CATEGORY_MATERIA, itemId = 11, unitImg = "materia_11", name = "Water materia" },
+			difficulties = new[] { 1, 2, 3 }.Select(d => new DayQuestDifficultyModel { dayQuestDifficulty = d, enemyLevel = 5 * d, useStamina = 5 * d, rank = string.Empty,
+				obtainableItem = new[] { new RewardDataModel { itemType = ItemIconUtility.CATEGORY_MATERIA, itemId = 11, unitImg = "materia_11" } }, obtainedItem = new RewardDataModel[0] }).ToArray()
+		}, 0) };
+		competitionQuests = new[] { new CompetitionQuestDataModel { competitionQuestId = 1, competitionQuestName = "Distance trial", endDate = end, gateKeyMax = GATE_KEY_MAX, gateKeyRemainingTime = "00:30:00", useGateKey = 1, userRanking = 2, mainDisplayItem = Distances()[0].distanceItem[0], targetDistance = Distances() } };
+		jointQuests = new[] { new JointQuestDataModel { jointQuestId = 1, jointQuestName = "Joint raid", endDate = end, gateKeyMax = GATE_KEY_MAX, gateKeyRemainingTime = "00:30:00", useGateKey = 1, userRanking = 2, mainDisplayItem = Distances()[0].distanceItem[0], targetDistance = Distances() } };
+
+		// Gate keys are the user's, shared by both kinds.
+		provided["DayQuestDataModel[]"] = () => dayQuests;
+		provided["CompetitionQuestDataModel[]"] = () => { foreach (var q in competitionQuests) q.userGateKey = user.gateKey; return competitionQuests; };
+		provided["JointQuestDataModel[]"] = () => { foreach (var q in jointQuests) q.userGateKey = user.gateKey; return jointQuests; };
+		provided["RealtimeRankingModel"] = () => {
+			RankingListModel[] rows = friends.Select(uid => players[uid].userData).Concat(new[] { user }).Select(u => new RankingListModel { uid = u.uid, userName = u.name, score = u.uid == user.uid ? jointQuests[0].userDistance : u.level * 100, unitImg = "unit_101" }).OrderByDescending(r => r.score).ToArray();
+			for (int i = 0; i < rows.Length; i++) rows[i].rank = rows[i].ranking = i + 1;
+			return new RealtimeRankingModel { rankingList = rows, totalCount = rows.Length, rankingRewardList = new[] { new EventQuestRankingRewardListModel { upperDistance = 500 }, new EventQuestRankingRewardListModel { lowerDistance = 500 } } };
+		};
+	}
+
+	static CompetitionQuestTargetDistanceModel[] Distances() => new[] {
+		new CompetitionQuestTargetDistanceModel { distance = 100, distanceItem = new[] { new CompetitionQuestDistanceItemModel { itemType = ItemIconUtility.CATEGORY_MATERIA, itemId = 11, unitImg = "materia_11" } } },
+		new CompetitionQuestTargetDistanceModel { distance = 500, distanceItem = new[] { new CompetitionQuestDistanceItemModel { itemType = ItemIconUtility.CATEGORY_UNIT, itemId = 201, unitImg = "unit_201" } } }
+	};
+
+	AreaMapDataModel Area(int id, int x, int y, params NextAreaDataModel[] roads) => new AreaMapDataModel {
+		areaId = id, areaName = "Area " + id, areaText = string.Empty, cityIcon = "city_" + id, iconName = "city_" + id, fieldId = 1, worldId = 1,
+		mapX = x, mapY = y, mapWidth = 100, mapHeight = 100, questNum = quests.Count(q => q.areaId == id), nextAreas = roads
+	};
+
+	static NextAreaDataModel Road(int to, params AreaMassDataModel[] masses) => new NextAreaDataModel { areaId = to, showRoadImg = 1, roadOpenFlag = 1, areaMass = masses };
+
+	static AreaMassDataModel Mass(int id, int type, int status, int x, int y) => new AreaMassDataModel { massId = id, massType = type, massStatus = status, massX = x, massY = y, fromAreaId = 1, nextAreaId = 2, massOrderId = id % 10 };
+
+	object[] AreaMap(Call c)
+	{
+		int field = c.Int("field_id"), world = c.Int("world_id");
+		return new object[] { areaMaps.Where(a => a.fieldId == field && a.worldId == world).ToArray(), new LatestPositionModel { latestType = 0, latestAreaId = 1 } };
+	}
+
+	// The lines told before a story quest's step; none for other steps.
+	object[] Serifs(Call c)
+	{
+		int questId = c.Int("quest_id"), stepId = c.Int("quest_step_id");
+		bool known = quests.Any(q => q.questId == questId && q.steps.Any(s => s.questStepId == stepId));
+		return One(new SerifListModel { serifList = Enumerable.Range(1, known ? 3 : 0).Select(i => Deep(new SerifDetailModel {
+			serifId = stepId, serifOrder = i, serifGoto = i == 3 ? -1 : i + 1, speaker = "Unit101", serif = "Quest " + questId + ", line " + i, fontSize = 24,
+			backgroundImg = "bg_" + questId, bgm = "bgm_story", charaLeftImg = "unit_101", charaLeftFaceImg = "unit_101_face", charaLeftStatus = 1
+		}, 0)).ToArray() });
+	}
+}

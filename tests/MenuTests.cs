@@ -1,0 +1,274 @@
+using System;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+public class MenuTests
+{
+	// A page controller as its prefab would hold it: every public object field filled, then enabled.
+	static T Page<T>() where T : MonoBehaviour
+	{
+		var go = new GameObject(typeof(T).Name);
+		go.SetActive(false);
+		T c = go.AddComponent<T>();
+		Fill(c, go, 1);
+		go.SetActive(true);
+		return c;
+	}
+
+	static void Fill(object o, GameObject root, int depth)
+	{
+		foreach (FieldInfo f in o.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance)) {
+			Type t = f.FieldType;
+			if (f.GetValue(o) != null && !(f.GetValue(o) is UnityEngine.Object u && u == null)) continue;
+			object v = null;
+			if (t == typeof(GameObject)) v = new GameObject(f.Name);
+			else if (typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && !t.Name.EndsWith("Controller")) v = new GameObject(f.Name).AddComponent(t);
+			else if (depth > 0 && t.IsClass && t.IsSerializable && t.DeclaringType == o.GetType()) { v = Activator.CreateInstance(t); Fill(v, root, depth - 1); }
+			// The prefab's objects are sprites with colliders.
+			if (v is GameObject g) { g.AddComponent<BoxCollider>(); g.AddComponent<UISprite>(); g.transform.parent = root.transform; }
+			if (v is Component c) c.transform.parent = root.transform;
+			if (v is Camera cam) cam.gameObject.AddComponent<UICamera>();
+			if (v != null) f.SetValue(o, v);
+		}
+	}
+
+	static UserDataModel ReadUser()
+	{
+		UserDataModel read = null;
+		var request = new UserRequest();
+		request.SetOnSuccessEvent<UserDataModel>(model => read = model);
+		Singleton<APIManager>.Instance.StartConnection(request);
+		Assert.True(TestGame.Run(() => read != null));
+		return read;
+	}
+
+	[Fact]
+	public void PlayerInfoSavesNameAndCommentThroughItsButtons()
+	{
+		TestGame.Switch("menu_top_page", new MenuPagePretask());
+		Assert.NotNull(TestGame.Model<MenuDataModel>());
+		TestGame.Switch("menu_playerinfo_page", new MenuPlayerinfoPagePretask(false, 0));
+		Assert.False(TestGame.Model<MenuPlayerinfoModel>().otherPlayerInfo);
+		MenuPlayerinfoPageController page = Page<MenuPlayerinfoPageController>();
+		UserDataModel before = ReadUser();
+		string name = before.name == "Bob" ? "Carol" : "Bob", comment = before.comment + "!";
+
+		page.OnChangeButtonClicked();
+		page.UserNameInputLabel.text = name;
+		page.OnConfirmButtonClicked();
+		Assert.True(TestGame.Run(() => page.UserNameLabel.text == name));
+		page.OnChangeCommentButtonClicked();
+		page.UserCommentInputLabel.text = comment;
+		page.OnCommentConfirmButtonClicked();
+		Assert.True(TestGame.Run(() => page.CommentLabel.text == comment));
+		Assert.Equal(name, TestGame.Model<UserDataModel>().name);
+		UserDataModel after = ReadUser();
+		Assert.Equal(new[] { name, comment }, new[] { after.name, after.comment });
+
+		// A name over ten characters is refused; the error popup shows the server's message.
+		page.OnCancelButtonClicked();
+		page.OnChangeButtonClicked();
+		page.UserNameInputLabel.text = "ABCDEFGHIJKL";
+		page.OnConfirmButtonClicked();
+		Assert.True(TestGame.Run(() => page.ReturnPopup.activeSelf));
+		Assert.NotEmpty(page.ReturnPopupLabel.text);
+		Assert.Equal(name, ReadUser().name);
+		UnityEngine.Object.Destroy(page.gameObject);
+	}
+
+	[Fact]
+	public void SerialCodeGoesToThePresentBoxOnceAndAWrongOneIsRefused()
+	{
+		TestGame.Switch("menu_serial_code_page", new MenuSerialCodePagePretask());
+		SerialEventDataModel[] events = TestGame.Model<SerialEventDataModel[]>();
+		MenuSerialCodePageController page = Page<MenuSerialCodePageController>();
+		Assert.Contains(events[0].eventName, page.ScheduleLabel.text);
+		new GameObject("label").AddComponent<UILabel>().transform.parent = page.SerialFormPullDown.transform;
+
+		// The event pull-down opens the form page over this one; its search switches back with the
+		// loading overlay and hands the chosen event over.
+		page.OnSerialFormPullDownClicked();
+		Assert.True(TestGame.Run(() => !Singleton<PageSwitchManager>.Instance.IsPageSwitching()));
+		Singleton<PageSwitchManager>.Instance.SwitchPage("menu_serial_code_page", PageSwitchManager.Effect.Loading, PageSwitchManager.LoadType.Normal);
+		page.ExecuteSortMessage(new[] { 0 });
+		Assert.True(TestGame.Run(() => page.SerialFormPullDown.GetComponentInChildren<UILabel>().text == events[0].eventName && !Singleton<PageSwitchManager>.Instance.IsPageSwitching()));
+
+		int before = Presents().Length;
+		string code = "GIFT" + Guid.NewGuid().ToString("N").Substring(0, 8).ToUpperInvariant();
+		// Accepted once; used again or unknown, the same error popup.
+		string[] entered = { code, code, "NOPE1234" }, titles = { "認証成功", "エラー", "エラー" };
+		for (int i = 0; i < entered.Length; i++) {
+			page.SerialCodeInput.text = entered[i];
+			page.PopupWindow.SetActive(false);
+			page.OnSubmitSerialCodeButtonClicked();
+			Assert.True(TestGame.Run(() => page.PopupWindow.activeSelf));
+			Assert.Equal(titles[i], page.TitleLabel.text);
+		}
+		Assert.Equal("シリアルコードに誤りがあるか\n既に受け取りされています", page.BodyLabel.text);
+		Assert.Equal(before + 1, Presents().Length);
+		Assert.Contains(Presents(), p => p.message.Contains(code));
+		UnityEngine.Object.Destroy(page.gameObject);
+	}
+
+	[Fact]
+	public void MigrationIdPublishedWithAPasswordIsEnteredWithIt()
+	{
+		TestGame.Switch("menu_migration_publication_page", new MenuMigrationPublicationPretask());
+		MenuMigrationPublicationPageController publication = Page<MenuMigrationPublicationPageController>();
+		Assert.True(publication.PWWindow.activeSelf);
+		// A password not of four digits is refused; the enter page takes only the one set.
+		foreach (string pw in new[] { "12345", "4321" }) {
+			publication.InputPWLabel.text = publication.InputRePWLabel.text = pw;
+			publication.OnPublicationButtonClicked();
+			publication.OnOKButtonClicked();
+			Assert.True(TestGame.Run(() => publication.InfoPopup.activeSelf || publication.IDWindow.activeSelf));
+		}
+		Assert.Equal("パスワードは4文字の半角数字で入力してください。", publication.InfoHint.text);
+		Assert.True(publication.IDWindow.activeSelf);
+		string id = publication.IDLabel.text;
+		Assert.Equal(id, TestGame.Model<MigrationInfoModel>().migrationData.migrationId);
+
+		TestGame.Switch("menu_migration_enter_page", new MenuMigrationPublicationPretask());
+		MenuMigrationEnterPageController enter = Page<MenuMigrationEnterPageController>();
+		foreach (string pw in new[] { "1111", "4321" }) {
+			enter.InputIDLabel.text = id;
+			enter.InputPWLabel.text = pw;
+			enter.InfoHint.text = string.Empty;
+			enter.OnStartButtonClicked();
+			Assert.True(enter.OptionPopup.activeSelf);
+			enter.OnOKButtonClicked();
+			Assert.True(TestGame.Run(() => enter.InfoHint.text != string.Empty));
+			Assert.Equal(pw == "4321", enter.InfoTitleLabel.text == "引き継ぎ完了");
+		}
+		UnityEngine.Object.Destroy(publication.gameObject);
+		UnityEngine.Object.Destroy(enter.gameObject);
+	}
+
+	[Fact]
+	public void SoundVolumeIsSavedAndReadBackThroughPlayerPrefs()
+	{
+		TestGame.Switch("menu_setting_page", new MenuSettingPagePretask());
+		MenuSettingPageController page = Page<MenuSettingPageController>();
+		float volume = page.BgmSlider.value > 0.5f ? 0.25f : 0.75f;
+		page.BgmSlider.value = volume;
+		page.SaveBgmVolumeSetting();
+		Assert.Equal(volume, Singleton<SoundManager>.Instance.VOLUME.BGM);
+		Assert.Equal(volume, PlayerPrefs.GetFloat("bgm_value"));
+		UnityEngine.Object.Destroy(page.gameObject);
+		Assert.Equal(volume, Page<MenuSettingPageController>().BgmSlider.value);
+		// The test voice's bundle the page's pretask reserved is loaded.
+		Assert.NotNull(AssetbundleListModel.GetAssetbundleModel("se", "se_50001_hero_Main").Assetbundle);
+	}
+
+	[Fact]
+	public void TutorialNameInputStepSavesTheNameAndTheStepOnTheServer()
+	{
+		TestGame.Start();
+		Assert.False(TutorialManager.inTutorial);
+		// The title resumes a tutorial user at the saved step through the scene's TutorialDebugMode.
+		TutorialDebugMode debug = UnityEngine.Object.FindObjectOfType<TutorialDebugMode>();
+		debug.StartFrom = TutorialDebugMode.TutorialStep.Step4;
+		debug.StartTutorial();
+		Assert.True(TestGame.Run(() => !Singleton<PageSwitchManager>.Instance.IsPageSwitching() && TestGame.Model<SerifListModel>()?.GetSerifId() == 1));
+		Assert.NotEqual(-1, TestGame.Model<SerifListModel>().GetSerifIndexDetailByOrder(25));
+
+		TestGame.Switch("tutorial_story_page", new TutorialCommonPretask(4));
+		Assert.NotNull(TextureListModel.GetTextureModel("unit/full", "50001.png").Texture);
+		TutorialStoryPageController page = Page<TutorialStoryPageController>();
+		string name = ReadUser().name == "Noa" ? "Kai" : "Noa";
+		try {
+			page.LabelName.text = name;
+			page.OnConfirmButtonClicked();
+			page.OnButtonYesClicked(page.ButtonYes);
+			Assert.True(TestGame.Run(() => { UserDataModel read = ReadUser(); return read.name == name && read.tutorialStep == 4; }));
+			Assert.True(TutorialManager.inTutorial);
+		} finally {
+			UnityEngine.Object.Destroy(page.gameObject);
+			TutorialManager.SetTutorialStatus(TutorialManager.TutorialStatus.LastStepEnd);
+		}
+		Assert.False(TutorialManager.inTutorial);
+		Assert.True(TestGame.Run(() => ReadUser().tutorialStep > TutorialManager.lastStep));
+	}
+
+	[Fact]
+	public void BackgroundTexturesAreDownloadedWithProgressAndCached()
+	{
+		TestGame.Start();
+		string cached = FileManager.GetPersistentDataPath(TextureModel.GetLocalPath("atlas", "home_page_parts.png"));
+		if (System.IO.File.Exists(cached)) System.IO.File.Delete(cached);
+		var download = new BackgroundDownloadManager();
+		download.Start();
+		Assert.False(download.Completed);
+		bool finished = false;
+		download.OpenDialog(() => finished = true);
+		Assert.True(TestGame.Run(() => finished));
+		Assert.Equal(download.getNumRequests(), download.getNumCompletes());
+		NetUIProgressController progress = Singleton<PageSwitchManager>.Instance.DownloadUI.GetComponent<NetUIProgressController>();
+		Assert.Equal(350f, progress.ClippingPanel.clipRange.w);
+		Assert.True(System.IO.File.Exists(cached));
+		Assert.StartsWith("file://", TextureListModel.ReserveLoad("atlas", "home_page_parts.png").GetLoadUrl());
+	}
+
+	[Fact]
+	public void HelpOpensTheServersPageInTheWebView()
+	{
+		TestGame.Switch("menu_top_page", new MenuPagePretask());
+		MenuTopPageController page = Page<MenuTopPageController>();
+		EngineLoop.RunFrame();
+		page.OnHelpButtonClicked();
+		EngineLoop.RunFrame();
+		WebViewObject view = page.NetUICon.WebviewUI.GetComponent<WebviewLoader>().DefaultWebviewObject.GetComponent<WebViewObject>();
+		Assert.Equal(Environment.GetEnvironmentVariable("GAME_SERVER_URL") + "/help/", view.Url);
+		Assert.True(view.Visibility);
+		Assert.Equal(WebviewConfig.MENU_HELP_TEXT, page.NetUICon.WebviewUI.GetComponent<WebviewUIController>().LabelTitle.text);
+		page.NetUICon.WebviewUI.GetComponent<WebviewUIController>().OnCloseButtonClicked();
+		Assert.False(page.NetUICon.WebviewUI.activeSelf);
+		UnityEngine.Object.Destroy(page.gameObject);
+	}
+
+	static PresentDataModel[] Presents() => TestGame.Call<PresentBoxTopRes>(done => MsgPackDataAPI.CreateConnection("/present", done)).presentIndex.presentList;
+
+	[Fact]
+	public void InvitationFromTheMenuGivesStonesOnceThroughThePresentBox()
+	{
+		TestGame.Switch("menu_top_page", new MenuPagePretask());
+		MenuTopPageController top = Page<MenuTopPageController>();
+		Assert.True(top.IsInviteEnabled());
+		Assert.Equal("招待", top.PresentButtonLabel.text);
+		UnityEngine.Object.Destroy(top.gameObject);
+
+		TestGame.Switch("menu_invitation_page", new MenuInvitationPagePretask());
+		MenuInvitationPageController page = Page<MenuInvitationPageController>();
+		string own = TestGame.Model<InviteDataModel>().inviteId;
+		Assert.Contains(own, page.IDLabel.text);
+		int before = Presents().Length;
+		// One's own id is refused; a friend's is taken once.
+		string[] entered = { own, "2", "2" }, titles = { "認証エラー", "認証成功", "認証エラー" };
+		for (int i = 0; i < entered.Length; i++) {
+			page.ClosePopupWindow();
+			page.OnInviteIdButtonClicked();
+			page.InputLabel.text = entered[i];
+			page.ConfirmIDEntryPopupWindow();
+			Assert.True(TestGame.Run(() => page.PopupWindow.activeSelf));
+			Assert.Equal(titles[i], page.TitleLabel.text);
+		}
+		Assert.Equal(before + 1, Presents().Length);
+		Assert.StartsWith("Summon stone", page.InviteReceivedItemLabel.text);
+		UnityEngine.Object.Destroy(page.gameObject);
+	}
+
+	[Fact]
+	public void StaminaNotificationIsSetForTheFullRecoveryTime()
+	{
+		TestGame.Start();
+		var device = AndroidStandIn.UnityPlayer.currentActivity;
+		LocalNotificationUtility.SetStaminaNotification(12);
+		// 12 points at one per 300 seconds: full in an hour; the window ends one interval later.
+		long full = (long)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds + 3600;
+		var set = (System.Collections.Generic.Dictionary<string, object>)Facebook.MiniJSON.Json.Deserialize(device.LocalNotifications["cross_hp_max"]);
+		Assert.InRange(Convert.ToInt64(set["end"]), full + 299, full + 301);
+		LocalNotificationUtility.RemoveStaminaNotification();
+		Assert.False(device.LocalNotifications.ContainsKey("cross_hp_max"));
+	}
+}

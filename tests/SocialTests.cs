@@ -1,0 +1,367 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+public class SocialTests
+{
+	// A controller as its page prefab holds it: object, widget and camera fields shown in the editor filled (but those named), set up, then woken.
+	static T Controller<T>(Action<T> setup = null, params string[] unset) where T : MonoBehaviour
+	{
+		GameObject go = new GameObject(typeof(T).Name);
+		go.SetActive(false);
+		T c = Fill(go.AddComponent<T>(), unset);
+		if (setup != null) setup(c);
+		go.SetActive(true);
+		return c;
+	}
+
+	// Each field gets a child of the component's object, so a cloned row has its own; grouped fields ([Serializable] classes) too.
+	static T Fill<T>(T c, params string[] unset) where T : Component
+	{
+		FillIn(c, c.transform, unset);
+		return c;
+	}
+
+	static void FillIn(object o, Transform at, string[] unset)
+	{
+		foreach (FieldInfo f in o.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance).Where(f => !unset.Contains(f.Name) && !f.IsDefined(typeof(HideInInspector), true))) {
+			if (f.FieldType.IsSerializable && f.FieldType.IsClass && !f.FieldType.IsArray && f.FieldType.Assembly == typeof(PageRoot).Assembly) {
+				object group = f.GetValue(o) ?? Activator.CreateInstance(f.FieldType);
+				FillIn(group, at, unset);
+				f.SetValue(o, group);
+			}
+			if (f.GetValue(o) != null || f.FieldType != typeof(GameObject) && f.FieldType != typeof(Camera) && (!typeof(Component).IsAssignableFrom(f.FieldType) || f.FieldType.IsAbstract)) continue;
+			GameObject go = new GameObject(f.Name);
+			go.transform.parent = at;
+			if (f.FieldType == typeof(Camera)) go.AddComponent<UICamera>();
+			f.SetValue(o, f.FieldType == typeof(GameObject) ? (object)go : go.AddComponent(f.FieldType));
+		}
+	}
+
+	static T[] Many<T>(int n) where T : Component => Enumerable.Range(0, n).Select(i => new GameObject(typeof(T).Name + i).AddComponent<T>()).ToArray();
+
+	static R Get<R>(string path) where R : BaseMsgPackDataRes
+	{
+		R res = TestGame.Call<R>(done => MsgPackDataAPI.CreateConnection(path, done));
+		Assert.True(res.header.IsSuccess(), path + ": " + res.header.errorMessage);
+		return res;
+	}
+
+	// A player neither a friend nor applied to or from.
+	static int Stranger(FriendListModel list)
+	{
+		int[] known = list.friendList.Concat(list.applyFriendList).Concat(list.applyingFriendList).Select(f => f.userData.uid).ToArray();
+		return Enumerable.Range(2, 5).First(u => !known.Contains(u));
+	}
+
+	static PresentBoxTopModel Box() => Get<PresentBoxTopRes>("/present").presentIndex;
+
+	[Fact]
+	public void PentagramTopLandsAndTakingAnAbilitySpendsApAndOpensTheOneAfterIt()
+	{
+		TestGame.Switch("pentagram_page", new PentagramPagePretask());
+		UserAbilityDetailModel open = TestGame.Model<PentagramTopModel>().userAbilityDetailList.First(a => a.status == 1);
+		int ap = Get<UserDataRes>("/user").user.ap;
+
+		// The page draws the chart from the models landed: nodes and lines under the five area roots.
+		PentagramPageController page = Controller<PentagramPageController>(p => {
+			p.PentagramCamera.AddComponent<Camera>();
+			p.PentagramCamera.AddComponent<UICamera>();
+			GameObject chart = new GameObject("chart");
+			p.AbilityRoots = Enumerable.Range(1, 5).Select(i => new GameObject("area" + i)).ToArray();
+			foreach (GameObject root in p.AbilityRoots) root.transform.parent = chart.transform;
+			PentagramBaseController node = p.PentagramBase.AddComponent<PentagramBaseController>();
+			node.Img = p.PentagramBase.AddComponent<UISprite>();
+			node.Effect = new GameObject("effect", typeof(UISprite));
+			node.Effect.transform.parent = p.PentagramBase.transform;
+			new GameObject("Sprite_Line", typeof(UISprite)).transform.parent = p.LineBase.transform;
+			p.Sliders = Many<UISlider>(5);
+			p.AttributLabel = Many<UILabel>(5);
+		});
+		Func<int, PentagramBaseController> nodeOf = id => page.AbilityRoots.SelectMany(r => r.GetComponentsInChildren<PentagramBaseController>()).Single(n => n.model.abilityMstId == id);
+		Assert.Equal(open.abilityImg + "_on", nodeOf(open.abilityMstId).Img.spriteName);
+
+		// Tapping the node and its popup's Yes sends its data id; the page then reads the user and the top again.
+		page.OnAbilityClicked(nodeOf(open.abilityMstId).gameObject);
+		Assert.True(page.PopupYesButton.activeSelf);
+		page.OnPopupYesButtonClicked();
+		Assert.True(TestGame.Run(() => TestGame.Model<UserDataModel>().ap == ap - open.abilityCostAp && TestGame.Model<PentagramTopModel>().userAbilityDetailList.Single(a => a.abilityMstId == open.abilityMstId).status == 2));
+		Assert.Equal(2, nodeOf(open.abilityMstId).model.status);
+		Assert.All(TestGame.Model<PentagramTopModel>().userAbilityDetailList.Where(a => a.abilityConditionList.Any(k => k.conditionType == 6 && k.conditionValue == open.abilityMstId)), a => Assert.Equal(1, a.status));
+
+		// Taken once, it is refused: the popup shows the server's message.
+		page.OnAbilityClicked(nodeOf(open.abilityMstId).gameObject);
+		Assert.False(page.PopupYesButton.activeSelf);
+		page.OnPopupYesButtonClicked();
+		Assert.True(TestGame.Run(() => page.ErrorMsg.text.Length > 0));
+		Assert.Equal(ap - open.abilityCostAp, Get<UserDataRes>("/user").user.ap);
+	}
+
+	[Fact]
+	public void TutorialPentagramPlaysItsConversationThroughToThePentagramPage()
+	{
+		TestGame.Switch("tutorial_pentagram_page", new TutorialPentagramPagePretask());
+		Assert.Equal(10032, TestGame.Model<SerifListModel>().GetSerifId());
+		PentagramTopModel top = TestGame.Model<PentagramTopModel>();
+		Assert.NotNull(top);
+
+		// Its prefab: the parts the steps show, colliders on the speech frame and step buttons, the finger's tween.
+		TutorialPentagramController page = Controller<TutorialPentagramController>(p => {
+			foreach (string part in "BG1,BG2,BG3,BG4,BG5,Luu1,Luu3,step5,step7,step9,step12,step18,step19,step21".Split(',')) new GameObject(part).transform.parent = p.partsContainer.transform;
+			foreach (GameObject b in new[] { p.serihuFrame, p.Step7button, p.Step9button, p.Step12button, p.Step21button }) b.AddComponent<BoxCollider>();
+			p.PopupFinger.AddComponent<TweenPosition>();
+		});
+		int popupOnly = 1 << LayerMask.NameToLayer("2dPOPUP");
+		// A tap a frame as the player makes it: the popup while it holds the input, else the speech frame, else the step's button, else the popup.
+		Assert.True(TestGame.Run(() => {
+			if (TestGame.Model<PentagramTopModel>() != top) return !Singleton<PageSwitchManager>.Instance.IsPageSwitching();
+			string step = new[] { "Step7button", "Step9button", "Step12button", "Step21button" }.FirstOrDefault(n => ((GameObject)typeof(TutorialPentagramController).GetField(n).GetValue(page)).GetComponent<BoxCollider>().enabled);
+			bool frame = page.serihuFrame.GetComponent<BoxCollider>().enabled;
+			if (page.PopupWindow.activeSelf && (page.NGUICamera.eventReceiverMask == popupOnly || !frame && step == null)) {
+				if (page.PopupButtonYes.activeSelf) page.OnPopupButtonYesClicked(); else page.OnPopupButtonOKClicked();
+			} else if (frame) {
+				page.OnSerihuBtnClicked();
+			} else {
+				typeof(TutorialPentagramController).GetMethod("On" + step + "Clicked").Invoke(page, null);
+			}
+			return false;
+		}, 60));
+		// Three abilities taken on the way.
+		Assert.Equal("AP:2", page.APLabel.text);
+	}
+
+	[Fact]
+	public void ItemListLandsAndItsMateriaArmAUnitAndBreakItsLimit()
+	{
+		// From a unit's detail page: the item list to use a materia on the selected unit.
+		UnitSelectedModel selected = ScriptableObject.CreateInstance<UnitSelectedModel>();
+		selected.unitModel = Get<UnitListRes>("/unit/get_unit_list").unitList.unitList.First(u => u.materia == 0);
+		Singleton<DataBase>.Instance.SetModel(selected);
+		TestGame.Switch("item_list_page", new ItemListPagePretask(ItemListPageController.SETTINGS_RIZE_MATERIA, ItemListPageController.SEND_TYPE_USE_MATERIAL));
+		Assert.NotNull(TestGame.Model<BoostItemInfoDataModel>());
+		Assert.NotNull(TestGame.Model<UserEvolutionMaterialDataModel>());
+		Assert.NotEmpty(TestGame.Model<MateriaMstListModel>().materiaMstList);
+		MateriaData[] owned = TestGame.Model<UserMateriaDataModel>().userMateriaData;
+		MateriaData rise = owned.First(m => m.type == ItemListPageController.TYPE_RIZE && m.num > 0), limit = owned.First(m => m.type == ItemListPageController.TYPE_LIMIT && m.num > 0);
+
+		// A materia row tapped opens its confirm; OK arms it, and the selected unit becomes the server's.
+		GameObject go = new GameObject("item_list");
+		go.SetActive(false);
+		ItemListPageController page = Fill(go.AddComponent<ItemListPageController>());
+		var r = page.Material.RiseMaterial;
+		foreach (GameObject label in new[] { r.Confirm1PopupLeftExplain, r.Confirm1PopupRightExplain, r.Confirm2Title, r.Confirm2Explain, r.Confirm3MaterialName, r.Confirm3MaterialDescription }) label.AddComponent<UILabel>();
+		foreach (GameObject popup in new[] { r.Confirm1Popup, r.Confirm2Popup, r.Confirm3Popup, page.Material.LimitMaterial.Confirm1Popup, page.Material.LimitMaterial.Confirm3Popup }) popup.SetActive(false);
+		Func<MateriaData, GameObject> row = m => { GameObject r = new GameObject("materia"); r.AddComponent<MaterialBaseController>().materiaData = m; return r; };
+		page.OnMaterialClicked(row(rise));
+		Assert.True(page.Material.RiseMaterial.Confirm2Popup.activeSelf);
+		page.OnRiseMaterialConfirm2PopupOkButtonClicked();
+		Assert.True(TestGame.Run(() => page.Material.RiseMaterial.Confirm3Popup.activeSelf));
+		Assert.Equal(rise.materiaMstId, TestGame.Model<UnitSelectedModel>().unitModel.materia);
+
+		// A limit materia breaks the unit's limit one level.
+		int level = selected.unitModel.limitBreakLevel;
+		page.OnMaterialClicked(row(limit));
+		Assert.True(page.Material.LimitMaterial.Confirm1Popup.activeSelf);
+		page.OnLimitMaterialConfirm1PopupOkButtonClicked();
+		Assert.True(TestGame.Run(() => page.Material.LimitMaterial.Confirm3Popup.activeSelf));
+		Assert.Equal(level + "/4->" + (level + 1) + "/4", page.Material.LimitMaterial.Confirm3LimitBreakLevel.text);
+		Assert.Equal(level + 1, TestGame.Model<UnitSelectedModel>().unitModel.limitBreakLevel);
+
+		TestGame.Switch("item_list_page", new ItemListPagePretask());
+		Assert.Equal(rise.num - 1, TestGame.Model<UserMateriaDataModel>().userMateriaData.Single(m => m.materiaMstId == rise.materiaMstId).num);
+		Assert.Equal(limit.num - 1, TestGame.Model<UserMateriaDataModel>().userMateriaData.Single(m => m.materiaMstId == limit.materiaMstId).num);
+
+		// A material icon whose image is not loaded yet shows once the background download ends.
+		ItemIconController icon = Controller<ItemIconController>();
+		icon.CategoryId = ItemIconUtility.CATEGORY_MATERIA;
+		icon.CardImg = "materia_" + Guid.NewGuid().ToString("N");
+		icon.Init();
+		Assert.False(icon.ItemTexture.enabled);
+		Assert.True(TestGame.Run(() => icon.ItemTexture.enabled && icon.ItemTexture.mainTexture != null));
+	}
+
+	[Fact]
+	public void FriendSearchFindsAPlayerAndApplyingShowsInTheApplyingList()
+	{
+		TestGame.Switch("friend_list_page", new FriendListPagePretask());
+		int uid = Stranger(TestGame.Model<FriendListModel>());
+
+		// The search popup, its config fetched when not held yet; the keyword typed in it, searched as its result button does.
+		Singleton<DataBase>.Instance.DeleteModel<FriendSearchConfigModel>();
+		TestGame.Switch("friend_search_popup_page", new FriendSearchPagePretask());
+		Assert.NotNull(TestGame.Model<FriendSearchConfigModel>());
+		FriendSearchPopupPageController popup = Controller<FriendSearchPopupPageController>(null, "UIGridCategory", "UIGridValue");
+		popup.KeywordLabel.text = "Player" + uid;
+		Singleton<DataBase>.Instance.DeleteModel<FriendDataModel[]>();
+		popup.OnKeywordSearchResultButtonClicked();
+		Assert.True(TestGame.Run(() => TestGame.Model<FriendDataModel[]>() != null && !Singleton<PageSwitchManager>.Instance.IsPageSwitching()));
+		FriendDataModel found = Assert.Single(TestGame.Model<FriendDataModel[]>());
+		Assert.Equal(uid, found.userData.uid);
+
+		// The result page's request button on the found row, then its confirm.
+		FriendSearchResultPageController page = Controller<FriendSearchResultPageController>(p => p.InfoPopup.SetActive(false), "FriendInfoBase");
+		GameObject row = new GameObject("row");
+		row.SetActive(false);
+		row.AddComponent<FriendSearchResultBaseController>().FriendData = found;
+		page.OnRequestButtonClicked(row);
+		page.OnOKButtonClicked();
+		Assert.True(TestGame.Run(() => !page.isWorking));
+		Assert.Contains(TestGame.Model<FriendListModel>().applyingFriendList, f => f.userData.uid == uid);
+		Assert.Empty(TestGame.Model<FriendDataModel[]>());
+		// Applying again is refused: the confirm window shows the server's message.
+		page.OnRequestButtonClicked(row);
+		page.OnOKButtonClicked();
+		Assert.True(TestGame.Run(() => !page.isWorking && page.InfoPopup.activeSelf));
+		Assert.NotEmpty(page.InfoHint.text);
+
+		TestGame.Switch("friend_list_page", new FriendListPagePretask());
+		Assert.Contains(TestGame.Model<FriendListModel>().applyingFriendList, f => f.userData.uid == uid);
+	}
+
+	[Fact]
+	public void FriendNoticeAcceptsAnApplicationByApplyingBackAndTheListPageRemovesTheFriend()
+	{
+		TestGame.Switch("friend_list_page", new FriendListPagePretask());
+		int uid = Stranger(TestGame.Model<FriendListModel>());
+		TestGame.Server.ApplyFrom(uid);
+		TestGame.Switch("friend_list_page", new FriendListPagePretask());
+		int count = TestGame.Model<FriendListModel>().friendApplyCount;
+		// The notice page shows the applications the friend list page stored; accepting one is applying back.
+		TestGame.Switch("friend_notice_page", new FriendNoticePagePretask());
+		Assert.Contains(TestGame.Model<FriendListModel>().applyFriendList, f => f.userData.uid == uid);
+		FriendListRes accepted = Get<FriendListRes>("/friend/apply_friend?friend_uid=" + uid);
+		Assert.Equal(count - 1, accepted.friendApplyCount);
+		Assert.DoesNotContain(accepted.applyingFriendList, f => f.userData.uid == uid);
+
+		// The list page shows a row for each friend, the new one among them.
+		TestGame.Switch("friend_list_page", new FriendListPagePretask());
+		Assert.DoesNotContain(TestGame.Model<FriendListModel>().applyFriendList, f => f.userData.uid == uid);
+		FriendListPageController page = Controller<FriendListPageController>(p => {
+			p.Grid.gameObject.AddComponent<UIWrapContent>();
+			p.UIGrid = p.Grid.gameObject;
+			p.Grid.transform.parent = new GameObject("panel", typeof(UIDraggablePanel)).transform;
+			p.scrollPanel.clipRange = new Vector4(0, 0, 600, 1000);
+			p.LabelFriendNoticeBubble.transform.parent = new GameObject("bubble").transform;
+			Fill(p.FriendInfoBase.AddComponent<FriendListBaseController>());
+		});
+		Func<FriendListBaseController> rowOf = () => page.Grid.GetComponentsInChildren<FriendListBaseController>().FirstOrDefault(r => r.gameObject != page.FriendInfoBase && r.FriendData != null && r.FriendData.userData.uid == uid);
+		Assert.NotNull(rowOf());
+		Assert.Equal(TestGame.Model<FriendListModel>().friendList.Length + "/" + TestGame.Model<UserDataModel>().maxFriend, page.FriendNumLabel.text);
+
+		// Its cancel button and the confirm's OK remove the friend; the page rebuilds from the answer.
+		rowOf().SendMessage("OnFriendCancelButtonClicked");
+		Assert.True(page.ConfirmWindow.activeSelf);
+		page.OnOKButtonClicked();
+		Assert.True(TestGame.Run(() => TestGame.Model<FriendListModel>().friendList.All(f => f.userData.uid != uid) && rowOf() == null));
+		TestGame.Switch("friend_list_page", new FriendListPagePretask());
+		Assert.DoesNotContain(TestGame.Model<FriendListModel>().friendList, f => f.userData.uid == uid);
+	}
+
+	[Fact]
+	public void MissionRewardReceivedGoesToThePresentBoxAndTheMissionIsDone()
+	{
+		TestGame.Switch("mission_top_page", new MissionTopPagePretask());
+		MissionDataModel cleared = TestGame.Model<MissionListModel>().normalMission[0].missionDataList.First(m => m.condition.status == (int)MissionCondition.CLEAR);
+		int[] before = Box().presentList.Select(p => p.presentDataId).ToArray();
+
+		// The page lists each mission not yet received, with a reward icon; the cleared one's get button receives it.
+		MissionTopPageController page = Controller<MissionTopPageController>(p => {
+			foreach (GameObject button in new[] { p.LeftButton.NormalButton, p.LeftButton.EventButton }) button.AddComponent<UISprite>();
+			foreach (GameObject grid in new[] { p.MissionListNormal.Grid, p.MissionListEvent.Grid }) {
+				grid.AddComponent<UIGrid>();
+				grid.transform.parent = new GameObject("scroll", typeof(SpringPanel)).transform;
+			}
+			foreach (GameObject row in new[] { p.MissionListNormal.MissionBase, p.MissionListEvent.MissionBase }) Fill(Fill(row.AddComponent<MissionBaseController>()).ItemBasePrefab.AddComponent<ItemIconController>());
+			Fill(p.CompleteReward.itemIcon.AddComponent<ItemIconController>());
+		});
+		MissionBaseController mission = page.MissionListNormal.Grid.GetComponentsInChildren<MissionBaseController>().Single(m => m.Model.missionMst.missionId == cleared.missionMst.missionId);
+		FooterMenuRuntimeModel.Get().FooterLayer = Config.LAYER_NONE;
+		mission.OnGetButtonClicked();
+		// The answer handled to its end puts the footer behind the popup.
+		Assert.True(TestGame.Run(() => FooterMenuRuntimeModel.Get().FooterLayer == Config.LAYER_DEFAULT));
+		Assert.Contains(cleared.rewardList[0].itemName + "×" + cleared.rewardList[0].num, page.PopupWindow.ExplainLabel.text);
+		Assert.True(page.PopupWindow.OkButton.activeSelf);
+
+		// The reward waits in the present box, and the mission is done.
+		PresentDataModel[] added = Box().presentList.Where(p => !before.Contains(p.presentDataId)).Take(cleared.rewardList.Length).ToArray();
+		Assert.Equal(cleared.rewardList.Select(r => r.rewardType + ":" + r.num), added.Select(p => p.categoryId + ":" + p.num));
+		TestGame.Switch("mission_top_page", new MissionTopPagePretask());
+		Assert.Equal((int)MissionCondition.COMPLETE, TestGame.Model<MissionListModel>().normalMission[0].missionDataList.Single(m => m.missionMst.missionId == cleared.missionMst.missionId).condition.status);
+		Assert.False(TestGame.Call<MissionDataRes>(done => MsgPackDataAPI.CreateConnection("/mission/receive_reward?mission_id=" + cleared.missionMst.missionId, done)).header.IsSuccess());
+	}
+
+	[Fact]
+	public void MissionHistoryDetailReceivesAnEventRewardIntoThePresentBox()
+	{
+		TestGame.Switch("mission_history_page", new MissionHistoryPagePretask());
+		MissionInfoModel ev = TestGame.Model<MissionListModel>().eventMission.First();
+
+		// The history page's event row hands its event to the detail page.
+		GameObject row = new GameObject("event");
+		row.SetActive(false);
+		MissionEventBaseController eventBase = row.AddComponent<MissionEventBaseController>();
+		eventBase.TitleLabel = row.AddComponent<UILabel>();
+		eventBase.ReceiptLimitLabel = row.AddComponent<UILabel>();
+		eventBase.EventNowIcon = eventBase.EventEndIcon = new GameObject("icon");
+		eventBase.Init(ev);
+		GameObject history = new GameObject("history");
+		history.SetActive(false);
+		history.AddComponent<MissionHistoryPageController>().onEventBaseButtonClicked(row);
+		Assert.True(TestGame.Run(() => !Singleton<PageSwitchManager>.Instance.IsPageSwitching()));
+		MissionInfoModel shown = TestGame.Model<MissionInfoModel>();
+		Assert.Same(ev, shown);
+
+		MissionDataModel cleared = shown.missionDataList.First(m => m.condition.status == (int)MissionCondition.CLEAR);
+		int[] before = Box().presentList.Select(p => p.presentDataId).ToArray();
+		Get<MissionDataRes>("/mission/receive_event_reward?event_id=" + cleared.missionMst.eventId + "&mission_id=" + cleared.missionMst.missionId);
+		Assert.Equal(cleared.rewardList.Length, Box().presentList.Count(p => !before.Contains(p.presentDataId)));
+
+		TestGame.Switch("mission_history_page", new MissionHistoryPagePretask());
+		Assert.Equal((int)MissionCondition.COMPLETE, TestGame.Model<MissionListModel>().eventMission.Single(e => e.eventId == ev.eventId).missionDataList.Single(m => m.missionMst.missionId == cleared.missionMst.missionId).condition.status);
+	}
+
+	[Fact]
+	public void PresentBoxReceivesOneThenAllAndTheUserGetsThem()
+	{
+		// Two gifts to receive, entered as the serial code page sends codes.
+		string[] codes = { "GIFT" + Guid.NewGuid().ToString("N").ToUpper(), "GIFT" + Guid.NewGuid().ToString("N").ToUpper() };
+		foreach (string code in codes) {
+			Assert.Equal(1, TestGame.Call<InputSerialCodeRes>(done => MsgPackDataAPI.CreatePostConnection("/serial_code/input_serial_code", new InputSerialCodeReq(1, code), done)).inputSerialCodeResult.resultCode);
+		}
+		TestGame.Switch("present_box_page", new PresentBoxPagePretask());
+		PresentBoxTopModel box = TestGame.Model<PresentBoxTopModel>();
+		PresentDataModel one = box.presentList.Single(p => p.message.EndsWith(codes[0]));
+
+		// The page lists the first 20 presents, each row named by its id.
+		PresentBoxPageController page = Controller<PresentBoxPageController>(p => {
+			p.NGUICamera.AddComponent<UICamera>();
+			p.UIGrid.AddComponent<UIGrid>();
+			PresentBaseController row = Fill(p.PresentBase.AddComponent<PresentBaseController>());
+			Fill(row.ItemIconBase.AddComponent<ItemIconController>());
+		});
+		Func<int, Transform> rowOf = id => page.UIGrid.transform.FindChild("PBase_" + (100000000 - id));
+		Assert.True(TestGame.Run(() => page.UIGrid.transform.childCount == Math.Min(20, box.presentList.Length) && rowOf(one.presentDataId).GetComponent<PresentBaseController>().Description.text == one.message));
+
+		// Tapping a row receives it; the page reads the box again and shows the stones it gave.
+		page.OnPresentClicked(rowOf(one.presentDataId).gameObject);
+		Assert.True(TestGame.Run(() => page.PresentNum.text == (box.presentList.Length - 1).ToString() && rowOf(one.presentDataId) == null));
+		Assert.Equal(ItemIconUtility.GetItemName(one.categoryId) + Environment.NewLine + "を受け取りました。", page.ReceiveLabel.text);
+		PresentBoxTopModel after = TestGame.Model<PresentBoxTopModel>();
+		Assert.Equal(box.user.coin + one.num, after.user.coin);
+		Assert.Contains(after.user.coin.ToString(), page.SummonStone.text);
+		page.OnReceiveOKButtonClicked();
+
+		// Receive all takes up to 20 at once.
+		PresentDataModel[] taken = after.presentList.Take(20).ToArray();
+		page.OnAllReceiveButtonClicked();
+		Assert.True(TestGame.Run(() => TestGame.Model<PresentBoxTopModel>() != after));
+		Assert.Equal("プレゼント" + taken.Length + "件を受け取りました。", page.ReceiveLabel.text.Split('\n')[0]);
+		Assert.Equal(taken.Select(p => p.presentDataId), TestGame.Model<PresentReceiveListModel>().receivedPresentList.Select(p => p.presentDataId));
+		PresentBoxTopModel rest = TestGame.Model<PresentBoxTopModel>();
+		Assert.Equal(after.presentList.Length - taken.Length, rest.presentList.Length);
+		Assert.Equal(after.user.coin + taken.Where(p => p.categoryId == ItemIconUtility.CATEGORY_PURCASE_MONEY).Sum(p => p.num), rest.user.coin);
+		Assert.Equal(after.unitCount + taken.Where(p => p.IsUnit()).Sum(p => p.num), rest.unitCount);
+	}
+}

@@ -1,0 +1,217 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using Boomlagoon.JSON;
+using UnityEngine;
+using Xunit;
+
+public class SummonShopTests
+{
+	// A page controller as its prefab held it, not yet enabled: each unset object or component field
+	// (also inside its nested window classes) gets a hidden child holding it.
+	static T Controller<T>() where T : MonoBehaviour
+	{
+		GameObject go = new GameObject(typeof(T).Name);
+		go.SetActive(false);
+		T c = go.AddComponent<T>();
+		FieldInfo netUI = typeof(T).GetField("NetUICon");
+		if (netUI != null) netUI.SetValue(c, UnityEngine.Object.FindObjectOfType<NetUIController>());
+		return (T)Fill(c, go.transform);
+	}
+
+	static object Fill(object target, Transform parent)
+	{
+		foreach (FieldInfo f in target.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance)) {
+			Type t = f.FieldType;
+			if (f.GetValue(target) != null) continue;
+			if (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t)) {
+				GameObject go = new GameObject(f.Name);
+				go.transform.parent = parent;
+				go.SetActive(false);
+				f.SetValue(target, t == typeof(GameObject) ? (object)go : go.AddComponent(t));
+			} else if (t.IsNested && t.IsClass && t.GetConstructor(Type.EmptyTypes) != null) {
+				f.SetValue(target, Fill(Activator.CreateInstance(t), parent));
+			}
+		}
+		return target;
+	}
+
+	static UserDataModel UserRead()
+	{
+		return TestGame.Call<UserDataRes>(done => MsgPackDataAPI.CreateConnection<UserDataRes>("/user", done)).user;
+	}
+
+	static bool Idle()
+	{
+		return !Singleton<PageSwitchManager>.Instance.IsPageSwitching();
+	}
+
+	// The data the summon web page posts through WebviewExecutor when a summon button is pressed.
+	static JSONObject SummonData(int id, int num, string type)
+	{
+		string name = Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes("Summon " + id));
+		return JSONObject.Parse("{\"summon_mst_id\":" + id + ",\"num\":" + num + ",\"price\":" + 5 * num + ",\"can_exec\":true,\"type\":\"" + type + "\",\"name\":\"" + name + "\"}");
+	}
+
+	[Fact]
+	public void SummonTopPageSummonSpendsStonesAndTheNewUnitShowsInTheUnitList()
+	{
+		TestGame.Switch("summon_top_page", new SummonTopPagePretask());
+		SummonFieldSummaryModel[] fields = TestGame.Model<SummonFieldSummaryModel[]>();
+		Assert.NotEmpty(fields);
+
+		// The field selector rings the active fields and puts the event field in front.
+		SummonFieldSelectorController selector = Controller<SummonFieldSelectorController>();
+		selector.FieldIconBase.AddComponent<FieldIconBaseController>();
+		selector.FieldIconBase.transform.parent = selector.UiCircle.transform;
+		selector.gameObject.SetActive(true);
+		Assert.Equal(fields.Length + 1, selector.UiCircle.transform.childCount);
+		Assert.True(selector.FirstItem.GetComponent<FieldIconBaseController>().IsEvent);
+
+		int stones = TestGame.Model<UserDataModel>().coin;
+		SummonTopPageController top = Controller<SummonTopPageController>();
+		top.ExecuteSummonStart(SummonData(1, 1, "rare"));
+		Assert.True(TestGame.Run(() => top.Popup.activeSelf));
+		top.OnPopupOKButtonClicked();
+		Assert.True(TestGame.Run(() => TestGame.Model<SummonResultModel>() != null && Idle()));
+
+		UnitMstModel got = TestGame.Model<SummonResultModel>().summonResultUnitList[0];
+		Assert.Equal(stones - 5, UserRead().coin);
+		TestGame.Switch("unit_list_page", new UnitListPretask());
+		Assert.Contains(TestGame.Model<UnitListModel>().unitList, u => u.unitDataId == got.sellInfo.unitDataId && u.unitMstId == got.unitMstId);
+	}
+
+	[Fact]
+	public void SummonEffectOfANormalSummonSpendsPointsAndOpensTheUnitDetail()
+	{
+		TestGame.Start();
+		int points = UserRead().gachaPoint;
+		SummonSelectedModel selected = ScriptableObject.CreateInstance<SummonSelectedModel>();
+		selected.type = SummonTopPageController.SummonType.Normal;
+		Singleton<DataBase>.Instance.SetModel<SummonSelectedModel>(selected);
+		Singleton<DataBase>.Instance.SetModel<SummonResultModel>(null);
+		Singleton<DataBase>.Instance.DeleteModel<OnErrorModel>();
+		TestGame.Switch("summon_effect_page", new SummonEffectPagePretask(2, 1));
+		UnitMstModel got = TestGame.Model<SummonResultModel>().summonResultUnitList[0];
+		Assert.Equal(points - 10, UserRead().gachaPoint);
+
+		// The effect lays out its point items; its skip button ends it on the new unit's detail.
+		SummonEffectController effect = Controller<SummonEffectController>();
+		effect.PointPositionList = new List<Vector3> { Vector3.zero };
+		effect.JewelPositionList = new List<Vector3> { Vector3.zero };
+		effect.gameObject.SetActive(true);
+		Assert.Equal(1, effect.PointRootAnimation.transform.childCount);
+		effect.OnButtonClicked();
+		Assert.True(TestGame.Run(() => Idle() && TestGame.Model<UnitDetailPageParamModel>() != null));
+		Assert.Same(got, TestGame.Model<UnitSelectedModel>().unitMstModel);
+	}
+
+	[Fact]
+	public void RefusedSummonAndMedalTradeShowTheServerErrorAndChangeNothing()
+	{
+		TestGame.Start();
+		UserDataModel before = UserRead();
+		Singleton<DataBase>.Instance.SetModel<SummonResultModel>(null);
+		Singleton<DataBase>.Instance.DeleteModel<OnErrorModel>();
+		TestGame.Switch("summon_effect_page", new SummonEffectPagePretask(1, before.coin / 5 + 1));
+		OnErrorModel error = TestGame.Model<OnErrorModel>();
+		Assert.True(error.willShowMessage);
+		Assert.False(error.header.IsSuccess());
+		Assert.Null(TestGame.Model<SummonResultModel>());
+
+		// The effect page sees the error and goes back to the summon top page.
+		Singleton<DataBase>.Instance.DeleteModel<AreaSummonInfoModel>();
+		SummonEffectController effect = Controller<SummonEffectController>();
+		effect.gameObject.SetActive(true);
+		Assert.True(TestGame.Run(() => Idle() && TestGame.Model<AreaSummonInfoModel>() != null));
+		error.willShowMessage = false;	// as the summon top page does once it has shown it
+
+		SummonTopPageController top = Controller<SummonTopPageController>();
+		top.ExecuteMedalTradeStart(JSONObject.Parse("{\"medal_shop_mst_id\":1,\"medal_shop_trade_num\":" + (before.medal / 10 + 1) + ",\"use_medal_num\":10,\"tab\":\"card\",\"medal_shop_mst_name\":\"VW5pdA==\"}"));
+		Assert.True(TestGame.Run(() => top.Popup.activeSelf));
+		top.OnPopupOKButtonClicked();
+		Assert.True(TestGame.Run(() => top.PopupReturnButton.activeSelf));
+		Assert.Equal("not enough medals", top.PopupContent.text);
+
+		UserDataModel after = UserRead();
+		Assert.Equal(before.coin, after.coin);
+		Assert.Equal(before.medal, after.medal);
+	}
+
+	[Fact]
+	public void MedalShopApResetGivesBackTheSpentAbilityPointsAndOpensThePentagram()
+	{
+		TestGame.Start();
+		SummonTopPageController top = Controller<SummonTopPageController>();
+		Func<UserAbilityDetailModel> first = () => TestGame.Model<PentagramTopModel>().userAbilityDetailList[0];
+		Singleton<DataBase>.Instance.DeleteModel<PentagramTopModel>();
+		top.ResetAP();
+		Assert.True(TestGame.Run(() => Idle() && TestGame.Model<PentagramTopModel>() != null && TestGame.Model<UserDataModel>() != null));
+		int ap = TestGame.Model<UserDataModel>().ap;
+		Assert.Equal(1, first().status);
+
+		ProcessAbilityRes taken = TestGame.Call<ProcessAbilityRes>(done => MsgPackDataAPI.CreateConnection<ProcessAbilityRes>("/pentagram/processAbility?data_id=" + first().userAbilityDataId, done));
+		Assert.Equal(2, taken.abilityDetail.status);
+		Assert.Equal(ap - taken.abilityDetail.abilityCostAp, UserRead().ap);
+
+		Singleton<DataBase>.Instance.DeleteModel<PentagramTopModel>();
+		top.ResetAP();
+		Assert.True(TestGame.Run(() => Idle() && TestGame.Model<PentagramTopModel>() != null && TestGame.Model<UserDataModel>() != null));
+		Assert.Equal(ap, TestGame.Model<UserDataModel>().ap);
+		Assert.Equal(1, first().status);
+	}
+
+	// The shop page as its prefab held it, with its product rows built by Init.
+	static ShopPageController ShopPage()
+	{
+		TestGame.Switch("shop_top_page", new ShopTopPagePretask());
+		ShopPageController page = Controller<ShopPageController>();
+		page.ShopViewGrid = new GameObject("ShopViewGrid").AddComponent<UIGrid>().gameObject;
+		page.ShopViewBase.transform.parent = page.ShopViewGrid.transform;
+		page.ShopBasePrefab = Controller<ShopBaseController>().gameObject;
+		page.UnitYesButton.AddComponent<BoxCollider>();
+		page.UnitNoButton.AddComponent<BoxCollider>();
+		foreach (GameObject label in new[] { page.EneryAfterLabel, page.UnitBeforeLabel, page.UnitAfterLabel }) label.AddComponent<UILabel>();
+		page.Init();
+		return page;
+	}
+
+	[Fact]
+	public void ShopStaminaRecoveryAndUnitBoxExpansionSpendStones()
+	{
+		ShopPageController page = ShopPage();
+		Assert.NotEmpty(TestGame.Model<ShopTopModel>().productList);
+		UserDataModel before = UserRead();
+
+		page.OnBuyEneryButtonClicked();
+		page.OnEneryYesButtonClicked();
+		Assert.True(TestGame.Run(() => page.EneryCloseButton.activeSelf && Idle()));
+		page.OnEneryCloseButtonClicked();
+		page.OnBuyUnitButtonClicked();
+		page.OnUnitYesButtonClicked();
+		Assert.True(TestGame.Run(() => page.UnitCloseButton.activeSelf && Idle()));
+
+		UserDataModel after = UserRead();
+		Assert.Equal(before.coin - 2, after.coin);
+		Assert.Equal(after.staminaMax, after.stamina);
+		Assert.True(after.maxUnit > before.maxUnit);
+		Assert.Equal(after.stamina, TestGame.Model<UserDataModel>().stamina);
+	}
+
+	[Fact]
+	public void ShopPurchaseAnsweredUnpaidGrantsNothing()
+	{
+		ShopPageController page = ShopPage();
+		int stones = UserRead().coin;
+		ShopTopModel shop = TestGame.Model<ShopTopModel>();
+
+		ShopBaseController row = page.Grid.transform.GetChild(0).GetComponent<ShopBaseController>();
+		row.OnPurchaseButClicked();
+		Assert.True(page.BuyItemWindow.Window.activeSelf);
+		page.OnBuyButtonClicked(null);
+		Assert.True(TestGame.Run(() => TestGame.Model<ShopTopModel>() != shop && Idle()));
+
+		Assert.Equal(stones, TestGame.Model<ShopTopModel>().summonStoneNum);
+		Assert.Equal(stones, UserRead().coin);
+	}
+}
