@@ -24,8 +24,8 @@ public class BattleTests
 		return unit;
 	}
 
-	[Fact]
-	public void AttackLowersTargetHpByDamageRule()
+	// One player and one enemy of the server's battle data, in the context the battle page builds.
+	static BattleContext Duel(out BattleUnit hero, out BattleUnit foe)
 	{
 		// Battle data as the server sends it: one player (server slot 1), one wave with one enemy.
 		var model = ScriptableObject.CreateInstance<BattleDataModel>();
@@ -68,15 +68,17 @@ public class BattleTests
 		stage.ground = new GameObject("ground");
 		context.stage = stage;
 
-		var hero = MakeUnit("hero");
+		hero = MakeUnit("hero");
 		hero.Init(UnitType.Player, startData.players[3].parameter, context, BattleUnitMode.INACTIVE);
-		var foe = MakeUnit("foe");
+		foe = MakeUnit("foe");
 		foe.Init(UnitType.Enemy, startData.waves[0].enemies[0].parameter, context, BattleUnitMode.INACTIVE);
 		EngineLoop.RunFrame();
-		Assert.Contains(hero, context.players);
-		Assert.Contains(foe, context.enemies);
+		return context;
+	}
 
-		// The hero's attack range touches the foe.
+	// The hero's attack range, switched on where it touches the foe.
+	static AttackRangeTrigger Hit(BattleUnit hero, BattleUnit foe, BadStatus badStatus = BadStatus.None)
+	{
 		var range = new GameObject("attack range");
 		range.SetActive(false);
 		range.transform.parent = hero.transform;
@@ -86,8 +88,23 @@ public class BattleTests
 		trigger.targetType = AttackRangeTrigger.TargetType.WithinOthers;
 		trigger.damageType = AttackRangeTrigger.DamageType.Attack;
 		trigger.attackFactor = 1f;
+		trigger.badStatus = badStatus;
+		trigger.badStatusProbability = 1f;
+		trigger.healBadStatus = new AttackRangeTrigger.HealBadStatus[0];
 		range.SetActive(true);
 		foe.SendMessage("OnTriggerEnter2D", range.GetComponent<Collider2D>());
+		return trigger;
+	}
+
+	[Fact]
+	public void AttackLowersTargetHpByDamageRule()
+	{
+		BattleUnit hero, foe;
+		var context = Duel(out hero, out foe);
+		Assert.Contains(hero, context.players);
+		Assert.Contains(foe, context.enemies);
+
+		Hit(hero, foe);
 
 		// Rule: ((atk+def)*base + atk*atkF - def*defF) * random * beta^(def/alpha) * factor * attribute
 		// = (350*0.03 + 60 - 10) * 1 * 0.93^0.05 * 1 * 1.5 (water beats fire) = 90.4 -> 90
@@ -107,14 +124,10 @@ public class BattleTests
 			{ 60, "damage" }, { 61, "damage" }, { 70, "die" }, { 80, "appear" }, { 90, "damage_end" } };
 		static readonly HashSet<string> Once = new HashSet<string> { "attack", "attack2", "attack3", "skill", "damage", "appear" };
 		public GameObject attackRange;
-		public static List<string> Log = new List<string>();
-		public static int Frames;
-		int n;
 		readonly HashSet<Collider2D> inside = new HashSet<Collider2D>();
 
 		void LateUpdate()
 		{
-			Frames++;
 			var animator = GetComponent<Animator>();
 			object value;
 			int state = ((Dictionary<int, object>)Params.GetValue(animator)).TryGetValue(Animator.StringToHash("State"), out value) ? (int)value : 0;
@@ -122,22 +135,11 @@ public class BattleTests
 			if (!Names.TryGetValue(state, out name)) name = "idle";
 			var info = animator.GetCurrentAnimatorStateInfo(0);
 			string current = Names.Values.Concat(new[] { "idle" }).FirstOrDefault(n => Animator.StringToHash("Base Layer." + n) == info.nameHash);
-			var bu = GetComponent<BattleUnit>();
-			if (bu.battleContext.waveNumber == 2 && n++ % 30 == 0 && Log.Count < 40) Log.Add("W2 " + name + " cur=" + current + " t=" + info.normalizedTime + " ph=" + typeof(NormalAI).GetField("phase", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(GetComponent<NormalAI>()) + " en=" + GetComponent<NormalAI>().enabled + " x=" + transform.position.x + " sc=" + transform.localScale.x + " time=" + Time.time + " an=" + animator.enabled);
 			bool playing = current != null && Once.Contains(current) && info.normalizedTime < 1f;
-			if (current != name && (!playing || name == "damage" || name == "die")) { animator.Play(name); if (Log.Count < 60 && GetComponent<BattleUnit>().unitContext.parameter.hp == 0) Log.Add(gameObject.GetInstanceID() + " " + current + "->" + name + " x=" + transform.position.x + " t=" + Time.time); }
+			if (current != name && (!playing || name == "damage" || name == "die")) animator.Play(name);
 			bool attacking = current != null && current.StartsWith("attack") && info.normalizedTime > 0.4f && info.normalizedTime < 0.6f;
 			if (attackRange != null && attackRange.activeSelf != attacking) attackRange.SetActive(attacking);
 
-			// The engine loop has no physics step: the unit's enabled behaviours get their FixedUpdate here.
-			foreach (var behaviour in GetComponents<MonoBehaviour>().Where(b => b.enabled))
-			{
-				for (var type = behaviour.GetType(); type != typeof(MonoBehaviour); type = type.BaseType)
-				{
-					var fixedUpdate = type.GetMethod("FixedUpdate", BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly);
-					if (fixedUpdate != null) { fixedUpdate.Invoke(behaviour, null); break; }
-				}
-			}
 			var body = GetComponent<Rigidbody2D>();
 			transform.position += (Vector3)body.velocity * Time.deltaTime;
 			foreach (var trigger in FindObjectsOfType<BoxCollider2D>().Where(c => c.isTrigger && c.transform.parent != transform).Union(inside.OfType<BoxCollider2D>()).ToArray())
@@ -146,7 +148,6 @@ public class BattleTests
 				if (overlap == inside.Contains(trigger)) continue;
 				if (overlap) inside.Add(trigger); else inside.Remove(trigger);
 				string message = overlap ? "OnTriggerEnter2D" : "OnTriggerExit2D";
-				if (overlap && trigger.GetComponent<AttackRangeTrigger>() != null) Hits++;
 				gameObject.SendMessage(message, trigger, SendMessageOptions.DontRequireReceiver);
 				trigger.gameObject.SendMessage(message, GetComponent<BoxCollider2D>(), SendMessageOptions.DontRequireReceiver);
 			}
@@ -206,8 +207,7 @@ public class BattleTests
 		component.AddComponent<UnitComponent>().selfEffect = self.AddComponent<BattleUnitEffect>();
 		var die = new GameObject("die effect");
 		die.transform.parent = Prefabs.transform;
-		die.AddComponent<ParticleSystem>().duration = 0.5f;
-		die.GetComponent<ParticleSystem>().startLifetime = 0f;
+		die.AddComponent<ParticleSystem>();
 		die.AddComponent<AutoDestoryParticle>();
 		go.AddComponent<UnitEffect>().dieEffectPrefab = die;
 		return go;
@@ -227,36 +227,72 @@ public class BattleTests
 		return go;
 	}
 
+	static GameObject Child(GameObject parent, string name)
+	{
+		var go = new GameObject(name);
+		go.transform.parent = parent.transform;
+		return go;
+	}
+
+	static BattleSelectedModel SelectQuest()
+	{
+		TestGame.Start();
+		BattleSelectedModel selected = BattleSelectedModel.Get();
+		selected.battleType = BattleType.Normal;
+		selected.questId = 1; selected.questStepId = 11; selected.questStepStatus = 1; selected.partyDataId = 1; selected.IsPendingBattle = false;
+		return selected;
+	}
+
 	static Transform[] Slots(GameObject stage, params float[] xs)
 	{
 		return xs.Select(x => { var t = new GameObject("slot").transform; t.parent = stage.transform; t.position = new Vector3(x, 0f, 0f); return t; }).ToArray();
 	}
 
-	static int Hits;
+	[Fact]
+	public void BadStatusDealtByRuleAndWearsOff()
+	{
+		// "Change" is petrifaction: the hit unit grows heavy and takes more damage until it wears off.
+		BattleUnit hero, foe;
+		var context = Duel(out hero, out foe);
+		context.setting.badStatus.petrifactionEffectiveTime = 1f;
+		float mass = foe.rigidbody2D.mass;
+		Hit(hero, foe, BadStatus.Change);
+		EngineLoop.RunFrame();
+		Assert.Equal(BadStatus.Petrifaction, foe.unitContext.parameter.badStatus.status);
+		Assert.Equal(mass * 2f, foe.rigidbody2D.mass);
+		Assert.Equal(1000 - 90, foe.unitContext.parameter.hp);
+		Hit(hero, foe);
+		Assert.Equal(1000 - 90 - 135, foe.unitContext.parameter.hp);
+
+		Assert.True(EngineLoop.RunUntil(() => foe.unitContext.parameter.badStatus == null, 100));
+		Assert.Equal(mass, foe.rigidbody2D.mass);
+		Assert.Null(foe.GetComponent<PetrifactionStatus>());
+	}
+
+	[Fact]
+	public void ComboCountsBasicHitsAndLapsesAfterItsLimit()
+	{
+		BattleUnit hero, foe;
+		var context = Duel(out hero, out foe);
+		Hit(hero, foe);
+		Assert.Equal(0, foe.unitContext.parameter.combo); // only a basic attack starts a combo
+		hero.unitContext.parameter.attackType = AttackType.BasicA;
+		Hit(hero, foe);
+		Hit(hero, foe);
+		Assert.Equal(2, foe.unitContext.parameter.combo);
+		float lapse = Time.time + context.runtimeSetting.comboLimitTimeOnGround;
+		Assert.True(EngineLoop.RunUntil(() => foe.unitContext.parameter.combo == 0, 1000));
+		Assert.True(Time.time >= lapse);
+	}
+
 	[Fact]
 	public void WaveWonByAiOnFrameLoop()
 	{
 		// Battle data from the server, as BattlePreTask hands it to the battle page.
-		BattleDataModel model;
-		if (System.Environment.GetEnvironmentVariable("DBGB") == null) {
-		TestGame.Start();
-		BattleSelectedModel selected = BattleSelectedModel.Get();
-		selected.battleType = BattleType.Normal;
-		selected.questId = 1; selected.questStepId = 11; selected.IsPendingBattle = false;
-		selected.partyDataId = 1;
+		SelectQuest();
 		TestGame.Switch("battle_page", new BattlePreTask());
-		model = TestGame.Model<BattleDataModel>();
+		BattleDataModel model = TestGame.Model<BattleDataModel>();
 		Assert.Equal(11, model.questStepId);
-		} else {
-			model = ScriptableObject.CreateInstance<BattleDataModel>();
-			var pl = ScriptableObject.CreateInstance<PartyUnitDetailModel>();
-			pl.unitDataId = 1; pl.hp = 500; pl.attack = 300; pl.defense = 100; pl.speed = 3; pl.name = "p1"; pl.skillCommands = new SkillCommandsModel[0];
-			model.partyUnit = new[] { ScriptableObject.CreateInstance<PartyUnitDetailModel>(), pl, pl };
-			model.wave = new[] { 1, 2 }.Select(w => { var wv = ScriptableObject.CreateInstance<WaveModel>(); wv.enemy = new[] { 1, 2 }.Select(e => { var en = ScriptableObject.CreateInstance<EnemyModel>(); en.enemyMstId = e; en.hp = 400; en.attack = 40; en.defense = 20; en.speed = 2; en.name = "e" + e; en.dropItem = new DropItemModel[0]; return en; }).ToArray(); return wv; }).ToArray();
-			var ss = ScriptableObject.CreateInstance<BattleSettingModel>();
-			ss.attackDamageFactor = 1; ss.defendDamageFactor = 0.5; ss.randomFactorFrom = 0.9; ss.randomFactorTo = 1.1; ss.baseDamageFactor = 1; ss.damageCoefficientAlpha = 1; ss.damageMinWhenValueIsMinus = 1; ss.damageMaxWhenValueIsMinus = 10; ss.attributeUpFactor = 1.5; ss.attributeDownFactor = 0.75; ss.attributeUpperUpFactor = 2; ss.attributeUpperDownFactor = 0.5; ss.attributeSameTypeUpFactor = 1; ss.attributeSameTypeDownFactor = 1; ss.comboFactorThreshold = 10;
-			model.setting = ss;
-		}
 
 		// The placeholder bundles hold no prefabs: the stage and units are built here.
 		var startData = new BattleStartData();
@@ -278,9 +314,9 @@ public class BattleTests
 		// The battle page, as its onOpen builds the context and starts the loader.
 		var page = new GameObject("battle_page");
 		var loader = page.AddComponent<BattleObjectLoader>();
-		loader.playArea = new GameObject("play area");
-		loader.startEffect = new GameObject("start effect");
-		loader.winEffect = new GameObject("win effect");
+		loader.playArea = Child(page, "play area");
+		loader.startEffect = Child(page, "start effect");
+		loader.winEffect = Child(page, "win effect");
 		loader.winEffect.AddComponent<Animation>();
 		var setting = new BattlePageSetting {
 			AI = new AISetting(), dropItem = new DropItemSetting(), combo = new ComboSetting(), stage = new BattlePageSetting.StageSetting(),
@@ -296,36 +332,58 @@ public class BattleTests
 		font.dynamicFont = new Font();
 		setting.dropItem.killRewardItemPrefab = MakeItem(false);
 		setting.dropItem.powerNormalItemPrefab = setting.dropItem.powerCompleteItemPrefab = setting.dropItem.hpItemPrefab = MakeItem(true);
-		var camera = new GameObject("camera").AddComponent<BattleCamera>();
+		var camera = Child(page, "camera").AddComponent<BattleCamera>();
 		camera.gameObject.AddComponent<Camera>();
-		var ui = new GameObject("ui").AddComponent<BattleUI>();
+		var ui = Child(page, "ui").AddComponent<BattleUI>();
 		ui.uiCamera = ui.gameObject.AddComponent<Camera>();
 		ui.boxImage = new GameObject("box").AddComponent<UISprite>();
 		ui.comboCounter = new GameObject("combo").AddComponent<UILabel>();
 		ui.rewardItemCountLabel = new GameObject("reward").AddComponent<UILabel>();
 		ui.thumbnails = new BattleThumbnail[0];
 		camera.enabled = false;
-		camera.stageFilterAnimation = new GameObject("filter").AddComponent<Animation>();
-		var context = new BattleContext { setting = setting, startData = startData, useServerValues = false, rootObject = page, mainCamera = camera, ui = ui, surfaceEffectCamera = new GameObject("surface") };
+		camera.stageFilterAnimation = Child(page, "filter").AddComponent<Animation>();
+		var context = new BattleContext { setting = setting, startData = startData, useServerValues = false, rootObject = page, mainCamera = camera, ui = ui, surfaceEffectCamera = Child(page, "surface") };
 		context.ApplyServerSetting();
 		context.runtimeSetting = new BattlePageRuntimeSetting();
 		context.ResetRuntimeSetting();
 		bool won = false;
 		context.OnWinBattle += () => won = true;
 		loader.LoadInitial(startData, context);
-		context.OnRemoveUnit += u => { if (PrefabMotion.Log.Count < 60) PrefabMotion.Log.Add("RM " + u.name + " hp=" + u.unitContext.parameter.hp + " x=" + u.transform.position.x + " " + System.Environment.StackTrace.Replace("\n", "|").Substring(0, 1200)); };
 		ui.Init(context);
 		EngineLoop.RunFrame();
 		Assert.Equal(startData.players.Count(u => u != null), context.players.Count);
-
-		int enemies = startData.waves.Sum(w => w.enemies.Length);
-		EngineLoop.RunUntil(() => won, 20000);
-		string dbg = string.Join(";", startData.players.Where(x => x != null).Concat(startData.waves.SelectMany(w => w.enemies)).Select(x => x.parameter.hp + "/" + x.parameter.attack + "/" + x.parameter.defence + "/" + x.parameter.speed + "/" + x.parameter.attribute)) + " maxd=" + context.endData.maxDamage + "\n";
-		foreach (var u in context.all) dbg += "DBG " + u.name + " hp=" + u.unitContext.parameter.hp + " mode=" + u.brain.mode + " x=" + u.transform.position.x + " st=" + u.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).nameHash + " t=" + Time.time + " wave=" + context.waveNumber + " pm=" + (u.GetComponent<PrefabMotion>() != null) + " frames=" + PrefabMotion.Frames + " log=" + PrefabMotion.Log.Count + " die=" + (u.GetComponent<DieActions>() != null) + " aw=" + context.inAnotherWorld + " inv=" + u.unitContext.invincibleMode + " ok=" + u.unitContext.parameter.allowOverKill + " miss=" + u.unitContext.IsMissMyHit() + " bs=" + u.unitContext.parameter.badStatus + " hits=" + Hits + " sp=" + string.Join(",", ((Dictionary<int, object>)typeof(Animator).GetField("parameters", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(u.GetComponent<Animator>())).Values) + " nt=" + u.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).normalizedTime + " spd=" + u.GetComponent<Animator>().speed + " fin=" + u.unitContext.parameter.damageMotionFinishTime + " v=" + u.rigidbody2D.velocity + " h=" + u.height + " ai=" + string.Join(",", u.GetComponents<UnitAIBase>().Select(a => a.GetType().Name + ":" + a.enabled)) + " phase=" + typeof(NormalAI).GetField("phase", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(u.GetComponent<NormalAI>()) + " req=" + typeof(UnitAIBase).GetField("existsFinishModeRequest", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(u.GetComponent<NormalAI>()) + "\n";
-		Assert.True(won, dbg + string.Join("\n", PrefabMotion.Log));
+		Assert.True(EngineLoop.RunUntil(() => won, 20000));
 		Assert.Equal(startData.waveCount, context.waveNumber);
 		Assert.Empty(context.enemies);
 		Assert.True(context.endData.maxDamage > 0);
 		Object.Destroy(page);
+	}
+
+	[Fact]
+	public void RetireSendsLostResult()
+	{
+		SelectQuest();
+		TestGame.Switch("battle_page", new BattlePreTask());
+		Assert.NotNull(TestGame.Model<BattleDataModel>());
+
+		// The retire page asks twice, then its home button sends the lost result and goes home.
+		var go = new GameObject("battle_retire_page");
+		go.SetActive(false);
+		var retire = go.AddComponent<BattleRetirePageController>();
+		retire.OKButton = Child(go, "ok"); retire.CancelButton = Child(go, "cancel"); retire.HomeButton = Child(go, "home");
+		retire.RetireTextLabel = Child(go, "text").AddComponent<UILabel>();
+		retire.PopUpPanel = Child(go, "popup");
+		retire.PopUpPanel.AddComponent<TweenScale>();
+		go.SetActive(true);
+		retire.OnOKButtonClicked();
+		retire.OnOKButtonClicked();
+		Assert.Equal(BattleRetirePageController.RetireState.STATE_COMMIT, retire.state);
+		Assert.True(retire.HomeButton.activeSelf);
+		retire.OnHomeButtonClicked();
+		Assert.True(TestGame.Run(() => TestGame.Model<BattleEffectModel>() != null && !Singleton<PageSwitchManager>.Instance.IsPageSwitching()));
+		BattleEffectModel effect = TestGame.Model<BattleEffectModel>();
+		Assert.Equal(0, effect.score);
+		Assert.Equal(0, effect.playerGainExp);
+		Object.Destroy(go);
 	}
 }

@@ -8,7 +8,6 @@ public static class Config
 	public const int LAYER_2DPOPUP = 9;
 	public const int LAYER_2DCOMMON = 10;
 	public const int LAYER_FOOTERMENU = 11;
-	public const int LAYER_FRONT = 12;
 	public const int LAYER_FRONT2D = 13;
 	public const int LAYER_FRONT3D = 14;
 	public const int LAYER_FRONTEFFECT = 15;

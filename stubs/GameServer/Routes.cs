@@ -57,8 +57,9 @@ public partial class GameServer
 		provided["CompetitionHomeRankingModel"] = () => new CompetitionHomeRankingModel { rankingData = new CompetitionHomeRankingsModel { ranking = new CompetitionRankModel[0], eventRanking = new CompetitionRankModel[0] } };
 		provided["BannerInfoModel[]"] = () => new[] { new BannerInfoModel { bannerId = 1, img = "bnr_campaign.jpg", link = string.Empty, text = "Campaign", startTime = Now(), endTime = DateTime.Today.AddDays(30).ToString("yyyy-MM-dd HH:mm:ss"), type = 1 } };
 		foreach (string kind in new[] { "total", "friend", "border" }) {
-			foreach (string quest in new[] { "", "_day_quest", "_competition_quest", "_joint_quest" }) On<RealtimeRankingRes>("/realtime_ranking/get_ranking_" + kind + quest, null);
+			foreach (string quest in new[] { "", "_day_quest", "_competition_quest" }) On<RealtimeRankingRes>("/realtime_ranking/get_ranking_" + kind + quest, null);
 		}
+		On<RealtimeRankingRes>("/realtime_ranking/get_ranking_friend_joint_quest", null);
 
 		// Quests and maps.
 		On<QuestFlashBackQuestListRes>("/quest/flashBackQuestList", FlashBack);

@@ -23,14 +23,6 @@ namespace UnityEngine
 
 		internal AndroidJavaObject(object handler) { this.handler = handler; type = handler.GetType(); javaName = type.FullName; }
 		protected AndroidJavaObject(string className, bool isClass) { javaName = className; type = Find(className); }
-		public AndroidJavaObject(string className, params object[] args) : this(className, false)
-		{
-			if (type == null) return;
-			object[] a = Unwrap(args);
-			ConstructorInfo c = type.GetConstructors().FirstOrDefault(k => Fits(k.GetParameters(), a));
-			handler = c != null ? c.Invoke(a) : null;
-			if (handler == null) Debug.LogWarning("AndroidJavaObject: no constructor of " + className + " for these arguments");
-		}
 
 		static readonly Dictionary<string, Type> found = new Dictionary<string, Type>();
 		static Type Find(string className)
@@ -93,12 +85,8 @@ namespace UnityEngine
 
 		public void Call(string methodName, params object[] args) => Invoke(false, methodName, args, typeof(void));
 		public T Call<T>(string methodName, params object[] args) => (T)Invoke(false, methodName, args, typeof(T));
-		public void CallStatic(string methodName, params object[] args) => Invoke(true, methodName, args, typeof(void));
 		public T CallStatic<T>(string methodName, params object[] args) => (T)Invoke(true, methodName, args, typeof(T));
-		public T Get<T>(string fieldName) => (T)GetMember(false, fieldName, typeof(T));
 		public T GetStatic<T>(string fieldName) => (T)GetMember(true, fieldName, typeof(T));
-		public void Set<T>(string fieldName, T val) => SetMember(false, fieldName, val);
-		public void SetStatic<T>(string fieldName, T val) => SetMember(true, fieldName, val);
 		public void Dispose() { }
 	}
 

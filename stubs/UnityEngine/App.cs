@@ -11,12 +11,6 @@ namespace UnityEngine
 	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsEditor = 7, IPhonePlayer = 8, Android = 11 }
 	public enum LogType { Error, Assert, Warning, Log, Exception }
 
-	public class AsyncOperation : YieldInstruction
-	{
-		public bool isDone { get; internal set; }
-		public float progress { get; internal set; }
-	}
-
 	public static class Application
 	{
 		static readonly List<string> levels = new List<string> { "" };
@@ -31,17 +25,11 @@ namespace UnityEngine
 		public static void OpenURL(string url) => Debug.Log("Application.OpenURL: " + url);
 		public static void Quit() => EngineLoop.Quit();
 
-		public static void LoadLevel(string name) => Load(name, false);
-		public static void LoadLevelAdditive(string name) => Load(name, true);
-		public static AsyncOperation LoadLevelAsync(string name) => Load(name, false);
-		public static AsyncOperation LoadLevelAdditiveAsync(string name) => Load(name, true);
 		// the load happens on the next frame, as in Unity
-		static AsyncOperation Load(string name, bool additive)
+		public static void LoadLevel(string name)
 		{
-			var op = new AsyncOperation();
 			isLoadingLevel = true;
-			EngineLoop.Post(() => { EngineLoop.LoadLevel(name, additive); op.progress = 1f; op.isDone = true; });
-			return op;
+			EngineLoop.Post(() => EngineLoop.LoadLevel(name));
 		}
 	}
 
@@ -53,13 +41,9 @@ namespace UnityEngine
 			lock (Console.Out) Console.Out.WriteLine(s);
 		}
 		public static void Log(object message) => Write(LogType.Log, message);
-		public static void Log(object message, Object context) => Write(LogType.Log, message);
 		public static void LogWarning(object message) => Write(LogType.Warning, message);
-		public static void LogWarning(object message, Object context) => Write(LogType.Warning, message);
 		public static void LogError(object message) => Write(LogType.Error, message);
-		public static void LogError(object message, Object context) => Write(LogType.Error, message);
 		public static void LogException(Exception exception) => Write(LogType.Exception, exception);
-		public static void LogException(Exception exception, Object context) => Write(LogType.Exception, exception);
 	}
 
 	// kept in a file: env var UNITY_PLAYERPREFS, default ~/.unityplayerprefs (one "key\ttype\tvalue" a line)
@@ -115,7 +99,6 @@ namespace UnityEngine
 		public static Object Load(string path, Type systemTypeInstance) => null;
 		public static T Load<T>(string path) where T : Object => null;
 		public static Object[] LoadAll(string path) => new Object[0];
-		public static AsyncOperation UnloadUnusedAssets() => new AsyncOperation { isDone = true, progress = 1f };
 	}
 
 	public static class Screen

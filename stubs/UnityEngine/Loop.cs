@@ -60,6 +60,7 @@ namespace UnityEngine
 			MonoBehaviour[] live = behaviours.ToArray();
 			foreach (MonoBehaviour mb in live)
 				if (!mb.started && Runs(mb)) { mb.started = true; mb.Call("Start"); }
+			foreach (MonoBehaviour mb in live) if (mb.started && Runs(mb)) mb.Call("FixedUpdate");
 			foreach (MonoBehaviour mb in live) if (mb.started && Runs(mb)) mb.Call("Update");
 			foreach (InvokeTimer t in invokes.ToArray())
 			{
@@ -95,12 +96,6 @@ namespace UnityEngine
 				if (ahead > 0) System.Threading.Thread.Sleep(TimeSpan.FromSeconds(ahead));
 			}
 			return done();
-		}
-
-		// the host going to and from the background
-		public static void SetPaused(bool paused)
-		{
-			foreach (MonoBehaviour mb in behaviours.ToArray()) if (mb && mb.gameObject.activeInHierarchy) CallMethod(mb, "OnApplicationPause", paused);
 		}
 
 		static bool Runs(MonoBehaviour mb) => !mb.destroyed && mb.enabled && mb.gameObject.activeInHierarchy;
@@ -170,7 +165,6 @@ namespace UnityEngine
 				case WaitForEndOfFrame _: return false;
 				case Coroutine ch: return ch.done;
 				case WWW w: return w.isDone;
-				case AsyncOperation op: return op.isDone;
 				default: return Time.frameCount > c.waitFrame;
 			}
 		}
@@ -248,13 +242,10 @@ namespace UnityEngine
 		}
 
 		// an engine scene is never written: loading one keeps only what is marked DontDestroyOnLoad
-		internal static void LoadLevel(string name, bool additive)
+		internal static void LoadLevel(string name)
 		{
-			if (!additive)
-			{
-				foreach (GameObject go in GameObject.all.Where(g => g.transform.parent == null && !g.dontDestroy).ToArray()) DestroyNow(go);
-				Application.loadedLevelName = name;
-			}
+			foreach (GameObject go in GameObject.all.Where(g => g.transform.parent == null && !g.dontDestroy).ToArray()) DestroyNow(go);
+			Application.loadedLevelName = name;
 			Application.isLoadingLevel = false;
 			foreach (MonoBehaviour mb in behaviours.ToArray())
 				if (!mb.destroyed && mb.gameObject.activeInHierarchy) CallMethod(mb, "OnLevelWasLoaded", Application.LevelIndex(name));

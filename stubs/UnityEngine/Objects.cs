@@ -117,34 +117,18 @@ namespace UnityEngine
 		public T[] GetComponentsInChildren<T>(bool includeInactive) => GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray();
 		public Component GetComponentInChildren(Type type) => GetComponentsInChildren(type).FirstOrDefault();
 		public T GetComponentInChildren<T>() => (T)(object)GetComponentInChildren(typeof(T));
-		public Component GetComponentInParent(Type type)
-		{
-			for (Transform t = transform; t != null; t = t.parent) { Component c = t.gameObject.activeInHierarchy ? t.gameObject.GetComponent(type) : null; if (c != null) return c; }
-			return null;
-		}
-		public T GetComponentInParent<T>() => (T)(object)GetComponentInParent(typeof(T));
 
 		public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
 		public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-		public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
 		public void SendMessage(string methodName, object value, SendMessageOptions options)
 		{
 			if (!Deliver(methodName, value) && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
-		public void BroadcastMessage(string methodName) => BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver);
-		public void BroadcastMessage(string methodName, object value) => BroadcastMessage(methodName, value, SendMessageOptions.RequireReceiver);
-		public void BroadcastMessage(string methodName, SendMessageOptions options) => BroadcastMessage(methodName, null, options);
 		public void BroadcastMessage(string methodName, object value, SendMessageOptions options)
 		{
 			bool any = false;
 			foreach (GameObject g in Subtree(false).ToArray()) any |= g.Deliver(methodName, value);
 			if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
-		}
-		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			bool any = false;
-			for (Transform t = transform; t != null; t = t.parent) any |= t.gameObject.Deliver(methodName, value);
-			if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessageUpwards " + methodName + " has no receiver!");
 		}
 		// messages reach every script of an active object, enabled or not
 		bool Deliver(string methodName, object value)
@@ -196,7 +180,6 @@ namespace UnityEngine
 		public GameObject gameObject { get; internal set; }
 		public Transform transform => gameObject.transform;
 		public override string name { get => gameObject.name; set => gameObject.name = value; }
-		public string tag { get => gameObject.tag; set => gameObject.tag = value; }
 
 		public Component GetComponent(Type type) => gameObject.GetComponent(type);
 		public T GetComponent<T>() => gameObject.GetComponent<T>();
@@ -204,17 +187,11 @@ namespace UnityEngine
 		public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>();
 		public T[] GetComponentsInChildren<T>() => gameObject.GetComponentsInChildren<T>(false);
 		public T[] GetComponentsInChildren<T>(bool includeInactive) => gameObject.GetComponentsInChildren<T>(includeInactive);
-		public T GetComponentInParent<T>() => gameObject.GetComponentInParent<T>();
 
 		public void SendMessage(string methodName) => gameObject.SendMessage(methodName);
 		public void SendMessage(string methodName, object value) => gameObject.SendMessage(methodName, value);
-		public void SendMessage(string methodName, SendMessageOptions options) => gameObject.SendMessage(methodName, options);
 		public void SendMessage(string methodName, object value, SendMessageOptions options) => gameObject.SendMessage(methodName, value, options);
-		public void BroadcastMessage(string methodName) => gameObject.BroadcastMessage(methodName);
-		public void BroadcastMessage(string methodName, object value) => gameObject.BroadcastMessage(methodName, value);
-		public void BroadcastMessage(string methodName, SendMessageOptions options) => gameObject.BroadcastMessage(methodName, options);
 		public void BroadcastMessage(string methodName, object value, SendMessageOptions options) => gameObject.BroadcastMessage(methodName, value, options);
-		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => gameObject.SendMessageUpwards(methodName, value, options);
 
 		// Unity 4 shortcuts
 		public Camera camera => GetComponent<Camera>();
@@ -280,8 +257,6 @@ namespace UnityEngine
 			if (m == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
 			return EngineLoop.Start(this, (IEnumerator)m.Invoke(this, m.GetParameters().Length == 0 ? new object[0] : new[] { value }), methodName);
 		}
-		public void StopCoroutine(IEnumerator routine) => EngineLoop.StopCoroutines(c => c.owner == this && c.routine == routine);
-		public void StopCoroutine(Coroutine routine) => EngineLoop.StopCoroutines(c => c == routine);
 		public void StopCoroutine(string methodName) => EngineLoop.StopCoroutines(c => c.owner == this && c.methodName == methodName);
 		public void StopAllCoroutines() => EngineLoop.StopCoroutines(c => c.owner == this);
 
@@ -289,8 +264,6 @@ namespace UnityEngine
 		public void InvokeRepeating(string methodName, float time, float repeatRate) => EngineLoop.AddInvoke(this, methodName, time, repeatRate);
 		public void CancelInvoke() => EngineLoop.invokes.RemoveAll(i => i.owner == this);
 		public void CancelInvoke(string methodName) => EngineLoop.invokes.RemoveAll(i => i.owner == this && i.method == methodName);
-		public bool IsInvoking() => EngineLoop.invokes.Any(i => i.owner == this);
-		public bool IsInvoking(string methodName) => EngineLoop.invokes.Any(i => i.owner == this && i.method == methodName);
 
 		public static void print(object message) => Debug.Log(message);
 	}

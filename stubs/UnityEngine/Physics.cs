@@ -7,11 +7,7 @@ namespace UnityEngine
 	}
 	public struct RaycastHit
 	{
-		public Vector3 point { get; set; }
-		public Vector3 normal { get; set; }
-		public float distance { get; set; }
 		public Collider collider { get; set; }
-		public Transform transform => collider != null ? collider.transform : null;
 	}
 	public class Rigidbody : Component
 	{
@@ -26,7 +22,6 @@ namespace UnityEngine
 		public float mass { get; set; } = 1f;
 		public bool isKinematic { get; set; }
 		public float gravityScale { get; set; } = 1f;
-		public float angularVelocity { get; set; }
 	}
 	public class PhysicsMaterial2D : Object { }
 	public class Collider : Component
@@ -50,14 +45,12 @@ namespace UnityEngine
 	public class BoxCollider2D : Collider2D
 	{
 		public Vector2 center { get; set; }
-		public Vector2 offset { get => center; set => center = value; }
 		public Vector2 size { get; set; } = Vector2.one;
 		public override bool OverlapPoint(Vector2 p) { Vector2 l = Local(p) - center; return enabled && Mathf.Abs(l.x) <= size.x / 2f && Mathf.Abs(l.y) <= size.y / 2f; }
 	}
 	public class CircleCollider2D : Collider2D
 	{
 		public Vector2 center { get; set; }
-		public Vector2 offset { get => center; set => center = value; }
 		public float radius { get; set; } = 0.5f;
 		public override bool OverlapPoint(Vector2 p) => enabled && (Local(p) - center).magnitude <= radius;
 	}

@@ -62,29 +62,19 @@ namespace UnityEngine
 	}
 	public class MeshFilter : Component
 	{
-		public Mesh mesh { get; set; }
 	}
 	public class Mesh : Object
 	{
 		public Vector3[] vertices { get; set; } = new Vector3[0];
-		public void Clear() => vertices = new Vector3[0];
 	}
 
 	public class Shader : Object
 	{
-		public static Shader Find(string name) => new Shader { name = name };
 	}
 	public class Material : Object
 	{
-		readonly Dictionary<string, object> props = new Dictionary<string, object>();
-		public Material(Shader shader) { this.shader = shader; }
-		public Material(Material source) { shader = source.shader; color = source.color; mainTexture = source.mainTexture; foreach (var p in source.props) props[p.Key] = p.Value; name = source.name; }
-		public Shader shader { get; set; }
-		public Color color { get; set; } = Color.white;
 		public Texture mainTexture { get; set; }
-		T Get<T>(string n, T def) => props.TryGetValue(n, out object v) && v is T t ? t : def;
-		public float GetFloat(string n) => Get(n, 0f);
-		public void SetFloat(string n, float v) => props[n] = v;
+		public float GetFloat(string n) => 0f;
 	}
 
 	public class Texture : Object
@@ -100,27 +90,20 @@ namespace UnityEngine
 		public TextureFormat format { get; }
 		public void ReadPixels(Rect source, int destX, int destY) { }
 		public void Apply() { }
-		public void Apply(bool updateMipmaps) { }
 		public byte[] EncodeToPNG() => new byte[0];
 	}
 	public class Sprite : Object
 	{
-		public Texture2D texture { get; set; }
-		public Rect rect { get; set; }
-		public Vector2 pivot { get; set; }
 	}
 	public class TextAsset : Object
 	{
 		public string text { get; set; } = "";
-		public byte[] bytes => Encoding.UTF8.GetBytes(text);
 	}
 	public class Font : Object
 	{
-		public Material material { get; set; }
 	}
 	public class AudioClip : Object
 	{
-		public float length { get; set; }
 	}
 	// keeps what it plays; no sound is made
 	public class AudioSource : Behaviour
@@ -132,8 +115,6 @@ namespace UnityEngine
 		public bool isPlaying { get; private set; }
 		public void Play() => isPlaying = clip != null;
 		public void Stop() => isPlaying = false;
-		public void Pause() => isPlaying = false;
-		public void PlayOneShot(AudioClip c) { }
 		public void PlayOneShot(AudioClip c, float volumeScale) { }
 	}
 
@@ -181,7 +162,6 @@ namespace UnityEngine
 		public Keyframe[] keys;
 		public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
 		public int length => keys.Length;
-		public Keyframe this[int index] => keys[index];
 		// cubic Hermite between keys, clamped outside them
 		public float Evaluate(float t)
 		{
@@ -214,7 +194,6 @@ namespace UnityEngine
 		bool _enabled;
 		public string name { get; set; }
 		public AnimationClip clip { get; set; }
-		public float weight { get; set; }
 		public float length => clip != null ? clip.length : 0f;
 		public bool enabled { get => _enabled; set { offset = time; started = Time.time; _enabled = value; } }
 		public float time { get => _enabled ? offset + (Time.time - started) * _speed : offset; set { offset = value; started = Time.time; } }
@@ -232,7 +211,6 @@ namespace UnityEngine
 		public bool playAutomatically { get; set; } = true;
 		public AnimationState this[string name] => states.TryGetValue(name, out AnimationState s) ? s : null;
 		public bool isPlaying { get { foreach (var s in states.Values) if (s.playing) return true; return false; } }
-		public bool IsPlaying(string name) => this[name]?.playing ?? false;
 		public void AddClip(AnimationClip c, string name) => states[name] = new AnimationState { name = name, clip = c };
 		public bool Play()
 		{
@@ -248,8 +226,6 @@ namespace UnityEngine
 			return true;
 		}
 		public void Stop() { foreach (var s in states.Values) s.Stop(); }
-		public void Stop(string name) => this[name]?.Stop();
-		public void Sample() { }
 		public IEnumerator GetEnumerator() => new List<AnimationState>(states.Values).GetEnumerator();
 	}
 
@@ -258,7 +234,6 @@ namespace UnityEngine
 		public int nameHash { get; set; }
 		public float normalizedTime { get; set; }
 		public float length { get; set; }
-		public bool loop { get; set; }
 	}
 	// keeps the state it is told to play and its parameters; time advances the state's normalizedTime
 	public class Animator : Behaviour
@@ -284,7 +259,6 @@ namespace UnityEngine
 		T Get<T>(int id) => parameters.TryGetValue(id, out object v) ? (T)v : default(T);
 		public void SetBool(string name, bool value) => parameters[StringToHash(name)] = value;
 		public void SetInteger(string name, int value) => parameters[StringToHash(name)] = value;
-		public void SetFloat(string name, float value) => parameters[StringToHash(name)] = value;
 		public float GetFloat(string name) => Get<float>(StringToHash(name));
 	}
 
@@ -322,17 +296,13 @@ namespace UnityEngine
 		public bool isPaused => paused;
 		public bool isStopped => !isPlaying && !paused;
 		public void Play() { if (isPlaying) return; if (!paused) offset = 0f; started = Time.time; playing = true; paused = false; }
-		public void Play(bool withChildren) => Play();
 		public void Stop() { playing = paused = false; offset = 0f; }
 		public void Stop(bool withChildren) => Stop();
 		public void Pause() { if (!playing) return; offset = elapsed; playing = false; paused = true; }
 		public void Clear() => particles = new Particle[0];
 		public void Clear(bool withChildren) => Clear();
-		public void Simulate(float t) => Simulate(t, true, false);
-		public void Simulate(float t, bool withChildren) => Simulate(t, withChildren, false);
 		public void Simulate(float t, bool withChildren, bool restart) { offset = (restart ? 0f : elapsed) + t; playing = false; paused = true; }
 		public void Emit(Particle particle) { Array.Resize(ref particles, particles.Length + 1); particles[particles.Length - 1] = particle; }
-		public void Emit(int count) { }
 		public bool IsAlive() => alive;
 		public bool IsAlive(bool withChildren) => alive;
 	}

@@ -15,7 +15,6 @@ namespace UnityEngine
 		public Vector3 localScale { get; set; } = Vector3.one;
 
 		public Transform parent { get => _parent; set => SetParent(value, true); }
-		public void SetParent(Transform p) => SetParent(p, true);
 		public void SetParent(Transform p, bool worldPositionStays)
 		{
 			if (p == _parent) return;
@@ -64,9 +63,7 @@ namespace UnityEngine
 		}
 		public Vector3 lossyScale => _parent == null ? localScale : Vector3.Scale(_parent.lossyScale, localScale);
 		public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
-		public Vector3 right => rotation * Vector3.right;
 		public Vector3 up => rotation * Vector3.up;
-		public Vector3 forward => rotation * Vector3.forward;
 
 		public Vector3 TransformPoint(Vector3 p)
 		{

@@ -9,7 +9,7 @@ using System.Threading;
 
 namespace UnityEngine
 {
-	public sealed class WWW : IDisposable
+	public sealed class WWW
 	{
 		volatile bool done;
 		byte[] body = new byte[0];
@@ -21,7 +21,6 @@ namespace UnityEngine
 
 		public WWW(string url) : this(url, null, null) { }
 		public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
-		public WWW(string url, byte[] postData) : this(url, postData, null) { }
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers)
 		{
 			this.url = url;
@@ -85,7 +84,6 @@ namespace UnityEngine
 		// images and bundles are blank placeholders
 		public Texture2D texture => tex ?? (tex = new Texture2D(2, 2));
 		public AssetBundle assetBundle => bundle ?? (bundle = done && error == null ? new AssetBundle { name = url } : null);
-		public void Dispose() { }
 
 		public static string EscapeURL(string s) => Uri.EscapeDataString(s).Replace("%20", "+");
 		public static string UnEscapeURL(string s) => Uri.UnescapeDataString(s.Replace("+", " "));
@@ -98,7 +96,6 @@ namespace UnityEngine
 		const string Boundary = "----UnityWWWFormBoundary7e1f";
 
 		public void AddField(string fieldName, string value) => fields.Add(new KeyValuePair<string, string>(fieldName, value));
-		public void AddField(string fieldName, int i) => AddField(fieldName, i.ToString());
 		public void AddBinaryData(string fieldName, byte[] contents, string fileName = null, string mimeType = null) =>
 			files.Add(Tuple.Create(fieldName, contents, fileName ?? fieldName + ".dat", mimeType ?? "application/octet-stream"));
 

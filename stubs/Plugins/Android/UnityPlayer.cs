@@ -14,19 +14,11 @@ namespace AndroidStandIn
 
 	public class MainActivity
 	{
-		// Billing answers unpaid; only a test's own call sets this to let a purchase through.
-		public static bool BillingPaid;
-
 		string callbackObject = "NativePlugin";
-		string loginSuccess, loginError;
-		string productListSuccess, productListError, purchaseSuccess, purchaseError, consumeSuccess, consumeError;
-		string twitterAuthSuccess, twitterAuthError, tweetSuccess, tweetError, tweetImgSuccess, tweetImgError;
-		string lineSuccess, lineError;
-		string applicationHost;
-		int lastOrderId;
-		readonly List<string> unconsumed = new List<string>();
+		string loginSuccess;
+		string productListSuccess, purchaseError, consumeError;
+		string twitterAuthError, tweetError, tweetImgError, lineError;
 		public readonly Dictionary<string, string> LocalNotifications = new Dictionary<string, string>();
-		public bool RemoteNotification = true;
 
 		// Answers on the next frame, as UnitySendMessage does.
 		void Send(string method, string message)
@@ -41,29 +33,23 @@ namespace AndroidStandIn
 
 		public void initPlugin(bool isAvailable, string appId, string host, string packageName, string gameObjectName, string successCallback, string errorCallback)
 		{
-			applicationHost = host;
 			callbackObject = gameObjectName;
 			loginSuccess = successCallback;
-			loginError = errorCallback;
 		}
 
 		public void initPurchase(string listSuccess, string listError, string buySuccess, string buyError, string useSuccess, string useError)
 		{
-			productListSuccess = listSuccess; productListError = listError;
-			purchaseSuccess = buySuccess; purchaseError = buyError;
-			consumeSuccess = useSuccess; consumeError = useError;
+			productListSuccess = listSuccess; purchaseError = buyError; consumeError = useError;
 		}
 
 		public void initTwitterPlugin(string authSuccess, string authError, string success, string error, string imgSuccess, string imgError, string consumerKey, string consumerSecret)
 		{
-			twitterAuthSuccess = authSuccess; twitterAuthError = authError;
-			tweetSuccess = success; tweetError = error;
-			tweetImgSuccess = imgSuccess; tweetImgError = imgError;
+			twitterAuthError = authError; tweetError = error; tweetImgError = imgError;
 		}
 
 		public void initLINEPlugin(string success, string error)
 		{
-			lineSuccess = success; lineError = error;
+			lineError = error;
 		}
 
 		// Sign-in: the device id is made once and kept, and every login step succeeds with it.
@@ -89,28 +75,9 @@ namespace AndroidStandIn
 			Send(productListSuccess, "");
 		}
 
-		public void googlePurchase(string productId)
-		{
-			if (!BillingPaid)
-			{
-				Send(purchaseError, "purchase cancelled");
-				return;
-			}
-			unconsumed.Add(productId);
-			Send(purchaseSuccess, productId + ",,," + (++lastOrderId));
-		}
-
-		public void consumeProduct()
-		{
-			if (unconsumed.Count == 0)
-			{
-				Send(consumeError, "no purchase to consume");
-				return;
-			}
-			string productId = unconsumed[0];
-			unconsumed.RemoveAt(0);
-			Send(consumeSuccess, productId);
-		}
+		// Billing answers unpaid: a purchase is cancelled, so nothing is left to consume.
+		public void googlePurchase(string productId) { Send(purchaseError, "purchase cancelled"); }
+		public void consumeProduct() { Send(consumeError, "no purchase to consume"); }
 
 		// No Twitter or LINE account is on this device: sharing answers with the error callbacks.
 		public void twitterAuth() { Send(twitterAuthError, "no twitter account"); }
@@ -151,10 +118,7 @@ namespace AndroidStandIn
 			LocalNotifications.Remove(id);
 		}
 
-		public void setRemoteNotificationSetting(bool enabled)
-		{
-			RemoteNotification = enabled;
-		}
+		public void setRemoteNotificationSetting(bool enabled) { }
 	}
 
 	// android.content.ClipboardManager: the device clipboard is the engine's system copy buffer.
@@ -167,11 +131,11 @@ namespace AndroidStandIn
 	[JavaStandIn("android.content.ClipData")]
 	public class ClipData
 	{
-		public string Label, Text;
+		public string Text;
 
 		public static ClipData newPlainText(string label, string text)
 		{
-			return new ClipData { Label = label, Text = text };
+			return new ClipData { Text = text };
 		}
 	}
 }

@@ -1,6 +1,5 @@
-// Stand-in for Google Play Games' PlayGamesPlatform: a sign-in service that signs in with a player id it makes, and keeps achievement progress.
+// Stand-in for Google Play Games' PlayGamesPlatform: a sign-in service that signs in with a player id it makes, and takes achievement reports while signed in.
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 
 namespace GooglePlayGames
@@ -34,8 +33,6 @@ namespace GooglePlayGames
 		public static PlayGamesPlatform Instance { get { return instance ?? (instance = new PlayGamesPlatform()); } }
 
 		public readonly LocalUser localUser = new LocalUser();
-		public readonly Dictionary<string, double> Achievements = new Dictionary<string, double>();
-		public bool AchievementsUIShown { get; private set; }
 
 		public static PlayGamesPlatform Activate() { return Instance; }
 
@@ -43,12 +40,11 @@ namespace GooglePlayGames
 
 		public void SignOut() { localUser.SignOut(); }
 
-		public void ShowAchievementsUI() { AchievementsUIShown = true; }
+		public void ShowAchievementsUI() { }
 
 		public void ReportProgress(string achievementID, double progress, Action<bool> callback)
 		{
 			bool ok = IsAuthenticated();
-			if (ok) Achievements[achievementID] = progress;
 			if (callback != null) EngineLoop.Post(() => callback(ok));
 		}
 	}

@@ -1,25 +1,12 @@
-// Stand-in for the HockeyApp crash reporter plug-in (Aries.CrashReport.HockeyApp): keeps its app id and user id.
+// Stand-in for the HockeyApp crash reporter plug-in (Aries.CrashReport.HockeyApp): no crash report leaves this device.
 namespace Aries.CrashReport
 {
 	public class HockeyApp
 	{
-		static HockeyApp instance;
+		static readonly HockeyApp instance = new HockeyApp();
 
-		public string AppId { get; private set; }
-		public string UserId { get; private set; }
-		public bool Started { get; private set; }
+		public static HockeyApp Instance(string appId, string userId) { return instance; }
 
-		public static HockeyApp Instance(string appId, string userId)
-		{
-			if (instance == null) instance = new HockeyApp();
-			instance.AppId = appId;
-			instance.UserId = userId;
-			return instance;
-		}
-
-		public void StartCrashManager()
-		{
-			Started = true;
-		}
+		public void StartCrashManager() { }
 	}
 }

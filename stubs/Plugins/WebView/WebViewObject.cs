@@ -1,4 +1,4 @@
-// Stand-in for the unity-webview plug-in (WebViewObject) and the Windows editor's UnityWebView: keep URL, visibility and margins.
+// Stand-in for the unity-webview plug-in (WebViewObject) and the Windows editor's UnityWebView: keep URL and visibility.
 using System;
 using UnityEngine;
 
@@ -7,7 +7,6 @@ public class WebViewObject : MonoBehaviour
 	Action<string> callback;
 	public string Url { get; private set; }
 	public bool Visibility { get; private set; }
-	public int[] Margins { get; private set; }
 
 	public void Init(Action<string> cb)
 	{
@@ -31,10 +30,7 @@ public class WebViewObject : MonoBehaviour
 		Visibility = v;
 	}
 
-	public void SetMargins(int left, int top, int right, int bottom)
-	{
-		Margins = new[] { left, top, right, bottom };
-	}
+	public void SetMargins(int left, int top, int right, int bottom) { }
 
 	// A page's script reaches the game through Unity.call('msg'); that call is passed to the callback as the page would.
 	public void EvaluateJS(string js)
@@ -50,21 +46,13 @@ public class WebViewObject : MonoBehaviour
 public class UnityWebView : MonoBehaviour
 {
 	public string Url;
-	public int[] Margins;
-	public string LastScript;
 
-	public void SetMargins(int left, int top, int right, int bottom)
-	{
-		Margins = new[] { left, top, right, bottom };
-	}
+	public void SetMargins(int left, int top, int right, int bottom) { }
 
 	public void LoadURL(string url)
 	{
 		Url = url;
 	}
 
-	public void ExecuteJS(string js)
-	{
-		LastScript = js;
-	}
+	public void ExecuteJS(string js) { }
 }
