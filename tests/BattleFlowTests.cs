@@ -76,7 +76,8 @@ public class BattleFlowTests
 		Assert.Contains(party.partyUnit, u => u.isPartnerUnit == 1 && u.unitDataId == partner.leaderUnit.unitDataId);
 		BoostItemInfoData boost = TestGame.Model<BoostItemInfoDataModel>().boostItemInfoData.First(b => b.boostItemMstId.ToString() == BattleSelectedModel.Get().UseBoostItemList);
 		Assert.Equal(11, battle.questStepId);
-		Assert.Equal(party.partyUnit.Where(u => u.unitDataId != 0).Select(u => u.unitDataId).OrderBy(id => id), battle.partyUnit.Select(u => u.unitDataId).OrderBy(id => id));
+		Assert.Equal(party.partyUnit.Where(u => u.unitDataId != 0).Select(u => u.unitDataId).OrderBy(id => id), battle.partyUnit.Skip(1).Select(u => u.unitDataId).OrderBy(id => id));
+		Assert.Equal(0, battle.partyUnit[0].unitDataId); // the client counts battle slots from 1
 		Assert.Equal(stamina - 5, ReadUser().stamina);
 		Assert.Equal(boost.num - 1, TestGame.Call<BoostItemInfoRes>(done => MsgPackDataAPI.CreateConnection("/item_list/boost_item_info", done)).boostItemInfoData.boostItemInfoData.First(b => b.boostItemMstId == boost.boostItemMstId).num);
 	}
@@ -143,7 +144,7 @@ public class BattleFlowTests
 
 		BattleDataModel battle = TestGame.Model<BattleDataModel>();
 		Assert.Equal((int)BattleType.Joint, battle.battleType);
-		Assert.Equal(new[] { offered[0].partyList[0].partyUnit[0].unitDataId, offered[1].partyList[0].partyUnit[0].unitDataId }, battle.friendParty.Select(f => f.friendUnit[0].unitDataId));
+		Assert.Equal(new[] { offered[0].partyList[0].partyUnit[0].unitDataId, offered[1].partyList[0].partyUnit[0].unitDataId }, battle.friendParty.Select(f => f.friendUnit[1].unitDataId));
 		Assert.Equal(keys - 1, ReadUser().gateKey);
 	}
 

@@ -352,6 +352,7 @@ public class BattleTests
 		ui.Init(context);
 		EngineLoop.RunFrame();
 		Assert.Equal(startData.players.Count(u => u != null), context.players.Count);
+		Assert.Equal(model.partyUnit.Count(u => u.unitDataId > 0), context.players.Count); // every party member takes a slot
 		Assert.True(EngineLoop.RunUntil(() => won, 20000));
 		Assert.Equal(startData.waveCount, context.waveNumber);
 		Assert.Empty(context.enemies);
@@ -385,5 +386,93 @@ public class BattleTests
 		Assert.Equal(0, effect.score);
 		Assert.Equal(0, effect.playerGainExp);
 		Object.Destroy(go);
+	}
+
+	// What the title's pending battle popup sends: Yes asks whether it can start, No then Yes drops it.
+	static void Send<T>(long pendingBattleId) where T : MsgPackDataAPIRetryable, new()
+	{
+		bool done = false;
+		var task = new GroupConnectionTask();
+		T req = task.AddRequest<T>(null);
+		if (req is BattleCanStartPendingBattleRequest) (req as BattleCanStartPendingBattleRequest).SetId(pendingBattleId);
+		task.OnSuccess = () => done = true;
+		task.Enqueue(PageSwitchManager.Effect.InPageLoading);
+		Assert.True(TestGame.Run(() => done));
+	}
+
+	static void Title()
+	{
+		Singleton<DataBase>.Instance.DeleteModel<PendingBattleModel>();
+		Singleton<DataBase>.Instance.DeleteModel<BattleIdsInfoModel>();
+		TestGame.Switch("login_page", new LoginPagePretask());
+	}
+
+	[Fact]
+	public void UnfinishedBattleIsPendingAtTitleResumesAndCanBeDropped()
+	{
+		// A battle started and left without a result (on stamina lent by the test, not the other tests').
+		SelectQuest();
+		UserDataModel user = TestGame.Server.User;
+		int stamina = user.stamina;
+		user.stamina = user.staminaMax;
+		TestGame.Switch("battle_page", new BattlePreTask());
+		user.stamina = stamina;
+		long id = TestGame.Model<BattleDataModel>().battleId;
+
+		// The title's pending battle check (of a fresh start: nothing kept) finds it and fetches its ids.
+		Title();
+		PendingBattleModel pending = TestGame.Model<PendingBattleModel>();
+		Assert.Equal(id, pending.battleId);
+		Assert.True(TestGame.Run(() => TestGame.Model<BattleIdsInfoModel>() != null));
+		Assert.Equal(id, TestGame.Model<BattleIdsInfoModel>().battleId);
+		Assert.Equal(11, TestGame.Model<BattleIdsInfoModel>().questStep);
+
+		// Yes: the battle pretask resumes the same battle and its quest selection.
+		Send<BattleCanStartPendingBattleRequest>(pending.pendingBattleId);
+		BattleSelectedModel.Get().questStepId = 0;
+		BattleSelectedModel.Get().IsPendingBattle = true;
+		Singleton<DataBase>.Instance.DeleteModel<StartPendingBattleModel>();
+		TestGame.Switch("battle_page", new BattlePreTask());
+		Assert.Equal(id, TestGame.Model<BattleDataModel>().battleId);
+		Assert.Equal(11, BattleSelectedModel.Get().questStepId);
+		Assert.False(BattleSelectedModel.Get().IsPendingBattle);
+
+		// Dropped, it is no longer pending at the title.
+		Send<BattleDenyPendingBattleRequest>(0);
+		Title();
+		Assert.Equal(0, TestGame.Model<PendingBattleModel>().pendingBattleId);
+	}
+
+	[Fact]
+	public void FeverLastsItsDurationOnceCountingStarts()
+	{
+		// The fever component as the battle page adds it, with the listeners its loader attaches.
+		BattleUnit hero, foe;
+		var context = Duel(out hero, out foe);
+		context.startData.setting.ftModeDuration = 2;
+		context.ui = new GameObject("ui").AddComponent<BattleUI>();
+		context.ui.feverModeCountLabel = new GameObject("fever count").AddComponent<UILabel>();
+		var fever = new GameObject("fever").AddComponent<BattleFeverComponent>();
+		fever.Init(context);
+		bool finished = false;
+		fever.OnFeverEffectStart += () => { };
+		fever.OnFeverEffectFinish += () => finished = true;
+
+		fever.NoticeFever();
+		Assert.True(context.isFeverTime);
+		Assert.Equal(1, context.endData.totalFeverCnt);
+		// Frozen while its start effect plays; then it counts down the duration and ends.
+		float start = Time.time;
+		EngineLoop.RunUntil(() => Time.time > start + 3f, 1000);
+		Assert.True(context.isFeverTime);
+		fever.timeCountStart = true;
+		EngineLoop.RunFrame();
+		Assert.Equal("2", context.ui.feverModeCountLabel.text);
+		int steps = 1; // the frame loop runs one fixed step a frame
+		while (!finished && steps < 1000) { EngineLoop.RunFrame(); steps++; }
+		Assert.False(context.isFeverTime);
+		Assert.InRange(steps * Time.fixedDeltaTime, 2f, 2.05f);
+		Object.Destroy(fever.gameObject);
+		Object.Destroy(context.ui.gameObject);
 	}
 }

@@ -315,8 +315,22 @@ public partial class GameServer
 		On<BattleNormalSubmitRes>("/battle/can_submit_normal_ss", null);
 		On<BattleNormalSubmitRes>("/battle/completed_normal_ss", null);
 		On<BaseMsgPackDataRes>("/battle/completed_achievement_ss", null);
-		provided["PendingBattleModel"] = () => new PendingBattleModel { finishTime = string.Empty };
+		// A battle started and not yet finished (no result sent) is pending: the title offers to resume it, or to drop it.
+		provided["PendingBattleModel"] = () => battle == null ? new PendingBattleModel { finishTime = string.Empty }
+			: new PendingBattleModel { battleId = battle.battleId, pendingBattleId = battle.battleId, finishTime = DateTime.Now.AddDays(1).ToString("yyyy-MM-dd HH:mm"), remainCount = 1 };
+		On<BattleIdsInfoRes>("/battle/ids_info", c => One(new BattleIdsInfoModel { battleId = (int)Pending(c.Int("battle_id")).battleId, battleType = battle.battleType, questId = battle.questId, questStep = battle.questStepId }));
+		On<EmptyRes>("/battle/can_start_pending_battle", c => { Pending(c.Int("pending_battle_id")); return None; });
+		On<StartPendingBattleRes>("/battle/start_pending_battle", c => {
+			BattleDataModel b = Pending(c.Int("pending_battle_id"));
+			QuestDataModel quest = quests.FirstOrDefault(q => b.battleType == (int)BattleType.Normal && q.questId == b.questId);
+			AreaMapDataModel area = quest == null ? null : areaMaps.FirstOrDefault(a => a.areaId == quest.areaId);
+			return One(new StartPendingBattleModel { battleData = b, areaId = quest?.areaId ?? 0, areaName = quest?.areaName ?? string.Empty, fieldId = area?.fieldId ?? 0, worldId = area?.worldId ?? 0,
+				questList = quests.Where(q => q.areaId == quest?.areaId).ToArray(), questStepStatus = quest?.steps.First(s => s.questStepId == b.questStepId).stepStatus ?? 0 });
+		});
+		On<BaseMsgPackDataRes>("/battle/deny_pending_battle", c => { battle = null; return None; });
 	}
+
+	BattleDataModel Pending(long id) => battle != null && battle.battleId == id ? battle : throw new Fail(STATUS_BAD, "no pending battle " + id);
 
 	PartyUnitModel[] WithPartner(PartyUnitModel[] slots)
 	{
@@ -562,10 +576,11 @@ public partial class GameServer
 		return One(battle);
 	}
 
-	static PartyUnitDetailModel[] Details(IEnumerable<UnitSimpleModel> members) => members.Select((u, i) => new PartyUnitDetailModel {
+	// The client counts battle slots from 1 (BattleDataModel.GetClientUnitIndex): slot 0 stays empty.
+	static PartyUnitDetailModel[] Details(IEnumerable<UnitSimpleModel> members) => new[] { new PartyUnitDetailModel { skillCommands = new SkillCommandsModel[0] } }.Concat(members.Select((u, i) => new PartyUnitDetailModel {
 		unitMstId = u.unitMstId, unitDataId = u.unitDataId, isLeaderUnit = i == 0, category = "unit", name = u.unitMst.assetName, unitLevel = u.unitLevel, unitExp = u.unitExp,
 		attribute = u.unitMst.attribute, rarity = u.unitMst.rarity, hp = u.hp, attack = u.attack, defense = u.defense, speed = 3, skillCommands = new SkillCommandsModel[0]
-	}).ToArray();
+	})).ToArray();
 
 	// A battle of difficulty d for these units: two waves of two enemies.
 	BattleDataModel NewBattle(int d, IEnumerable<UnitSimpleModel> members)
