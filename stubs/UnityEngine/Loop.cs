@@ -14,7 +14,8 @@ namespace UnityEngine
 		public static float time { get; internal set; }
 		public static float timeScale { get; set; } = 1f;
 		public static float deltaTime => EngineLoop.FrameStep * timeScale;
-		public static float fixedDeltaTime { get; set; } = 0.02f;
+		// the loop runs one fixed step a frame, so a step is as long as a frame
+		public static float fixedDeltaTime { get; set; } = EngineLoop.FrameStep;
 		public static float maximumDeltaTime { get; set; } = 0.333333343f;
 		public static int frameCount { get; internal set; }
 		public static float realtimeSinceStartup => (float)EngineLoop.clock.Elapsed.TotalSeconds;
