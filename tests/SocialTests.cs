@@ -137,7 +137,7 @@ public class SocialTests
 	{
 		// From a unit's detail page: the item list to use a materia on the selected unit.
 		UnitSelectedModel selected = ScriptableObject.CreateInstance<UnitSelectedModel>();
-		selected.unitModel = Get<UnitListRes>("/unit/get_unit_list").unitList.unitList.First(u => u.materia == 0);
+		selected.unitModel = Get<UnitListRes>("/unit/get_unit_list").unitList.unitList.First(u => u.materia == 0 && u.limitBreakLevel == 0);
 		Singleton<DataBase>.Instance.SetModel(selected);
 		TestGame.Switch("item_list_page", new ItemListPagePretask(ItemListPageController.SETTINGS_RIZE_MATERIA, ItemListPageController.SEND_TYPE_USE_MATERIAL));
 		Assert.NotNull(TestGame.Model<BoostItemInfoDataModel>());
@@ -146,28 +146,44 @@ public class SocialTests
 		MateriaData[] owned = TestGame.Model<UserMateriaDataModel>().userMateriaData;
 		MateriaData rise = owned.First(m => m.type == ItemListPageController.TYPE_RIZE && m.num > 0), limit = owned.First(m => m.type == ItemListPageController.TYPE_LIMIT && m.num > 0);
 
-		// A materia row tapped opens its confirm; OK arms it, and the selected unit becomes the server's.
-		GameObject go = new GameObject("item_list");
-		go.SetActive(false);
-		ItemListPageController page = Fill(go.AddComponent<ItemListPageController>());
-		var r = page.Material.RiseMaterial;
-		foreach (GameObject label in new[] { r.Confirm1PopupLeftExplain, r.Confirm1PopupRightExplain, r.Confirm2Title, r.Confirm2Explain, r.Confirm3MaterialName, r.Confirm3MaterialDescription }) label.AddComponent<UILabel>();
-		foreach (GameObject popup in new[] { r.Confirm1Popup, r.Confirm2Popup, r.Confirm3Popup, page.Material.LimitMaterial.Confirm1Popup, page.Material.LimitMaterial.Confirm3Popup }) popup.SetActive(false);
-		Func<MateriaData, GameObject> row = m => { GameObject r = new GameObject("materia"); r.AddComponent<MaterialBaseController>().materiaData = m; return r; };
-		page.OnMaterialClicked(row(rise));
+		// The page lists the materia of each tab in its grid, a row per materia; a tapped row opens its confirm, OK arms it, and the selected unit becomes the server's.
+		ItemListPageController page = Controller<ItemListPageController>(p => {
+			var r = p.Material.RiseMaterial;
+			foreach (GameObject label in new[] { r.Confirm1PopupLeftExplain, r.Confirm1PopupRightExplain, r.Confirm2Title, r.Confirm2Explain, r.Confirm3MaterialName, r.Confirm3MaterialDescription }) label.AddComponent<UILabel>();
+			foreach (GameObject popup in new[] { r.Confirm1Popup, r.Confirm2Popup, r.Confirm3Popup, p.Material.LimitMaterial.Confirm1Popup, p.Material.LimitMaterial.Confirm3Popup }) popup.SetActive(false);
+			foreach (GameObject b in new[] { p.Button1, p.Button2, p.Button3, p.Button4 }) b.AddComponent<UIToggle>();
+			foreach (GameObject grid in new[] { p.BoostItem.UIGrid, r.UIGrid, p.Material.LimitMaterial.UIGrid, p.Material.EvolutionMaterial.UIGrid }) grid.AddComponent<UIGrid>();
+			p.BoostItem.BoostItemBase.transform.parent = p.BoostItem.UIGrid.transform;
+			Fill(p.BoostItem.BoostItemBase.AddComponent<BoostItemBaseController>());
+			p.Material.EvolutionMaterial.MaterialBase.transform.parent = p.Material.EvolutionMaterial.UIGrid.transform;
+			Fill(p.Material.EvolutionMaterial.MaterialBase.AddComponent<EvolutionMaterialBaseController>());
+			foreach (var tab in new[] { new { Base = r.MaterialBase, Grid = r.UIGrid }, new { Base = p.Material.LimitMaterial.MaterialBase, Grid = p.Material.LimitMaterial.UIGrid } }) {
+				tab.Base.transform.parent = tab.Grid.transform;
+				MaterialBaseController template = Fill(tab.Base.AddComponent<MaterialBaseController>());
+				template.grayOut.SetActive(false);
+				template.Hint.SetActive(false);
+			}
+		});
+		Func<GameObject, MateriaData, GameObject> row = (grid, m) => grid.GetComponentsInChildren<MaterialBaseController>().Single(b => b.materiaData != null && b.materiaData.materiaMstId == m.materiaMstId).gameObject;
+		Action<GameObject> tap = button => { Assert.True(TestGame.Run(() => button.GetComponent<UICustomButtonMessage>() != null)); button.SendMessage("OnClick"); };
+		tap(row(page.Material.RiseMaterial.UIGrid, rise));
 		Assert.True(page.Material.RiseMaterial.Confirm2Popup.activeSelf);
-		page.OnRiseMaterialConfirm2PopupOkButtonClicked();
+		tap(page.Material.RiseMaterial.Confirm2PopupOkButton);
 		Assert.True(TestGame.Run(() => page.Material.RiseMaterial.Confirm3Popup.activeSelf));
 		Assert.Equal(rise.materiaMstId, TestGame.Model<UnitSelectedModel>().unitModel.materia);
 
 		// A limit materia breaks the unit's limit one level.
+		// A limit materia can be picked for the unit (not greyed out); it breaks the unit's limit one level.
 		int level = selected.unitModel.limitBreakLevel;
-		page.OnMaterialClicked(row(limit));
+		GameObject limitRow = row(page.Material.LimitMaterial.UIGrid, limit);
+		Assert.False(limitRow.GetComponent<MaterialBaseController>().grayOut.activeSelf, limitRow.GetComponent<MaterialBaseController>().grayOutReason.text);
+		tap(limitRow);
 		Assert.True(page.Material.LimitMaterial.Confirm1Popup.activeSelf);
-		page.OnLimitMaterialConfirm1PopupOkButtonClicked();
+		tap(page.Material.LimitMaterial.Confirm1PopupOkButton);
 		Assert.True(TestGame.Run(() => page.Material.LimitMaterial.Confirm3Popup.activeSelf));
 		Assert.Equal(level + "/4->" + (level + 1) + "/4", page.Material.LimitMaterial.Confirm3LimitBreakLevel.text);
 		Assert.Equal(level + 1, TestGame.Model<UnitSelectedModel>().unitModel.limitBreakLevel);
+		UnityEngine.Object.Destroy(page.gameObject);
 
 		TestGame.Switch("item_list_page", new ItemListPagePretask());
 		Assert.Equal(rise.num - 1, TestGame.Model<UserMateriaDataModel>().userMateriaData.Single(m => m.materiaMstId == rise.materiaMstId).num);
@@ -183,16 +199,46 @@ public class SocialTests
 	}
 
 	[Fact]
-	public void FriendSearchFindsAPlayerAndApplyingShowsInTheApplyingList()
+	public void FriendSearchByConditionOrKeywordFindsPlayersAndApplyingShowsInTheApplyingList()
 	{
 		TestGame.Switch("friend_list_page", new FriendListPagePretask());
 		int uid = Stranger(TestGame.Model<FriendListModel>());
 
-		// The search popup, its config fetched when not held yet; the keyword typed in it, searched as its result button does.
+		// The search popup, its config fetched when not held yet: its category wheel (a pool of three slots) and value wheel, each centred in its scrolled panel.
 		Singleton<DataBase>.Instance.DeleteModel<FriendSearchConfigModel>();
 		TestGame.Switch("friend_search_popup_page", new FriendSearchPagePretask());
 		Assert.NotNull(TestGame.Model<FriendSearchConfigModel>());
-		FriendSearchPopupPageController popup = Controller<FriendSearchPopupPageController>(null, "UIGridCategory", "UIGridValue");
+		FriendSearchPopupPageController popup = Controller<FriendSearchPopupPageController>(p => {
+			foreach (UIGrid grid in new[] { p.UIGridCategory, p.UIGridValue }) {
+				grid.gameObject.AddComponent<CustomUICenterOnChild>();
+				GameObject panel = new GameObject("panel", typeof(UIPanel), typeof(UIDraggablePanel));
+				panel.transform.parent = p.transform;
+				grid.transform.parent = panel.transform;
+			}
+			for (int i = 0; i < 3; i++) {
+				GameObject slot = new GameObject("Category" + i);
+				slot.transform.parent = p.UIGridCategory.transform;
+				new GameObject("label", typeof(UILabel)).transform.parent = slot.transform;
+			}
+			new GameObject("label", typeof(UILabel)).transform.parent = p.ValueBase.transform;
+			p.ValueBase.SetActive(false);
+		});
+		Func<string[]> values = () => popup.UIGridValue.GetComponentsInChildren<UILabel>().Select(l => l.text).ToArray();
+		Assert.True(TestGame.Run(() => popup.CurrentCategoryLabel == "Leader attribute" && values().Length == 5 && popup.CurrentValueLabel == values()[0]));
+		// The condition search: the rank wheel turned to its second value, searched by the result button.
+		popup.UIGridCategory.GetComponent<CustomUICenterOnChild>().Recenter(1);
+		Assert.True(TestGame.Run(() => popup.CurrentCategoryLabel == "Rank" && values().Length == 3));
+		popup.UIGridValue.GetComponent<CustomUICenterOnChild>().Recenter(1);
+		Assert.True(TestGame.Run(() => popup.CurrentValueLabel == "Rank 10-19"));
+		Singleton<DataBase>.Instance.DeleteModel<FriendDataModel[]>();
+		popup.ConditionSearchResultButton.SendMessage("OnClick");
+		Assert.True(TestGame.Run(() => TestGame.Model<FriendDataModel[]>() != null && !Singleton<PageSwitchManager>.Instance.IsPageSwitching()));
+		Assert.NotEmpty(TestGame.Model<FriendDataModel[]>());
+		Assert.All(TestGame.Model<FriendDataModel[]>(), f => Assert.InRange(f.userData.level, 10, 19));
+
+		// Opened again: the keyword typed in it, searched as its result button does.
+		popup.gameObject.SetActive(false);
+		popup.gameObject.SetActive(true);
 		popup.KeywordLabel.text = "Player" + uid;
 		Singleton<DataBase>.Instance.DeleteModel<FriendDataModel[]>();
 		popup.OnKeywordSearchResultButtonClicked();
@@ -285,7 +331,7 @@ public class SocialTests
 		Assert.True(page.PopupWindow.OkButton.activeSelf);
 
 		// The reward waits in the present box, and the mission is done.
-		PresentDataModel[] added = Box().presentList.Where(p => !before.Contains(p.presentDataId)).Take(cleared.rewardList.Length).ToArray();
+		PresentDataModel[] added = Box().presentList.Where(p => !before.Contains(p.presentDataId)).OrderBy(p => p.presentDataId).Take(cleared.rewardList.Length).ToArray();
 		Assert.Equal(cleared.rewardList.Select(r => r.rewardType + ":" + r.num), added.Select(p => p.categoryId + ":" + p.num));
 		TestGame.Switch("mission_top_page", new MissionTopPagePretask());
 		Assert.Equal((int)MissionCondition.COMPLETE, TestGame.Model<MissionListModel>().normalMission[0].missionDataList.Single(m => m.missionMst.missionId == cleared.missionMst.missionId).condition.status);
@@ -323,7 +369,7 @@ public class SocialTests
 	}
 
 	[Fact]
-	public void PresentBoxReceivesOneThenAllAndTheUserGetsThem()
+	public void PresentBoxReceivesOneThenAllLeavingARowPerPresentAndTheEmptyBoxSaysSo()
 	{
 		// Two gifts to receive, entered as the serial code page sends codes.
 		string[] codes = { "GIFT" + Guid.NewGuid().ToString("N").ToUpper(), "GIFT" + Guid.NewGuid().ToString("N").ToUpper() };
@@ -334,7 +380,7 @@ public class SocialTests
 		PresentBoxTopModel box = TestGame.Model<PresentBoxTopModel>();
 		PresentDataModel one = box.presentList.Single(p => p.message.EndsWith(codes[0]));
 
-		// The page lists the first 20 presents, each row named by its id.
+		// The page lists the first 20 presents, each row named by its id; as it pages on, the rows are the box's first presents, one each.
 		PresentBoxPageController page = Controller<PresentBoxPageController>(p => {
 			p.NGUICamera.AddComponent<UICamera>();
 			p.UIGrid.AddComponent<UIGrid>();
@@ -342,26 +388,47 @@ public class SocialTests
 			Fill(row.ItemIconBase.AddComponent<ItemIconController>());
 		});
 		Func<int, Transform> rowOf = id => page.UIGrid.transform.FindChild("PBase_" + (100000000 - id));
+		Func<PresentBoxTopModel, bool> rowEach = b => {
+			int[] rows = page.UIGrid.transform.Cast<Transform>().Select(t => 100000000 - int.Parse(t.name.Substring(6))).ToArray();
+			return b.presentList.Select(p => p.presentDataId).Take(Math.Max(rows.Length, Math.Min(20, b.presentList.Length))).SequenceEqual(rows);
+		};
 		Assert.True(TestGame.Run(() => page.UIGrid.transform.childCount == Math.Min(20, box.presentList.Length) && rowOf(one.presentDataId).GetComponent<PresentBaseController>().Description.text == one.message));
+		Assert.True(rowEach(box));
 
 		// Tapping a row receives it; the page reads the box again and shows the stones it gave.
 		page.OnPresentClicked(rowOf(one.presentDataId).gameObject);
-		Assert.True(TestGame.Run(() => page.PresentNum.text == (box.presentList.Length - 1).ToString() && rowOf(one.presentDataId) == null));
+		Assert.True(TestGame.Run(() => TestGame.Model<PresentBoxTopModel>() != box && rowEach(TestGame.Model<PresentBoxTopModel>()), 5));
+		Assert.Equal((box.presentList.Length - 1).ToString(), page.PresentNum.text);
+		Assert.Null(rowOf(one.presentDataId));
 		Assert.Equal(ItemIconUtility.GetItemName(one.categoryId) + Environment.NewLine + "を受け取りました。", page.ReceiveLabel.text);
 		PresentBoxTopModel after = TestGame.Model<PresentBoxTopModel>();
 		Assert.Equal(box.user.coin + one.num, after.user.coin);
 		Assert.Contains(after.user.coin.ToString(), page.SummonStone.text);
 		page.OnReceiveOKButtonClicked();
 
-		// Receive all takes up to 20 at once.
+		// Receive all takes up to 20 at once, the first shown.
 		PresentDataModel[] taken = after.presentList.Take(20).ToArray();
 		page.OnAllReceiveButtonClicked();
-		Assert.True(TestGame.Run(() => TestGame.Model<PresentBoxTopModel>() != after));
+		Assert.True(TestGame.Run(() => TestGame.Model<PresentBoxTopModel>() != after && rowEach(TestGame.Model<PresentBoxTopModel>()), 5));
 		Assert.Equal("プレゼント" + taken.Length + "件を受け取りました。", page.ReceiveLabel.text.Split('\n')[0]);
 		Assert.Equal(taken.Select(p => p.presentDataId), TestGame.Model<PresentReceiveListModel>().receivedPresentList.Select(p => p.presentDataId));
 		PresentBoxTopModel rest = TestGame.Model<PresentBoxTopModel>();
 		Assert.Equal(after.presentList.Length - taken.Length, rest.presentList.Length);
 		Assert.Equal(after.user.coin + taken.Where(p => p.categoryId == ItemIconUtility.CATEGORY_PURCASE_MONEY).Sum(p => p.num), rest.user.coin);
 		Assert.Equal(after.unitCount + taken.Where(p => p.IsUnit()).Sum(p => p.num), rest.unitCount);
+
+		// Until the box is empty: then no row is left, the box says it holds nothing, and receive all sends nothing.
+		for (int i = 0; i < 5 && TestGame.Model<PresentBoxTopModel>().presentList.Length > 0; i++) {
+			page.OnReceiveOKButtonClicked();
+			rest = TestGame.Model<PresentBoxTopModel>();
+			page.OnAllReceiveButtonClicked();
+			Assert.True(TestGame.Run(() => TestGame.Model<PresentBoxTopModel>() != rest && rowEach(TestGame.Model<PresentBoxTopModel>()), 5));
+		}
+		Assert.Empty(TestGame.Model<PresentBoxTopModel>().presentList);
+		Assert.Equal(0, page.UIGrid.transform.childCount);
+		Assert.True(page.NoPresent.enabled);
+		page.OnReceiveOKButtonClicked();
+		page.OnAllReceiveButtonClicked();
+		Assert.Equal("プレゼントはありません。", page.ReceiveLabel.text);
 	}
 }

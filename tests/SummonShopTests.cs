@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using Boomlagoon.JSON;
 using UnityEngine;
@@ -53,8 +54,18 @@ public class SummonShopTests
 		return JSONObject.Parse("{\"summon_mst_id\":" + id + ",\"num\":" + num + ",\"price\":" + 5 * num + ",\"can_exec\":true,\"type\":\"" + type + "\",\"name\":\"" + name + "\"}");
 	}
 
+	// The summon top page's confirm popup and OK for a summon the web page offers; returns its first unit.
+	static UnitMstModel Summon(SummonTopPageController top, int id, string type)
+	{
+		top.ExecuteSummonStart(SummonData(id, 1, type));
+		Assert.True(TestGame.Run(() => top.Popup.activeSelf));
+		top.OnPopupOKButtonClicked();
+		Assert.True(TestGame.Run(() => TestGame.Model<SummonResultModel>() != null && Idle()));
+		return TestGame.Model<SummonResultModel>().summonResultUnitList[0];
+	}
+
 	[Fact]
-	public void SummonTopPageSummonSpendsStonesAndTheNewUnitShowsInTheUnitList()
+	public void SummonTopPageSummonSpendsStonesOrMedalsAndTheNewUnitShowsInTheUnitList()
 	{
 		TestGame.Switch("summon_top_page", new SummonTopPagePretask());
 		SummonFieldSummaryModel[] fields = TestGame.Model<SummonFieldSummaryModel[]>();
@@ -68,17 +79,19 @@ public class SummonShopTests
 		Assert.Equal(fields.Length + 1, selector.UiCircle.transform.childCount);
 		Assert.True(selector.FirstItem.GetComponent<FieldIconBaseController>().IsEvent);
 
-		int stones = TestGame.Model<UserDataModel>().coin;
+		UserDataModel before = UserRead();
 		SummonTopPageController top = Controller<SummonTopPageController>();
-		top.ExecuteSummonStart(SummonData(1, 1, "rare"));
-		Assert.True(TestGame.Run(() => top.Popup.activeSelf));
-		top.OnPopupOKButtonClicked();
-		Assert.True(TestGame.Run(() => TestGame.Model<SummonResultModel>() != null && Idle()));
+		UnitMstModel got = Summon(top, 1, "rare");
+		Assert.Equal(before.coin - 5, UserRead().coin);
 
-		UnitMstModel got = TestGame.Model<SummonResultModel>().summonResultUnitList[0];
-		Assert.Equal(stones - 5, UserRead().coin);
+		// The medal summon (id 3) is paid in medals.
+		UnitMstModel medal = Summon(top, 3, "medal");
+		Assert.Equal(SummonTopPageController.SummonType.Medal, TestGame.Model<SummonSelectedModel>().type);
+		Assert.Equal(before.medal - 5, UserRead().medal);
+		Assert.Equal(before.coin - 5, UserRead().coin);
 		TestGame.Switch("unit_list_page", new UnitListPretask());
 		Assert.Contains(TestGame.Model<UnitListModel>().unitList, u => u.unitDataId == got.sellInfo.unitDataId && u.unitMstId == got.unitMstId);
+		Assert.Contains(TestGame.Model<UnitListModel>().unitList, u => u.unitDataId == medal.sellInfo.unitDataId);
 	}
 
 	[Fact]
@@ -107,7 +120,7 @@ public class SummonShopTests
 	}
 
 	[Fact]
-	public void RefusedSummonAndMedalTradeShowTheServerErrorAndChangeNothing()
+	public void MedalTradeGivesTheChosenItemThatManyTimesAndARefusedSummonOrTradeChangesNothing()
 	{
 		TestGame.Start();
 		UserDataModel before = UserRead();
@@ -136,6 +149,21 @@ public class SummonShopTests
 		UserDataModel after = UserRead();
 		Assert.Equal(before.coin, after.coin);
 		Assert.Equal(before.medal, after.medal);
+
+		// Two of entry 1 (unit 401 for 10 medals each), confirmed, as the unit list is held.
+		TestGame.Switch("unit_list_page", new UnitListPretask());
+		Func<int> owned = () => TestGame.Call<UnitListRes>(done => MsgPackDataAPI.CreateConnection<UnitListRes>("/unit/get_unit_list", done)).unitList.unitList.Count(u => u.unitMstId == 401);
+		int units = owned();
+		Singleton<DataBase>.Instance.DeleteModel<MedalShopTradeResultModel>();
+		top.OnPopupCancelButtonClicked();
+		top.ExecuteMedalTradeStart(JSONObject.Parse("{\"medal_shop_mst_id\":1,\"medal_shop_trade_num\":2,\"use_medal_num\":20,\"tab\":\"card\",\"medal_shop_mst_name\":\"VW5pdA==\"}"));
+		Assert.True(TestGame.Run(() => top.Popup.activeSelf));
+		top.OnPopupOKButtonClicked();
+		Assert.True(TestGame.Run(() => top.PopupReturnButton.activeSelf && TestGame.Model<MedalShopTradeResultModel>() != null));
+		Assert.Equal(401, TestGame.Model<MedalShopTradeResultModel>().addUnitDetail.unitMstId);
+		Assert.True(TestGame.Model<UnitListModel>().needGetApi);
+		Assert.Equal(before.medal - 20, UserRead().medal);
+		Assert.Equal(units + 2, owned());
 	}
 
 	[Fact]
@@ -154,11 +182,14 @@ public class SummonShopTests
 		Assert.Equal(2, taken.abilityDetail.status);
 		Assert.Equal(ap - taken.abilityDetail.abilityCostAp, UserRead().ap);
 
+		// Each reset costs 5 medals.
+		int medals = UserRead().medal;
 		Singleton<DataBase>.Instance.DeleteModel<PentagramTopModel>();
 		top.ResetAP();
 		Assert.True(TestGame.Run(() => Idle() && TestGame.Model<PentagramTopModel>() != null && TestGame.Model<UserDataModel>() != null));
 		Assert.Equal(ap, TestGame.Model<UserDataModel>().ap);
 		Assert.Equal(1, first().status);
+		Assert.Equal(medals - 5, UserRead().medal);
 	}
 
 	// The shop page as its prefab held it, with its product rows built by Init.
@@ -194,7 +225,7 @@ public class SummonShopTests
 		UserDataModel after = UserRead();
 		Assert.Equal(before.coin - 2, after.coin);
 		Assert.Equal(after.staminaMax, after.stamina);
-		Assert.True(after.maxUnit > before.maxUnit);
+		Assert.Equal(before.maxUnit + " ≫ [0b7a02]" + after.maxUnit + "[-]", page.UnitBeforeLabel.GetComponent<UILabel>().text);
 		Assert.Equal(after.stamina, TestGame.Model<UserDataModel>().stamina);
 	}
 

@@ -52,7 +52,15 @@ public class UnitTests
 		UnitListPageController page = Page<UnitListPageController>();
 		GameObject pages = new GameObject("pages");
 		page.transform.parent = pages.transform;
-		pages.BroadcastMessage("ExecuteSortMessage", new[] { 5, 3 }, SendMessageOptions.DontRequireReceiver);
+		Action<int, int> sort = (filter, order) => pages.BroadcastMessage("ExecuteSortMessage", new[] { filter, order }, SendMessageOptions.DontRequireReceiver);
+		// The four battle-type filters (1 near, 2 far, 3 magic, 4 recovery) each show the units of their type.
+		for (int type = 1; type <= 4; type++) {
+			sort(type, 0);
+			Assert.Equal(served.Count(u => u.unitMst.battleType == type), TestGame.Model<UnitListModel>().VisibleLength);
+			Assert.All(TestGame.Model<UnitListModel>().unitList.Where(u => u.isVisible), u => Assert.Equal(type, u.unitMst.battleType));
+		}
+		Assert.NotEqual(0, served.Count(u => u.unitMst.battleType == 1));
+		sort(5, 3);
 		UnityEngine.Object.Destroy(pages);
 		UnitListModel list = TestGame.Model<UnitListModel>();
 		int[] fire = { (int)UnitBaseController.UnitAttribute.Fire, (int)UnitBaseController.UnitAttribute.Flame };

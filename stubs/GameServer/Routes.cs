@@ -178,8 +178,11 @@ public partial class GameServer
 		});
 		On<LimitBreakRes>("/unit/limitBreak", c => {
 			UnitSimpleModel u = Unit(c.Int("unit_data_id")), before = Clone(u);
+			if (u.limitBreakLevel >= u.unitStatusMst.limitBreakLimit) throw new Fail(STATUS_BAD, "this unit's limit is already broken");
+			if (u.limitMateriaCount >= LIMIT_MATERIA_USES) throw new Fail(STATUS_BAD, "this unit has used its limit materia");
 			Use(c.Int("materia_mst_id"));
 			u.limitBreakLevel++;
+			u.limitMateriaCount++;
 			return One(new LimitBreakResultModel { unitData = u, limitBreakInfo = new LimitBreakInfoModel { beforeUnitDetail = before, afterUnitDetail = u, price = new SellPriceModel() } });
 		});
 		On<UnitArmMateriaRes>("/unit/armMateria", c => {
@@ -192,16 +195,19 @@ public partial class GameServer
 		// Items, pentagram.
 		On<BoostItemInfoRes>("/item_list/boost_item_info", null);
 		On<MateriaMstListRes>("/materia/get_materia_mst_all", null);
+		// The chosen entry's item as many times as traded, at its price each; a unit traded is the one shown.
 		On<MedalShopTradeResultRes>("/item/tradeExec", c => {
-			int num = c.Int("num");
-			if (num <= 0 || user.medal < num * 10) throw new Fail(STATUS_BAD, "not enough medals");
-			user.medal -= num * 10;
-			UnitSimpleModel u = NewUnit(401);
-			units.Add(u);
-			return new object[] { N("addUnitDetail", u), N("info", "Traded."), user };
+			int[] entry;
+			int num = c.Int("num"), count = units.Count;
+			if (!medalShop.TryGetValue(c.Int("id"), out entry) || entry[0] == 0) throw new Fail(STATUS_BAD, "no such trade");
+			if (num <= 0) throw new Fail(STATUS_BAD, "wrong num");
+			Medals(num * entry[2]);
+			Give(entry[0], entry[1], num);
+			return new object[] { N("addUnitDetail", units.Count > count ? units.Last() : new UnitSimpleModel()), N("info", "Traded."), user };
 		});
-		// Medal shop entry 4: the ability points spent on the pentagram come back and its abilities start over.
+		// Medal shop entry 4, at its price: the ability points spent on the pentagram come back and its abilities start over.
 		On<MedalShopTradeResultRes>("/item/tradeAPReset", c => {
+			Medals(medalShop[4][2]);
 			foreach (UserAbilityDetailModel a in abilities) {
 				if (a.status == 2) user.ap += a.abilityCostAp;
 				a.status = a.abilityConditionList.Any(k => k.conditionType == 6) ? 0 : 1;
@@ -227,16 +233,17 @@ public partial class GameServer
 			user.stamina = user.staminaMax;
 			return One(new StaminaRecRsltModel { afterStamina = user.stamina, staminaMax = user.staminaMax });
 		});
-		On<UnitExpRsltRes>("/shop/exec_unit_exp", c => { Pay(1); user.maxUnit += 5; return One(new UnitExpRsltModel { afterMaxUnit = user.maxUnit }); });
+		On<UnitExpRsltRes>("/shop/exec_unit_exp", c => { Pay(1); user.maxUnit += 2; return One(new UnitExpRsltModel { afterMaxUnit = user.maxUnit }); });
 
 		// Summon.
 		On<AreaSummonInfoRes>("/summon/get_area_summon_info", null);
 		provided["AreaSummonInfoModel"] = () => new AreaSummonInfoModel { fieldSummaryList = new[] { 1, 2 }.Select(f => new SummonFieldSummaryModel { fieldId = f, active = true, available = true, isEvent = f == 2, img = "summon_field_" + f, info = string.Empty }).ToArray() };
-		// The normal summon is paid with summon points, the others with stones.
+		// The normal summon is paid with summon points, the medal summon with medals, the others with stones.
 		On<SummonResultRes>("/summon/execSummon", c => {
 			int num = c.Int("num");
 			if (num <= 0) throw new Fail(STATUS_BAD, "wrong num");
-			if (c.Int("id") != NORMAL_SUMMON_ID) Pay(SUMMON_COST * num);
+			if (c.Int("id") == MEDAL_SUMMON_ID) Medals(MEDAL_SUMMON_COST * num);
+			else if (c.Int("id") != NORMAL_SUMMON_ID) Pay(SUMMON_COST * num);
 			else if (user.gachaPoint < NORMAL_SUMMON_POINTS * num) throw new Fail(STATUS_NOT_ENOUGH_STONE, "Not enough summon points.");
 			else user.gachaPoint -= NORMAL_SUMMON_POINTS * num;
 			return Summon(Enumerable.Range(0, num).Select(i => masters.Keys.ElementAt((nextId + i) % masters.Count)).ToArray());
@@ -249,7 +256,7 @@ public partial class GameServer
 		// All at once is at most 20, leaving the units the unit box has no room for, as the present box page tells.
 		On<PresentReceiveRes>("/present/receive_all", c => {
 			int room = user.maxUnit - units.Count;
-			return Receive(presents.Where(p => p.categoryId != ItemIconUtility.CATEGORY_UNIT || p.num <= room && (room -= p.num) >= 0).Take(20).ToList());
+			return Receive(Newest().Where(p => p.categoryId != ItemIconUtility.CATEGORY_UNIT || p.num <= room && (room -= p.num) >= 0).Take(20).ToList());
 		});
 
 		// Missions: rewards go to the present box.
@@ -261,10 +268,23 @@ public partial class GameServer
 		// Friends.
 		provided["searchUsersResult"] = () => new FriendDataModel[0];
 		On<ApplyingFriendListRes>("/friend/getApplying", null);
+		// The condition search's categories, each with its values: the leader's attribute, or the rank by tens.
+		provided["FriendSearchConfigModel"] = () => new FriendSearchConfigModel {
+			userSearchCategory = new[] { new UserSearchCategoryModel { category = "attribute", label = "Leader attribute" }, new UserSearchCategoryModel { category = "level", label = "Rank" } },
+			userSearchValue = new[] {
+				new UserSearchValueModel { category = "attribute", valueList = new[] { "Fire", "Water", "Wind", "Light", "Dark" }.Select((l, i) => new UserSearchValueListModel { label = l, value = i + 1 }).ToArray() },
+				new UserSearchValueModel { category = "level", valueList = Enumerable.Range(0, 3).Select(t => new UserSearchValueListModel { label = "Rank " + Math.Max(1, t * 10) + "-" + (t * 10 + 9), value = t * 10 }).ToArray() }
+			}
+		};
 		On<FriendSearchConfigRes>("/friend/get_search_config", null);
+		// The keyword (category id_name) is a uid or part of a name; the other categories match their value.
 		On<FriendSearchResultRes>("/friend/search_users", c => {
-			string value = c.Str("value");
-			return new object[] { N("searchUsersResult", players.Values.Where(p => p.userData.uid.ToString() == value || p.userData.name.Contains(value)).ToArray()) };
+			string category = c.Str("category"), value = c.Str("value");
+			Func<FriendDataModel, bool> match = category == "id_name" ? p => p.userData.uid.ToString() == value || p.userData.name.Contains(value)
+				: category == "attribute" ? p => p.leaderUnitData.unitMst.attribute == c.Int("value")
+				: category == "level" ? (Func<FriendDataModel, bool>)(p => p.userData.level / 10 == c.Int("value") / 10)
+				: throw new Fail(STATUS_BAD, "no search category " + category);
+			return new object[] { N("searchUsersResult", players.Values.Where(match).ToArray()) };
 		});
 		// The client has no accept call: applying to a player who applied to you makes you friends.
 		On<FriendListRes>("/friend/apply_friend", c => {
@@ -402,6 +422,12 @@ public partial class GameServer
 	{
 		if (user.coin < stones) throw new Fail(STATUS_NOT_ENOUGH_STONE, "Not enough summon stones.");
 		user.coin -= stones;
+	}
+
+	void Medals(int medals)
+	{
+		if (user.medal < medals) throw new Fail(STATUS_BAD, "not enough medals");
+		user.medal -= medals;
 	}
 
 	bool InParty(UnitSimpleModel u) => parties.Any(p => p.partyUnit.Any(m => m.unitDataId == u.unitDataId));

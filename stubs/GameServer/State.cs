@@ -39,11 +39,18 @@ public partial class GameServer
 	};
 
 	const int GATE_KEY_MAX = 5, SUMMON_COST = 5, PRESENT_MAX = 100, UNIT_MAX_LEVEL = 50, NORMAL_SUMMON_ID = 2, NORMAL_SUMMON_POINTS = 10;
+	// The medal summon and its price in medals a summon; the limit materia a unit may take.
+	const int MEDAL_SUMMON_ID = 3, MEDAL_SUMMON_COST = 5, LIMIT_MATERIA_USES = 2;
+
+	// The medal shop by entry id: the item's category, its id and its price in medals; entry 4 is the ability point reset.
+	static readonly Dictionary<int, int[]> medalShop = new Dictionary<int, int[]> {
+		{ 1, new[] { ItemIconUtility.CATEGORY_UNIT, 401, 10 } }, { 2, new[] { ItemIconUtility.CATEGORY_MATERIA, 21, 5 } }, { 3, new[] { ItemIconUtility.CATEGORY_EVO_MATERIA, 1, 3 } }, { 4, new[] { 0, 0, 5 } }
+	};
 
 	void Seed()
 	{
 		user = new UserDataModel {
-			uid = 1, name = "Player", comment = string.Empty, level = 1, exp = 0, coin = 10, virtualMoney = 20000, medal = 0,
+			uid = 1, name = "Player", comment = string.Empty, level = 1, exp = 0, coin = 10, virtualMoney = 20000, medal = 50,
 			gachaPoint = 100, unitGrowthPoint = 3000, stamina = 20, staminaMax = 20, staminaRecoveryIntervalSec = 300, staminaRecoveryVal = 1,
 			gateKey = 2, deckCost = 50, maxFriend = 20, maxUnit = 100, ap = 3, tutorialStep = 9999, questId = 1,
 			playerParameterMst = new PlayerParameterMstModel(), updateDate = Now()
@@ -52,9 +59,9 @@ public partial class GameServer
 		int[][] mst = { new[] { 101, 3, 1, 102 }, new[] { 102, 4, 1, 0 }, new[] { 201, 3, 2, 0 }, new[] { 301, 3, 3, 0 }, new[] { 401, 4, 4, 0 }, new[] { 501, 5, 5, 0 } };
 		foreach (int[] m in mst) {
 			UnitMstModel u = Deep(new UnitMstModel {
-				unitMstId = m[0], name = "Unit" + m[0], shortName = "U" + m[0], rarity = m[1], attribute = m[2], evolutionUnitId = m[3], unitUniqueId = m[0] / 100,
+				unitMstId = m[0], name = "Unit" + m[0], shortName = "U" + m[0], rarity = m[1], attribute = m[2], evolutionUnitId = m[3], unitUniqueId = m[0] / 100, battleType = (m[0] / 100 - 1) % 4 + 1,
 				evolutionLevel = m[0] % 100 - 1, evolutionableLevel = 3, unitLevelRank = m[1], deckCost = m[1] * 3, img = "unit_" + m[0], assetName = "unit_" + m[0],
-				unitStatusMst = new UnitStatusMstModel { defaultHp = 300 * m[1], defaultAttack = 100 * m[1], defaultDefense = 50 * m[1], addHp = 30, addAttack = 10, addDefense = 5, defaultMaxLevel = UNIT_MAX_LEVEL, maxHp = 9999, maxAttack = 9999, maxDefense = 9999 }
+				unitStatusMst = new UnitStatusMstModel { defaultHp = 300 * m[1], defaultAttack = 100 * m[1], defaultDefense = 50 * m[1], addHp = 30, addAttack = 10, addDefense = 5, defaultMaxLevel = UNIT_MAX_LEVEL, limitBreakLimit = 4, maxHp = 9999, maxAttack = 9999, maxDefense = 9999 }
 			}, 2);
 			masters[u.unitMstId] = u;
 		}
@@ -104,14 +111,14 @@ public partial class GameServer
 		provided["applyingFriendList"] = () => Players(applying);
 		provided["friendApplyCount"] = () => applied.Count;
 		provided["maxFriendApplyCount"] = provided["maxFriendApplyingCount"] = () => 10;
-		provided["PresentBoxTopModel"] = () => new PresentBoxTopModel { presentList = presents.ToArray(), unitCount = units.Count, user = user, presentDeleteInfo = new PresentDeleteInfoModel() };
+		provided["PresentBoxTopModel"] = () => new PresentBoxTopModel { presentList = Newest().ToArray(), unitCount = units.Count, user = user, presentDeleteInfo = new PresentDeleteInfoModel() };
 		abilities.Add(new UserAbilityDetailModel { abilityMstId = 1, userAbilityDataId = 501, area = 1, status = 1, abilityCostAp = 1, abilityName = "Flame claw I", abilityStatement = "Fire units attack +30", abilityImg = "btn_fire", positiony = 150, abilityConditionList = new[] { new AbilityConditionDetailModel { conditionType = 1, conditionValue = 1 } } });
 		abilities.Add(new UserAbilityDetailModel { abilityMstId = 41, userAbilityDataId = 502, area = 1, status = 0, abilityCostAp = 1, abilityName = "Flame gift I", abilityStatement = "Fire units HP +50", abilityImg = "btn_fire", positiony = 250, abilityConditionList = new[] { new AbilityConditionDetailModel { conditionType = 6, conditionValue = 1 } } });
 		provided["PentagramTopModel"] = () => new PentagramTopModel { userAbilityDetailList = abilities.ToArray(), userAttributeData = Enumerable.Range(1, 5).Select(a => new UserAttributeDetailModel { attribute = a, attributeLevel = 1 }).ToArray(), userLimitRingList = new UserLimitRingModel[0] };
 		provided["MissionListModel"] = () => { missions.isPresentBoxMaxLimit = presents.Count >= PRESENT_MAX; return missions; };
 		provided["QuestDataModel[]"] = () => quests;
 		provided["MateriaMstListModel"] = () => new MateriaMstListModel { materiaMstList = materia.ToArray() };
-		provided["UserMateriaDataModel"] = () => new UserMateriaDataModel { userMateriaData = materia.ToArray() };
+		provided["UserMateriaDataModel"] = () => new UserMateriaDataModel { userMateriaData = materia.ToArray(), restrictedLimitMateriaCount = LIMIT_MATERIA_USES };
 		provided["UserEvolutionMaterialDataModel"] = () => new UserEvolutionMaterialDataModel { userEvolutionMaterialData = evoMaterials.ToArray() };
 		provided["HomeDataModel"] = () => new HomeDataModel { presentNumOnCircle = presents.Count, rank = user.level, staminaMax = user.staminaMax, homeSerifText = string.Empty, homeSerifCharaImg = string.Empty };
 		provided["MenuPlayerinfoModel"] = () => new MenuPlayerinfoModel { userData = user, leaderUnitData = Leader(), userCreateDate = user.updateDate, expNeededNext = user.playerParameterMst.nextExp - user.exp, userAttributeData = new UserAttributeDetailModel[0] };
@@ -236,6 +243,9 @@ public partial class GameServer
 	static ProductListModel[] Products() => new[] {
 		new ProductListModel { productId = "stone_5", title = "5 summon stones", price = 120, point = 5, img = "item_summonblock", outline = string.Empty, releaseEndDate = string.Empty, marketPointItemList = new[] { new MarketPointItemListModel { typeId = 3, num = 5, icon = "item_summonblock" } } }
 	};
+
+	// The present box as the client lists it: newest first.
+	IEnumerable<PresentDataModel> Newest() => presents.OrderByDescending(p => p.presentDataId);
 
 	// Gives one present's or reward's contents to the user.
 	void Give(int category, int objectId, int num)
