@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -64,18 +65,230 @@ public class QuestTests
 		Assert.Equal(200, route.Sum(n => n.fromEdgeCost));
 	}
 
+	// A prefab's component as the editor held it: each unset object or widget field a child object holding it (another page's controller left unset).
+	static T Fill<T>(T c) where T : Component
+	{
+		foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance)) {
+			System.Type t = f.FieldType;
+			if (f.GetValue(c) != null || t != typeof(GameObject) && (!typeof(Component).IsAssignableFrom(t) || t.IsAbstract || t.Name.EndsWith("Controller"))) continue;
+			GameObject part = Part(c.gameObject, f.Name);
+			f.SetValue(c, t == typeof(GameObject) ? (object)part : part.AddComponent(t));
+		}
+		return c;
+	}
+
+	static GameObject Part(GameObject parent, string name)
+	{
+		GameObject go = new GameObject(name);
+		go.transform.parent = parent.transform;
+		return go;
+	}
+
+	// A card or row prefab: its controller's parts, its reward icon prefab.
+	static GameObject Prefab<T>(GameObject prefabs, string name) where T : Component
+	{
+		GameObject go = Part(prefabs, name);
+		go.AddComponent<UISprite>();
+		T c = Fill(go.AddComponent<T>());
+		FieldInfo icon = typeof(T).GetField("ItemIcon");
+		if (icon != null) Fill(((GameObject)icon.GetValue(c)).AddComponent<ItemIconController>());
+		return go;
+	}
+
+	// The quest selection page as its prefab held it, shown: the quest grid centred in its draggable panel, the card and step row prefabs.
+	static QuestSelectionPageController QuestPage()
+	{
+		GameObject prefabs = new GameObject("prefabs"), go = new GameObject("QuestSelectionPageController");
+		prefabs.SetActive(false);
+		go.SetActive(false);
+		var page = go.AddComponent<QuestSelectionPageController>();
+		page.QuestUIGrid = Part(go, "QuestPanel").AddComponent<UIDraggablePanel>().gameObject.AddComponent<UIGrid>();
+		page.QuestUIGrid = Part(page.QuestUIGrid.gameObject, "QuestGrid").AddComponent<UIGrid>();
+		page.UICOC = page.QuestUIGrid.gameObject.AddComponent<CustomUICenterOnChild>();
+		page.SubQuestUIGrid = Part(go, "SubQuestGrid").AddComponent<UIGrid>();
+		page.SubQuestUIGrid.gameObject.AddComponent<UIGridAutoCenter>();
+		page.MainStoryBase = Prefab<MainStoryBaseController>(prefabs, "MainStoryBase");
+		page.FreeEventQuestBase = Prefab<MainStoryBaseController>(prefabs, "FreeEventQuestBase");
+		foreach (GameObject card in new[] { page.MainStoryBase, page.FreeEventQuestBase }) card.GetComponent<MainStoryBaseController>().ProgressSprite = new[] { Part(card, "Pip1").AddComponent<UISprite>(), Part(card, "Pip2").AddComponent<UISprite>() };
+		page.FreeQuestBase = Prefab<FreeQuestBaseController>(prefabs, "FreeQuestBase");
+		page.SubQuestBase = Prefab<SubQuestBaseController>(prefabs, "SubQuestBase");
+		page.SubQuestBase.GetComponent<SubQuestBaseController>().BossButton.AddComponent<UISprite>();
+		Fill(page);
+		page.NGUICamera.AddComponent<Camera>();
+		page.NGUICamera.AddComponent<UICamera>();
+		page.AllClearTextureObj.AddComponent<UITexture>();
+		go.SetActive(true);
+		return page;
+	}
+
+	static QuestDataModel[] Cards(QuestSelectionPageController page) => page.QuestUIGrid.transform.Cast<Transform>()
+		.Select(t => t.GetComponent<MainStoryBaseController>()?.QuestData ?? t.GetComponent<FreeQuestBaseController>().QuestData).ToArray();
+
 	[Fact]
-	public void QuestSelectionLandsTheAreaQuestsAndSelectsTheAskedQuest()
+	public void QuestSelectionShowsTheAreasOwnQuestsAsCardsAndSelectsTheAskedQuest()
 	{
 		TestGame.Start();
 		BattleSelectedModel.Get().fieldId = 1;
 		TestGame.Switch("quest_selection_page", new QuestSelectionPagePretask(1, false, 2));
-		QuestDataModel[] quests = TestGame.Model<QuestDataModel[]>();
-		Assert.NotEmpty(quests);
-		Assert.All(quests, q => Assert.Equal(1, q.areaId));
-		Assert.Equal(System.Array.FindIndex(quests, q => q.questId == 2), BattleSelectedModel.Get().selectedIndex);
-		Assert.Equal("Area 1", BattleSelectedModel.Get().areaName);
-		Assert.NotNull(TestGame.Model<UserDataModel>());
+		QuestSelectionPageController page = QuestPage();
+		QuestDataModel[] cards = Cards(page);
+		Assert.Equal(TestGame.Model<QuestDataModel[]>().Select(q => q.questId), cards.Select(q => q.questId));
+		Assert.Equal(new[] { EquestType.MainStory, EquestType.MainStory, EquestType.FreeQuest }, cards.Select(q => q.eQuestType).ToArray());
+		Assert.Equal(System.Array.FindIndex(cards, q => q.questId == 2), BattleSelectedModel.Get().selectedIndex);
+		Assert.Equal("Area 1", page.AreaName.text);
+		Object.Destroy(page.gameObject);
+
+		// Another area shows its own: a unit quest's card and an event story's.
+		TestGame.Switch("quest_selection_page", new QuestSelectionPagePretask(3));
+		page = QuestPage();
+		Assert.Equal(new[] { 3, 3 }, Cards(page).Select(q => q.areaId));
+		Assert.Equal(new[] { "0_MainStoryBase", "1_FreeEventQuestBase" }, page.QuestUIGrid.transform.Cast<Transform>().Select(t => t.name.Replace("(Clone)", string.Empty)).ToArray());
+		Object.Destroy(page.gameObject);
+	}
+
+	[Fact]
+	public void AWonStepReadsClearedAndTheNextStepIsOffered()
+	{
+		TestGame.Start();
+		BattleSelectedModel bsm = BattleSelectedModel.Get();
+		bsm.battleType = BattleType.Normal;
+		bsm.questId = 1;
+		bsm.questStepId = 11;
+		bsm.partyDataId = 1;
+		bsm.IsPendingBattle = false;
+		// On stamina lent by the test, not the other tests'.
+		UserDataModel user = TestGame.Server.User;
+		int stamina = user.stamina;
+		user.stamina = user.staminaMax;
+		TestGame.Switch("battle_page", new BattlePreTask());
+		user.stamina = stamina;
+		BattleResultModel result = ScriptableObject.CreateInstance<BattleResultModel>();
+		result.battleId = TestGame.Model<BattleDataModel>().battleId;
+		result.questId = 1;
+		result.questStepId = 11;
+		result.partyDataId = 1;
+		result.win = true;
+		TestGame.Switch("battle_scene_pages/quest_result_page", new BattleEndPreTask(result));
+
+		TestGame.Switch("quest_selection_page", new QuestSelectionPagePretask(1));
+		QuestSelectionPageController page = QuestPage();
+		SubQuestBaseController[] rows = page.SubQuestUIGrid.GetComponentsInChildren<SubQuestBaseController>();
+		Assert.Equal(new[] { 11, 12 }, rows.Select(r => r.StepData.questStepId));
+		Assert.True(rows[0].Finished);
+		Assert.True(rows[1].IsNew);
+		MainStoryBaseController card = page.QuestUIGrid.GetComponentsInChildren<MainStoryBaseController>().First(c => c.QuestData.questId == 1);
+		Assert.Equal(1, card.FinishedSubQuest);
+		Assert.False(card.IsNew);
+		Object.Destroy(page.gameObject);
+	}
+
+	// The area page as its field's prefab held it: a city per area and a point per map point at their map places, the road template;
+	// the map graph and point popup (beside the page) its Awake makes; the map drawn and the character on the latest area as its OnEnable does.
+	static AreaPageController AreaPage()
+	{
+		GameObject root = new GameObject("area_page"), go = Part(root, "AreaPageController");
+		go.SetActive(false);
+		AreaPageController page = Fill(go.AddComponent<AreaPageController>());
+		page.CityEnableColor = Color.white;
+		page.charaIcon.AddComponent<Animator>();
+		page.NextArrow.AddComponent<TweenPosition>();
+		Part(page.RoadPrefab, "Sprite_Road").AddComponent<UISprite>();
+		AreaMapDataModel[] areas = TestGame.Model<AreaMapDataModel[]>();
+		foreach (AreaMapDataModel a in areas) {
+			GameObject city = Part(page.AreaRoot, "City_" + a.areaId);
+			city.transform.localPosition = new Vector3(a.mapX, a.mapY, 0);
+			city.AddComponent<AreaMapBtnId>();
+			Part(city, "Sprite_Img_On").AddComponent<UITexture>();
+			Part(Part(city, "Sprite_Name"), "Sprite_Quest_Num");
+			foreach (AreaMassDataModel m in a.nextAreas.SelectMany(r => r.areaMass)) {
+				GameObject mass = Part(page.MassRoot, "Mass_" + m.massId);
+				mass.transform.localPosition = new Vector3(m.massX, m.massY, 0);
+				mass.AddComponent<AreaMapBtnId>();
+				mass.AddComponent<BoxCollider>();
+				foreach (string sprite in new[] { "Sprite_Point_Clear", "Sprite_Point_Off", "Sprite_Point_On" }) Part(mass, sprite).AddComponent<UISprite>();
+			}
+		}
+		((AreaMapGraph)typeof(AreaPageController).GetField("mapGraph", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(page)).initList();
+		MassPopupController popup = Fill(Part(root, "MassPopup").AddComponent<MassPopupController>());
+		Fill(popup.itemIcon.AddComponent<ItemIconController>());
+		popup.yesButton.AddComponent<BoxCollider>();
+		popup.AreaCamera = page.MainCamera;
+		popup.FooterCamera = page.FooterCamera;
+		popup.areaPageController = page;
+		typeof(AreaPageController).GetField("battleMassPopupController", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(page, popup);
+		page.ShowUserStatus();
+		page.ActiveAreas(areas);
+		page.ActiveMasses(areas);
+		page.crntCharaStandObj = page.AreaRoot.transform.Find("City_" + TestGame.Model<LatestPositionModel>().latestAreaId).gameObject;
+		return page;
+	}
+
+	// A tap on a map point: the character walks there (iTween calls back at each leg's end) and the point's popup opens.
+	static GameObject Tap(AreaPageController page, int massId)
+	{
+		GameObject mass = page.MassRoot.transform.Find("Mass_" + massId).gameObject;
+		page.OnMassButtonClicked(mass);
+		MethodInfo legEnd = typeof(AreaPageController).GetMethod("OnCompleteCharaMoveTween", BindingFlags.NonPublic | BindingFlags.Instance);
+		FieldInfo moving = typeof(AreaPageController).GetField("isCharaMoving", BindingFlags.NonPublic | BindingFlags.Instance);
+		while ((bool)moving.GetValue(page)) legEnd.Invoke(page, null);
+		return mass;
+	}
+
+	static int PresentCount() => TestGame.Call<HomeDataRes>(done => MsgPackDataAPI.CreateConnection<HomeDataRes>("/present/getCount/", done)).homeData.presentNumOnCircle;
+
+	[Fact]
+	public void MapPointGivesItsRewardOnceAndReadsClearedAndABattlePointStartsItsBattle()
+	{
+		// On stamina lent by the test, not the other tests'.
+		TestGame.Start();
+		UserDataModel user = TestGame.Server.User;
+		int lent = user.stamina;
+		user.stamina = user.staminaMax;
+		BattleSelectedModel.Get().fieldId = 1;
+		TestGame.Switch("area_page", new AreaPagePretask(1, 1));
+		int presents = PresentCount();
+		AreaPageController page = AreaPage();
+		MassPopupController popup = page.transform.parent.GetComponentInChildren<MassPopupController>();
+		Singleton<DataBase>.Instance.DeleteModel<AreaMapDataModel[]>();
+
+		// The event point on the road from area 2 to 3: its three summon stones go to the present box, and the map read again shows it cleared.
+		GameObject mass = Tap(page, 21);
+		Assert.True(TestGame.Run(() => TestGame.Model<AreaMapDataModel[]>() != null));
+		Assert.True(popup.treasureGetAnim.activeSelf);
+		Assert.Equal("×3", popup.itemCountLabel.text);
+		Assert.Equal(presents + 1, PresentCount());
+		Assert.Equal(1, TestGame.Model<AreaMapDataModel[]>().SelectMany(a => a.nextAreas).SelectMany(r => r.areaMass).First(m => m.massId == 21).massStatus);
+		Assert.True(mass.transform.Find("Sprite_Point_Clear").GetComponent<UISprite>().enabled);
+		Assert.False(mass.GetComponent<BoxCollider>().enabled);
+		// Asked again, it gives nothing.
+		Assert.False(TestGame.Call<MassRewardRes>(done => MsgPackDataAPI.CreateConnection<MassRewardRes>("/mass/get_mass_reward?mass_id=21", done)).header.IsSuccess());
+		Assert.Equal(presents + 1, PresentCount());
+		Object.Destroy(page.transform.parent.gameObject);
+
+		// The battle point on the road from area 1 to 2: its popup, then Yes goes to the partner choice, and the battle starts for its stamina.
+		page = AreaPage();
+		popup = page.transform.parent.GetComponentInChildren<MassPopupController>();
+		Singleton<DataBase>.Instance.DeleteModel<MassBattlePopupModel>();
+		Tap(page, 11);
+		Assert.True(TestGame.Run(() => TestGame.Model<MassBattlePopupModel>() != null));
+		Assert.Equal("Battle point 11", popup.questNameLabel.text);
+		typeof(AreaPageController).GetMethod("OnBattleMassYesClicked", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(page, null);
+		Assert.True(TestGame.Run(() => !Pages.IsPageSwitching() && TestGame.Model<PartnerDataModel[]>() != null));
+		BattleSelectedModel bsm = BattleSelectedModel.Get();
+		Assert.Equal(BattleType.Mass, bsm.battleType);
+		bsm.partyDataId = 1;
+		bsm.IsPendingBattle = false;
+		TestGame.Switch("battle_page", new BattlePreTask());
+		BattleDataModel battle = TestGame.Model<BattleDataModel>();
+		Assert.Equal((int)BattleType.Mass, battle.battleType);
+		Assert.Equal(11, battle.massId);
+		Assert.Equal(user.staminaMax - TestGame.Model<MassBattlePopupModel>().useStamina, user.stamina);
+		user.stamina = lent;
+		BattleResultModel result = ScriptableObject.CreateInstance<BattleResultModel>();
+		result.battleId = battle.battleId;
+		result.massId = 11;
+		TestGame.Switch("battle_scene_pages/quest_result_page", new BattleEndPreTask(result));
+		Object.Destroy(page.transform.parent.gameObject);
 	}
 
 	[Fact]

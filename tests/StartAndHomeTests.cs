@@ -69,6 +69,39 @@ public class StartAndHomeTests
 	}
 
 	[Fact]
+	public void FooterStoryButtonOpensTheNextStorysArea()
+	{
+		TestGame.Switch("footer_menu_page", new FooterMenuPagePretask());
+		NextStoryDataModel next = TestGame.Model<NextStoryDataModel>();
+		FooterMenuPageController footer = Controller<FooterMenuPageController>();
+		GameObject[] Buttons(string name, int n) => Enumerable.Range(0, n).Select(i => { GameObject b = new GameObject(name + i); b.transform.parent = footer.transform; return b; }).ToArray();
+		footer.FooterButtonArray = Buttons("Footer", 6);
+		footer.UnitButtonArray = Buttons("Unit", 5);
+		footer.QuestButtonArray = Buttons("Quest", 3);
+		footer.OtherButtonArray = Buttons("Other", 5);
+		new GameObject("Sprite_Event").transform.parent = footer.SummonButtonBubble.transform;
+		footer.NGUICamera = footer.gameObject.AddComponent<UICamera>();
+		footer.gameObject.AddComponent<Camera>();
+		footer.EffectCamera = new GameObject("EffectCamera").AddComponent<Camera>();
+		footer.EffectCamera.transform.parent = footer.transform;
+		// The page holds the controller two levels down.
+		footer.transform.parent = new GameObject("Anchor").transform;
+		footer.transform.parent.parent = new GameObject("footer_menu_page").transform;
+		footer.gameObject.SetActive(true);
+
+		// The quest submenu opens; the Story button is registered when the shortcut is on, and opens the next story's field and world.
+		footer.SetQuestSubMenuButtonStatus();
+		GameObject story = footer.QuestButtonArray[(int)FooterMenuUtility.QuestButtonType.Story];
+		Assert.True(TestGame.Run(() => story.GetComponent<UICustomButtonMessage>() != null));
+		Singleton<DataBase>.Instance.DeleteModel<AreaMapDataModel[]>();
+		story.SendMessage("OnClick");
+		Assert.True(TestGame.Run(() => Page == "area_page" && !Pages.IsPageSwitching()));
+		Assert.Equal(new[] { next.nextStoryFieldId, next.nextStoryWorldId }, new[] { BattleSelectedModel.Get().fieldId, BattleSelectedModel.Get().worldId });
+		Assert.Contains(TestGame.Model<AreaMapDataModel[]>(), a => a.fieldId == next.nextStoryFieldId && a.worldId == next.nextStoryWorldId);
+		UnityEngine.Object.Destroy(footer.transform.root.gameObject);
+	}
+
+	[Fact]
 	public void LoginBonusComesOncePerDayAndTheHomePageOpensItsList()
 	{
 		TestGame.Start();

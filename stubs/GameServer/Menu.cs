@@ -29,7 +29,7 @@ public partial class GameServer
 
 	// One chapter of the story quests; a quest with all steps cleared can be replayed.
 	object[] FlashBack(Call c) => One(new ChapterListModel { chapterHierarchyList = new[] { new ChapterHierarchyModel {
-		stories = quests.Select(q => new StoryMstModel { questId = q.questId, questName = q.questName, title = q.areaName, subtitle = "Story " + q.questId, questType = 1, questStatus = q.steps.All(s => s.stepStatus == 1) ? 3 : 1 }).ToArray()
+		stories = quests.Select(q => new StoryMstModel { questId = q.questId, questName = q.questName, title = q.areaName, subtitle = "Story " + q.questId, questType = 1, questStatus = q.steps.All(s => s.stepStatus == 3) ? 3 : 1 }).ToArray()
 	} } });
 
 	object[] QuestSerifs(Call c)

@@ -12,9 +12,10 @@ public partial class GameServer
 	void SeedQuests()
 	{
 		// Field 1, world 1: the road from area 1 to area 2 passes a cleared battle mass and an unopened event mass; area 3 is the way round.
+		// The road from area 2 to area 3 passes another event mass.
 		areaMaps = new[] {
 			Area(1, 0, 0, Road(2, Mass(11, 1, 1, 100, 0), Mass(12, 2, 0, 200, 0)), Road(3)),
-			Area(2, 300, 0),
+			Area(2, 300, 0, Road(3, Mass(21, 2, 0, 300, 300, 2, 3))),
 			Area(3, 0, 300, Road(2))
 		};
 		areaMaps[1].nextIconOnFlag = 1;
@@ -28,6 +29,12 @@ public partial class GameServer
 		competitionQuests = new[] { new CompetitionQuestDataModel { competitionQuestId = 1, competitionQuestName = "Distance trial", endDate = end, gateKeyMax = GATE_KEY_MAX, gateKeyRemainingTime = "00:30:00", useGateKey = 1, userRanking = 2, mainDisplayItem = Distances()[0].distanceItem[0], targetDistance = Distances() } };
 		jointQuests = new[] { new JointQuestDataModel { jointQuestId = 1, jointQuestName = "Joint raid", endDate = end, gateKeyMax = GATE_KEY_MAX, gateKeyRemainingTime = "00:30:00", useGateKey = 1, userRanking = 2, mainDisplayItem = Distances()[0].distanceItem[0], targetDistance = Distances() } };
 
+		// The footer's story shortcut: the field and world of the first story quest not cleared; off once all are.
+		provided["NextStoryDataModel"] = () => {
+			QuestDataModel next = quests.FirstOrDefault(q => q.eQuestType == EquestType.MainStory && q.eQuestState != EquestState.Cleared);
+			AreaMapDataModel area = next == null ? null : areaMaps.FirstOrDefault(a => a.areaId == next.areaId);
+			return new NextStoryDataModel { enableShortcut = area != null, nextStoryFieldId = area?.fieldId ?? 0, nextStoryWorldId = area?.worldId ?? 0 };
+		};
 		// Gate keys are the user's, shared by both kinds.
 		provided["DayQuestDataModel[]"] = () => dayQuests;
 		provided["CompetitionQuestDataModel[]"] = () => { foreach (var q in competitionQuests) q.userGateKey = user.gateKey; return competitionQuests; };
@@ -51,7 +58,44 @@ public partial class GameServer
 
 	static NextAreaDataModel Road(int to, params AreaMassDataModel[] masses) => new NextAreaDataModel { areaId = to, showRoadImg = 1, roadOpenFlag = 1, areaMass = masses };
 
-	static AreaMassDataModel Mass(int id, int type, int status, int x, int y) => new AreaMassDataModel { massId = id, massType = type, massStatus = status, massX = x, massY = y, fromAreaId = 1, nextAreaId = 2, massOrderId = id % 10 };
+	static AreaMassDataModel Mass(int id, int type, int status, int x, int y, int from = 1, int next = 2) => new AreaMassDataModel { massId = id, massType = type, massStatus = status, massX = x, massY = y, fromAreaId = from, nextAreaId = next, massOrderId = id % 10 };
+
+	AreaMassDataModel[] Masses() => areaMaps.SelectMany(a => a.nextAreas).SelectMany(r => r.areaMass).ToArray();
+
+	// A map point of this type (1 battle, 2 event) by the id asked.
+	AreaMassDataModel MassOf(int massId, int type) => Masses().FirstOrDefault(m => m.massId == massId && m.massType == type) ?? throw new Fail(STATUS_BAD, "no such map point " + massId);
+
+	// A battle point's battle: its order on the road is its difficulty; stamina 5 a difficulty; its enemies drop water materia.
+	object[] MassBattlePopup(Call c)
+	{
+		AreaMassDataModel m = MassOf(c.Int("mass_id"), AreaMassDataModel.massTypeBattle);
+		return One(new MassBattlePopupModel { massId = m.massId, massBattleName = "Battle point " + m.massId, difficulty = m.massOrderId, useStamina = 5 * m.massOrderId,
+			dropItem = new[] { new MassDropItemModel { itemType = ItemIconUtility.CATEGORY_MATERIA, itemId = 11, unitImg = "materia_11" } } });
+	}
+
+	object[] MassBattle(int massId, int partyDataId)
+	{
+		AreaMassDataModel m = MassOf(massId, AreaMassDataModel.massTypeBattle);
+		UnitSimpleModel[] members = Fighters(partyDataId);
+		Stamina(5 * m.massOrderId, true);
+		battle = NewBattle(m.massOrderId, members);
+		battle.battleType = (int)BattleType.Mass;
+		battle.massId = massId;
+		battle.partyDataId = partyDataId;
+		battle.questName = "Battle point " + massId;
+		battle.stageName = "stage_mass";
+		return One(battle);
+	}
+
+	// An open event point gives its 3 summon stones once, to the present box (the popup counts them by rewardId); it reads cleared from then on.
+	object[] MassReward(Call c)
+	{
+		AreaMassDataModel m = MassOf(c.Int("mass_id"), AreaMassDataModel.massTypeEvent);
+		if (m.massStatus != 0) throw new Fail(STATUS_BAD, "no reward at this map point");
+		m.massStatus = 1;
+		presents.Add(new PresentDataModel { presentDataId = ++nextId, categoryId = ItemIconUtility.CATEGORY_PURCASE_MONEY, num = 3, message = "Map point reward", detail = new PresentDetailModel { img = "item_summonblock", name = "Summon stone" } });
+		return One(new MassRewardModel { massId = m.massId, rewardType = ItemIconUtility.CATEGORY_PURCASE_MONEY, rewardId = 3, unitImg = "item_summonblock" });
+	}
 
 	object[] AreaMap(Call c)
 	{

@@ -65,9 +65,10 @@ public partial class GameServer
 		On<QuestFlashBackQuestListRes>("/quest/flashBackQuestList", FlashBack);
 		On<SerifListRes>("/quest/getQuestSerif", QuestSerifs);
 		On<SerifListRes>("/quest/get_serif_list", Serifs);
+		On<QuestListRes>("/quest/quest", c => new object[] { N("questList", quests.Where(q => q.areaId == c.Int("area_id")).ToArray()) });
 		On<AreaMapListRes>("/map/get_area_map", AreaMap);
-		On<MassBattlePopupRes>("/mass/popup_mass_battle", null);
-		On<MassRewardRes>("/mass/get_mass_reward", null);
+		On<MassBattlePopupRes>("/mass/popup_mass_battle", MassBattlePopup);
+		On<MassRewardRes>("/mass/get_mass_reward", MassReward);
 		On<DayQuestListRes>("/day_quest/get_day_quest", null);
 		On<CompetitionQuestListRes>("/competition/get_competition_quest", null);
 		On<JointQuestListRes>("/joint/get_joint_quest", null);
@@ -290,10 +291,11 @@ public partial class GameServer
 		});
 
 		// Battle.
-		// Story (and tutorial), daily, competition and joint battles; a mass battle is not served.
+		// Story (and tutorial), map point, daily, competition and joint battles.
 		On<BattleDataRes>("/battle/get_battle_data", c => {
 			string type = c.Query["type"];
 			object[] started = type == "joint" ? JointBattle(c.Int("joint_quest_id"), c.Int("partner_uid1"), c.Int("partner_uid2"))
+				: type == "mass" ? MassBattle(c.Int("mass_id"), c.Int("party_data_id"))
 				: type == "day_quest" ? DayQuestBattle(c.Int("day_quest_id"), c.Int("day_quest_difficulty"), c.Int("party_data_id"))
 				: type == "competition" ? CompetitionBattle(c.Int("competition_quest_id"), c.Int("party_data_id"))
 				: StartBattle(type == "tutorial" ? c.Int("quest_id") * 10 + 1 : c.Int("quest_step_id"), c.Int("party_data_id", 1));
@@ -634,9 +636,10 @@ public partial class GameServer
 				Give(d.itemType, d.itemId, 1);
 				drops.Add(new RewardItemEffectModel { dropItemMstId = d.dropItemMstId, itemType = d.itemType, itemId = d.itemId, unitImg = d.unitImg, name = "Materia" + d.itemId });
 			}
-			// A joint or competition battle adds its distance to the quest's, a daily one clears its difficulty, a story one its step.
+			// A joint or competition battle adds its distance to the quest's, a daily one clears its difficulty, a map point one its point, a story one its step.
 			foreach (JointQuestDataModel j in jointQuests.Where(j => b.jointQuestId != 0 && j.jointQuestId == b.jointQuestId)) j.userDistance += Math.Max(0, r.jointDistance);
 			foreach (CompetitionQuestDataModel j in competitionQuests.Where(j => b.competitionQuestId != 0 && j.competitionQuestId == b.competitionQuestId)) j.userDistance += Math.Max(0, r.competitionDistance);
+			foreach (AreaMassDataModel m in Masses().Where(m => b.massId != 0 && m.massId == b.massId)) m.massStatus = 1;
 			foreach (DayQuestDifficultyModel d in dayQuests.Where(q => q.dayQuestId == b.dayQuestId).SelectMany(q => q.difficulties).Where(d => d.dayQuestDifficulty == b.dayQuestDifficulty)) {
 				d.status = DayQuestDifficultyModel.STATUS_CLEARED;
 				d.rank = string.CompareOrdinal(scoreRank, d.rank) > 0 || string.IsNullOrEmpty(d.rank) ? scoreRank : d.rank;
@@ -644,9 +647,10 @@ public partial class GameServer
 			QuestDataModel quest = quests.FirstOrDefault(q => b.battleType == (int)BattleType.Normal && q.questId == b.questId);
 			if (quest != null) {
 				QuestStepDataModel step = quest.steps.First(s => s.questStepId == b.questStepId);
-				step.stepStatus = 1;
+				step.stepStatus = 3;
 				step.stepRank = string.CompareOrdinal(scoreRank, step.stepRank) > 0 || string.IsNullOrEmpty(step.stepRank) ? scoreRank : step.stepRank;
-				quest.ongoingStep = Math.Min(quest.totalStep, Math.Max(quest.ongoingStep, step.difficulty + 1));
+				quest.ongoingStep = quest.steps.Count(s => s.stepStatus == 3);
+				quest.eQuestState = quest.ongoingStep == quest.totalStep ? EquestState.Cleared : EquestState.Trying;
 				if (step.difficulty == quest.totalStep) foreach (QuestDataModel q in quests.Where(q => q.questId == quest.questId + 1)) q.canPlay = true;
 			}
 			Achieve(2);
