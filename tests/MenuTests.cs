@@ -255,6 +255,13 @@ public class MenuTests
 		}
 		Assert.Equal(before + 1, Presents().Length);
 		Assert.StartsWith("Summon stone", page.InviteReceivedItemLabel.text);
+
+		// Inviting on Twitter, confirmed in the popup: the tweet's result (this device has no account) comes back to this page.
+		page.ClosePopupWindow();
+		TestGame.Click(page.TwitterButton);
+		Assert.Equal("Twitter投稿確認", page.TitleLabel.text);
+		TestGame.Click(page.PopupWindowButton.RightOKButton);
+		Assert.True(TestGame.Run(() => page.PopupWindow.activeSelf && page.BodyLabel.text == "Twitterへの投稿が失敗しました。"));
 		UnityEngine.Object.Destroy(page.gameObject);
 	}
 

@@ -170,4 +170,104 @@ public class QuestTests
 		Assert.Equal(joint.gateKeyMax, joint.userGateKey);
 		Assert.Equal(coin - 1, TestGame.Model<UserDataModel>().coin);
 	}
+
+	// An event detail page as its prefab holds it: the reward list's row and item icon, a friend ranking of two rows.
+	static T DetailPage<T>() where T : EventQuestDetailPageController => TestGame.Prefab<T>(p => {
+		p.NGUICamera.AddComponent<UICamera>();
+		p.RewardListContainer.AddComponent<UIGrid>();
+		TestGame.Child(p.RewardListItemBase, "ItemIconContainer");
+		TestGame.Child(p.RewardListItemBase, "RangeText", typeof(UILabel));
+		TestGame.Child(p.RewardListItemBase, "GetIcon");
+		p.IconBase = TestGame.Prefab<ItemIconController>().gameObject;
+		for (int i = 0; i < 2; i++) TestGame.Prefab<RankingUnitBaseController>().transform.parent = p.RankingBase.transform;
+	});
+
+	[Fact]
+	public void RankingButtonOfTheJointAndCompetitionDetailPagesOpensTheRankingOnceTheFriendRankingShows()
+	{
+		TestGame.Start();
+		foreach (BattleType type in new[] { BattleType.Joint, BattleType.Competition }) {
+			BattleSelectedModel selected = BattleSelectedModel.Get();
+			selected.battleType = type;
+			TestGame.Switch("events/event_quest_detail_page", new EventQuestDetailPagePretask());
+			if (type == BattleType.Joint) selected.jointQuestId = TestGame.Model<JointQuestDataModel[]>()[0].jointQuestId;
+			else selected.questId = TestGame.Model<CompetitionQuestDataModel[]>()[0].competitionQuestId;
+			Singleton<DataBase>.Instance.DeleteModel<RealtimeRankingModel>();
+			EventQuestDetailPageController page = type == BattleType.Joint ? (EventQuestDetailPageController)DetailPage<EventQuestJointDetailPageController>() : DetailPage<EventQuestCompetitionDetailPageController>();
+
+			// The friend ranking that lands fills the page's rows in order, and the page is no longer busy.
+			Assert.True(TestGame.Run(() => !page.isWorking));
+			RankingListModel[] friends = TestGame.Model<RealtimeRankingModel>().rankingList;
+			RankingUnitBaseController[] rows = page.RankingBase.GetComponentsInChildren<RankingUnitBaseController>();
+			Assert.NotEmpty(friends);
+			Assert.Equal(friends.Take(rows.Length).Select(r => r.userName), rows.Take(friends.Length).Select(r => r.nameLabel.text));
+
+			// Its ranking button opens the ranking page, whose pretask reads the ranking afresh.
+			Singleton<DataBase>.Instance.DeleteModel<RealtimeRankingModel>();
+			TestGame.Click(page.RankingBtn);
+			Assert.True(TestGame.Run(() => TestGame.Model<RealtimeRankingModel>() != null && !Pages.IsPageSwitching()));
+			Assert.Equal(friends.Select(r => r.uid), TestGame.Model<RealtimeRankingModel>().rankingList.Select(r => r.uid));
+			Object.Destroy(page.gameObject);
+		}
+	}
+
+	// The competition top as its prefab holds it: the rows its ranking, rank and reward lists clone, with the parts they look up.
+	static CompetitionTopPageController CompetitionTop() => TestGame.Prefab<CompetitionTopPageController>(p => {
+		p.NGUICamera.AddComponent<UICamera>();
+		p.GateKey.TimeCount.AddComponent<UILabel>();
+		p.ItemBasePrefab = TestGame.Prefab<ItemIconController>().gameObject;
+		foreach (string part in new[] { "UnitBase", "Rank_Icon" }) TestGame.Child(p.Top.RakingBasePrefab, part);
+		foreach (string label in new[] { "UserName_Label", "bg_Rank/Rank_Label", "Range_Label", "Total_Range_Label" }) TestGame.Child(p.Top.RakingBasePrefab, label, typeof(UILabel));
+		foreach (string part in new[] { "UnitBase", "MainRank_Icon", "BgGroup" }) TestGame.Child(p.Rank.RakingBasePrefab, part);
+		foreach (string label in new[] { "User_Name", "Range_Label", "Total_Range_Label" }) TestGame.Child(p.Rank.RakingBasePrefab, label, typeof(UILabel));
+		foreach (GameObject row in new[] { p.Rank.RakingBasePrefab, p.Reward.RankReward.RewardBasePrefab, p.Reward.EventReward.RewardBasePrefab }) {
+			TestGame.Child(row, "RinkingIcon", typeof(UISprite));
+			TestGame.Child(row, "RinkingIcon/Num", typeof(UILabel));
+		}
+		foreach (GameObject row in new[] { p.Reward.AchievementReward.RewardBasePrefab, p.Reward.RankReward.RewardBasePrefab, p.Reward.EventReward.RewardBasePrefab }) {
+			TestGame.Child(row, "Item_Label", typeof(UILabel));
+			TestGame.Child(row, "ItemBox");
+		}
+		TestGame.Child(p.Reward.AchievementReward.RewardBasePrefab, "Distance_Label", typeof(UILabel));
+		TestGame.Child(p.Reward.AchievementReward.RewardBasePrefab, "Get_Sprite");
+		foreach (GameObject button in new[] { p.Reward.AchievementReward.Button, p.Reward.RankReward.Button, p.Reward.EventReward.Button }) {
+			TestGame.Child(button, "Background", typeof(UISprite), typeof(TweenColor));
+			TestGame.Child(button, "Background/Label", typeof(UIGradientLabel));
+		}
+	});
+
+	[Fact]
+	public void CompetitionTopOpensByItsNameWithItsRankingAndChargesGateKeysForAStone()
+	{
+		TestGame.Start();
+		UserDataModel user = TestGame.Server.User;
+		user.gateKey = 0;
+		user.coin = System.Math.Max(user.coin, 1);
+		int coin = user.coin;
+
+		// The home page's web view asks for the page by its name.
+		GameObject homeObject = new GameObject("HomePageController");
+		homeObject.SetActive(false);
+		HomePageController home = homeObject.AddComponent<HomePageController>();
+		home.NetUICon = Pages.NetUICon;
+		home.NGUICamera = homeObject.AddComponent<UICamera>();
+		home.RedirectPage(Boomlagoon.JSON.JSONObject.Parse("{\"page\":\"competition_top_page\"}"));
+		Assert.True(TestGame.Run(() => FooterMenuRuntimeModel.Get().PageName == "competition_top_page" && !Pages.IsPageSwitching()));
+		Object.Destroy(homeObject);
+		CompetitionTopModel top = TestGame.Model<CompetitionTopModel>();
+
+		// The page shows the user's place among the ranked and, with no gate key left, offers the charge.
+		CompetitionTopPageController page = CompetitionTop();
+		CompetitionRankModel own = top.rankingData.Single(r => r.userData.uid == user.uid);
+		Assert.Equal(top.rankingData.Length, page.Top.RankingGrid.transform.childCount);
+		Assert.Equal(own.rank + " 位", page.Top.RankingGrid.transform.Find("RankingBox" + own.rank.ToString("00") + "/bg_Rank/Rank_Label").GetComponent<UILabel>().text);
+		Assert.Equal(page.DisableColor, page.GateKey.Key01.color);
+		TestGame.Click(page.GateKey.ChargeButton);
+		TestGame.Click(page.Confirm.RightOkButton);
+		Assert.True(TestGame.Run(() => page.Confirm.BodyLabel.text == "Gate keys charged."));
+		Assert.Equal(Color.white, page.GateKey.Key04.color);
+		Assert.Equal(CompetitionTopPageController.GATE_KEY_MAX, user.gateKey);
+		Assert.Equal(coin - 1, user.coin);
+		Object.Destroy(page.gameObject);
+	}
 }

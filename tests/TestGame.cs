@@ -1,5 +1,7 @@
 using System;
+using System.Linq;
 using System.Net;
+using System.Reflection;
 using System.Net.Sockets;
 using UnityEngine;
 using Xunit;
@@ -75,5 +77,73 @@ public static class TestGame
 		Singleton<APIManager>.Instance.StartConnection(create(r => res = r));
 		Assert.True(Run(() => res != null));
 		return res;
+	}
+
+	// A controller as its page prefab holds it, woken once `setup` has added what its code finds by name or index: each unset
+	// object, widget or camera field (grouped ones in [Serializable] classes too) a child of its own, an object a sprite button,
+	// a camera an NGUI one, a part with a controller of the game's filled the same way; lists empty.
+	public static T Prefab<T>(Action<T> setup = null) where T : MonoBehaviour
+	{
+		GameObject go = new GameObject(typeof(T).Name);
+		go.SetActive(false);
+		T c = go.AddComponent<T>();
+		Fill(c, go.transform, 2);
+		if (setup != null) setup(c);
+		go.SetActive(true);
+		return c;
+	}
+
+	static void Fill(object o, Transform at, int depth)
+	{
+		foreach (FieldInfo f in o.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance).Where(f => !f.IsDefined(typeof(HideInInspector), true))) {
+			Type t = f.FieldType;
+			object v = f.GetValue(o);
+			if (v != null && !(v is UnityEngine.Object && (UnityEngine.Object)v == null)) continue;
+			if (t.IsArray) {
+				f.SetValue(o, Array.CreateInstance(t.GetElementType(), 0));
+			} else if (t.IsClass && t.IsSerializable && t.Assembly == typeof(PageRoot).Assembly && !typeof(UnityEngine.Object).IsAssignableFrom(t)) {
+				object group = Activator.CreateInstance(t);
+				Fill(group, at, depth);
+				f.SetValue(o, group);
+			} else if (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t) && !t.IsAbstract) {
+				GameObject part = new GameObject(f.Name);
+				part.transform.parent = at;
+				if (t == typeof(GameObject)) {
+					part.AddComponent<BoxCollider>();
+					part.AddComponent<UISprite>();
+					part.AddComponent<UIButton>();
+					f.SetValue(o, part);
+					continue;
+				}
+				if (t == typeof(Camera)) part.AddComponent<UICamera>();
+				Component c = part.AddComponent(t);
+				if (depth > 0 && t.Assembly == typeof(PageRoot).Assembly) Fill(c, part.transform, depth - 1);
+				f.SetValue(o, c);
+			}
+		}
+	}
+
+	// A named child (with these components) that the code finds by its path; the path's missing parents are made too.
+	public static GameObject Child(GameObject parent, string path, params Type[] components)
+	{
+		GameObject go = parent;
+		foreach (string name in path.Split('/')) {
+			Transform found = go.transform.FindChild(name);
+			if (found == null) {
+				GameObject made = new GameObject(name);
+				made.transform.parent = go.transform;
+				found = made.transform;
+			}
+			go = found.gameObject;
+		}
+		foreach (Type t in components) go.AddComponent(t);
+		return go;
+	}
+
+	// A tap on a button a page registered: registration lands a frame later, and taps are off while a page switch runs.
+	public static void Click(GameObject button)
+	{
+		Assert.True(Run(() => !Singleton<PageSwitchManager>.Instance.IsPageSwitching() && button.GetComponent<UICustomButtonMessage>() != null));
+		button.SendMessage("OnClick");
 	}
 }

@@ -40,6 +40,25 @@ public class UnitTests
 		return page;
 	}
 
+	// The unit card prefab (UnitBaseController), kept hidden: its stars drawn from the card atlas (a sprite for each count), its
+	// phase frames holding their card animation, a list card taking taps.
+	static GameObject Card()
+	{
+		GameObject card = TestGame.Prefab<UnitBaseController>(c => {
+			c.StarSprite.atlas = new GameObject("card_atlas").AddComponent<UIAtlas>();
+			foreach (string kind in new[] { "s", "g" }) {
+				for (int n = 1; n <= 6; n++) c.StarSprite.atlas.spriteList.Add(new UISpriteData { name = "card_star_" + kind + "_0" + n, width = 20 * n });
+			}
+			foreach (GameObject phase in new[] { c.PhaseSprite, c.PhaseSprite2, c.PhaseSprite3, c.PhaseSprite4 }) TestGame.Child(phase, "Card_Animation");
+			c.gameObject.AddComponent<BoxCollider>();
+			c.gameObject.AddComponent<UIButtonColorCurve>();
+		}).gameObject;
+		card.SetActive(false);
+		return card;
+	}
+
+	static T[] Parts<T>(Component page, string name, int count) where T : Component => Enumerable.Range(0, count).Select(i => TestGame.Child(page.gameObject, name + i, typeof(BoxCollider), typeof(T)).GetComponent<T>()).ToArray();
+
 	[Fact]
 	public void UnitListsLoadAndTheGamesSortFiltersAndOrdersThem()
 	{
@@ -211,6 +230,63 @@ public class UnitTests
 		Assert.True(UnitUnionPageController.playAnimation);
 		Assert.Equal(growth - cost, TestGame.Model<UserDataModel>().unitGrowthPoint);
 		Assert.DoesNotContain(Units(), u => u.unitDataId == material.unitDataId);
+
+		// The page as its root opens it after the pretask (Init) shows the result against the unit before: the limit break popup
+		// holds the united unit; past it and the result, the page shows the united unit.
+		UnitUnionPageController page = TestGame.Prefab<UnitUnionPageController>(p => {
+			p.UnitBase = Card();
+			p.PlusButtons = Parts<UISprite>(p, "Plus", 3).Select(b => b.gameObject).ToArray();
+			p.MinusButtons = Parts<UISprite>(p, "Minus", 3).Select(b => b.gameObject).ToArray();
+			p.LabelHp = Parts<UILabel>(p, "Hp", 7);
+			p.LabelAttack = Parts<UILabel>(p, "Attack", 7);
+			p.LabelDefense = Parts<UILabel>(p, "Defense", 7);
+			p.LabelLimitBreak = Parts<UILabel>(p, "LimitBreak", 8);
+			TestGame.Child(p.FuriwakeButton, "Label", typeof(UIGradientLabel));
+			TestGame.Child(p.LimitBreakPopup, "Window/Unit");
+		});
+		page.Init();
+		Assert.Equal(unit.extendPoint.ToString(), page.UnionSkillLabel.text);
+		Assert.Equal("[4ac11a]" + after.extendPoint + "[-]", page.UnionSkillUpLabel.text);
+		Assert.Equal("[4ac11a]" + after.limitBreakLevel + "[-]", page.GenkaiUpLabel.text);
+		Assert.Same(after, page.LimitBreakPopup.GetComponentsInChildren<UnitBaseController>(true).Single().UnitModel);
+		TestGame.Click(page.LimitBreakPopupOkButton);
+		Assert.True(TestGame.Run(() => page.AnimationGroup.activeSelf));
+		TestGame.Click(page.TouchScreenForAnimation);
+		Assert.Equal(after.extendPoint.ToString(), page.ExperiencePointLabel.text);
+		UnityEngine.Object.Destroy(page.gameObject);
+	}
+
+	[Fact]
+	public void FootersUnionButtonOpensTheUnitListWithEveryUnit()
+	{
+		TestGame.Switch("home_page", new HomePagePretask(false));
+		// Nothing has read the union table yet, as at the start.
+		Singleton<DataBase>.Instance.DeleteModel<UnitUnionMstModel>();
+		FooterMenuPageController footer = TestGame.Prefab<FooterMenuPageController>(f => {
+			f.transform.parent = TestGame.Child(new GameObject("footer_menu_page"), "Anchor").transform;
+			f.FooterButtonArray = Parts<UISprite>(f, "Footer", 6).Select(b => b.gameObject).ToArray();
+			f.UnitButtonArray = Parts<UISprite>(f, "Unit", 6).Select(b => b.gameObject).ToArray();
+			TestGame.Child(f.SummonButtonBubble, "Sprite_Event");
+		});
+		TestGame.Click(footer.UnitButtonArray[(int)FooterMenuUtility.UnitButtonType.Union]);
+		Assert.True(TestGame.Run(() => FooterMenuRuntimeModel.Get().PageName == "unit_list_page" && !Singleton<PageSwitchManager>.Instance.IsPageSwitching()));
+		UnityEngine.Object.Destroy(footer.transform.root.gameObject);
+
+		// The list page as its root opens it after the pretask (Init): a card for each unit, from the grid's pooled cards.
+		UnitListModel units = TestGame.Model<UnitListModel>();
+		UnitListPageController list = TestGame.Prefab<UnitListPageController>(l => {
+			l.UnitBase = Card();
+			l.UIGrid.transform.parent = TestGame.Child(l.gameObject, "Panel", typeof(UIPanel), typeof(UIDraggablePanel)).transform;
+			l.UIGrid.AddComponent<UIGrid>().cellHeight = 10;
+			l.UIGrid.AddComponent<UIWrapContent>();
+			foreach (UnitSimpleModel u in units.unitList) NGUITools.AddChild(l.UIGrid, l.UnitBase).SetActive(true);
+		});
+		list.Init();
+		Assert.Equal("ユニット統合", list.Title.text);
+		UnitBaseController[] cards = list.UIGrid.GetComponentsInChildren<UnitBaseController>();
+		Assert.Equal(units.unitList.Where(u => u.isVisible).Select(u => u.unitDataId), cards.Select(c => c.UnitModel.unitDataId));
+		Assert.True(cards.Length > 1);
+		UnityEngine.Object.Destroy(list.gameObject);
 	}
 
 	[Fact]

@@ -259,8 +259,28 @@ public class EventQuestDetailPageController : UIControllerBase
 		NGUICamera.GetComponent<UICamera>().eventReceiverMask = 1 << Config.LAYER_DEFAULT;
 	}
 
+	/// <summary>
+	/// Fills the rows of RankingBase in order with the friend ranking that landed, once their unit
+	/// icons are loaded; the page is then no longer busy, so the ranking button opens the ranking.
+	/// </summary>
 	protected void SetFriendRankingDisp()
 	{
+		RealtimeRankingModel ranking = Singleton<DataBase>.Instance.GetModel<RealtimeRankingModel>();
+		RankingListModel[] rows = ranking != null ? ranking.rankingList : new RankingListModel[0];
+		foreach (RankingListModel row in rows)
+		{
+			BackgroundLoader.AddTexture("unit/icon", row.unitImg + ".png");
+		}
+		BackgroundLoader.StartLoad(() =>
+		{
+			RankingUnitBaseController[] rowControllers = RankingBase.GetComponentsInChildren<RankingUnitBaseController>(true);
+			for (int i = 0; i < rowControllers.Length && i < rows.Length; i++)
+			{
+				rowControllers[i].rankerData = rows[i];
+				rowControllers[i].Init();
+			}
+			isWorking = false;
+		});
 	}
 
 	/// <summary>

@@ -253,6 +253,8 @@ public class MenuInvitationPageController : UIControllerBase {
 		ClosePopupWindow();
 
 		NativePlugin.NativeInterfacePlugin.InitPlugin();
+		// The tweet's result (tweetSuccessCallback/tweetErrorCallback) comes back to this page.
+		FindObjectOfType<NativePlugin.NativeInterfacePlugin>().TwitterController = gameObject;
 
 		NativePlugin.NativeInterfacePlugin.twitterUpdateStatus (GetReplacedPlaceholderInviteMessage());
 	}

@@ -48,6 +48,8 @@ public class PretaskUtility : MonoBehaviour
                 return new MenuInvitationPagePretask();
             case "mission_top_page":
                 return new MissionTopPagePretask();
+            case "competition_top_page":
+                return new CompetitionTopPagePretask();
         }
 
         return null;

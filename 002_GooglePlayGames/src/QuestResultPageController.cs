@@ -478,6 +478,8 @@ public class QuestResultPageController : UIControllerBase {
 		yield return null;
 
 		NativePlugin.NativeInterfacePlugin.InitPlugin();
+		// The upload's result (tweetWithImgSuccessCallback/tweetWithImgErrorCallback) comes back to this page.
+		FindObjectOfType<NativePlugin.NativeInterfacePlugin>().TwitterController = gameObject;
 		NativePlugin.NativeInterfacePlugin.twitterUpdateStatusWithImage(message,texture_data, texture_data.LongLength);
 
 		while (!twitter_upload_end) {

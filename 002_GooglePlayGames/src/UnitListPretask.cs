@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 
 /// <summary>
-/// Loads the unit list page (union base and material choice): the user and the user's units with
-/// their icons.
+/// Loads the unit list page (union base and material choice): the user, the user's units with
+/// their icons and, for the union modes, the union table.
 /// </summary>
 public class UnitListPretask : ConnectionTask
 {
@@ -22,6 +22,8 @@ public class UnitListPretask : ConnectionTask
 			Singleton<DataBase>.Instance.DeleteModel<UnitListModel>();
 		}
 		GetData<UnitGetUnitListRequest, UnitListModel>(OnReceiveUnitList);
+		// The union modes show each unit's union limit from the union table.
+		if (UnitListProperties.NeedUnionMst) GetData<UnitGetUnitUnionMstRequest, UnitUnionMstModel>(null);
 	}
 
 	private void OnReceiveUnitList(UnitListModel model)

@@ -33,7 +33,8 @@ public class UnitUnionPagePretask : ConnectionTask
 		}
 	}
 
-	// The result plays on the page (playAnimation); the materials are gone, so the stored unit list is stale.
+	// The result plays on the page (playAnimation) against the unit before it (BeforeSelectedModel);
+	// the materials are gone, so the stored unit list is stale.
 	private void OnReceiveUnion(UnitUnionRes res)
 	{
 		if (!res.header.IsSuccess()) {
@@ -41,6 +42,7 @@ public class UnitUnionPagePretask : ConnectionTask
 			return;
 		}
 		Singleton<DataBase>.Instance.SetModel<UnitUnionResultModel>(res.union);
+		UnitListProperties.SelectedModel = res.union.afterBaseUnitData;
 		UnitUnionPageController.playAnimation = true;
 		UnitListProperties.clearSelectList();
 		UnitListModel unitList = Singleton<DataBase>.Instance.GetModel<UnitListModel>();

@@ -139,7 +139,9 @@ public partial class GameServer
 				return;
 			}
 			if (path.StartsWith("/texture/") || path.StartsWith("/assetbundle/")) {
-				answer = path.EndsWith(".png") || path.EndsWith(".jpg") ? BlankPng : new byte[16];
+				// A bundle of the audio categories says it holds a clip (the engine stand-in then hands a blank one on).
+				answer = path.EndsWith(".png") || path.EndsWith(".jpg") ? BlankPng
+					: new[] { "bgm", "se", "story_se", "story_voice" }.Any(c => path.StartsWith("/assetbundle/" + c + "/")) ? System.Text.Encoding.ASCII.GetBytes("AudioClip") : new byte[16];
 			} else {
 				lock (gate) answer = Dispatch(new Call { Path = path, Query = req.QueryString, Body = body.ToArray() });
 				context.Response.ContentType = "application/x-msgpack";

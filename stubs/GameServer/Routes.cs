@@ -7,7 +7,7 @@ using MessagePack;
 public partial class GameServer
 {
 	readonly Dictionary<string, string> migrations = new Dictionary<string, string>();
-	bool inviteReceived;
+	bool inviteReceived, competitionTopSeen;
 	DateTime migrationIssued;
 
 	void Routes()
@@ -83,6 +83,24 @@ public partial class GameServer
 			user.gateKey = GATE_KEY_MAX;
 			throw new Fail(STATUS_GATE_KEY_CHARGED, "Gate keys charged.");
 		});
+		// The competition top (/competition/top) from the competition quest: the user's run and place among friends by distance,
+		// its distance rewards (got when the user's distance reaches them), the user with their gate keys; the help shows on the first visit.
+		provided["CompetitionTopModel"] = () => {
+			CompetitionQuestDataModel q = competitionQuests[0];
+			CompetitionRankModel[] ranking = Players(friends).Select(p => new CompetitionRankModel { userData = p.userData, leaderUnit = PartyUnit(p.leaderUnitData, 0), distance = p.userData.level * 100 })
+				.Concat(new[] { new CompetitionRankModel { userData = user, leaderUnit = PartyUnit(Leader(), 0), distance = q.userDistance } }).OrderByDescending(r => r.distance).ToArray();
+			for (int i = 0; i < ranking.Length; i++) { ranking[i].rank = i + 1; ranking[i].totalDistance = ranking[i].distance; }
+			CompetitionDistanceRewardModel[] rewards = q.targetDistance.Select(t => new CompetitionDistanceRewardModel { distance = t.distance, dataType = t.distanceItem[0].itemType, dataId = t.distanceItem[0].itemId,
+				unitImg = t.distanceItem[0].unitImg, name = t.distanceItem[0].unitImg, quantity = 1, isGet = q.userDistance >= t.distance }).ToArray();
+			bool first = !competitionTopSeen;
+			competitionTopSeen = true;
+			return new CompetitionTopModel { isCompetitionOpen = true, isEntry = true, isFirst = first, gateKeyRecoverMinute = 30, userData = user, leaderUnit = PartyUnit(Leader(), 0),
+				cluster = new CompetitionClusterModel { competitionClusterName = "Class 1", nextCompetitionClusterName = "Class 2", competitionClusterCondition = "Run " + q.targetDistance.Last().distance + "m" },
+				competitionQuestMst = new CompetitionQuestMstModel { dispEventStartDate = string.Empty, dispEventEndDate = q.endDate, eventTitleLogo = string.Empty },
+				record = new CompetitionRecordModel { distance = q.userDistance }, rankingData = ranking, distanceReward = rewards, nextDistanceReward = rewards.FirstOrDefault(r => !r.isGet),
+				rankingReward = new[] { 1, 2, 3 }.Select(r => new CompetitionRankingRewardModel { rank = r, dataType = ItemIconUtility.CATEGORY_PURCASE_MONEY, quantity = 4 - r, name = "Summon stone", unitImg = "item_summonblock" }).ToArray(),
+				eventRankingReward = new CompetitionRankingRewardModel[0] };
+		};
 
 		// Parties.
 		// The partner chosen before a battle takes each party's partner slot (else its first empty one) until the next choice.

@@ -38,7 +38,8 @@ public partial class GameServer
 		extendCostMst = Enumerable.Range(1, 3).SelectMany(t => Enumerable.Range(1, 30).Select(l => new UnitExtendCostMstModel { type = (UnitExtendCostMstModel.TYPE)t, level = l, exp = 1 })).ToArray()
 	};
 
-	const int GATE_KEY_MAX = 5, SUMMON_COST = 5, PRESENT_MAX = 100, UNIT_MAX_LEVEL = 50, NORMAL_SUMMON_ID = 2, NORMAL_SUMMON_POINTS = 10;
+	// Gate keys: four, as the competition top shows them (CompetitionTopPageController.GATE_KEY_MAX).
+	const int GATE_KEY_MAX = 4, SUMMON_COST = 5, PRESENT_MAX = 100, UNIT_MAX_LEVEL = 50, NORMAL_SUMMON_ID = 2, NORMAL_SUMMON_POINTS = 10;
 
 	void Seed()
 	{

@@ -1,4 +1,4 @@
-// Stands in for the Unity engine: WWW and WWWForm doing real HTTP on a background thread; AssetBundle as a blank placeholder.
+// Stands in for the Unity engine: WWW and WWWForm doing real HTTP on a background thread; AssetBundle as a blank placeholder (a blank clip for audio).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -83,7 +83,7 @@ namespace UnityEngine
 		public string text => Encoding.UTF8.GetString(bytes);
 		// images and bundles are blank placeholders
 		public Texture2D texture => tex ?? (tex = new Texture2D(2, 2));
-		public AssetBundle assetBundle => bundle ?? (bundle = done && error == null ? new AssetBundle { name = url } : null);
+		public AssetBundle assetBundle => bundle ?? (bundle = done && error == null ? new AssetBundle { name = url, holds = Encoding.ASCII.GetString(body) } : null);
 
 		public static string EscapeURL(string s) => Uri.EscapeDataString(s).Replace("%20", "+");
 		public static string UnEscapeURL(string s) => Uri.UnescapeDataString(s.Replace("+", " "));
@@ -122,10 +122,13 @@ namespace UnityEngine
 		}
 	}
 
-	// a downloaded bundle holds no engine assets here
+	// a downloaded bundle holds no engine assets here, but for an audio one (its body says "AudioClip", as the server
+	// stand-in's audio bundles do): its main asset is a blank clip
 	public class AssetBundle : Object
 	{
-		public Object mainAsset => null;
+		internal string holds = string.Empty;
+		Object main;
+		public Object mainAsset => main ?? (main = holds == "AudioClip" ? new AudioClip { name = name } : null);
 		public Object Load(string name, Type type) => null;
 		public void Unload(bool unloadAllLoadedObjects) => EngineLoop.DestroyNow(this);
 	}
