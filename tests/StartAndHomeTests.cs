@@ -188,4 +188,16 @@ public class StartAndHomeTests
 		BackToTitle();
 		Assert.False(Pages.isMaintenance);
 	}
+
+	[Fact]
+	public void LoginSampleScreensButtonSignsInThroughThePlugin()
+	{
+		TestGame.Start();
+		bool signedIn = false;
+		Singleton<LoginManager>.Instance.AddLoginOnFinishCallBack(() => signedIn = true);
+		GameObject sample = new GameObject("LoginSamplePage", typeof(LoginSamplePage));
+		GUI.Press("LoginAndRegister");
+		Assert.True(TestGame.Run(() => signedIn, 5));
+		Object.Destroy(sample);
+	}
 }

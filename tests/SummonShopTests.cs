@@ -101,6 +101,17 @@ public class SummonShopTests
 		effect.JewelPositionList = new List<Vector3> { Vector3.zero };
 		effect.gameObject.SetActive(true);
 		Assert.Equal(1, effect.PointRootAnimation.transform.childCount);
+
+		// The reveal its animation calls puts the unit's model in the animation's unit box, its stars and rarity claw shown.
+		new GameObject("smn_unit_point").transform.parent = effect.ReraSterUnitAnimationBase.transform;
+		new GameObject("UnitBox").transform.parent = effect.ReraSterUnitAnimationBase.transform.GetChild(0);
+		foreach (string claw in new[] { "resoult_R", "resoult_SR", "resoult_UR", "resoult_LR", "resoult_GR" }) new GameObject(claw).transform.parent = effect.ResoultRoot.transform;
+		effect.RareStarBase.AddComponent<SummonStarSprite>();
+		effect.RareStarBase.SetActive(true);
+		effect.StarGroup.SetActive(true);
+		effect.ShowReraSterUnitAnimation();
+		Assert.Equal(got.assetName + "(Clone)", effect.SummonEffectObject.transform.Find("UnitAnimation/smn_unit_point/UnitBox").GetChild(0).name);
+		Assert.Equal(got.rarity, effect.StarGroup.transform.childCount);
 		effect.OnButtonClicked();
 		Assert.True(TestGame.Run(() => Idle() && TestGame.Model<UnitDetailPageParamModel>() != null));
 		Assert.Same(got, TestGame.Model<UnitSelectedModel>().unitMstModel);

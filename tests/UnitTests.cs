@@ -18,26 +18,49 @@ public class UnitTests
 
 	static UserDataModel User() => TestGame.Call<UserDataRes>(done => MsgPackDataAPI.CreateConnection<UserDataRes>("/user", done)).user;
 
-	// A page controller as its prefab holds it: empty public widget and object fields get blank ones (buttons with a collider and a sprite).
-	static T Page<T>() where T : MonoBehaviour
+	// A page controller as its prefab holds it: empty public widget and object fields get blank ones (objects are buttons with a
+	// collider, a sprite and a button; five of an array; grouped fields too); setup adds the parts its code finds by name.
+	static T Page<T>(Action<T> setup = null) where T : MonoBehaviour
 	{
 		GameObject go = new GameObject(typeof(T).Name);
 		go.SetActive(false);
-		T page = go.AddComponent<T>();
-		foreach (FieldInfo f in typeof(T).GetFields(BindingFlags.Public | BindingFlags.Instance)) {
-			if (f.GetValue(page) as UnityEngine.Object != null) continue;
-			GameObject part = new GameObject(f.Name);
-			part.transform.parent = go.transform;
-			if (f.FieldType == typeof(GameObject)) {
-				part.AddComponent<BoxCollider>();
-				part.AddComponent<UISprite>();
-				f.SetValue(page, part);
-			} else if (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract) {
-				f.SetValue(page, part.AddComponent(f.FieldType));
-			}
-		}
+		T page = Part<T>(go);
+		setup?.Invoke(page);
 		go.SetActive(true);
 		return page;
+	}
+
+	static T Part<T>(GameObject go) where T : Component
+	{
+		T c = go.AddComponent<T>();
+		Fill(c, go.transform);
+		return c;
+	}
+
+	static void Fill(object o, Transform at)
+	{
+		foreach (FieldInfo f in o.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance)) {
+			Type t = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType;
+			object v = f.GetValue(o);
+			if (t.IsClass && t.IsSerializable && !f.FieldType.IsArray && t.Assembly == typeof(PageRoot).Assembly) {
+				f.SetValue(o, v ?? Activator.CreateInstance(t));
+				Fill(f.GetValue(o), at);
+				continue;
+			}
+			if (v is UnityEngine.Object u && u != null || v is Array a && a.Length > 0 || t != typeof(GameObject) && (!typeof(Component).IsAssignableFrom(t) || t.IsAbstract)) continue;
+			Array parts = Array.CreateInstance(t, f.FieldType.IsArray ? 5 : 1);
+			for (int i = 0; i < parts.Length; i++) {
+				GameObject part = new GameObject(f.Name);
+				part.transform.parent = at;
+				if (t == typeof(GameObject)) {
+					part.AddComponent<BoxCollider>();
+					part.AddComponent<UISprite>();
+					part.AddComponent<UIButton>();
+				}
+				parts.SetValue(t == typeof(GameObject) ? (object)part : part.AddComponent(t), i);
+			}
+			f.SetValue(o, f.FieldType.IsArray ? parts : parts.GetValue(0));
+		}
 	}
 
 	[Fact]
@@ -85,39 +108,83 @@ public class UnitTests
 		Assert.Equal(3, stories[0].userQuestState);
 	}
 
+	// A unit card as the unit_base prefab holds it (inactive, as a prefab is): its stars drawn from the card atlas, its phase marks animated.
+	static UnitBaseController Card(GameObject go)
+	{
+		go.SetActive(false);
+		UnitBaseController card = Part<UnitBaseController>(go);
+		card.StarSprite.atlas = new GameObject("card_atlas").AddComponent<UIAtlas>();
+		card.StarSprite.atlas.spriteList = Enumerable.Range(1, 7).SelectMany(r => new[] { "s", "g" }.Select(c => new UISpriteData { name = "card_star_" + c + "_0" + r, width = 20 * r })).ToList();
+		foreach (GameObject phase in new[] { card.PhaseSprite, card.PhaseSprite2, card.PhaseSprite3, card.PhaseSprite4 }) new GameObject("Card_Animation").transform.parent = phase.transform;
+		return card;
+	}
+
+	// The party edit page's prefab: five parties on a selector panel, each of five slots (a frame controller with its status and a change button).
+	static void PartyEditPrefab(PartyEditPageController page)
+	{
+		page.Panel.AddComponent<SelectorPanel>();
+		Transform grid = new GameObject("Grid", typeof(UIGrid)).transform;
+		grid.parent = page.Panel.transform;
+		for (int p = 0; p < 5; p++) {
+			page.PartyButton[p].name = "Button_Party_" + (p + 1);
+			page.PartyButton[p].AddComponent<UIToggle>();
+			page.Parties[p].name = "Party_" + (p + 1);
+			page.Parties[p].transform.parent = grid;
+			Transform slots = new GameObject("Units").transform;
+			slots.parent = page.Parties[p].transform;
+			for (int k = 1; k <= 5; k++) {
+				Transform slot = new GameObject("Unit_" + k).transform;
+				slot.parent = slots;
+				GameObject frame = new GameObject("Unit_Sprite_BG", typeof(BoxCollider));
+				frame.transform.parent = slot;
+				PartySelectBaseController c = Part<PartySelectBaseController>(frame);
+				c.BGSprite = frame.AddComponent<UISprite>();
+				c.LeaderBG = "frame_leader";
+				c.FriendBG = "frame_partner";
+				c.NormalBG = "frame_normal";
+				c.Status.name = "Sprite_Status_Bg";
+				Part<UnitStatusBaseController>(c.Status);
+				new GameObject("Button") { tag = "PartyEditUnit" }.transform.parent = c.ChangeUnit.transform;
+			}
+		}
+	}
+
 	[Fact]
 	public void PartyEditSavesTheChangedPartyAndALaterReadShowsIt()
 	{
 		Switch("party_edit_page", new PartyEditPagePretask(1));
-		PartyModel[] before = TestGame.Model<PartyModel[]>();
-		Assert.Equal(5, before.Length);
-		Assert.All(before, p => Assert.Equal(5, p.partyUnit.Length));
+		PartyModel party = TestGame.Model<PartyModel[]>()[0];
+		int slot = Array.FindIndex(party.partyUnit, m => m.unitDataId == 0 && m.isPartnerUnit == 0);
+		UnitSimpleModel pick = TestGame.Model<UnitListModel>().unitList.First(u => party.partyUnit.All(m => m.unitUniqueId != u.unitMst.unitUniqueId));
+		PartyEditPageController page = Page<PartyEditPageController>(PartyEditPrefab);
+		Transform frame = page.Parties[0].transform.GetChild(0).GetChild(slot).GetChild(0);
+		Assert.True(TestGame.Run(() => frame.GetComponent<UISprite>().spriteName != null));
 
-		// A unit picked on the card selection page for party 2's first slot: back on the edit page its whole data is read.
-		TestGame.Switch("party_card_selection_page", new PartyCardSelectionPagePretask());
-		UnitSimpleModel pick = TestGame.Model<UnitListModel>().unitList.First(u => before[1].partyUnit.All(m => m.unitDataId != u.unitDataId));
-		PartyEditRuntimeModel runtime = ScriptableObject.CreateInstance<PartyEditRuntimeModel>();
-		runtime.UnitModel = pick;
-		Singleton<DataBase>.Instance.SetModel(runtime);
-		Singleton<DataBase>.Instance.SetModel(new UnitSelectedModel { unitModel = pick });
-		PartyEditPageController.InChangeUnit = new GameObject("slot");
-		TestGame.Switch("party_edit_page", new PartyEditPagePretask(2, true));
-		PartyEditPageController.InChangeUnit = null;
-		Assert.NotSame(pick, runtime.UnitModel);
-		Assert.Equal(pick.unitDataId, runtime.UnitModel.unitDataId);
+		// The slot's change button opens the unit list, where the unit is chosen; back on the edit page it stands in the slot.
+		page.OnChangeUnitButtonClicked(frame.GetComponent<PartySelectBaseController>().ChangeUnit.transform.GetChild(0).gameObject);
+		Assert.True(TestGame.Run(() => FooterMenuRuntimeModel.Get().PageName == "unit_top_page" && !Singleton<PageSwitchManager>.Instance.IsPageSwitching()));
+		page.gameObject.SetActive(false);	// suspended by the switch
+		UnitBaseController card = Card(new GameObject("card"));
+		card.UnitModel = pick;
+		GameObject list = new GameObject("unit_top_page");
+		list.SetActive(false);
+		list.AddComponent<UnitTopPageController>().OnUnitButtonClicked(card.gameObject);
+		Assert.True(TestGame.Run(() => FooterMenuRuntimeModel.Get().PageName == "party_edit_page" && !Singleton<PageSwitchManager>.Instance.IsPageSwitching()));
+		page.gameObject.SetActive(true);
+		Assert.Equal(pick.unitDataId, frame.GetComponent<PartySelectBaseController>().model.unitDataId);
+		Assert.Equal(pick.unitDataId, TestGame.Model<PartyEditRuntimeModel>().saveParties[0].partyUnit[slot].unitDataId);
 
-		// Sent as OnUpdateParty builds it: the changed party with its slots, the others with five empty slots.
-		PartyModel[] save = before.Select(p => new PartyModel { partyDataId = p.partyDataId, partyName = p.partyName, partyUnit = new PartyUnitModel[5] }).ToArray();
-		save[1].partyChanged = 1;
-		save[1].partyUnit = before[1].partyUnit.Select(m => new PartyUnitModel { unitDataId = m.unitDataId, unitOrder = m.unitOrder }).ToArray();
-		save[1].partyUnit[0] = new PartyUnitModel { unitDataId = pick.unitDataId, isLeaderUnit = 1 };
-		Assert.True(TestGame.Call<PartyRes>(done => MsgPackDataAPI.CreatePostConnection<SavePartiesReq, PartyRes>("/party/saveParties", new SavePartiesReq(save), done)).header.IsSuccess());
-
+		// Leaving the page saves the party; a later read shows every unit in its slot and the partner's slot kept.
+		page.gameObject.SetActive(false);
+		Assert.True(TestGame.Run(() => TestGame.Model<PartyEditRuntimeModel>().saveParties == null));
 		Switch("party_edit_page", new PartyEditPagePretask(1));
-		PartyModel[] after = TestGame.Model<PartyModel[]>();
-		Assert.Equal(pick.unitDataId, after[1].partyUnit[0].unitDataId);
-		Assert.Equal(1, after[1].partyUnit[0].isLeaderUnit);
-		Assert.Equal(before[0].partyUnit.Select(m => m.unitDataId), after[0].partyUnit.Select(m => m.unitDataId));
+		PartyModel after = TestGame.Model<PartyModel[]>()[0];
+		Assert.Equal(party.partyUnit.Select((m, i) => i == slot ? pick.unitDataId : m.unitDataId), after.partyUnit.Select(m => m.unitDataId));
+		Assert.Equal(party.partyUnit.Select(m => m.isPartnerUnit), after.partyUnit.Select(m => m.isPartnerUnit));
+		Assert.Equal(pick.unitMst.unitUniqueId, after.partyUnit[slot].unitUniqueId);
+		UnityEngine.Object.Destroy(page.gameObject);
+		UnityEngine.Object.Destroy(list);
+		UnityEngine.Object.Destroy(card.gameObject);
 	}
 
 	[Fact]
@@ -152,6 +219,19 @@ public class UnitTests
 
 	static UnitEvolutionDetailRes Evolve(UnitSimpleModel unit) => TestGame.Call<UnitEvolutionDetailRes>(done => MsgPackDataAPI.CreateConnection<UnitEvolutionDetailRes>("/unit/evolution?unit_data_id=" + unit.unitDataId, done));
 
+	// The evolution page's prefab: the material slots' covers, the gauges' segments, the Evolve button's label, the card it shows.
+	static void EvolutionPrefab(EvolutionMaterialCardSelectionPageController page)
+	{
+		page.NGUICamera.AddComponent<UICamera>();
+		Card(page.UnitBase);
+		new GameObject("Background").transform.parent = page.EvolutionButton.transform;
+		new GameObject("Label", typeof(UIGradientLabel)).transform.parent = page.EvolutionButton.transform.GetChild(0);
+		foreach (UISprite material in page.SpriteMaterial) new GameObject("Transparent_Black").transform.parent = material.transform;
+		foreach (GameObject gauge in new[] { page.Skill1, page.Skill2, page.Skill3, page.Skill4, page.Skill5, page.Skill6, page.SkillAfter1, page.SkillAfter2, page.SkillAfter3, page.SkillAfter4, page.SkillAfter5, page.SkillAfter6 }) {
+			for (int i = 0; i < 4; i++) new GameObject(i.ToString(), typeof(UISprite)).transform.parent = gauge.transform;
+		}
+	}
+
 	[Fact]
 	public void EvolutionUsesUpItsMaterialsAndIsRefusedWithoutThem()
 	{
@@ -163,24 +243,41 @@ public class UnitTests
 			TestGame.Call<UnitPowerUpRes>(done => MsgPackDataAPI.CreateConnection<UnitPowerUpRes>("/unit/power_up?unit_data_id=" + u.unitDataId + "&unit_growth_point=" + points, done));
 		}
 
-		// The material page of the first: the materials its master needs and the user's stock (the seed holds three of the two needed).
-		Singleton<DataBase>.Instance.SetModel(new UnitSelectedModel { unitModel = bases[0] });
+		// The material page of the first card tapped: the materials its master needs and the user's stock (the seed holds three of the two needed), all conditions met.
+		Singleton<DataBase>.Instance.SetModel(new UnitSelectedModel { unitModel = bases[0], unit = Card(new GameObject("card")).gameObject });
 		TestGame.Switch("evolution_material_card_selection_page", new EnvolutionMaterialCardSelectionPagePretask());
 		UnitEvolutionDetailModel detail = TestGame.Model<UnitEvolutionDetailModel>();
 		UnitEvolutionMaterialDataModel need = detail.unitData.unitMst.unitLostEvolutionMaterial.Single();
 		int stock = detail.GetEvolutionMaterialById(need.evolutionMaterialMstId).num;
 		Assert.InRange(stock, need.num, 2 * need.num - 1);
 		int gold = User().virtualMoney;
+		EvolutionMaterialCardSelectionPageController page = Page<EvolutionMaterialCardSelectionPageController>(EvolutionPrefab);
+		if (page.HelpWindow.activeSelf) page.OnHelpCloseButtonClicked();	// the help a first visit opens
+		Assert.True(page.EvolutionConditions.LvOK.activeSelf && page.EvolutionConditions.BaseOK.activeSelf && page.EvolutionConditions.GoldOK.activeSelf);
+		Assert.Equal((need.num * need.evolutionMaterialMst.gold).ToString(), page.LabelConsumeGold.text);
+		Assert.True(page.EvolutionButton.collider.enabled);
 
-		UnitEvolutionDetailRes done1 = Evolve(bases[0]);
-		Assert.True(done1.header.IsSuccess());
+		// Its Evolve button evolves the unit and opens the effect page, which shows it.
+		page.OnEvolutionButtonClicked();
+		Assert.True(TestGame.Run(() => FooterMenuRuntimeModel.Get().PageName == "evolution_effect_page" && !Singleton<PageSwitchManager>.Instance.IsPageSwitching()));
+		page.gameObject.SetActive(false);	// suspended by the switch
 		Assert.Equal(bases[0].unitMst.evolutionUnitId, Units().Single(u => u.unitDataId == bases[0].unitDataId).unitMstId);
 		Assert.Equal(gold - need.num * need.evolutionMaterialMst.gold, User().virtualMoney);
-		TestGame.Switch("evolution_effect_page", new EvolutionEffectPagePretask());
+		EvolutionEffectPageController effect = Page<EvolutionEffectPageController>();
+		Assert.True(effect.Effect.activeSelf);
+		Assert.Equal(1, effect.UnitParentTrans.childCount);
+		UnityEngine.Object.Destroy(effect.gameObject);
+		UnityEngine.Object.Destroy(page.gameObject);
 		TestGame.Switch("evolution_material_page", new EvolutionMaterialPagePretask());
 		Assert.Equal(stock - need.num, TestGame.Model<UserEvolutionMaterialDataModel>().userEvolutionMaterialData.Single(m => m.evolutionMaterialMstId == need.evolutionMaterialMstId).num);
 
-		// Too few left for the second: refused in the header, the unit stays as it was.
+		// Too few left for the second: its page shows the materials missing and turns the Evolve button off; the server refuses it too.
+		Singleton<DataBase>.Instance.SetModel(new UnitSelectedModel { unitModel = bases[1], unit = Card(new GameObject("card")).gameObject });
+		TestGame.Switch("evolution_material_card_selection_page", new EnvolutionMaterialCardSelectionPagePretask());
+		page = Page<EvolutionMaterialCardSelectionPageController>(EvolutionPrefab);
+		Assert.True(page.EvolutionConditions.BaseNO.activeSelf);
+		Assert.False(page.EvolutionButton.collider.enabled);
+		UnityEngine.Object.Destroy(page.gameObject);
 		UnitEvolutionDetailRes refused = Evolve(bases[1]);
 		Assert.False(refused.header.IsSuccess());
 		Assert.Equal(bases[1].unitMstId, Units().Single(u => u.unitDataId == bases[1].unitDataId).unitMstId);

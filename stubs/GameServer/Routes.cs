@@ -347,15 +347,16 @@ public partial class GameServer
 
 	PartyModel[] Saved(Call c) => c.Req<SavePartiesReq>().parties ?? throw new Fail(STATUS_BAD, "no parties");
 
-	// A saved party's five slots, checked against the units owned (a partner's slot stays empty); the leader is the slot marked so, else the first filled one.
+	// A saved party's five slots, checked against the units owned (a partner's slot stays the partner's, empty); the leader is the slot marked so, else the first filled one.
 	PartyUnitModel[] Members(PartyModel p)
 	{
-		PartyUnitModel[] slots = (p.partyUnit ?? new PartyUnitModel[0]).Concat(new PartyUnitModel[5]).Take(5).Select(m => m != null && m.unitDataId != 0 && m.isPartnerUnit != 1 ? m : null).ToArray();
+		PartyUnitModel[] sent = (p.partyUnit ?? new PartyUnitModel[0]).Concat(new PartyUnitModel[5]).Take(5).ToArray();
+		PartyUnitModel[] slots = sent.Select(m => m != null && m.unitDataId != 0 && m.isPartnerUnit != 1 ? m : null).ToArray();
 		int[] ids = slots.Where(m => m != null).Select(m => m.unitDataId).ToArray();
 		if (ids.Length == 0 || ids.Distinct().Count() != ids.Length) throw new Fail(STATUS_BAD, "a party needs distinct units");
 		int leader = Array.FindIndex(slots, m => m != null && m.isLeaderUnit == 1);
 		if (leader < 0) leader = Array.FindIndex(slots, m => m != null);
-		PartyUnitModel[] saved = slots.Select((m, i) => m == null ? new PartyUnitModel { unitOrder = i } : PartyUnit(Unit(m.unitDataId), i)).ToArray();
+		PartyUnitModel[] saved = slots.Select((m, i) => m == null ? new PartyUnitModel { unitOrder = i, isPartnerUnit = sent[i] != null && sent[i].isPartnerUnit == 1 ? 1 : 0 } : PartyUnit(Unit(m.unitDataId), i)).ToArray();
 		foreach (PartyUnitModel m in saved) m.isLeaderUnit = m.unitOrder == leader ? 1 : 0;
 		return saved;
 	}

@@ -201,10 +201,18 @@ public partial class GameServer
 		unitDataId = u.unitDataId, unitMstId = u.unitMstId, unitOrder = order, isLeaderUnit = order == 0 ? 1 : 0, name = u.name, shortName = u.unitMst.shortName,
 		unitLevel = u.unitLevel, originUnitLevel = u.unitLevel, hp = u.hp, attack = u.attack, defense = u.defense, originHp = u.hp, originAttack = u.attack, originDefense = u.defense,
 		rarity = u.unitMst.rarity, attribute = u.unitMst.attribute, deckCost = u.unitMst.deckCost, img = u.unitMst.img, assetName = u.unitMst.assetName, evolutionLevel = u.evolLevel,
-		unitStatusMst = u.unitStatusMst, limitBreakLevel = u.limitBreakLevel
+		unitStatusMst = u.unitStatusMst, limitBreakLevel = u.limitBreakLevel, unitUniqueId = u.unitMst.unitUniqueId, battleType = u.unitMst.battleType,
+		leaderSkillName = u.unitMst.leaderSkill?.name, leaderSkillStatement = u.unitMst.leaderSkill?.statement
 	};
 
-	static PartyUnitModel[] Slots(IEnumerable<PartyUnitModel> members) => members.Concat(Enumerable.Range(0, 5).Select(i => new PartyUnitModel { unitOrder = i })).Take(5).ToArray();
+	// The members, with the partner's slot second (where the party edit page puts it in a party without one), the rest empty.
+	static PartyUnitModel[] Slots(IEnumerable<PartyUnitModel> members)
+	{
+		List<PartyUnitModel> slots = members.Concat(Enumerable.Range(0, 5).Select(i => new PartyUnitModel())).Take(4).ToList();
+		slots.Insert(1, new PartyUnitModel { isPartnerUnit = 1 });
+		for (int i = 0; i < 5; i++) slots[i].unitOrder = i;
+		return slots.ToArray();
+	}
 
 	UnitSimpleModel Unit(int unitDataId) => units.FirstOrDefault(u => u.unitDataId == unitDataId) ?? throw new Fail(STATUS_BAD, "no unit " + unitDataId);
 

@@ -1,4 +1,4 @@
-// Stands in for the Unity engine's player loop: frames, lifecycle calls, coroutines, Invoke timers, destroys, Time.
+// Stands in for the Unity engine's player loop: frames, lifecycle calls (OnGUI too), coroutines, Invoke timers, destroys, Time.
 using System;
 using System.Collections;
 using System.Collections.Concurrent;
@@ -72,6 +72,9 @@ namespace UnityEngine
 			}
 			foreach (Coroutine c in coroutines.ToArray()) if (!c.done && Ready(c)) Step(c);
 			foreach (MonoBehaviour mb in live) if (mb.started && Runs(mb)) mb.Call("LateUpdate");
+			GUI.TakePress();
+			foreach (MonoBehaviour mb in live) if (mb.started && Runs(mb)) mb.Call("OnGUI");
+			GUI.pressing = null;
 			foreach (Coroutine c in coroutines.ToArray()) if (!c.done && c.wait is WaitForEndOfFrame) Step(c);
 			foreach (var d in destroys.ToArray()) if (d.Value <= Time.time) { destroys.Remove(d); if (d.Key) DestroyNow(d.Key); }
 			behaviours.RemoveAll(b => b.destroyed);

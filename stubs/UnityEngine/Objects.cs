@@ -147,6 +147,9 @@ namespace UnityEngine
 			return any;
 		}
 
+		// an asset's object (a bundle's prefab) stays out of the scene: nothing finds or unloads it, Instantiate puts a copy in
+		internal static GameObject Asset() { var go = new GameObject(); all.Remove(go); return go; }
+
 		public static GameObject Find(string name)
 		{
 			if (name.Contains("/"))

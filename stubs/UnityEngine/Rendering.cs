@@ -119,14 +119,20 @@ namespace UnityEngine
 	}
 
 	public class GUIStyle { }
-	// immediate-mode GUI: nothing is drawn and nothing is pressed
+	// immediate-mode GUI: nothing is drawn; a button pressed by its text (Press, as input would) is true in the next OnGUI calls while enabled
 	public class GUI
 	{
+		static string pressed;
+		internal static string pressing;
+		public static void Press(string text) => pressed = text;
+		internal static void TakePress() { pressing = pressed; pressed = null; }
+		internal static bool Pressed(string text) => enabled && pressing != null && pressing == text;
+
 		public delegate void WindowFunction(int id);
 		public static bool enabled { get; set; } = true;
 		public static void Label(Rect position, string text) { }
-		public static bool Button(Rect position, string text) => false;
-		public static bool Button(Rect position, string text, GUIStyle style) => false;
+		public static bool Button(Rect position, string text) => Pressed(text);
+		public static bool Button(Rect position, string text, GUIStyle style) => Pressed(text);
 		public static string TextArea(Rect position, string text) => text;
 		public static Vector2 BeginScrollView(Rect position, Vector2 scrollPosition, Rect viewRect) => scrollPosition;
 		public static void EndScrollView() { }
@@ -142,8 +148,8 @@ namespace UnityEngine
 		public static void BeginVertical(params GUILayoutOption[] options) { }
 		public static void EndVertical() { }
 		public static void FlexibleSpace() { }
-		public static bool Button(string text, params GUILayoutOption[] options) => false;
-		public static Rect Window(int id, Rect screenRect, GUI.WindowFunction func, string text, params GUILayoutOption[] options) => screenRect;
+		public static bool Button(string text, params GUILayoutOption[] options) => GUI.Pressed(text);
+		public static Rect Window(int id, Rect screenRect, GUI.WindowFunction func, string text, params GUILayoutOption[] options) { func(id); return screenRect; }
 	}
 
 	[Serializable]

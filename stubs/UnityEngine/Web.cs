@@ -122,11 +122,17 @@ namespace UnityEngine
 		}
 	}
 
-	// a downloaded bundle holds no engine assets here
+	// a downloaded bundle holds blank placeholders: its main asset a prefab (an empty GameObject), a named asset a blank one of the type asked
 	public class AssetBundle : Object
 	{
-		public Object mainAsset => null;
-		public Object Load(string name, Type type) => null;
+		Object main;
+		public Object mainAsset => main ?? (main = Load(name.Substring(name.LastIndexOf('/') + 1), typeof(GameObject)));
+		public Object Load(string name, Type type)
+		{
+			Object asset = type == typeof(GameObject) ? GameObject.Asset() : type == typeof(Texture2D) ? new Texture2D(2, 2) : (Object)Activator.CreateInstance(type, true);
+			asset.name = name;
+			return asset;
+		}
 		public void Unload(bool unloadAllLoadedObjects) => EngineLoop.DestroyNow(this);
 	}
 }
