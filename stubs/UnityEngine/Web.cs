@@ -122,14 +122,19 @@ namespace UnityEngine
 		}
 	}
 
-	// a downloaded bundle holds no engine assets here, but for an audio one (its body says "AudioClip", as the server
-	// stand-in's audio bundles do): its main asset is a blank clip
+	// a downloaded bundle holds blank placeholders: its main asset a prefab (an empty GameObject), or a blank clip for an audio one
+	// (its body says "AudioClip", as the server stand-in's audio bundles do); a named asset a blank one of the type asked
 	public class AssetBundle : Object
 	{
 		internal string holds = string.Empty;
 		Object main;
-		public Object mainAsset => main ?? (main = holds == "AudioClip" ? new AudioClip { name = name } : null);
-		public Object Load(string name, Type type) => null;
+		public Object mainAsset => main ?? (main = Load(name.Substring(name.LastIndexOf('/') + 1), holds == "AudioClip" ? typeof(AudioClip) : typeof(GameObject)));
+		public Object Load(string name, Type type)
+		{
+			Object asset = type == typeof(GameObject) ? GameObject.Asset() : type == typeof(Texture2D) ? new Texture2D(2, 2) : (Object)Activator.CreateInstance(type, true);
+			asset.name = name;
+			return asset;
+		}
 		public void Unload(bool unloadAllLoadedObjects) => EngineLoop.DestroyNow(this);
 	}
 }
