@@ -1775,14 +1775,16 @@ public class UnitTopPageController : UIControllerBase
 		bool isLeader = editModel.IsLeader;
 		PartyModel party = editModel.CurrentPartyModel;
 		int unitIndex = editModel.SelectUnitIndex;
+		int editMode = editModel.editMode;
 
-		// A fresh model is stored, carrying over the leader flag, party and slot index and
+		// A fresh model is stored, carrying over the leader flag, party, slot index and edit mode and
 		// replacing only the unit.
 		editModel = ScriptableObject.CreateInstance<PartyEditRuntimeModel>();
 		editModel.UnitModel = sender.GetComponent<UnitBaseController>().UnitModel;
 		editModel.IsLeader = isLeader;
 		editModel.CurrentPartyModel = party;
 		editModel.SelectUnitIndex = unitIndex;
+		editModel.editMode = editMode;
 		Singleton<DataBase>.Instance.SetModel<PartyEditRuntimeModel>(editModel);
 
 		UnitSelectedModel unitSelectedModel = ScriptableObject.CreateInstance<UnitSelectedModel>();
