@@ -5,13 +5,14 @@ using Xunit;
 
 public class MenuTests
 {
-	// A page controller as its prefab would hold it: every public object field filled, then enabled.
-	static T Page<T>() where T : MonoBehaviour
+	// A page controller as its prefab would hold it: every public object field filled (and set up), then enabled.
+	static T Page<T>(Action<T> setup = null) where T : MonoBehaviour
 	{
 		var go = new GameObject(typeof(T).Name);
 		go.SetActive(false);
 		T c = go.AddComponent<T>();
 		Fill(c, go, 1);
+		if (setup != null) setup(c);
 		go.SetActive(true);
 		return c;
 	}
@@ -162,33 +163,72 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void TutorialNameInputStepSavesTheNameAndTheStepOnTheServer()
+	public void TutorialConversationGoesOnByTapsToItsBlocksEndAndTheNameInputSavesTheName()
 	{
 		TestGame.Start();
 		Assert.False(TutorialManager.inTutorial);
 		// The title resumes a tutorial user at the saved step through the scene's TutorialDebugMode.
 		TutorialDebugMode debug = UnityEngine.Object.FindObjectOfType<TutorialDebugMode>();
-		debug.StartFrom = TutorialDebugMode.TutorialStep.Step4;
-		debug.StartTutorial();
-		Assert.True(TestGame.Run(() => !Singleton<PageSwitchManager>.Instance.IsPageSwitching() && TestGame.Model<SerifListModel>()?.GetSerifId() == 1));
-		Assert.NotEqual(-1, TestGame.Model<SerifListModel>().GetSerifIndexDetailByOrder(25));
-
-		TestGame.Switch("tutorial_story_page", new TutorialCommonPretask(4));
-		Assert.NotNull(TextureListModel.GetTextureModel("unit/full", "50001.png").Texture);
-		TutorialStoryPageController page = Page<TutorialStoryPageController>();
+		TutorialManager.inTutorial = true;
+		ConversationPageController talk = null;
+		TutorialStoryPageController page = null;
 		string name = ReadUser().name == "Noa" ? "Kai" : "Noa";
 		try {
+			debug.StartFrom = TutorialDebugMode.TutorialStep.Step4;
+			debug.StartTutorial();
+			Assert.True(TestGame.Run(() => !Singleton<PageSwitchManager>.Instance.IsPageSwitching() && TestGame.Model<SerifListModel>()?.GetSerifId() == 1));
+
+			// A line a tap (the first tap finishes the typing) from the resumed line to its block's end, which opens the name input.
+			Singleton<DataBase>.Instance.DeleteModel<StoryMstModel>();
+			talk = Page<ConversationPageController>(p => p.Icon.AddComponent<TweenScale>());
+			var shown = new System.Collections.Generic.List<int>();
+			Assert.True(TestGame.Run(() => {
+				if (shown.Count == 0 || shown[shown.Count - 1] != talk.currentOrder) shown.Add(talk.currentOrder);
+				if (talk.NGUICamera.eventReceiverMask != 1 << Config.LAYER_NONE) talk.OnFrameButtonClicked();
+				return FooterMenuRuntimeModel.Get().PageName == "tutorial_story_page" && !Singleton<PageSwitchManager>.Instance.IsPageSwitching();
+			}));
+			Assert.Equal(System.Linq.Enumerable.Range(18, 8), shown);
+			Assert.NotNull(TextureListModel.GetTextureModel("unit/full", "50001.png").Texture);
+
+			page = Page<TutorialStoryPageController>();
 			page.LabelName.text = name;
 			page.OnConfirmButtonClicked();
 			page.OnButtonYesClicked(page.ButtonYes);
 			Assert.True(TestGame.Run(() => { UserDataModel read = ReadUser(); return read.name == name && read.tutorialStep == 4; }));
 			Assert.True(TutorialManager.inTutorial);
 		} finally {
-			UnityEngine.Object.Destroy(page.gameObject);
+			if (talk != null) UnityEngine.Object.Destroy(talk.gameObject);
+			if (page != null) UnityEngine.Object.Destroy(page.gameObject);
 			TutorialManager.SetTutorialStatus(TutorialManager.TutorialStatus.LastStepEnd);
 		}
 		Assert.False(TutorialManager.inTutorial);
 		Assert.True(TestGame.Run(() => ReadUser().tutorialStep > TutorialManager.lastStep));
+	}
+
+	[Fact]
+	public void TutorialResumedAtABattleStepGetsThatBattlesData()
+	{
+		TestGame.Start();
+		TutorialDebugMode debug = UnityEngine.Object.FindObjectOfType<TutorialDebugMode>();
+		var pages = Singleton<PageSwitchManager>.Instance;
+		try {
+			// The title resumes steps 3, 6, 9 and 12 in the battle scene with the tutorial battle's own pretask.
+			foreach (int step in new[] { 3, 6, 9, 12 }) {
+				int quest = 90001 + Array.IndexOf(new[] { 3, 6, 9, 12 }, step);
+				Singleton<DataBase>.Instance.DeleteModel<BattleDataModel>();
+				TutorialManager.inTutorial = true;
+				debug.StartFrom = (TutorialDebugMode.TutorialStep)step;
+				debug.StartTutorial();
+				Assert.True(TestGame.Run(() => GameObject.Find("battle_scene") != null && !pages.IsPageSwitching() && TestGame.Model<BattleDataModel>() != null));
+				BattleDataModel battle = TestGame.Model<BattleDataModel>();
+				Assert.Equal(new[] { quest, quest * 10 + 1 }, new[] { battle.questId, battle.questStepId });
+				Assert.NotEmpty(battle.wave);
+			}
+		} finally {
+			TutorialManager.SetTutorialStatus(TutorialManager.TutorialStatus.LastStepEnd);
+			pages.SwitchScene("main_scene", "home_page", PageSwitchManager.Effect.Loading, new HomePagePretask(true));
+			Assert.True(TestGame.Run(() => GameObject.Find("main_scene") != null && !pages.IsPageSwitching()));
+		}
 	}
 
 	[Fact]

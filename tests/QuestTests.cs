@@ -120,21 +120,60 @@ public class QuestTests
 	}
 
 	[Fact]
-	public void EventTopLandsDailyAndCompetitionQuestsAndRankingIsOrdered()
+	public void CompetitionRunAddsItsDistanceWhichTheResultRankingShowsAsTheUsersScore()
 	{
 		TestGame.Switch("events/event_quest_top_page", new EventQuestTopPagePretask());
 		Assert.NotEmpty(TestGame.Model<DayQuestDataModel[]>());
 		CompetitionQuestDataModel competition = TestGame.Model<CompetitionQuestDataModel[]>()[0];
+		int distance = competition.userDistance;
 
+		// A run of 40 m in the competition chosen on the event top, from its battle to its result.
 		BattleSelectedModel selected = BattleSelectedModel.Get();
 		selected.battleType = BattleType.Competition;
 		selected.questId = competition.competitionQuestId;
-		Singleton<DataBase>.Instance.SetModel<RealtimeRankingModel>(null);
-		TestGame.Switch("events/event_quest_ranking_page", new EventQuestRankingPagePretask());
-		RankingListModel[] rows = TestGame.Model<RealtimeRankingModel>().rankingList;
-		Assert.Contains(rows, r => r.uid == TestGame.Model<UserDataModel>().uid);
-		Assert.Equal(Enumerable.Range(1, rows.Length), rows.Select(r => r.rank));
-		Assert.Equal(rows.Select(r => r.score).OrderByDescending(s => s), rows.Select(r => r.score));
+		selected.IsPendingBattle = false;
+		selected.partyDataId = TestGame.Call<PartyRes>(done => MsgPackDataAPI.CreateConnection("/battle/get_parties", done)).partyList.First(p => p.partyUnit.Any(u => u.unitDataId != 0)).partyDataId;
+		TestGame.Server.User.gateKey = Mathf.Max(1, TestGame.Server.User.gateKey);
+		TestGame.Switch("battle_page", new BattlePreTask());
+		BattleResultModel result = ScriptableObject.CreateInstance<BattleResultModel>();
+		result.battleId = TestGame.Model<BattleDataModel>().battleId;
+		result.competitionQuestId = competition.competitionQuestId;
+		result.competitionDistance = 40;
+		result.win = true;
+		TestGame.Switch("battle_scene_pages/quest_result_page", new BattleEndPreTask(result));
+		Assert.True(TestGame.Model<BattleEffectModel>().score > 0);
+
+		// The result page's ranking step, as its prefab holds it: the user's own row shows the competition's distance.
+		GameObject resultPage = new GameObject("quest_result_page"), step = new GameObject("ranking");
+		resultPage.SetActive(false);
+		step.SetActive(false);
+		QuestResultRankingController ranking = step.AddComponent<QuestResultRankingController>();
+		ranking.resultPageController = resultPage.AddComponent<QuestResultPageController>();
+		ranking.resultPageController.NGUICamera = new GameObject("Camera");
+		ranking.resultPageController.NGUICamera.AddComponent<UICamera>();
+		TestGame.Parts(ranking);
+		foreach (GameObject grid in new[] { ranking.GridAll, ranking.GridFriend, ranking.GridBorder, ranking.pageNumBaseGrid }) grid.AddComponent<UIGrid>();
+		TestGame.Parts(ranking.RankingBase.AddComponent<RankingUnitBaseController>());
+		ranking.pageNumBase.AddComponent<BoxCollider>();
+		foreach (var part in new[] { new { name = "LabelLoading", parent = ranking.ScrollPanel }, new { name = "SpriteBg", parent = ranking.RankingBase }, new { name = "Label", parent = ranking.pageNumBase }, new { name = "Background", parent = ranking.pageNumBase } }) {
+			GameObject go = new GameObject(part.name);
+			go.transform.parent = part.parent.transform;
+			if (part.name == "Label") go.AddComponent<UILabel>(); else go.AddComponent<UISprite>();
+		}
+		step.SetActive(true);
+		Assert.True(TestGame.Run(() => ranking.GridBorder.transform.childCount > 0));
+		RankingUnitBaseController[] rows = ranking.GridBorder.GetComponentsInChildren<RankingUnitBaseController>();
+		RankingUnitBaseController own = rows.Single(r => r.rankerData.uid == TestGame.Model<UserDataModel>().uid);
+		Assert.Equal((distance + 40).ToString(), own.scoreLabel.text);
+		Assert.Equal("bg_myscore", own.transform.FindChild("SpriteBg").GetComponent<UISprite>().spriteName);
+		Assert.Equal(Enumerable.Range(1, rows.Length), rows.Select(r => r.rankerData.rank));
+		Assert.Equal(rows.Select(r => r.rankerData.score).OrderByDescending(x => x), rows.Select(r => r.rankerData.score));
+		Object.Destroy(step);
+		Object.Destroy(resultPage);
+
+		// The event top's quest tells the same rank.
+		TestGame.Switch("events/event_quest_top_page", new EventQuestTopPagePretask());
+		Assert.Equal(own.rankerData.rank, TestGame.Model<CompetitionQuestDataModel[]>()[0].userRanking);
 	}
 
 	[Fact]
@@ -151,6 +190,30 @@ public class QuestTests
 		Assert.Equal(daily.dayQuestId, shown.dayQuestId);
 		RewardDataModel reward = shown.difficulties[0].obtainableItem[0];
 		Assert.NotNull(TextureListModel.GetTextureModel(reward.itemType == 1 ? "unit/icon" : "item/material", reward.unitImg + (reward.itemType == 1 ? ".png" : ".jpg")));
+
+		// Its first difficulty won in 30 s without damage: the difficulty's row on the detail page shows the S rank.
+		BattleSelectedModel selected = BattleSelectedModel.Get();
+		selected.questStepId = shown.difficulties[0].dayQuestDifficulty;
+		selected.IsPendingBattle = false;
+		selected.partyDataId = TestGame.Call<PartyRes>(done => MsgPackDataAPI.CreateConnection("/battle/get_parties", done)).partyList.First(p => p.partyUnit.Any(u => u.unitDataId != 0)).partyDataId;
+		TestGame.Server.User.stamina = TestGame.Server.User.staminaMax;
+		TestGame.Switch("battle_page", new BattlePreTask());
+		BattleResultModel result = ScriptableObject.CreateInstance<BattleResultModel>();
+		result.battleId = TestGame.Model<BattleDataModel>().battleId;
+		result.win = true;
+		result.clearTime = 30;
+		TestGame.Switch("battle_scene_pages/quest_result_page", new BattleEndPreTask(result));
+		Assert.Equal("S", TestGame.Model<BattleEffectModel>().scoreRank);
+		Singleton<DataBase>.Instance.SetModel<DayQuestDataModel>(null);
+		TestGame.Switch("events/daily_quest_detail_page", new DailyQuestDatailPagePretask());
+		GameObject row = new GameObject("difficulty");
+		DailyQuestDetailBannerInfoBaseController banner = TestGame.Parts(row.AddComponent<DailyQuestDetailBannerInfoBaseController>());
+		TestGame.Parts(banner.ItemIconBase.AddComponent<ItemIconController>());
+		banner.ItemGrid.AddComponent<UIGrid>();
+		banner.model = TestGame.Model<DayQuestDataModel>().difficulties[0];
+		banner.Init();
+		Assert.Equal("icon_s", banner.RankIcon.spriteName);
+		Object.Destroy(row);
 	}
 
 	[Fact]

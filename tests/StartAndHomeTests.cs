@@ -66,6 +66,32 @@ public class StartAndHomeTests
 		Assert.NotNull(TestGame.Model<NextStoryDataModel>());
 		Assert.False(footer.PrefabRoot.activeSelf);
 		UnityEngine.Object.Destroy(footer.gameObject);
+
+		// The home page as its prefab holds it shows the served banners of its kinds, each with its image, in the banner row.
+		HomePageController home = TestGame.Parts(Controller<HomePageController>());
+		home.competitionRanking = new HomePageController.CompetitionRanking();
+		home.competitionEventRanking = new HomePageController.CompetitionRanking();
+		home.NGUICamera.gameObject.AddComponent<Camera>();
+		home.PentaButton.AddComponent<UISprite>();
+		home.RankProgressBar.AddComponent<UISlider>();
+		home.StaminaProgressBar.AddComponent<UISlider>();
+		home.BannerGrid.AddComponent<UIGrid>();
+		GameObject infoBadge = new GameObject("InfoBadge");
+		infoBadge.transform.parent = home.transform;
+		home.LabelInfo.transform.parent = infoBadge.transform;
+		foreach (GameObject bubble in new[] { home.BubblePresent, home.BubblePentagram }) new GameObject("Label").AddComponent<UILabel>().transform.parent = bubble.transform;
+		home.BannerGrid.transform.parent = home.BannerContainer.AddComponent<UIDraggablePanel>().transform;
+		var appear = new[] { (home.PresentButton, "present"), (home.InfoButton, "info"), (home.PentaButton, "mission"), (home.MissionButton, "penta"), (home.BannerContainer, "banner"), (home.MiddleButton, "middle"), (home.Header, "header") };
+		foreach (var (part, name) in appear) part.AddComponent<Animation>().AddClip(new AnimationClip(), "homepage" + name + "buttonin");
+		home.EventBannerBase.AddComponent<BoxCollider>();
+		new GameObject("Banner").AddComponent<UITexture>().transform.parent = home.EventBannerBase.transform;
+		new GameObject("bg").transform.parent = home.EventBannerBase.transform;
+		home.gameObject.SetActive(true);
+		UITexture[] banners = home.BannerGrid.GetComponentsInChildren<UITexture>();
+		Assert.NotEmpty(banners);
+		Assert.All(banners, b => Assert.NotNull(b.mainTexture));
+		Assert.True(home.BannerContainer.activeSelf);
+		UnityEngine.Object.Destroy(home.gameObject);
 	}
 
 	[Fact]

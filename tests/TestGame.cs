@@ -76,4 +76,16 @@ public static class TestGame
 		Assert.True(Run(() => res != null));
 		return res;
 	}
+
+	// A component's parts as its prefab held them: each unset object or widget field a child of its own (other pages' controllers not).
+	public static T Parts<T>(T c) where T : Component
+	{
+		foreach (System.Reflection.FieldInfo f in c.GetType().GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance)) {
+			if (f.GetValue(c) as UnityEngine.Object != null || f.FieldType != typeof(GameObject) && (!typeof(Component).IsAssignableFrom(f.FieldType) || f.FieldType.IsAbstract || f.FieldType.Name.EndsWith("Controller"))) continue;
+			GameObject part = new GameObject(f.Name);
+			part.transform.parent = c.transform;
+			f.SetValue(c, f.FieldType == typeof(GameObject) ? (object)part : part.AddComponent(f.FieldType));
+		}
+		return c;
+	}
 }

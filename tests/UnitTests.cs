@@ -18,8 +18,8 @@ public class UnitTests
 
 	static UserDataModel User() => TestGame.Call<UserDataRes>(done => MsgPackDataAPI.CreateConnection<UserDataRes>("/user", done)).user;
 
-	// A page controller as its prefab holds it: empty public widget and object fields get blank ones (buttons with a collider and a sprite).
-	static T Page<T>() where T : MonoBehaviour
+	// A page controller as its prefab holds it: empty public widget and object fields get blank ones (buttons with a collider and a sprite), then set up.
+	static T Page<T>(Action<T> setup = null) where T : MonoBehaviour
 	{
 		GameObject go = new GameObject(typeof(T).Name);
 		go.SetActive(false);
@@ -36,6 +36,7 @@ public class UnitTests
 				f.SetValue(page, part.AddComponent(f.FieldType));
 			}
 		}
+		if (setup != null) setup(page);
 		go.SetActive(true);
 		return page;
 	}
@@ -83,6 +84,27 @@ public class UnitTests
 		UnitStoryMstModel[] stories = TestGame.Model<UnitStoryMstModel[]>();
 		Assert.NotEmpty(stories);
 		Assert.Equal(3, stories[0].userQuestState);
+
+		// The detail page's story button (named by the story's quest) plays its lines a tap each, then the detail page opens again.
+		UnitDetailPageController detail = Page<UnitDetailPageController>(p => p.NGUICamera.AddComponent<UICamera>());
+		detail.OnStoryButtonClicked(new GameObject(stories[0].questId.ToString()));
+		Assert.True(TestGame.Run(() => UnitDetailPageController.IsShowUnitStoryConversation && FooterMenuRuntimeModel.Get().PageName == "conversation_page" && !Singleton<PageSwitchManager>.Instance.IsPageSwitching()));
+		UnityEngine.Object.Destroy(detail.gameObject);
+		Singleton<DataBase>.Instance.DeleteModel<StoryMstModel>();
+		ConversationPageController talk = Page<ConversationPageController>(p => {
+			p.Icon.AddComponent<TweenScale>();
+			p.blackFadeEffect.AddComponent<TweenAlpha>().onFinished.Add(new EventDelegate(p.OnFadeFinished));
+		});
+		EngineLoop.RunFrame();
+		var lines = new System.Collections.Generic.List<string>();
+		Assert.True(TestGame.Run(() => {
+			if (!UnitDetailPageController.IsShowUnitStoryConversation) return FooterMenuRuntimeModel.Get().PageName == "unit_detail_page" && !Singleton<PageSwitchManager>.Instance.IsPageSwitching();
+			if (talk.LabelContent.GetComponent<CustomTypewriterEffect>() == null && !lines.Contains(talk.LabelContent.text)) lines.Add(talk.LabelContent.text);
+			if (talk.NGUICamera.eventReceiverMask != 1 << Config.LAYER_NONE) talk.OnFrameButtonClicked();
+			return false;
+		}));
+		UnityEngine.Object.Destroy(talk.gameObject);
+		Assert.Equal(TestGame.Model<SerifListModel>().serifList.Select(l => l.serif), lines);
 	}
 
 	[Fact]

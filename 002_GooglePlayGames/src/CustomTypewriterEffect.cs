@@ -13,6 +13,7 @@ public class CustomTypewriterEffect : MonoBehaviour
 	private Action onFinished;
 	private UILabel label;
 	private string fullText;
+	private string written;
 	private float shown;
 
 	/// <summary>
@@ -32,12 +33,13 @@ public class CustomTypewriterEffect : MonoBehaviour
 		label = GetComponent<UILabel>();
 		if (label == null) { Destroy(this); return; }
 		fullText = label.text ?? string.Empty;
-		label.text = string.Empty;
+		label.text = written = string.Empty;
 	}
 
 	void Update()
 	{
-		if (label == null) return;
+		// A page that finishes the line writes it whole (and removes this): the typing stops there.
+		if (label == null || label.text != written) return;
 		shown += Mathf.Max(1, charsPerSecond) * Time.deltaTime;
 		// Walks the text: tags cost nothing and come whole, other characters count against shown.
 		int visible = (int)shown, i = 0, end;
@@ -47,7 +49,7 @@ public class CustomTypewriterEffect : MonoBehaviour
 			visible--;
 			i++;
 		}
-		label.text = fullText.Substring(0, i);
+		label.text = written = fullText.Substring(0, i);
 		if (i < fullText.Length) return;
 		if (onFinished != null) onFinished();
 		Destroy(this);

@@ -1,5 +1,6 @@
-// Stands in for the game's server (not rebuilt): the menu's invitation campaign, credits and story replays.
+// Stands in for the game's server (not rebuilt): the menu's invitation campaign, credits, story replays and tutorial conversations.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 
 public partial class GameServer
@@ -27,17 +28,30 @@ public partial class GameServer
 		inviteRewards = new[] { new InviteReceivedRewardModel { reward = new[] { new InviteRewardItemModel { name = "Summon stone", num = 5, txt = "個" } } } };
 	}
 
+	// Where each tutorial conversation's blocks end (serifGoto -1): on the line before each range TutorialManager.GetTutorialConversationInfo
+	// starts and on the last line, but not where the conversation page moves on by itself (at 44 and 97 to the area page, 156 back to
+	// the fourth battle, 10032's 15 to the pentagram).
+	static readonly Dictionary<int, int[]> TutorialSerifEnds = new Dictionary<int, int[]> {
+		{ 1, new[] { 17, 25, 62, 126, 147, 169, 171, 172, 173, 174, 179, 185, 193 } }, { 10002, new[] { 7, 12 } }, { 10003, new[] { 12 } }, { 10004, new[] { 37 } },
+		{ 10005, new[] { 9 } }, { 10006, new[] { 9 } }, { 10007, new[] { 3 } }, { 10008, new[] { 2 } }, { 10009, new[] { 3 } }, { 10010, new[] { 4 } }, { 10011, new[] { 14 } },
+		{ 10012, new[] { 13 } }, { 10013, new[] { 3 } }, { 10014, new[] { 3 } }, { 10015, new[] { 3 } }, { 10016, new[] { 30 } }, { 10017, new[] { 13 } }, { 10018, new[] { 5 } },
+		{ 10019, new[] { 2 } }, { 10020, new[] { 2 } }, { 10021, new[] { 6 } }, { 10022, new[] { 12 } }, { 10023, new[] { 11 } }, { 10024, new[] { 10 } }, { 10025, new[] { 2 } },
+		{ 10026, new[] { 4 } }, { 10027, new[] { 28 } }, { 10028, new[] { 6 } }, { 10029, new[] { 5 } }, { 10030, new[] { 7 } }, { 10031, new[] { 4 } }, { 10032, new[] { 44, 85 } }
+	};
+
 	// One chapter of the story quests; a quest with all steps cleared can be replayed.
 	object[] FlashBack(Call c) => One(new ChapterListModel { chapterHierarchyList = new[] { new ChapterHierarchyModel {
 		stories = quests.Select(q => new StoryMstModel { questId = q.questId, questName = q.questName, title = q.areaName, subtitle = "Story " + q.questId, questType = 1, questStatus = q.steps.All(s => s.stepStatus == 1) ? 3 : 1 }).ToArray()
 	} } });
 
+	// A story quest's lines, or an open unit story's.
 	object[] QuestSerifs(Call c)
 	{
-		QuestDataModel q = quests.FirstOrDefault(x => x.questId == c.Int("quest_id")) ?? throw new Fail(STATUS_BAD, "no quest " + c.Query["quest_id"]);
+		int id = c.Int("quest_id");
+		string name = quests.Where(q => q.questId == id).Select(q => q.questName).Concat(masters.Keys.SelectMany(m => Stories(m)).Where(s => s.questId == id && s.userQuestState == 3).Select(s => s.title)).FirstOrDefault() ?? throw new Fail(STATUS_BAD, "no quest " + id);
 		return One(new SerifListModel { serifList = Enumerable.Range(1, 3).Select(i => Deep(new SerifDetailModel {
-			serifId = q.questId, serifOrder = i, serifGoto = i == 3 ? -1 : i + 1, speaker = "Unit101", serif = q.questName + ", line " + i, fontSize = 24,
-			backgroundImg = "bg_" + q.questId, bgm = "bgm_story", charaLeftImg = "unit_101", charaLeftFaceImg = "unit_101_face", charaLeftStatus = 1
+			serifId = id, serifOrder = i, serifGoto = i == 3 ? -1 : i + 1, speaker = "Unit101", serif = name + ", line " + i, fontSize = 24,
+			backgroundImg = "bg_" + id, bgm = "bgm_story", charaLeftImg = "unit_101", charaLeftFaceImg = "unit_101_face", charaLeftStatus = 1
 		}, 0)).ToArray() });
 	}
 }

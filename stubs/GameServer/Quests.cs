@@ -1,5 +1,6 @@
 // Stands in for the game's server (not rebuilt): the area map, story lines, and the daily, competition and joint quests.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 
 public partial class GameServer
@@ -8,6 +9,9 @@ public partial class GameServer
 	DayQuestDataModel[] dayQuests;
 	CompetitionQuestDataModel[] competitionQuests;
 	JointQuestDataModel[] jointQuests;
+	// The tutorial's battles (quests 90001 to 90004, one step each, as BattleTutorialPreTask asks them): no stamina, always open.
+	readonly QuestDataModel[] tutorialQuests = Enumerable.Range(90001, 4).Select(q => new QuestDataModel { questId = q, areaId = 1, areaName = "Area 1", questName = "Tutorial " + (q - 90000), canPlay = true, totalStep = 1, ongoingStep = 1,
+		steps = new[] { new QuestStepDataModel { questStepId = q * 10 + 1, difficulty = 1, stepRank = string.Empty, obtainableItem = new RewardDataModel[0], obtainedItem = new RewardDataModel[0] } } }).ToArray();
 
 	void SeedQuests()
 	{
@@ -25,18 +29,58 @@ public partial class GameServer
 			difficulties = new[] { 1, 2, 3 }.Select(d => new DayQuestDifficultyModel { dayQuestDifficulty = d, enemyLevel = 5 * d, useStamina = 5 * d, rank = string.Empty,
 				obtainableItem = new[] { new RewardDataModel { itemType = ItemIconUtility.CATEGORY_MATERIA, itemId = 11, unitImg = "materia_11" } }, obtainedItem = new RewardDataModel[0] }).ToArray()
 		}, 0) };
-		competitionQuests = new[] { new CompetitionQuestDataModel { competitionQuestId = 1, competitionQuestName = "Distance trial", endDate = end, gateKeyMax = GATE_KEY_MAX, gateKeyRemainingTime = "00:30:00", useGateKey = 1, userRanking = 2, mainDisplayItem = Distances()[0].distanceItem[0], targetDistance = Distances() } };
-		jointQuests = new[] { new JointQuestDataModel { jointQuestId = 1, jointQuestName = "Joint raid", endDate = end, gateKeyMax = GATE_KEY_MAX, gateKeyRemainingTime = "00:30:00", useGateKey = 1, userRanking = 2, mainDisplayItem = Distances()[0].distanceItem[0], targetDistance = Distances() } };
+		competitionQuests = new[] { new CompetitionQuestDataModel { competitionQuestId = 1, competitionQuestName = "Distance trial", endDate = end, gateKeyMax = GATE_KEY_MAX, gateKeyRemainingTime = "00:30:00", useGateKey = 1, mainDisplayItem = Distances()[0].distanceItem[0], targetDistance = Distances() } };
+		jointQuests = new[] { new JointQuestDataModel { jointQuestId = 1, jointQuestName = "Joint raid", endDate = end, gateKeyMax = GATE_KEY_MAX, gateKeyRemainingTime = "00:30:00", useGateKey = 1, mainDisplayItem = Distances()[0].distanceItem[0], targetDistance = Distances() } };
 
-		// Gate keys are the user's, shared by both kinds.
+		// Gate keys are the user's, shared by both kinds; the user's ranking is by the quest's distance.
 		provided["DayQuestDataModel[]"] = () => dayQuests;
-		provided["CompetitionQuestDataModel[]"] = () => { foreach (var q in competitionQuests) q.userGateKey = user.gateKey; return competitionQuests; };
-		provided["JointQuestDataModel[]"] = () => { foreach (var q in jointQuests) q.userGateKey = user.gateKey; return jointQuests; };
-		provided["RealtimeRankingModel"] = () => {
-			RankingListModel[] rows = friends.Select(uid => players[uid].userData).Concat(new[] { user }).Select(u => new RankingListModel { uid = u.uid, userName = u.name, score = u.uid == user.uid ? jointQuests[0].userDistance : u.level * 100, unitImg = "unit_101" }).OrderByDescending(r => r.score).ToArray();
-			for (int i = 0; i < rows.Length; i++) rows[i].rank = rows[i].ranking = i + 1;
-			return new RealtimeRankingModel { rankingList = rows, totalCount = rows.Length, rankingRewardList = new[] { new EventQuestRankingRewardListModel { upperDistance = 500 }, new EventQuestRankingRewardListModel { lowerDistance = 500 } } };
-		};
+		provided["CompetitionQuestDataModel[]"] = () => { foreach (var q in competitionQuests) { q.userGateKey = user.gateKey; q.userRanking = UserRank(q.userDistance); } return competitionQuests; };
+		provided["JointQuestDataModel[]"] = () => { foreach (var q in jointQuests) { q.userGateKey = user.gateKey; q.userRanking = UserRank(q.userDistance); } return jointQuests; };
+		provided["CompetitionHomeRankingModel"] = CompetitionInformation;
+	}
+
+	// The user's best score on each story step and daily difficulty, which their rankings show.
+	readonly Dictionary<string, long> bestScores = new Dictionary<string, long>();
+	// Each competition quest's distance as the home page last told it.
+	readonly Dictionary<int, int> competitionTold = new Dictionary<int, int>();
+
+	static string ScoreKey(int questStepId, int dayQuestId, int difficulty) => dayQuestId != 0 ? "day " + dayQuestId + " " + difficulty : "step " + questStepId;
+
+	long BestScore(string key)
+	{
+		long score;
+		return bestScores.TryGetValue(key, out score) ? score : 0;
+	}
+
+	// The value a ranking route ranks the user by: its competition or joint quest's distance, its daily difficulty's or story step's best score.
+	long RankingScore(Call c, string quest)
+	{
+		switch (quest) {
+		case "_competition_quest": return (competitionQuests.FirstOrDefault(q => q.competitionQuestId == c.Int("competition_quest_id")) ?? throw new Fail(STATUS_BAD, "no competition quest")).userDistance;
+		case "_joint_quest": return (jointQuests.FirstOrDefault(q => q.jointQuestId == c.Int("joint_quest_id")) ?? throw new Fail(STATUS_BAD, "no joint quest")).userDistance;
+		case "_day_quest": return BestScore(ScoreKey(0, c.Int("day_quest_id"), c.Int("day_quest_difficulty")));
+		default: return BestScore(ScoreKey(c.Int("quest_step_id"), 0, 0));
+		}
+	}
+
+	// The user by this score among the friends (or all players), each of them scoring by level, ranked from 1.
+	RealtimeRankingModel Ranking(bool friendsOnly, long score)
+	{
+		RankingListModel[] rows = (friendsOnly ? friends : players.Keys.ToList()).Select(uid => players[uid].userData).Concat(new[] { user }).Select(u => new RankingListModel { uid = u.uid, userName = u.name, score = u.uid == user.uid ? (int)score : u.level * 100, unitImg = "unit_101" }).OrderByDescending(r => r.score).ToArray();
+		for (int i = 0; i < rows.Length; i++) rows[i].rank = rows[i].ranking = i + 1;
+		return new RealtimeRankingModel { rankingList = rows, totalCount = rows.Length, rankingRewardList = new[] { new EventQuestRankingRewardListModel { upperDistance = 500 }, new EventQuestRankingRewardListModel { lowerDistance = 500 } } };
+	}
+
+	int UserRank(long score) => Ranking(false, score).rankingList.First(r => r.uid == user.uid).rank;
+
+	// The user's standing in each competition quest whose distance grew since the home page last told it.
+	CompetitionHomeRankingModel CompetitionInformation()
+	{
+		CompetitionRankModel[] ranks = competitionQuests.Where(q => q.userDistance > (competitionTold.ContainsKey(q.competitionQuestId) ? competitionTold[q.competitionQuestId] : 0)).Select(q => new CompetitionRankModel {
+			rank = UserRank(q.userDistance), distance = q.userDistance, totalDistance = q.userDistance, userData = user, leaderUnit = PartyUnit(Leader(), 0)
+		}).ToArray();
+		foreach (CompetitionQuestDataModel q in competitionQuests) competitionTold[q.competitionQuestId] = q.userDistance;
+		return new CompetitionHomeRankingModel { rankingData = new CompetitionHomeRankingsModel { ranking = ranks, eventRanking = new CompetitionRankModel[0] } };
 	}
 
 	static CompetitionQuestTargetDistanceModel[] Distances() => new[] {

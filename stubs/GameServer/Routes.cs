@@ -24,9 +24,13 @@ public partial class GameServer
 		});
 		On<UserDataRes>("/tutorial/save_step", c => { user.tutorialStep = c.Int("step"); return None; });
 		On<TutorialMateriaRes>("/tutorial/enableMateria", null);
-		// A tutorial conversation: lines in order, the last one ends it; the main one (1) has the orders 1 to 193 TutorialManager shows,
-		// the others 50 (the pentagram tutorial plays 31 from the 15th).
-		On<TutorialSerifListRes>("/tutorial/getOtherSerif", c => { int id = c.Int("serif_id"), last = id == 1 ? 193 : 50; return One(new SerifListModel { serifList = Enumerable.Range(1, last).Select(o => new SerifDetailModel { serifId = id, serifOrder = o, serifGoto = o == last ? -1 : 0, speaker = "Luu", serif = "Line " + o }).ToArray() }); });
+		// A tutorial conversation: each line goes on to the next, -1 ends a block (TutorialSerifEnds); one not listed there has 50 lines.
+		On<TutorialSerifListRes>("/tutorial/getOtherSerif", c => {
+			int id = c.Int("serif_id");
+			int[] ends;
+			if (!TutorialSerifEnds.TryGetValue(id, out ends)) ends = new[] { 50 };
+			return One(new SerifListModel { serifList = Enumerable.Range(1, ends.Max()).Select(o => new SerifDetailModel { serifId = id, serifOrder = o, serifGoto = ends.Contains(o) ? -1 : o + 1, speaker = "Luu", serif = "Line " + o }).ToArray() });
+		});
 		On<EmptyRes>("/UserAgeCertification/execInputAgeRange", c => { c.Int("id"); return None; });
 		On<CreditDataRes>("/menu/getCredits", null);
 		On<InviteDataRes>("/menu/invite", null);
@@ -54,12 +58,13 @@ public partial class GameServer
 		On<HomeDataRes>("/home/getInfoNews", null);
 		On<HomeDataRes>("/present/getCount", null);
 		On<FieldSummaryListRes>("/home/get_field_summary_list", null);
-		provided["CompetitionHomeRankingModel"] = () => new CompetitionHomeRankingModel { rankingData = new CompetitionHomeRankingsModel { ranking = new CompetitionRankModel[0], eventRanking = new CompetitionRankModel[0] } };
-		provided["BannerInfoModel[]"] = () => new[] { new BannerInfoModel { bannerId = 1, img = "bnr_campaign.jpg", link = string.Empty, text = "Campaign", startTime = Now(), endTime = DateTime.Today.AddDays(30).ToString("yyyy-MM-dd HH:mm:ss"), type = 1 } };
+		// The home page shows banners of types 0 and 3; each leads to its page.
+		provided["BannerInfoModel[]"] = () => new[] { new BannerInfoModel { bannerId = 1, img = "bnr_event.jpg", link = "events/event_quest_top_page", text = "Events", startTime = Now(), endTime = DateTime.Today.AddDays(30).ToString("yyyy-MM-dd HH:mm:ss"), type = 0 },
+			new BannerInfoModel { bannerId = 2, img = "bnr_campaign.jpg", link = "summon_top_page", text = "Campaign", startTime = Now(), endTime = DateTime.Today.AddDays(30).ToString("yyyy-MM-dd HH:mm:ss"), type = 3 } };
 		foreach (string kind in new[] { "total", "friend", "border" }) {
-			foreach (string quest in new[] { "", "_day_quest", "_competition_quest" }) On<RealtimeRankingRes>("/realtime_ranking/get_ranking_" + kind + quest, null);
+			foreach (string quest in new[] { "", "_day_quest", "_competition_quest" }) On<RealtimeRankingRes>("/realtime_ranking/get_ranking_" + kind + quest, c => One(Ranking(kind == "friend", RankingScore(c, quest))));
 		}
-		On<RealtimeRankingRes>("/realtime_ranking/get_ranking_friend_joint_quest", null);
+		On<RealtimeRankingRes>("/realtime_ranking/get_ranking_friend_joint_quest", c => One(Ranking(true, RankingScore(c, "_joint_quest"))));
 
 		// Quests and maps.
 		On<QuestFlashBackQuestListRes>("/quest/flashBackQuestList", FlashBack);
@@ -492,7 +497,7 @@ public partial class GameServer
 
 	object[] StartBattle(int questStepId, int partyDataId, bool run = true)
 	{
-		QuestDataModel quest = quests.FirstOrDefault(q => q.steps.Any(s => s.questStepId == questStepId)) ?? throw new Fail(STATUS_BAD, "no quest step " + questStepId);
+		QuestDataModel quest = quests.Concat(tutorialQuests).FirstOrDefault(q => q.steps.Any(s => s.questStepId == questStepId)) ?? throw new Fail(STATUS_BAD, "no quest step " + questStepId);
 		QuestStepDataModel step = quest.steps.First(s => s.questStepId == questStepId);
 		if (!quest.canPlay) throw new Fail(STATUS_BAD, "this quest cannot be played");
 		UnitSimpleModel[] members = Fighters(partyDataId);
@@ -639,7 +644,7 @@ public partial class GameServer
 			foreach (CompetitionQuestDataModel j in competitionQuests.Where(j => b.competitionQuestId != 0 && j.competitionQuestId == b.competitionQuestId)) j.userDistance += Math.Max(0, r.competitionDistance);
 			foreach (DayQuestDifficultyModel d in dayQuests.Where(q => q.dayQuestId == b.dayQuestId).SelectMany(q => q.difficulties).Where(d => d.dayQuestDifficulty == b.dayQuestDifficulty)) {
 				d.status = DayQuestDifficultyModel.STATUS_CLEARED;
-				d.rank = string.CompareOrdinal(scoreRank, d.rank) > 0 || string.IsNullOrEmpty(d.rank) ? scoreRank : d.rank;
+				d.rank = "cbas".IndexOf(scoreRank.ToLowerInvariant()) > "cbas".IndexOf(d.rank) || string.IsNullOrEmpty(d.rank) ? scoreRank.ToLowerInvariant() : d.rank;
 			}
 			QuestDataModel quest = quests.FirstOrDefault(q => b.battleType == (int)BattleType.Normal && q.questId == b.questId);
 			if (quest != null) {
@@ -652,6 +657,7 @@ public partial class GameServer
 			Achieve(2);
 		}
 		long score = r.win ? 1000 + r.combo * 10 + Math.Max(0, 600 - (long)r.clearTime) * 5 + (r.damage == 0 ? 500 : 0) : 0;
+		bestScores[ScoreKey(b.questStepId, b.dayQuestId, b.dayQuestDifficulty)] = Math.Max(score, BestScore(ScoreKey(b.questStepId, b.dayQuestId, b.dayQuestDifficulty)));
 		return One(new BattleEffectModel {
 			scoreRank = scoreRank, score = score, basicScore = r.win ? 1000 : 0, comboScore = r.combo * 10, noInjury = r.damage == 0, combo = r.combo, clearTime = r.clearTime,
 			playerGainExp = r.win ? (int)(b.playerGainExp * bonus) : 0, strengthenPoint = r.win ? b.strengthenPoint : 0, gold = r.win ? b.gainGold : 0, scoreRankBonus = bonus, nextExp = user.playerParameterMst.nextExp,
