@@ -133,6 +133,27 @@ public class UnitTests
 		UnitStoryMstModel[] stories = TestGame.Model<UnitStoryMstModel[]>();
 		Assert.NotEmpty(stories);
 		Assert.Equal(3, stories[0].userQuestState);
+
+		// The detail page's story button (named by the story's quest) plays its lines a tap each, then the detail page opens again.
+		UnitDetailPageController detail = Page<UnitDetailPageController>(p => p.NGUICamera.AddComponent<UICamera>());
+		detail.OnStoryButtonClicked(new GameObject(stories[0].questId.ToString()));
+		Assert.True(TestGame.Run(() => UnitDetailPageController.IsShowUnitStoryConversation && FooterMenuRuntimeModel.Get().PageName == "conversation_page" && !Singleton<PageSwitchManager>.Instance.IsPageSwitching()));
+		UnityEngine.Object.Destroy(detail.gameObject);
+		Singleton<DataBase>.Instance.DeleteModel<StoryMstModel>();
+		ConversationPageController talk = Page<ConversationPageController>(p => {
+			p.Icon.AddComponent<TweenScale>();
+			p.blackFadeEffect.AddComponent<TweenAlpha>().onFinished.Add(new EventDelegate(p.OnFadeFinished));
+		});
+		EngineLoop.RunFrame();
+		var lines = new System.Collections.Generic.List<string>();
+		Assert.True(TestGame.Run(() => {
+			if (!UnitDetailPageController.IsShowUnitStoryConversation) return FooterMenuRuntimeModel.Get().PageName == "unit_detail_page" && !Singleton<PageSwitchManager>.Instance.IsPageSwitching();
+			if (talk.LabelContent.GetComponent<CustomTypewriterEffect>() == null && !lines.Contains(talk.LabelContent.text)) lines.Add(talk.LabelContent.text);
+			if (talk.NGUICamera.eventReceiverMask != 1 << Config.LAYER_NONE) talk.OnFrameButtonClicked();
+			return false;
+		}));
+		UnityEngine.Object.Destroy(talk.gameObject);
+		Assert.Equal(TestGame.Model<SerifListModel>().serifList.Select(l => l.serif), lines);
 	}
 
 	// A unit card as the unit_base prefab holds it (inactive, as a prefab is): its stars drawn from the card atlas, its phase marks animated.
