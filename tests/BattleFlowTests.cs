@@ -55,14 +55,6 @@ public class BattleFlowTests
 		return partner;
 	}
 
-	// The battle page's switch to the result page with its pretask.
-	static void ShowResult(BattleResultModel result)
-	{
-		bool done = false;
-		Singleton<PageSwitchManager>.Instance.SwitchPage("battle_scene_pages/quest_result_page", PageSwitchManager.Effect.None, PageSwitchManager.LoadType.Additional, new BattleEndPreTask(result), () => done = true);
-		Assert.True(TestGame.Run(() => done && !Singleton<PageSwitchManager>.Instance.IsPageSwitching()));
-	}
-
 	[Fact]
 	public void PartnerAndPartyChoiceFetchBattleData()
 	{
@@ -91,6 +83,9 @@ public class BattleFlowTests
 		BattleEffectModel effect = null;
 		BattlePartnerModel battlePartner = null;
 		OnErrorModel refused = null;
+		QuestResultPentagramController pentagram = null;
+		QuestResultPlayerExpController exp = null;
+		QuestResultDropItemController drops = null;
 		PartnerDataModel partner = Battle(p => !known.Contains(p.userData.uid), () => {
 			BattleDataModel battle = TestGame.Model<BattleDataModel>();
 			BattleResultModel result = ScriptableObject.CreateInstance<BattleResultModel>();
@@ -103,20 +98,48 @@ public class BattleFlowTests
 			result.clearTime = 30;
 			result.fever = 2;
 			result.enemySubjugation = 4;
-			ShowResult(result);
+			// The one drop picked up in the battle, as BattleEndData lists it.
+			GetItemModel picked = ScriptableObject.CreateInstance<GetItemModel>();
+			picked.dropItemMstId = battle.wave[0].enemy[0].dropItem[0].dropItemMstId;
+			result.getItem = new[] { picked };
+			TestGame.ShowResult(result);
 			effect = TestGame.Model<BattleEffectModel>();
 			battlePartner = TestGame.Model<BattlePartnerModel>();
 
+			// The result page shows its pentagram, exp and drop steps, tapped through, then leaves for the story's next lines.
+			pentagram = TestGame.Step<QuestResultPentagramController>(s => {
+				s.panelTween = s.gameObject.AddComponent<TweenScale>();
+				s.attributeLevelLabel = TestGame.Many<UILabel>(5);
+				s.attributeExpSlider = TestGame.Many<UISlider>(5);
+				s.LVup = s.LVupElement = Enumerable.Range(0, 5).Select(i => new GameObject("lv up")).ToArray();
+			});
+			exp = TestGame.Step<QuestResultPlayerExpController>(s => s.panelTween = s.gameObject.AddComponent<TweenScale>());
+			drops = TestGame.Step<QuestResultDropItemController>(s => {
+				s.panelTween = s.gameObject.AddComponent<TweenScale>();
+				TestGame.Fill(TestGame.Fill(s.dropItemBase.AddComponent<DropItemBaseController>()).itemIcon.AddComponent<ItemIconController>());
+			});
+			TestGame.ResultPage(pentagram, exp, drops);
+			Assert.Equal(BattleSelectedModel.ConversationState.After, BattleSelectedModel.Get().conversationState);
+
 			// The same result sent again is refused; the result page finds the error kept for it.
-			Singleton<DataBase>.Instance.DeleteModel<OnErrorModel>();
-			ShowResult(result);
+			TestGame.ShowResult(result);
 			refused = TestGame.Model<OnErrorModel>();
 			Singleton<DataBase>.Instance.DeleteModel<OnErrorModel>();
 		});
 		Assert.Equal("S", effect.scoreRank);
 		Assert.False(refused.header.IsSuccess());
+		// The leader's attribute gains the exp of the enemies beaten.
+		PentagramEffectModel gained = effect.pentagramEffect;
+		Assert.Contains(gained.gainAttributeExp.ToString(), pentagram.contentLabel.text);
+		Assert.Equal(gained.pentagramAttribute[gained.leaderUnitAttribute - 1].attributeLevel.ToString(), pentagram.attributeLevelLabel[gained.leaderUnitAttribute - 1].text);
+		// The exp boost chosen on the party page adds half again to the player's and each unit's exp.
+		Assert.Equal("+" + effect.playerGainExpBoost, exp.BoostBonusLabel.text);
+		Assert.Equal(effect.playerGainExp / 2, effect.playerGainExpBoost);
+		Assert.All(effect.unitEffect, u => Assert.Equal(u.unitGainExp / 2, u.unitGainExpBoost));
+		// Only the drop picked up is won.
+		Assert.Equal("宝箱 × 1", drops.itemCountLabel.text);
 		UserDataModel after = ReadUser();
-		Assert.Equal(before.exp + effect.playerGainExp, after.exp);
+		Assert.Equal(before.exp + effect.playerGainExp + effect.playerGainExpBoost, after.exp);
 		Assert.Equal(effect.playerAfter.level, after.level);
 		Assert.Equal("S", TestGame.Model<QuestDataModel[]>().SelectMany(q => q.steps).First(s => s.questStepId == 11).stepRank);
 
@@ -146,6 +169,54 @@ public class BattleFlowTests
 		Assert.Equal((int)BattleType.Joint, battle.battleType);
 		Assert.Equal(new[] { offered[0].partyList[0].partyUnit[0].unitDataId, offered[1].partyList[0].partyUnit[0].unitDataId }, battle.friendParty.Select(f => f.friendUnit[1].unitDataId));
 		Assert.Equal(keys - 1, ReadUser().gateKey);
+
+		// The run ends where the party falls: its result, kept by the lose handler, carries the distance, which the joint quest's page
+		// (where the result page returns) counts.
+		int before = TestGame.Call<JointQuestListRes>(done => MsgPackDataAPI.CreateConnection("/joint/get_joint_quest", done)).jointQuestList[0].userDistance;
+		BattleResultModel result = ScriptableObject.CreateInstance<BattleResultModel>();
+		result.battleId = battle.battleId;
+		result.jointQuestId = battle.jointQuestId;
+		result.jointDistance = 120;
+		TestGame.ShowResult(result);
+		Assert.Equal(120, TestGame.Model<BattleEffectModel>().distance);
+		Singleton<DataBase>.Instance.DeleteModel<JointQuestDataModel[]>();
+		TestGame.ResultPage();
+		Assert.Equal(before + 120, TestGame.Model<JointQuestDataModel[]>()[0].userDistance);
+	}
+
+	[Fact]
+	public void DailyWinsClearItsDifficultiesAndTheLastBringsItsClearReward()
+	{
+		// The daily quest chosen on the event top; each difficulty still open is fought from its detail page and won.
+		TestGame.Switch("events/event_quest_top_page", new EventQuestTopPagePretask());
+		DayQuestDataModel daily = TestGame.Model<DayQuestDataModel[]>()[0];
+		DayQuestDifficultyModel[] open = daily.difficulties.Where(d => d.status != DayQuestDifficultyModel.STATUS_CLEARED).ToArray();
+		Assert.NotEmpty(open);
+		BattleSelectedModel bsm = BattleSelectedModel.Get();
+		bsm.battleType = BattleType.DAILY;
+		bsm.questId = daily.dayQuestId;
+		bsm.partyDataId = TestGame.Call<PartyRes>(done => MsgPackDataAPI.CreateConnection("/battle/get_parties", done)).partyList.First(p => p.partyUnit.Any(u => u.unitDataId != 0)).partyDataId;
+		bsm.UseBoostItemList = string.Empty;
+		bsm.IsPendingBattle = false;
+		foreach (DayQuestDifficultyModel d in open) {
+			bsm.questStepId = d.dayQuestDifficulty;
+			BattleDataModel battle = TestGame.StartBattle();
+			BattleResultModel result = ScriptableObject.CreateInstance<BattleResultModel>();
+			result.battleId = battle.battleId;
+			result.dayQuestId = battle.dayQuestId;
+			result.dayQuestDifficulty = battle.dayQuestDifficulty;
+			result.win = true;
+			TestGame.ShowResult(result);
+			// The win that clears the last open difficulty brings the quest's clear reward, for the event top to show.
+			BattleEffectModel effect = TestGame.Model<BattleEffectModel>();
+			Assert.Equal(d == open.Last() ? RewardKind.Quest : RewardKind.None, effect.rewardKind);
+			Assert.Equal(d == open.Last() ? daily.clearCompReward.itemId : 0, effect.clearCompReward == null ? 0 : effect.clearCompReward.itemId);
+		}
+
+		// The result page returns to the event top, where the quest shows cleared.
+		Singleton<DataBase>.Instance.DeleteModel<DayQuestDataModel[]>();
+		TestGame.ResultPage();
+		Assert.All(TestGame.Model<DayQuestDataModel[]>()[0].difficulties, d => Assert.Equal(DayQuestDifficultyModel.STATUS_CLEARED, d.status));
 	}
 
 	[Fact]

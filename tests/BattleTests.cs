@@ -239,7 +239,7 @@ public class BattleTests
 		TestGame.Start();
 		BattleSelectedModel selected = BattleSelectedModel.Get();
 		selected.battleType = BattleType.Normal;
-		selected.questId = 1; selected.questStepId = 11; selected.questStepStatus = 1; selected.partyDataId = 1; selected.IsPendingBattle = false;
+		selected.questId = 1; selected.questStepId = 11; selected.questStepStatus = 1; selected.partyDataId = 1; selected.IsPendingBattle = false; selected.UseBoostItemList = string.Empty;
 		return selected;
 	}
 
@@ -285,16 +285,10 @@ public class BattleTests
 		Assert.True(Time.time >= lapse);
 	}
 
-	[Fact]
-	public void WaveWonByAiOnFrameLoop()
+	// The battle page as its onOpen builds it for the server's battle data, with the lose handler and fever component it gives the battle's
+	// type (the placeholder bundles hold no prefabs: the stage and units are built here); the battle starts.
+	static BattleContext BattlePage(BattleDataModel model, out GameObject page)
 	{
-		// Battle data from the server, as BattlePreTask hands it to the battle page.
-		SelectQuest();
-		TestGame.Switch("battle_page", new BattlePreTask());
-		BattleDataModel model = TestGame.Model<BattleDataModel>();
-		Assert.Equal(11, model.questStepId);
-
-		// The placeholder bundles hold no prefabs: the stage and units are built here.
 		var startData = new BattleStartData();
 		startData.SetFromOnlineData(model, false);
 		var stage = new GameObject("stage prefab");
@@ -305,21 +299,22 @@ public class BattleTests
 		battleStage.playersPosition = Slots(stage, -1.5f, -2f, -2.5f, -3f);
 		battleStage.enemiesPosition = Slots(stage, 1.5f, 2f, 2.5f);
 		battleStage.panels = new BattleStage.StagePanel[0];
-		battleStage.walls = Slots(stage, -10f, 10f).Select((t, i) => { t.gameObject.AddComponent<StageWall>().type = (StageWall.WallType)i; return t.gameObject; }).ToArray();
+		battleStage.walls = Slots(stage, -10f, 1000f).Select((t, i) => { t.gameObject.AddComponent<StageWall>().type = (StageWall.WallType)i; return t.gameObject; }).ToArray();
 		battleStage.offscreenPoints = new OffscreenPoint[0];
 		startData.stage = stage;
 		foreach (var unit in startData.players.Where(u => u != null)) unit.prefab = MakeFighter(unit.parameter.name, 1f);
 		foreach (var unit in startData.waves.SelectMany(w => w.enemies)) unit.prefab = MakeFighter(unit.parameter.name);
+		foreach (var unit in startData.enemyLoop) unit.prefab = MakeFighter(unit.parameter.name);
 
-		// The battle page, as its onOpen builds the context and starts the loader.
-		var page = new GameObject("battle_page");
+		page = new GameObject("battle_page");
 		var loader = page.AddComponent<BattleObjectLoader>();
 		loader.playArea = Child(page, "play area");
 		loader.startEffect = Child(page, "start effect");
+		loader.loseEffect = Child(page, "lose effect");
 		loader.winEffect = Child(page, "win effect");
 		loader.winEffect.AddComponent<Animation>();
 		var setting = new BattlePageSetting {
-			AI = new AISetting(), dropItem = new DropItemSetting(), combo = new ComboSetting(), stage = new BattlePageSetting.StageSetting(),
+			AI = new AISetting(), dropItem = new DropItemSetting(), combo = new ComboSetting { comboBonuses = new ComboBonus[0] }, stage = new BattlePageSetting.StageSetting(),
 			spMode = new BattlePageSetting.SpModeSetting(), badStatus = new BattlePageSetting.BadStatusSetting(), damageText = new DamageTextSetting {
 				normal = new DamageTypeSetting(), heal = new DamageTypeSetting(), protect = new DamageTypeSetting(), upDamage = new DamageTypeSetting(), downDamage = new DamageTypeSetting(),
 				critical = new DamageTypeSetting(), poison = new DamageTypeSetting(), curse = new DamageTypeSetting(), miss = new DamageTypeSetting() },
@@ -336,9 +331,14 @@ public class BattleTests
 		camera.gameObject.AddComponent<Camera>();
 		var ui = Child(page, "ui").AddComponent<BattleUI>();
 		ui.uiCamera = ui.gameObject.AddComponent<Camera>();
+		ui.gameObject.AddComponent<UICamera>();
+		ui.gameObject.tag = "BattleUICamera";
+		ui.PauseButton = Child(page, "pause");
 		ui.boxImage = new GameObject("box").AddComponent<UISprite>();
 		ui.comboCounter = new GameObject("combo").AddComponent<UILabel>();
 		ui.rewardItemCountLabel = new GameObject("reward").AddComponent<UILabel>();
+		ui.feverModeCountLabel = Child(page, "fever count").AddComponent<UILabel>();
+		ui.spModeCountLabel = Child(page, "distance").AddComponent<UILabel>();
 		ui.thumbnails = new BattleThumbnail[0];
 		camera.enabled = false;
 		camera.stageFilterAnimation = Child(page, "filter").AddComponent<Animation>();
@@ -346,18 +346,147 @@ public class BattleTests
 		context.ApplyServerSetting();
 		context.runtimeSetting = new BattlePageRuntimeSetting();
 		context.ResetRuntimeSetting();
-		bool won = false;
-		context.OnWinBattle += () => won = true;
+		page.AddComponent<BattleResultRegister>().Init(context);
+		page.AddComponent<BattleComboCounter>().Init(context);
+		page.AddComponent<BattleArmorBreakEffect>().Init(context);
+		page.AddComponent<BattleLogger>().Init(context);
+		page.AddComponent<BattleTimeCounter>().Init(context);
+		var main = page.AddComponent<BattleMainPage>();
+		main.mainCamera = camera; main.ui = ui; main.setting = setting; main.surfaceEffectArea = context.surfaceEffectCamera; main.battleContext = context;
+		bool sp = startData.battleType == BattleType.EventCoop || startData.battleType == BattleType.VersusRankingRound;
+		GameObject at = page;
+		context.OnLoseBattle += () => at.SendMessage(sp ? "OnLoseBattleOfCompetition" : "OnLoseBattle");
+		if (sp) page.AddComponent<BattleFeverComponent>().Init(context);
 		loader.LoadInitial(startData, context);
 		ui.Init(context);
 		EngineLoop.RunFrame();
-		Assert.Equal(startData.players.Count(u => u != null), context.players.Count);
+		return context;
+	}
+
+	// Armoured enemies that no party fells or outlasts.
+	static void Toughen(IEnumerable<EnemyModel> enemies)
+	{
+		foreach (EnemyModel e in enemies) { e.hp = e.superArmorPoint = 1000000; e.attack = 100000; }
+	}
+
+	[Fact]
+	public void WaveWonByAiOnFrameLoop()
+	{
+		// Battle data from the server, as BattlePreTask hands it to the battle page.
+		SelectQuest();
+		TestGame.Switch("battle_page", new BattlePreTask());
+		BattleDataModel model = TestGame.Model<BattleDataModel>();
+		Assert.Equal(11, model.questStepId);
+
+		GameObject page;
+		var context = BattlePage(model, out page);
+		bool won = false;
+		context.OnWinBattle += () => won = true;
+		Assert.Equal(context.startData.players.Count(u => u != null), context.players.Count);
 		Assert.Equal(model.partyUnit.Count(u => u.unitDataId > 0), context.players.Count); // every party member takes a slot
 		Assert.True(EngineLoop.RunUntil(() => won, 20000));
-		Assert.Equal(startData.waveCount, context.waveNumber);
+		Assert.Equal(context.startData.waveCount, context.waveNumber);
 		Assert.Empty(context.enemies);
 		Assert.True(context.endData.maxDamage > 0);
 		Object.Destroy(page);
+	}
+
+	[Fact]
+	public void PauseButtonStopsTheBattleAndItsPageResumesIt()
+	{
+		SelectQuest();
+		GameObject page;
+		var context = BattlePage(TestGame.StartBattle(), out page);
+		// The pause page as its prefab holds it, loaded once and hidden: the page loader shows it again when asked for it.
+		var prefab = new GameObject("battle_scene_pages/battle_pause_page");
+		prefab.transform.parent = Prefabs.transform;
+		TestGame.Fill(prefab.AddComponent<BattlePausePageController>(), "RetireButton");
+		Singleton<PageLoader>.Instance.AddLoad(prefab);
+		GameObject shown = Singleton<PageLoader>.Instance.GetPage(prefab.name).gameObject;
+		shown.SetActive(false);
+		try {
+			EngineLoop.RunUntil(() => false, 30);
+			Vector3 at = context.players.First().transform.position;
+			float time = Time.time;
+			context.ui.PauseButton.SendMessage("OnClick");
+			Assert.True(TestGame.Run(() => shown.activeSelf && !Singleton<PageSwitchManager>.Instance.IsPageSwitching()));
+			EngineLoop.RunUntil(() => false, 30);
+			Assert.Equal(time, Time.time);
+			Assert.Equal(at, context.players.First().transform.position);
+
+			shown.GetComponent<BattlePausePageController>().BackButton.SendMessage("OnClick");
+			Assert.False(shown.activeSelf);
+			EngineLoop.RunUntil(() => false, 30);
+			Assert.True(Time.time > time);
+		} finally {
+			Singleton<TimeManager>.Instance.Resume();
+			Object.Destroy(page);
+		}
+	}
+
+	[Fact]
+	public void PartyFelledBeforeAnyEnemyFallsReachesContinueAndComesBackWithTheServedRecovery()
+	{
+		SelectQuest();
+		BattleDataModel model = TestGame.StartBattle();
+		Toughen(model.wave.SelectMany(w => w.enemy));
+		GameObject page;
+		var context = BattlePage(model, out page);
+		int enemies = context.enemies.Count;
+		Singleton<DataBase>.Instance.DeleteModel<BattleResultShowModel>();
+		Assert.True(EngineLoop.RunUntil(() => context.players.Count == 0, 20000));
+		Assert.Equal(enemies, context.enemies.Count);
+
+		// The lose handler shows the enemy that felled the party and opens the continue page, whose pretask fetches the offer.
+		Assert.True(TestGame.Run(() => TestGame.Model<BattleResultShowModel>() != null && TestGame.Model<BattleContinueModel>() != null && !Singleton<PageSwitchManager>.Instance.IsPageSwitching()));
+		Assert.Contains(TestGame.Model<BattleResultShowModel>().lastAttackEnemyName, model.wave[0].enemy.Select(e => e.enemyname));
+		BattleContinueModel offer = TestGame.Model<BattleContinueModel>();
+		Assert.Equal(TestGame.Server.User.coin, offer.holdSummonStone);
+		Assert.NotEmpty(offer.productList);
+
+		// Continuing returns to the battle page, which revives the party with the served recovery.
+		page.GetComponent<BattleMainPage>().Resume();
+		EngineLoop.RunFrame();
+		Assert.Equal(context.startData.players.Count(u => u != null), context.players.Count);
+		Assert.True(offer.recoveryVolume > 0);
+		Assert.All(context.players, p => Assert.Equal(p.unitContext.initialParameter.hp * offer.recoveryVolume / 100, p.unitContext.parameter.hp));
+		Object.Destroy(page);
+	}
+
+	[Fact]
+	public void CompetitionRunMeetsEnemiesAndItsDistanceCountsForTheQuest()
+	{
+		// The competition quest chosen on the event pages, its battle started from the party page.
+		TestGame.Start();
+		BattleSelectedModel selected = BattleSelectedModel.Get();
+		selected.battleType = BattleType.COMPETITION;
+		selected.questId = 1;
+		selected.partyDataId = 1;
+		selected.IsPendingBattle = false;
+		selected.UseBoostItemList = string.Empty;
+		BattleDataModel model = TestGame.StartBattle();
+		Assert.Equal((int)BattleType.Competition, model.battleType);
+		Toughen(model.enemyAppearDistance.SelectMany(d => d.appearEnemy));
+		GameObject page;
+		var context = BattlePage(model, out page);
+
+		// The party runs on, meets the enemies as the distance brings them and runs until they fell it.
+		Assert.True(EngineLoop.RunUntil(() => context.enemies.Count > 0, 3000));
+		Assert.True(context.endData.competitionDistance >= model.enemyAppearDistance[0].appearEnemy.Min(e => e.appearDistance));
+		Singleton<DataBase>.Instance.DeleteModel<BattleResultModel>();
+		Assert.True(EngineLoop.RunUntil(() => context.players.Count == 0, 20000));
+		Assert.True(TestGame.Run(() => TestGame.Model<BattleResultModel>() != null && !Singleton<PageSwitchManager>.Instance.IsPageSwitching()));
+		BattleResultModel result = TestGame.Model<BattleResultModel>();
+		Assert.Equal(context.endData.competitionDistance, result.competitionDistance);
+		Object.Destroy(page);
+
+		// Not continued, the kept result goes to the result page, which returns to the competition's page: the run adds to its distance.
+		int before = TestGame.Call<CompetitionQuestListRes>(done => MsgPackDataAPI.CreateConnection("/competition/get_competition_quest", done)).competitionQuestList[0].userDistance;
+		TestGame.ShowResult(result);
+		Assert.Equal(result.competitionDistance, TestGame.Model<BattleEffectModel>().distance);
+		Singleton<DataBase>.Instance.DeleteModel<CompetitionQuestDataModel[]>();
+		TestGame.ResultPage();
+		Assert.Equal(before + result.competitionDistance, TestGame.Model<CompetitionQuestDataModel[]>()[0].userDistance);
 	}
 
 	[Fact]

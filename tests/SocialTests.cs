@@ -1,47 +1,11 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
+using static TestGame;
 
 public class SocialTests
 {
-	// A controller as its page prefab holds it: object, widget and camera fields shown in the editor filled (but those named), set up, then woken.
-	static T Controller<T>(Action<T> setup = null, params string[] unset) where T : MonoBehaviour
-	{
-		GameObject go = new GameObject(typeof(T).Name);
-		go.SetActive(false);
-		T c = Fill(go.AddComponent<T>(), unset);
-		if (setup != null) setup(c);
-		go.SetActive(true);
-		return c;
-	}
-
-	// Each field gets a child of the component's object, so a cloned row has its own; grouped fields ([Serializable] classes) too.
-	static T Fill<T>(T c, params string[] unset) where T : Component
-	{
-		FillIn(c, c.transform, unset);
-		return c;
-	}
-
-	static void FillIn(object o, Transform at, string[] unset)
-	{
-		foreach (FieldInfo f in o.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance).Where(f => !unset.Contains(f.Name) && !f.IsDefined(typeof(HideInInspector), true))) {
-			if (f.FieldType.IsSerializable && f.FieldType.IsClass && !f.FieldType.IsArray && f.FieldType.Assembly == typeof(PageRoot).Assembly) {
-				object group = f.GetValue(o) ?? Activator.CreateInstance(f.FieldType);
-				FillIn(group, at, unset);
-				f.SetValue(o, group);
-			}
-			if (f.GetValue(o) != null || f.FieldType != typeof(GameObject) && f.FieldType != typeof(Camera) && (!typeof(Component).IsAssignableFrom(f.FieldType) || f.FieldType.IsAbstract)) continue;
-			GameObject go = new GameObject(f.Name);
-			go.transform.parent = at;
-			if (f.FieldType == typeof(Camera)) go.AddComponent<UICamera>();
-			f.SetValue(o, f.FieldType == typeof(GameObject) ? (object)go : go.AddComponent(f.FieldType));
-		}
-	}
-
-	static T[] Many<T>(int n) where T : Component => Enumerable.Range(0, n).Select(i => new GameObject(typeof(T).Name + i).AddComponent<T>()).ToArray();
-
 	static R Get<R>(string path) where R : BaseMsgPackDataRes
 	{
 		R res = TestGame.Call<R>(done => MsgPackDataAPI.CreateConnection(path, done));

@@ -1,4 +1,6 @@
 using System;
+using System.Linq;
+using System.Reflection;
 using System.Net;
 using System.Net.Sockets;
 using UnityEngine;
@@ -75,5 +77,92 @@ public static class TestGame
 		Singleton<APIManager>.Instance.StartConnection(create(r => res = r));
 		Assert.True(Run(() => res != null));
 		return res;
+	}
+
+	// The battle of the quest chosen (of any kind), started by its pretask on stamina and gate keys lent by the test.
+	public static BattleDataModel StartBattle()
+	{
+		UserDataModel user = Server.User;
+		int stamina = user.stamina, keys = user.gateKey;
+		user.stamina = user.staminaMax;
+		user.gateKey = Mathf.Max(keys, 1);
+		Switch("battle_page", new BattlePreTask());
+		user.stamina = stamina;
+		user.gateKey = keys;
+		return Model<BattleDataModel>();
+	}
+
+	// The battle page's switch to the result page with its pretask (an error kept by an earlier page is not this result's).
+	public static void ShowResult(BattleResultModel result)
+	{
+		Singleton<DataBase>.Instance.DeleteModel<OnErrorModel>();
+		bool done = false;
+		Singleton<PageSwitchManager>.Instance.SwitchPage("battle_scene_pages/quest_result_page", PageSwitchManager.Effect.None, PageSwitchManager.LoadType.Additional, new BattleEndPreTask(result), () => done = true);
+		Assert.True(Run(() => done && !Singleton<PageSwitchManager>.Instance.IsPageSwitching()));
+	}
+
+	// A controller as its page prefab holds it: object, widget and camera fields shown in the editor filled (but those named), set up, then woken.
+	public static T Controller<T>(Action<T> setup = null, params string[] unset) where T : MonoBehaviour
+	{
+		GameObject go = new GameObject(typeof(T).Name);
+		go.SetActive(false);
+		T c = Fill(go.AddComponent<T>(), unset);
+		if (setup != null) setup(c);
+		go.SetActive(true);
+		return c;
+	}
+
+	// Each field gets a child of the component's object, so a cloned row has its own; grouped fields ([Serializable] classes) too.
+	public static T Fill<T>(T c, params string[] unset) where T : Component
+	{
+		FillIn(c, c.transform, unset);
+		return c;
+	}
+
+	static void FillIn(object o, Transform at, string[] unset)
+	{
+		foreach (FieldInfo f in o.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance).Where(f => !unset.Contains(f.Name) && !f.IsDefined(typeof(HideInInspector), true))) {
+			if (f.FieldType.IsSerializable && f.FieldType.IsClass && !f.FieldType.IsArray && f.FieldType.Assembly == typeof(PageRoot).Assembly) {
+				object group = f.GetValue(o) ?? Activator.CreateInstance(f.FieldType);
+				FillIn(group, at, unset);
+				f.SetValue(o, group);
+			}
+			if (f.GetValue(o) != null || f.FieldType != typeof(GameObject) && f.FieldType != typeof(Camera) && (!typeof(Component).IsAssignableFrom(f.FieldType) || f.FieldType.IsAbstract)) continue;
+			GameObject go = new GameObject(f.Name);
+			go.transform.parent = at;
+			if (f.FieldType == typeof(Camera)) go.AddComponent<UICamera>();
+			f.SetValue(o, f.FieldType == typeof(GameObject) ? (object)go : go.AddComponent(f.FieldType));
+		}
+	}
+
+	public static T[] Many<T>(int n) where T : Component => Enumerable.Range(0, n).Select(i => new GameObject(typeof(T).Name + i).AddComponent<T>()).ToArray();
+
+	// The quest result page as its prefab holds it over the battle, with these steps (hidden until it shows them); the player's taps on it
+	// go on until it has left for the page that the battle returns to.
+	public static void ResultPage(params QuestResultStepController[] steps)
+	{
+		GameObject go = new GameObject("quest_result_page");
+		go.SetActive(false);
+		QuestResultPageController page = Fill(go.AddComponent<QuestResultPageController>());
+		page.NGUICamera.AddComponent<UICamera>();
+		page.steps = steps;
+		foreach (QuestResultStepController step in steps) step.transform.parent = go.transform;
+		bool left = false;
+		go.SetActive(true);
+		Assert.True(Run(() => {
+			left |= Singleton<PageSwitchManager>.Instance.IsPageSwitching();
+			if (!left) go.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
+			return left && !Singleton<PageSwitchManager>.Instance.IsPageSwitching();
+		}, 60));
+	}
+
+	// A result step as the page prefab holds it: its fields filled, set up, hidden.
+	public static T Step<T>(Action<T> setup = null) where T : QuestResultStepController
+	{
+		GameObject go = new GameObject(typeof(T).Name);
+		go.SetActive(false);
+		T step = Fill(go.AddComponent<T>());
+		if (setup != null) setup(step);
+		return step;
 	}
 }

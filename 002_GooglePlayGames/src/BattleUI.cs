@@ -30,6 +30,19 @@ public class BattleUI : BattleBehaviour
 		context.OnStartBossAppearUIEffect += OnStartBossAppearUIEffect;
 		OnChangeComboCount();
 		OnChangeRewardItemCount();
+		var pause = PauseButton.GetComponent<UICustomButtonMessage>();
+		if (pause == null) pause = PauseButton.AddComponent<UICustomButtonMessage>();
+		pause.target = gameObject;
+		pause.functionName = "OnPauseButtonClicked";
+		pause.WaitTime = 0.5f;
+	}
+
+	// 一時停止: バトルの時間を止めて、ポーズページを重ねて開く(戻るボタンで再開)
+	private void OnPauseButtonClicked()
+	{
+		if (!TutorialManager.CanPauseBattle()) return;
+		Singleton<TimeManager>.Instance.Stop();
+		Singleton<PageSwitchManager>.Instance.SwitchPage("battle_scene_pages/battle_pause_page", PageSwitchManager.Effect.None, PageSwitchManager.LoadType.Additional);
 	}
 
 	private void Update()

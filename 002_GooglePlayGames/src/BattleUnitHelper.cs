@@ -336,6 +336,11 @@ public class BattleUnitHelper : MonoBehaviour
 				endData.lastAttackEnemyUnit = _unit;
 			}
 		}
+		// 味方が倒れたときはとどめを刺した敵(負けたときのリザルトに出す)
+		else if (unitContext.parameter.isDead && unitContext.parameter.type == UnitType.Player)
+		{
+			context.endData.lastAttackEnemyUnit = attacker;
+		}
 		if (context.logger != null)
 		{
 			context.logger.SaveDamageLog(attacker, _unit, trigger.attackFactor, CalculateAttributeFactor(attacker, trigger.attackAttribute), data);

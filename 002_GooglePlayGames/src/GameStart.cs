@@ -18,7 +18,7 @@ public class GameStart : MonoBehaviour
 		new GameObject("first_scene").AddComponent<SceneRoot>();
 		PageSwitchManager pageSwitch = Singleton<PageSwitchManager>.Instance;
 		createNetUI(pageSwitch);
-		foreach (MonoBehaviour manager in new MonoBehaviour[] { Singleton<ConnectionTaskManager>.Instance, Singleton<DataBase>.Instance, Singleton<SoundManager>.Instance, Singleton<TutorialManager>.Instance })
+		foreach (MonoBehaviour manager in new MonoBehaviour[] { Singleton<ConnectionTaskManager>.Instance, Singleton<DataBase>.Instance, Singleton<SoundManager>.Instance, Singleton<TutorialManager>.Instance, Singleton<TimeManager>.Instance })
 		{
 			Debug.Log("GameStart: " + manager.name);
 		}

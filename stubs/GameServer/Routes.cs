@@ -297,10 +297,12 @@ public partial class GameServer
 				: type == "day_quest" ? DayQuestBattle(c.Int("day_quest_id"), c.Int("day_quest_difficulty"), c.Int("party_data_id"))
 				: type == "competition" ? CompetitionBattle(c.Int("competition_quest_id"), c.Int("party_data_id"))
 				: StartBattle(type == "tutorial" ? c.Int("quest_id") * 10 + 1 : c.Int("quest_step_id"), c.Int("party_data_id", 1));
-			// Boost items chosen on the party page ("3:7") are used up by the battle.
+			// Boost items chosen on the party page ("3:7") are used up by the battle; an exp boost (effect target 1) adds half of the exp its result gives.
+			battleExpBoost = 0;
 			foreach (string id in (c.Query["use_boost_item_list"] ?? string.Empty).Split(new[] { ':' }, StringSplitOptions.RemoveEmptyEntries)) {
 				BoostItemInfoData b = boostItems.FirstOrDefault(x => x.boostItemMstId.ToString() == id && x.num > 0);
 				if (b != null) b.num--;
+				if (b != null && b.effectTarget == 1) battleExpBoost = 50;
 			}
 			return started;
 		});
@@ -311,7 +313,11 @@ public partial class GameServer
 		provided["LoadingTipsModel"] = () => new LoadingTipsModel { titleText = "Attributes", descriptionText = "Water beats fire,<br>fire beats wood.", imageName = "tips_1" };
 		// The partner of the last battle, for a friend request from the result page: none when already a friend.
 		provided["battlePartner"] = () => partner == null || friends.Contains(partner.userData.uid) ? null : new BattlePartnerModel { userData = partner.userData, leaderUnit = PartyUnit(partner.leaderUnitData, 0), takeBattleGachaPoint = 5 };
-		On<BattleContinueRes>("/battle/get_continue_info", null);
+		// A lost battle under way can go on: the party comes back at full HP (recovery type 1, 100%) for a summon stone of the user's, or of the products to buy.
+		On<BattleContinueRes>("/battle/get_continue_info", c => {
+			Pending(c.Int("battle_id"));
+			return One(new BattleContinueModel { recoveryType = 1, recoveryVolume = 100, recoveryResult = 1, holdSummonStone = user.coin, productList = Products(), shopEnable = true, message = "Continue for 1 summon stone?" });
+		});
 		On<BattleNormalSubmitRes>("/battle/can_submit_normal_ss", null);
 		On<BattleNormalSubmitRes>("/battle/completed_normal_ss", null);
 		On<BaseMsgPackDataRes>("/battle/completed_achievement_ss", null);
@@ -582,22 +588,23 @@ public partial class GameServer
 		attribute = u.unitMst.attribute, rarity = u.unitMst.rarity, hp = u.hp, attack = u.attack, defense = u.defense, speed = 3, skillCommands = new SkillCommandsModel[0]
 	})).ToArray();
 
-	// A battle of difficulty d for these units: two waves of two enemies.
+	// A battle of difficulty d for these units: two waves of two enemies; run in SP mode (competition, joint), the same enemies appear every 10 m.
 	BattleDataModel NewBattle(int d, IEnumerable<UnitSimpleModel> members)
 	{
+		WaveModel[] waves = Enumerable.Range(1, 2).Select(w => new WaveModel { optionalEnemy = new OptionalEnemy(), enemy = Enumerable.Range(1, 2).Select(e => new EnemyModel {
+			enemyMstId = w * 10 + e, category = "enemy", name = "enemy_" + e, enemyname = "Enemy " + e, tip = string.Empty, level = d * w, exp = 10 * d, attribute = e, hp = 200 * d * w, attack = 40 * d, defense = 20 * d, speed = 2, appearDistance = 10 * (w * 2 + e - 2),
+			dropItem = new[] { new DropItemModel { dropItemMstId = w * 10 + e, itemType = ItemIconUtility.CATEGORY_MATERIA, itemId = 11, dropRate = 100, unitImg = string.Empty } }
+		}).ToArray() }).ToArray();
 		return new BattleDataModel {
 			battleId = ++nextId, stageCategory = "stage", bgmCategory = "bgm", bgmName = "battle", bossBgmName = string.Empty, stageBgNormal = string.Empty, stageBgFever = string.Empty,
 			playerGainExp = 20 * d, unitGainExp = 50 * d, gainGold = 200 * d, strengthenPoint = 30 * d,
 			player = new PlayerModel { uid = user.uid, name = user.name, stamina = user.stamina, staminaMax = user.staminaMax, exp = user.exp, level = user.level, deckCost = user.deckCost, maxFriend = user.maxFriend, ap = user.ap, friendCount = friends.Count, skillCommands = new SkillCommandsModel[0] },
 			partyUnit = Details(members),
-			wave = Enumerable.Range(1, 2).Select(w => new WaveModel { optionalEnemy = new OptionalEnemy(), enemy = Enumerable.Range(1, 2).Select(e => new EnemyModel {
-				enemyMstId = w * 10 + e, category = "enemy", name = "enemy_" + e, enemyname = "Enemy " + e, tip = string.Empty, level = d * w, exp = 10 * d, attribute = e, hp = 200 * d * w, attack = 40 * d, defense = 20 * d, speed = 2,
-				dropItem = new[] { new DropItemModel { dropItemMstId = w * 10 + e, itemType = ItemIconUtility.CATEGORY_MATERIA, itemId = 11, dropRate = 100, unitImg = string.Empty } }
-			}).ToArray() }).ToArray(),
+			wave = waves,
 			setting = new BattleSettingModel { attackDamageFactor = 1, defendDamageFactor = 0.5, randomFactorFrom = 0.9, randomFactorTo = 1.1, baseDamageFactor = 1, criticalDamageFactor = 1.5, attributeUpFactor = 1.5, attributeDownFactor = 0.75,
 				attributeUpperUpFactor = 2, attributeUpperDownFactor = 0.5, attributeSameTypeUpFactor = 1, attributeSameTypeDownFactor = 1, damageCoefficientAlpha = 1000, damageCoefficientBeta = 0.93, damageMinWhenValueIsMinus = 1, damageMaxWhenValueIsMinus = 10,
 				comboFactorThreshold = 10, comboFactorCoefficientAlpha = 0.01, comboFactorCoefficientBeta = 1, comboFactorExponent = 1 },
-			plainePartyUnit = new PartyUnitDetailModel[0], battleAchievement = new BattleAchievementModel[0], distance = new CompetitionQuestTargetDistanceModel[0], enemyAppearDistance = new EventQuestEnemyDistanceModel[0],
+			plainePartyUnit = new PartyUnitDetailModel[0], battleAchievement = new BattleAchievementModel[0], distance = new CompetitionQuestTargetDistanceModel[0], enemyAppearDistance = new[] { new EventQuestEnemyDistanceModel { appearEnemy = waves.SelectMany(w => w.enemy).ToArray(), forceAppearEnemy = new EnemyModel[0] } },
 			friendDistance = new FriendDistanceModel[0], friendParty = new FriendPartyModel[0], powerItemDropProbability = 0.1, powerItemDropMax = 3, hpItemDropProbability = 0.05, feverItemDropProbability = 0.05, feverItemDurationTime = 10, feverItemIntervalTime = 1, feverItemAttackFactor = 1.5
 		};
 	}
@@ -615,31 +622,45 @@ public partial class GameServer
 		int rank = !r.win ? 0 : (r.clearTime > 0 && r.clearTime <= 60 ? 2 : 1) + (r.damage == 0 ? 1 : 0);
 		string scoreRank = new[] { "C", "B", "A", "S" }[rank];
 		double bonus = 1 + rank * 0.1;
+		// The exp boost taken at the battle's start adds its share on top of the exp won.
+		int playerExp = r.win ? (int)(b.playerGainExp * bonus) : 0, unitExp = (int)(b.unitGainExp * bonus), playerBoost = playerExp * battleExpBoost / 100, unitBoost = unitExp * battleExpBoost / 100;
 		List<RewardItemEffectModel> drops = new List<RewardItemEffectModel>();
 		List<UnitEffectModel> unitEffects = new List<UnitEffectModel>();
+		DayQuestDataModel day = dayQuests.FirstOrDefault(q => q.dayQuestId == b.dayQuestId);
+		bool dayOpen = day != null && day.difficulties.Any(d => d.status != DayQuestDifficultyModel.STATUS_CLEARED);
+		RewardItemEffectModel clearReward = null;
+		// The leader's attribute gains the exp of the enemies beaten.
+		PentagramEffectModel pentagram = Pentagram(b.partyUnit.Where(p => p.isLeaderUnit).Select(p => p.attribute).FirstOrDefault(), r.win ? b.wave.SelectMany(w => w.enemy).Sum(e => e.exp) : 0);
+		// A joint or competition battle's run ends when its party falls: its distance counts, won or lost.
+		foreach (JointQuestDataModel j in jointQuests.Where(j => b.jointQuestId != 0 && j.jointQuestId == b.jointQuestId)) j.userDistance += Math.Max(0, r.jointDistance);
+		foreach (CompetitionQuestDataModel j in competitionQuests.Where(j => b.competitionQuestId != 0 && j.competitionQuestId == b.competitionQuestId)) j.userDistance += Math.Max(0, r.competitionDistance);
 		if (r.win) {
-			user.exp += (int)(b.playerGainExp * bonus);
+			user.exp += playerExp + playerBoost;
 			user.virtualMoney += b.gainGold;
 			user.unitGrowthPoint += b.strengthenPoint;
 			Level();
 			foreach (PartyUnitDetailModel p in b.partyUnit) {
 				UnitSimpleModel u = units.FirstOrDefault(x => x.unitDataId == p.unitDataId);
 				if (u == null) continue;
-				unitEffects.Add(new UnitEffectModel { unitDataId = u.unitDataId, unitMstId = u.unitMstId, beforeExp = u.unitExp, beforeExpRaw = u.unitExp, beforeLevel = u.unitLevel, unitGainExp = (int)(b.unitGainExp * bonus), unitLevelMax = UNIT_MAX_LEVEL, unitLevelRank = u.unitMst.unitLevelRank });
-				u.unitExp += (int)(b.unitGainExp * bonus);
+				unitEffects.Add(new UnitEffectModel { unitDataId = u.unitDataId, unitMstId = u.unitMstId, beforeExp = u.unitExp, beforeExpRaw = u.unitExp, beforeLevel = u.unitLevel, unitGainExp = unitExp, unitGainExpBoost = unitBoost, unitLevelMax = UNIT_MAX_LEVEL, unitLevelRank = u.unitMst.unitLevelRank });
+				u.unitExp += unitExp + unitBoost;
 				Stats(u);
 				unitEffects.Last().unitLevel = u.unitLevel;
 			}
-			foreach (DropItemModel d in b.wave.SelectMany(w => w.enemy).SelectMany(e => e.dropItem).Where(d => r.getItem == null || r.getItem.Any(g => g.dropItemMstId == d.dropItemMstId))) {
+			// Only the drops picked up in the battle are given: none when getItem is null.
+			foreach (DropItemModel d in b.wave.SelectMany(w => w.enemy).SelectMany(e => e.dropItem).Where(d => r.getItem != null && r.getItem.Any(g => g.dropItemMstId == d.dropItemMstId))) {
 				Give(d.itemType, d.itemId, 1);
 				drops.Add(new RewardItemEffectModel { dropItemMstId = d.dropItemMstId, itemType = d.itemType, itemId = d.itemId, unitImg = d.unitImg, name = "Materia" + d.itemId });
 			}
-			// A joint or competition battle adds its distance to the quest's, a daily one clears its difficulty, a story one its step.
-			foreach (JointQuestDataModel j in jointQuests.Where(j => b.jointQuestId != 0 && j.jointQuestId == b.jointQuestId)) j.userDistance += Math.Max(0, r.jointDistance);
-			foreach (CompetitionQuestDataModel j in competitionQuests.Where(j => b.competitionQuestId != 0 && j.competitionQuestId == b.competitionQuestId)) j.userDistance += Math.Max(0, r.competitionDistance);
+			// A daily battle clears its difficulty, a story one its step.
 			foreach (DayQuestDifficultyModel d in dayQuests.Where(q => q.dayQuestId == b.dayQuestId).SelectMany(q => q.difficulties).Where(d => d.dayQuestDifficulty == b.dayQuestDifficulty)) {
 				d.status = DayQuestDifficultyModel.STATUS_CLEARED;
 				d.rank = string.CompareOrdinal(scoreRank, d.rank) > 0 || string.IsNullOrEmpty(d.rank) ? scoreRank : d.rank;
+			}
+			// A daily quest's clear reward comes with the win that clears the last of its difficulties.
+			if (dayOpen && day.rewardKind == RewardKind.Quest && day.difficulties.All(d => d.status == DayQuestDifficultyModel.STATUS_CLEARED)) {
+				clearReward = day.clearCompReward;
+				Give(clearReward.itemType, clearReward.itemId, 1);
 			}
 			QuestDataModel quest = quests.FirstOrDefault(q => b.battleType == (int)BattleType.Normal && q.questId == b.questId);
 			if (quest != null) {
@@ -654,10 +675,23 @@ public partial class GameServer
 		long score = r.win ? 1000 + r.combo * 10 + Math.Max(0, 600 - (long)r.clearTime) * 5 + (r.damage == 0 ? 500 : 0) : 0;
 		return One(new BattleEffectModel {
 			scoreRank = scoreRank, score = score, basicScore = r.win ? 1000 : 0, comboScore = r.combo * 10, noInjury = r.damage == 0, combo = r.combo, clearTime = r.clearTime,
-			playerGainExp = r.win ? (int)(b.playerGainExp * bonus) : 0, strengthenPoint = r.win ? b.strengthenPoint : 0, gold = r.win ? b.gainGold : 0, scoreRankBonus = bonus, nextExp = user.playerParameterMst.nextExp,
+			playerGainExp = playerExp, playerGainExpBoost = playerBoost, strengthenPoint = r.win ? b.strengthenPoint : 0, gold = r.win ? b.gainGold : 0, scoreRankBonus = bonus, nextExp = user.playerParameterMst.nextExp,
 			playerBefore = before, playerAfter = PlayerEffect(), playerMaxLevel = user.playerParameterMst.maxLevel, unitEffect = unitEffects.ToArray(), obtainedItems = drops.ToArray(),
-			compAchievementEffect = new CompAchievementEffectModel[0], unitStoryMst = new UnitStoryMstModel[0], rankingData = new CompetitionRankModel[0], isFinishedByEsoteric = r.isFinishedByEsoteric
+			compAchievementEffect = new CompAchievementEffectModel[0], unitStoryMst = new UnitStoryMstModel[0], rankingData = new CompetitionRankModel[0], isFinishedByEsoteric = r.isFinishedByEsoteric,
+			pentagramEffect = pentagram, rewardKind = clearReward == null ? RewardKind.None : day.rewardKind, clearCompReward = clearReward, distance = b.jointQuestId != 0 ? r.jointDistance : r.competitionDistance
 		});
+	}
+
+	// An attribute's pentagram exp grows by gain; each level it gains gives an ability point.
+	PentagramEffectModel Pentagram(int attribute, int gain)
+	{
+		int before = attributeExp[attribute], level = AttributeLevel(attribute);
+		attributeExp[attribute] += gain;
+		int up = AttributeLevel(attribute) - level;
+		user.ap += up;
+		return new PentagramEffectModel { leaderUnitAttribute = attribute, gainAttributeExp = gain, attributeLevelUp = up > 0, gainAp = up, beforeAttributeLevel = level,
+			beforeAttributeExp = before % ATTRIBUTE_LEVEL_EXP, beforeAttributeNextExp = ATTRIBUTE_LEVEL_EXP - before % ATTRIBUTE_LEVEL_EXP,
+			pentagramAttribute = Enumerable.Range(1, 5).Select(a => new PentagramAttributeModel { attribute = a, attributeLevel = AttributeLevel(a), attributeExp = attributeExp[a] % ATTRIBUTE_LEVEL_EXP, attributeNextExp = ATTRIBUTE_LEVEL_EXP - attributeExp[a] % ATTRIBUTE_LEVEL_EXP }).ToArray() };
 	}
 
 	PlayerEffectModel PlayerEffect() => new PlayerEffectModel { level = user.level, exp = user.exp, nextExp = user.playerParameterMst.nextExp, stamina = user.stamina, staminaMax = user.staminaMax, deckCost = user.deckCost, maxFriend = user.maxFriend, ap = user.ap };

@@ -24,7 +24,11 @@ public partial class GameServer
 	readonly List<EvolutionMaterialData> evoMaterials = new List<EvolutionMaterialData>();
 	readonly List<string> usedSerials = new List<string>();
 	BattleDataModel battle;
+	// The exp boost (percent) taken with the battle under way, from the boost items used at its start.
+	int battleExpBoost;
 	FriendDataModel partner;
+	// Attribute (pentagram) exp of attributes 1 to 5, won by battles led by a unit of that attribute: a level each ATTRIBUTE_LEVEL_EXP.
+	readonly int[] attributeExp = new int[6];
 	readonly List<BoostItemInfoData> boostItems = new List<BoostItemInfoData> { new BoostItemInfoData { boostItemMstId = 1, name = "Exp boost", note = string.Empty, img = "boost_1", num = 3, possessionLimit = 99, effectTarget = 1 } };
 	int nextId = 1000;
 
@@ -38,7 +42,7 @@ public partial class GameServer
 		extendCostMst = Enumerable.Range(1, 3).SelectMany(t => Enumerable.Range(1, 30).Select(l => new UnitExtendCostMstModel { type = (UnitExtendCostMstModel.TYPE)t, level = l, exp = 1 })).ToArray()
 	};
 
-	const int GATE_KEY_MAX = 5, SUMMON_COST = 5, PRESENT_MAX = 100, UNIT_MAX_LEVEL = 50, NORMAL_SUMMON_ID = 2, NORMAL_SUMMON_POINTS = 10;
+	const int ATTRIBUTE_LEVEL_EXP = 100, GATE_KEY_MAX = 5, SUMMON_COST = 5, PRESENT_MAX = 100, UNIT_MAX_LEVEL = 50, NORMAL_SUMMON_ID = 2, NORMAL_SUMMON_POINTS = 10;
 
 	void Seed()
 	{
@@ -107,7 +111,7 @@ public partial class GameServer
 		provided["PresentBoxTopModel"] = () => new PresentBoxTopModel { presentList = presents.ToArray(), unitCount = units.Count, user = user, presentDeleteInfo = new PresentDeleteInfoModel() };
 		abilities.Add(new UserAbilityDetailModel { abilityMstId = 1, userAbilityDataId = 501, area = 1, status = 1, abilityCostAp = 1, abilityName = "Flame claw I", abilityStatement = "Fire units attack +30", abilityImg = "btn_fire", positiony = 150, abilityConditionList = new[] { new AbilityConditionDetailModel { conditionType = 1, conditionValue = 1 } } });
 		abilities.Add(new UserAbilityDetailModel { abilityMstId = 41, userAbilityDataId = 502, area = 1, status = 0, abilityCostAp = 1, abilityName = "Flame gift I", abilityStatement = "Fire units HP +50", abilityImg = "btn_fire", positiony = 250, abilityConditionList = new[] { new AbilityConditionDetailModel { conditionType = 6, conditionValue = 1 } } });
-		provided["PentagramTopModel"] = () => new PentagramTopModel { userAbilityDetailList = abilities.ToArray(), userAttributeData = Enumerable.Range(1, 5).Select(a => new UserAttributeDetailModel { attribute = a, attributeLevel = 1 }).ToArray(), userLimitRingList = new UserLimitRingModel[0] };
+		provided["PentagramTopModel"] = () => new PentagramTopModel { userAbilityDetailList = abilities.ToArray(), userAttributeData = Enumerable.Range(1, 5).Select(a => new UserAttributeDetailModel { attribute = a, attributeLevel = AttributeLevel(a) }).ToArray(), userLimitRingList = new UserLimitRingModel[0] };
 		provided["MissionListModel"] = () => { missions.isPresentBoxMaxLimit = presents.Count >= PRESENT_MAX; return missions; };
 		provided["QuestDataModel[]"] = () => quests;
 		provided["MateriaMstListModel"] = () => new MateriaMstListModel { materiaMstList = materia.ToArray() };
@@ -213,6 +217,8 @@ public partial class GameServer
 		PartyUnitModel p = parties[0].partyUnit.FirstOrDefault(x => x.isLeaderUnit == 1);
 		return p == null ? units.FirstOrDefault() : units.FirstOrDefault(u => u.unitDataId == p.unitDataId);
 	}
+
+	int AttributeLevel(int attribute) => 1 + attributeExp[attribute] / ATTRIBUTE_LEVEL_EXP;
 
 	FriendDataModel[] Players(IEnumerable<int> uids) => uids.Select(uid => players[uid]).ToArray();
 
