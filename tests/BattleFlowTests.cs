@@ -20,7 +20,7 @@ public class BattleFlowTests
 		BattleSelectedModel bsm = BattleSelectedModel.Get();
 		bsm.battleType = BattleType.Normal;
 		bsm.questId = 1;
-		bsm.questStepId = 11;
+		bsm.questStepId = 1;
 		bsm.questStepStatus = 1;
 		bsm.areaId = 1;
 		bsm.IsPendingBattle = false;
@@ -67,7 +67,7 @@ public class BattleFlowTests
 		});
 		Assert.Contains(party.partyUnit, u => u.isPartnerUnit == 1 && u.unitDataId == partner.leaderUnit.unitDataId);
 		BoostItemInfoData boost = TestGame.Model<BoostItemInfoDataModel>().boostItemInfoData.First(b => b.boostItemMstId.ToString() == BattleSelectedModel.Get().UseBoostItemList);
-		Assert.Equal(11, battle.questStepId);
+		Assert.Equal(1, battle.questStepId);
 		Assert.Equal(party.partyUnit.Where(u => u.unitDataId != 0).Select(u => u.unitDataId).OrderBy(id => id), battle.partyUnit.Skip(1).Select(u => u.unitDataId).OrderBy(id => id));
 		Assert.Equal(0, battle.partyUnit[0].unitDataId); // the client counts battle slots from 1
 		Assert.Equal(stamina - 5, ReadUser().stamina);
@@ -141,7 +141,7 @@ public class BattleFlowTests
 		UserDataModel after = ReadUser();
 		Assert.Equal(before.exp + effect.playerGainExp + effect.playerGainExpBoost, after.exp);
 		Assert.Equal(effect.playerAfter.level, after.level);
-		Assert.Equal("S", TestGame.Model<QuestDataModel[]>().SelectMany(q => q.steps).First(s => s.questStepId == 11).stepRank);
+		Assert.Equal("S", TestGame.Model<QuestDataModel[]>().First(q => q.questId == 1).steps.First(s => s.questStepId == 1).stepRank);
 
 		// The result page's friend apply step offers the partner and sends its request.
 		Assert.Equal(partner.userData.uid, battlePartner.userData.uid);
@@ -245,7 +245,7 @@ public class BattleFlowTests
 		BattleSelectedModel bsm = BattleSelectedModel.Get();
 		bsm.battleType = BattleType.Normal;
 		bsm.questId = 1;
-		bsm.questStepId = 11;
+		bsm.questStepId = 1;
 		bsm.partyDataId = TestGame.Call<PartyRes>(done => MsgPackDataAPI.CreateConnection("/battle/get_parties", done)).partyList.First(p => p.partyUnit.Any(u => u.unitDataId != 0)).partyDataId;
 		bsm.IsPendingBattle = false;
 		UserDataModel user = TestGame.Server.User;

@@ -239,7 +239,7 @@ public class BattleTests
 		TestGame.Start();
 		BattleSelectedModel selected = BattleSelectedModel.Get();
 		selected.battleType = BattleType.Normal;
-		selected.questId = 1; selected.questStepId = 11; selected.questStepStatus = 1; selected.partyDataId = 1; selected.IsPendingBattle = false; selected.UseBoostItemList = string.Empty;
+		selected.questId = 1; selected.questStepId = 1; selected.questStepStatus = 1; selected.partyDataId = 1; selected.IsPendingBattle = false; selected.UseBoostItemList = string.Empty;
 		return selected;
 	}
 
@@ -376,7 +376,7 @@ public class BattleTests
 		SelectQuest();
 		TestGame.Switch("battle_page", new BattlePreTask());
 		BattleDataModel model = TestGame.Model<BattleDataModel>();
-		Assert.Equal(11, model.questStepId);
+		Assert.Equal(1, model.questStepId);
 
 		GameObject page;
 		var context = BattlePage(model, out page);
@@ -554,7 +554,7 @@ public class BattleTests
 		Assert.Equal(id, pending.battleId);
 		Assert.True(TestGame.Run(() => TestGame.Model<BattleIdsInfoModel>() != null));
 		Assert.Equal(id, TestGame.Model<BattleIdsInfoModel>().battleId);
-		Assert.Equal(11, TestGame.Model<BattleIdsInfoModel>().questStep);
+		Assert.Equal(1, TestGame.Model<BattleIdsInfoModel>().questStep);
 
 		// Yes: the battle pretask resumes the same battle and its quest selection.
 		Send<BattleCanStartPendingBattleRequest>(pending.pendingBattleId);
@@ -563,7 +563,7 @@ public class BattleTests
 		Singleton<DataBase>.Instance.DeleteModel<StartPendingBattleModel>();
 		TestGame.Switch("battle_page", new BattlePreTask());
 		Assert.Equal(id, TestGame.Model<BattleDataModel>().battleId);
-		Assert.Equal(11, BattleSelectedModel.Get().questStepId);
+		Assert.Equal(1, BattleSelectedModel.Get().questStepId);
 		Assert.False(BattleSelectedModel.Get().IsPendingBattle);
 
 		// Dropped, it is no longer pending at the title.

@@ -221,7 +221,7 @@ public class MenuTests
 				debug.StartTutorial();
 				Assert.True(TestGame.Run(() => GameObject.Find("battle_scene") != null && !pages.IsPageSwitching() && TestGame.Model<BattleDataModel>() != null));
 				BattleDataModel battle = TestGame.Model<BattleDataModel>();
-				Assert.Equal(new[] { quest, quest * 10 + 1 }, new[] { battle.questId, battle.questStepId });
+				Assert.Equal(new[] { quest, 1 }, new[] { battle.questId, battle.questStepId });
 				Assert.NotEmpty(battle.wave);
 			}
 		} finally {

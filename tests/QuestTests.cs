@@ -147,39 +147,56 @@ public class QuestTests
 	}
 
 	[Fact]
-	public void AWonStepReadsClearedAndTheNextStepIsOffered()
+	public void AWonStepReadsClearedAndTheNextStepIsOfferedAndOnlyTheLastEndsTheTutorialsBattle()
 	{
 		TestGame.Start();
 		BattleSelectedModel bsm = BattleSelectedModel.Get();
 		bsm.battleType = BattleType.Normal;
 		bsm.questId = 1;
-		bsm.questStepId = 11;
 		bsm.partyDataId = 1;
 		bsm.IsPendingBattle = false;
-		// On stamina lent by the test, not the other tests'.
 		UserDataModel user = TestGame.Server.User;
-		int stamina = user.stamina;
-		user.stamina = user.staminaMax;
-		TestGame.Switch("battle_page", new BattlePreTask());
-		user.stamina = stamina;
-		BattleResultModel result = ScriptableObject.CreateInstance<BattleResultModel>();
-		result.battleId = TestGame.Model<BattleDataModel>().battleId;
-		result.questId = 1;
-		result.questStepId = 11;
-		result.partyDataId = 1;
-		result.win = true;
-		TestGame.Switch("battle_scene_pages/quest_result_page", new BattleEndPreTask(result));
+		// A step of quest 1 as its row stores it, won (on stamina lent by the test, not the other tests') in the tutorial's step 38,
+		// whose battle BattleEndPreTask ends (step 41, saved) only on the quest's last step; the tutorial step it leaves.
+		System.Func<QuestStepDataModel, int> win = step => {
+			bsm.questStepId = step.questStepId;
+			bsm.questStepStatus = step.stepStatus;
+			int stamina = user.stamina;
+			user.stamina = user.staminaMax;
+			TestGame.Switch("battle_page", new BattlePreTask());
+			user.stamina = stamina;
+			BattleResultModel result = ScriptableObject.CreateInstance<BattleResultModel>();
+			result.battleId = TestGame.Model<BattleDataModel>().battleId;
+			result.questId = 1;
+			result.questStepId = step.questStepId;
+			result.partyDataId = 1;
+			result.win = true;
+			TutorialManager.inTutorial = true;
+			TutorialManager.step = 38;
+			TestGame.Switch("battle_scene_pages/quest_result_page", new BattleEndPreTask(result));
+			TutorialManager.inTutorial = false;
+			return TutorialManager.step;
+		};
+		try {
+			TestGame.Switch("quest_selection_page", new QuestSelectionPagePretask(1));
+			Assert.Equal(38, win(TestGame.Model<QuestDataModel[]>().First(q => q.questId == 1).steps[0]));
 
-		TestGame.Switch("quest_selection_page", new QuestSelectionPagePretask(1));
-		QuestSelectionPageController page = QuestPage();
-		SubQuestBaseController[] rows = page.SubQuestUIGrid.GetComponentsInChildren<SubQuestBaseController>();
-		Assert.Equal(new[] { 11, 12 }, rows.Select(r => r.StepData.questStepId));
-		Assert.True(rows[0].Finished);
-		Assert.True(rows[1].IsNew);
-		MainStoryBaseController card = page.QuestUIGrid.GetComponentsInChildren<MainStoryBaseController>().First(c => c.QuestData.questId == 1);
-		Assert.Equal(1, card.FinishedSubQuest);
-		Assert.False(card.IsNew);
-		Object.Destroy(page.gameObject);
+			TestGame.Switch("quest_selection_page", new QuestSelectionPagePretask(1));
+			QuestSelectionPageController page = QuestPage();
+			SubQuestBaseController[] rows = page.SubQuestUIGrid.GetComponentsInChildren<SubQuestBaseController>();
+			Assert.Equal(new[] { 1, 2 }, rows.Select(r => r.StepData.questStepId));
+			Assert.True(rows[0].Finished);
+			Assert.True(rows[1].IsNew);
+			MainStoryBaseController card = page.QuestUIGrid.GetComponentsInChildren<MainStoryBaseController>().First(c => c.QuestData.questId == 1);
+			Assert.Equal(1, card.FinishedSubQuest);
+			Assert.False(card.IsNew);
+			Object.Destroy(page.gameObject);
+
+			Assert.Equal(41, win(rows[1].StepData));
+			Assert.Equal(41, user.tutorialStep);
+		} finally {
+			TutorialManager.SetTutorialStatus(TutorialManager.TutorialStatus.LastStepEnd);
+		}
 	}
 
 	// The area page as its field's prefab held it: a city per area and a point per map point at their map places, the road template;
@@ -298,7 +315,7 @@ public class QuestTests
 		Singleton<DataBase>.Instance.SetModel<SerifListModel>(null);
 		bool done = false;
 		var connection = new GroupConnectionTask();
-		connection.AddRequest<QuestGetSerifListRequest, SerifListModel>(null, false).SetIds(1, 11, 1);
+		connection.AddRequest<QuestGetSerifListRequest, SerifListModel>(null, false).SetIds(1, 1, 1);
 		connection.OnSuccess = () => done = true;
 		connection.Enqueue(PageSwitchManager.Effect.InPageLoading);
 		Assert.True(TestGame.Run(() => done && !Pages.IsPageSwitching()));

@@ -11,7 +11,7 @@ public partial class GameServer
 	JointQuestDataModel[] jointQuests;
 	// The tutorial's battles (quests 90001 to 90004, one step each, as BattleTutorialPreTask asks them): no stamina, always open.
 	readonly QuestDataModel[] tutorialQuests = Enumerable.Range(90001, 4).Select(q => new QuestDataModel { questId = q, areaId = 1, areaName = "Area 1", questName = "Tutorial " + (q - 90000), canPlay = true, totalStep = 1, ongoingStep = 1,
-		steps = new[] { new QuestStepDataModel { questStepId = q * 10 + 1, difficulty = 1, stepRank = string.Empty, obtainableItem = new RewardDataModel[0], obtainedItem = new RewardDataModel[0] } } }).ToArray();
+		steps = new[] { new QuestStepDataModel { questStepId = 1, difficulty = 1, stepRank = string.Empty, obtainableItem = new RewardDataModel[0], obtainedItem = new RewardDataModel[0] } } }).ToArray();
 
 	void SeedQuests()
 	{
@@ -46,12 +46,12 @@ public partial class GameServer
 		provided["CompetitionHomeRankingModel"] = CompetitionInformation;
 	}
 
-	// The user's best score on each story step and daily difficulty, which their rankings show.
+	// The user's best score on each story step (by quest and step) and daily difficulty, which their rankings show.
 	readonly Dictionary<string, long> bestScores = new Dictionary<string, long>();
 	// Each competition quest's distance as the home page last told it.
 	readonly Dictionary<int, int> competitionTold = new Dictionary<int, int>();
 
-	static string ScoreKey(int questStepId, int dayQuestId, int difficulty) => dayQuestId != 0 ? "day " + dayQuestId + " " + difficulty : "step " + questStepId;
+	static string ScoreKey(int questId, int questStepId, int dayQuestId, int difficulty) => dayQuestId != 0 ? "day " + dayQuestId + " " + difficulty : "step " + questId + " " + questStepId;
 
 	long BestScore(string key)
 	{
@@ -65,8 +65,8 @@ public partial class GameServer
 		switch (quest) {
 		case "_competition_quest": return (competitionQuests.FirstOrDefault(q => q.competitionQuestId == c.Int("competition_quest_id")) ?? throw new Fail(STATUS_BAD, "no competition quest")).userDistance;
 		case "_joint_quest": return (jointQuests.FirstOrDefault(q => q.jointQuestId == c.Int("joint_quest_id")) ?? throw new Fail(STATUS_BAD, "no joint quest")).userDistance;
-		case "_day_quest": return BestScore(ScoreKey(0, c.Int("day_quest_id"), c.Int("day_quest_difficulty")));
-		default: return BestScore(ScoreKey(c.Int("quest_step_id"), 0, 0));
+		case "_day_quest": return BestScore(ScoreKey(0, 0, c.Int("day_quest_id"), c.Int("day_quest_difficulty")));
+		default: return BestScore(ScoreKey(c.Int("quest_id"), c.Int("quest_step_id"), 0, 0));
 		}
 	}
 

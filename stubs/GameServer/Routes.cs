@@ -341,7 +341,7 @@ public partial class GameServer
 				: type == "mass" ? MassBattle(c.Int("mass_id"), c.Int("party_data_id"))
 				: type == "day_quest" ? DayQuestBattle(c.Int("day_quest_id"), c.Int("day_quest_difficulty"), c.Int("party_data_id"))
 				: type == "competition" ? CompetitionBattle(c.Int("competition_quest_id"), c.Int("party_data_id"))
-				: StartBattle(type == "tutorial" ? c.Int("quest_id") * 10 + 1 : c.Int("quest_step_id"), c.Int("party_data_id", 1));
+				: StartBattle(c.Int("quest_id"), type == "tutorial" ? 1 : c.Int("quest_step_id"), c.Int("party_data_id", 1));
 			// Boost items chosen on the party page ("3:7") are used up by the battle; an exp boost (effect target 1) adds half of the exp its result gives.
 			battleExpBoost = 0;
 			foreach (string id in (c.Query["use_boost_item_list"] ?? string.Empty).Split(new[] { ':' }, StringSplitOptions.RemoveEmptyEntries)) {
@@ -352,7 +352,7 @@ public partial class GameServer
 			return started;
 		});
 		// The party page asks first whether the battle can start; nothing is taken yet.
-		On<EmptyRes>("/battle/can_play_battle", c => StartBattle(c.Int("quest_step_id"), c.Int("party_data_id"), false));
+		On<EmptyRes>("/battle/can_play_battle", c => StartBattle(c.Int("quest_id"), c.Int("quest_step_id"), c.Int("party_data_id"), false));
 		On<BattleEffectRes>("/battle/battle_result", c => Result(c.Req<BattleResultReq>().battleResult));
 		// The tip shown while a battle loads.
 		provided["LoadingTipsModel"] = () => new LoadingTipsModel { titleText = "Attributes", descriptionText = "Water beats fire,<br>fire beats wood.", imageName = "tips_1" };
@@ -548,10 +548,11 @@ public partial class GameServer
 		return One(new PresentReceiveListModel { receivedPresentList = got.ToArray() });
 	}
 
-	object[] StartBattle(int questStepId, int partyDataId, bool run = true)
+	// A quest's step by its number within the quest (1 to totalStep).
+	object[] StartBattle(int questId, int questStepId, int partyDataId, bool run = true)
 	{
-		QuestDataModel quest = quests.Concat(tutorialQuests).FirstOrDefault(q => q.steps.Any(s => s.questStepId == questStepId)) ?? throw new Fail(STATUS_BAD, "no quest step " + questStepId);
-		QuestStepDataModel step = quest.steps.First(s => s.questStepId == questStepId);
+		QuestDataModel quest = quests.Concat(tutorialQuests).FirstOrDefault(q => q.questId == questId) ?? throw new Fail(STATUS_BAD, "no quest " + questId);
+		QuestStepDataModel step = quest.steps.FirstOrDefault(s => s.questStepId == questStepId) ?? throw new Fail(STATUS_BAD, "no step " + questStepId + " of quest " + questId);
 		if (!quest.canPlay) throw new Fail(STATUS_BAD, "this quest cannot be played");
 		UnitSimpleModel[] members = Fighters(partyDataId);
 		if (!run) return Stamina(step.useStamina, false);
@@ -562,7 +563,7 @@ public partial class GameServer
 		battle.partyDataId = partyDataId;
 		battle.questName = quest.questName;
 		battle.stageName = "stage_" + quest.areaId;
-		battle.isLastStage = step.difficulty == quest.totalStep;
+		battle.isLastStage = step.questStepId == quest.totalStep;
 		return One(battle);
 	}
 
@@ -722,12 +723,12 @@ public partial class GameServer
 				step.stepRank = string.CompareOrdinal(scoreRank, step.stepRank) > 0 || string.IsNullOrEmpty(step.stepRank) ? scoreRank : step.stepRank;
 				quest.ongoingStep = quest.steps.Count(s => s.stepStatus == 3);
 				quest.eQuestState = quest.ongoingStep == quest.totalStep ? EquestState.Cleared : EquestState.Trying;
-				if (step.difficulty == quest.totalStep) foreach (QuestDataModel q in quests.Where(q => q.questId == quest.questId + 1)) q.canPlay = true;
+				if (step.questStepId == quest.totalStep) foreach (QuestDataModel q in quests.Where(q => q.questId == quest.questId + 1)) q.canPlay = true;
 			}
 			Achieve(2);
 		}
 		long score = r.win ? 1000 + r.combo * 10 + Math.Max(0, 600 - (long)r.clearTime) * 5 + (r.damage == 0 ? 500 : 0) : 0;
-		bestScores[ScoreKey(b.questStepId, b.dayQuestId, b.dayQuestDifficulty)] = Math.Max(score, BestScore(ScoreKey(b.questStepId, b.dayQuestId, b.dayQuestDifficulty)));
+		bestScores[ScoreKey(b.questId, b.questStepId, b.dayQuestId, b.dayQuestDifficulty)] = Math.Max(score, BestScore(ScoreKey(b.questId, b.questStepId, b.dayQuestId, b.dayQuestDifficulty)));
 		return One(new BattleEffectModel {
 			scoreRank = scoreRank, score = score, basicScore = r.win ? 1000 : 0, comboScore = r.combo * 10, noInjury = r.damage == 0, combo = r.combo, clearTime = r.clearTime,
 			playerGainExp = playerExp, playerGainExpBoost = playerBoost, strengthenPoint = r.win ? b.strengthenPoint : 0, gold = r.win ? b.gainGold : 0, scoreRankBonus = bonus, nextExp = user.playerParameterMst.nextExp,

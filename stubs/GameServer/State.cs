@@ -99,12 +99,12 @@ public partial class GameServer
 				missionDataList = new[] { Mission(11, "Join the event", 1, 1), Mission(12, "Clear an event quest", 0, 1) } } }
 		};
 		// Quest id, area, type: the story runs 1, 2 (area 1), 3 (area 2), each opened by clearing the last; a free quest in area 1,
-		// a unit quest and an event story in area 3. Steps start new (1); ongoingStep counts the cleared ones.
+		// a unit quest and an event story in area 3. Steps are numbered 1, 2 within their quest and start new (1); ongoingStep counts the cleared ones.
 		int[][] seeded = { new[] { 1, 1, 1 }, new[] { 2, 1, 1 }, new[] { 3, 2, 1 }, new[] { 4, 1, 3 }, new[] { 5, 3, 2 }, new[] { 6, 3, 4 } };
 		quests = seeded.Select(q => new QuestDataModel {
 			questId = q[0], areaId = q[1], areaName = "Area " + q[1], questName = "Quest " + q[0], eQuestType = (EquestType)q[2], eQuestState = EquestState.New, unitImg = "unit_101",
 			clearCompReward = new RewardItemEffectModel { unitImg = string.Empty }, canPlay = q[0] == 1 || q[2] != 1, totalStep = 2, ongoingStep = 0,
-			steps = new[] { 1, 2 }.Select(s => new QuestStepDataModel { questStepId = q[0] * 10 + s, difficulty = s, stepStatus = 1, useStamina = 5 * s, stepRank = string.Empty, obtainableItem = new RewardDataModel[0], obtainedItem = new RewardDataModel[0] }).ToArray()
+			steps = new[] { 1, 2 }.Select(s => new QuestStepDataModel { questStepId = s, difficulty = s, stepStatus = 1, useStamina = 5 * s, stepRank = string.Empty, obtainableItem = new RewardDataModel[0], obtainedItem = new RewardDataModel[0] }).ToArray()
 		}).ToArray();
 		// The item list shows a materia's name up to "マテリア"; type 2 arms a unit, type 1 breaks its limit.
 		materia.Add(new MateriaData { materiaMstId = 11, name = "Waterマテリア", img = "materia_11", num = 2, type = 2, capableRank = 1, description = string.Empty });
