@@ -9,8 +9,8 @@ public partial class GameServer
 	DayQuestDataModel[] dayQuests;
 	CompetitionQuestDataModel[] competitionQuests;
 	JointQuestDataModel[] jointQuests;
-	// The tutorial's battles (quests 90001 to 90004, one step each, as BattleTutorialPreTask asks them): no stamina, always open.
-	readonly QuestDataModel[] tutorialQuests = Enumerable.Range(90001, 4).Select(q => new QuestDataModel { questId = q, areaId = 1, areaName = "Area 1", questName = "Tutorial " + (q - 90000), canPlay = true, totalStep = 1, ongoingStep = 1,
+	// The tutorial's battles (quests 90001 to 90005, one step each, as BattleTutorialPreTask and the party page's fifth battle ask them): no stamina, always open.
+	readonly QuestDataModel[] tutorialQuests = Enumerable.Range(90001, 5).Select(q => new QuestDataModel { questId = q, areaId = 1, areaName = "Area 1", questName = "Tutorial " + (q - 90000), canPlay = true, totalStep = 1, ongoingStep = 1,
 		steps = new[] { new QuestStepDataModel { questStepId = 1, difficulty = 1, stepRank = string.Empty, obtainableItem = new RewardDataModel[0], obtainedItem = new RewardDataModel[0] } } }).ToArray();
 
 	void SeedQuests()
