@@ -6,8 +6,6 @@ using Object = UnityEngine.Object;
 
 public class BattleFlowTests
 {
-	static UserDataModel ReadUser() => TestGame.Call<UserDataRes>(done => MsgPackDataAPI.CreateConnection("/user", done)).user;
-
 	static FriendListRes Friends() => TestGame.Call<FriendListRes>(done => MsgPackDataAPI.CreateConnection("/friend/getList", done));
 
 	static int[] Uids(FriendDataModel[] list) => list.Select(f => f.userData.uid).ToArray();
@@ -58,7 +56,7 @@ public class BattleFlowTests
 	[Fact]
 	public void PartnerAndPartyChoiceFetchBattleData()
 	{
-		int stamina = ReadUser().stamina;
+		int stamina = TestGame.ReadUser().stamina;
 		PartyModel party = null;
 		BattleDataModel battle = null;
 		PartnerDataModel partner = Battle(p => true, () => {
@@ -70,7 +68,7 @@ public class BattleFlowTests
 		Assert.Equal(11, battle.questStepId);
 		Assert.Equal(party.partyUnit.Where(u => u.unitDataId != 0).Select(u => u.unitDataId).OrderBy(id => id), battle.partyUnit.Skip(1).Select(u => u.unitDataId).OrderBy(id => id));
 		Assert.Equal(0, battle.partyUnit[0].unitDataId); // the client counts battle slots from 1
-		Assert.Equal(stamina - 5, ReadUser().stamina);
+		Assert.Equal(stamina - 5, TestGame.ReadUser().stamina);
 		Assert.Equal(boost.num - 1, TestGame.Call<BoostItemInfoRes>(done => MsgPackDataAPI.CreateConnection("/item_list/boost_item_info", done)).boostItemInfoData.boostItemInfoData.First(b => b.boostItemMstId == boost.boostItemMstId).num);
 	}
 
@@ -79,7 +77,7 @@ public class BattleFlowTests
 	{
 		FriendListRes friends = Friends();
 		int[] known = Uids(friends.friendList).Concat(Uids(friends.applyFriendList)).Concat(Uids(friends.applyingFriendList)).ToArray();
-		UserDataModel before = ReadUser();
+		UserDataModel before = TestGame.ReadUser();
 		BattleEffectModel effect = null;
 		BattlePartnerModel battlePartner = null;
 		OnErrorModel refused = null;
@@ -107,17 +105,12 @@ public class BattleFlowTests
 			battlePartner = TestGame.Model<BattlePartnerModel>();
 
 			// The result page shows its pentagram, exp and drop steps, tapped through, then leaves for the story's next lines.
-			pentagram = TestGame.Step<QuestResultPentagramController>(s => {
-				s.panelTween = s.gameObject.AddComponent<TweenScale>();
-				s.attributeLevelLabel = TestGame.Many<UILabel>(5);
-				s.attributeExpSlider = TestGame.Many<UISlider>(5);
-				s.LVup = s.LVupElement = Enumerable.Range(0, 5).Select(i => new GameObject("lv up")).ToArray();
-			});
-			exp = TestGame.Step<QuestResultPlayerExpController>(s => s.panelTween = s.gameObject.AddComponent<TweenScale>());
-			drops = TestGame.Step<QuestResultDropItemController>(s => {
+			pentagram = TestGame.Prefab<QuestResultPentagramController>(s => s.panelTween = s.gameObject.AddComponent<TweenScale>(), wake: false);
+			exp = TestGame.Prefab<QuestResultPlayerExpController>(s => s.panelTween = s.gameObject.AddComponent<TweenScale>(), wake: false);
+			drops = TestGame.Prefab<QuestResultDropItemController>(s => {
 				s.panelTween = s.gameObject.AddComponent<TweenScale>();
 				TestGame.Fill(TestGame.Fill(s.dropItemBase.AddComponent<DropItemBaseController>()).itemIcon.AddComponent<ItemIconController>());
-			});
+			}, wake: false);
 			TestGame.ResultPage(pentagram, exp, drops);
 			Assert.Equal(BattleSelectedModel.ConversationState.After, BattleSelectedModel.Get().conversationState);
 
@@ -138,7 +131,7 @@ public class BattleFlowTests
 		Assert.All(effect.unitEffect, u => Assert.Equal(u.unitGainExp / 2, u.unitGainExpBoost));
 		// Only the drop picked up is won.
 		Assert.Equal("宝箱 × 1", drops.itemCountLabel.text);
-		UserDataModel after = ReadUser();
+		UserDataModel after = TestGame.ReadUser();
 		Assert.Equal(before.exp + effect.playerGainExp + effect.playerGainExpBoost, after.exp);
 		Assert.Equal(effect.playerAfter.level, after.level);
 		Assert.Equal("S", TestGame.Model<QuestDataModel[]>().SelectMany(q => q.steps).First(s => s.questStepId == 11).stepRank);
@@ -162,13 +155,13 @@ public class BattleFlowTests
 		// The partner page's SetPartner fills the two slots; the confirm page's Go starts the battle.
 		bsm.jointPartnerParty1 = offered[0];
 		bsm.jointPartnerParty2 = offered[1];
-		int keys = ReadUser().gateKey;
+		int keys = TestGame.ReadUser().gateKey;
 		TestGame.Switch("battle_page", new BattlePreTask());
 
 		BattleDataModel battle = TestGame.Model<BattleDataModel>();
 		Assert.Equal((int)BattleType.Joint, battle.battleType);
 		Assert.Equal(new[] { offered[0].partyList[0].partyUnit[0].unitDataId, offered[1].partyList[0].partyUnit[0].unitDataId }, battle.friendParty.Select(f => f.friendUnit[1].unitDataId));
-		Assert.Equal(keys - 1, ReadUser().gateKey);
+		Assert.Equal(keys - 1, TestGame.ReadUser().gateKey);
 
 		// The run ends where the party falls: its result, kept by the lose handler, carries the distance, which the joint quest's page
 		// (where the result page returns) counts.
@@ -195,7 +188,7 @@ public class BattleFlowTests
 		BattleSelectedModel bsm = BattleSelectedModel.Get();
 		bsm.battleType = BattleType.DAILY;
 		bsm.questId = daily.dayQuestId;
-		bsm.partyDataId = TestGame.Call<PartyRes>(done => MsgPackDataAPI.CreateConnection("/battle/get_parties", done)).partyList.First(p => p.partyUnit.Any(u => u.unitDataId != 0)).partyDataId;
+		bsm.partyDataId = TestGame.PartyWithUnits();
 		bsm.UseBoostItemList = string.Empty;
 		bsm.IsPendingBattle = false;
 		foreach (DayQuestDifficultyModel d in open) {
@@ -224,7 +217,7 @@ public class BattleFlowTests
 	{
 		TestGame.Switch("joint_party_edit_page", new JointPartyEditPagePretask(1));
 		JointPartyModel party = TestGame.Model<JointPartyModel[]>()[0];
-		int[] owned = TestGame.Call<UnitListRes>(done => MsgPackDataAPI.CreateConnection("/unit/get_unit_list", done)).unitList.unitList.Select(u => u.unitDataId).ToArray();
+		int[] owned = TestGame.Units().Select(u => u.unitDataId).ToArray();
 		int[] chosen = owned.Except(party.partyUnit.Select(u => u.unitDataId)).Take(2).ToArray();
 
 		// The page's SaveParty: four slots in order, the empty ones with no unit.

@@ -227,13 +227,6 @@ public class BattleTests
 		return go;
 	}
 
-	static GameObject Child(GameObject parent, string name)
-	{
-		var go = new GameObject(name);
-		go.transform.parent = parent.transform;
-		return go;
-	}
-
 	static BattleSelectedModel SelectQuest()
 	{
 		TestGame.Start();
@@ -308,10 +301,10 @@ public class BattleTests
 
 		page = new GameObject("battle_page");
 		var loader = page.AddComponent<BattleObjectLoader>();
-		loader.playArea = Child(page, "play area");
-		loader.startEffect = Child(page, "start effect");
-		loader.loseEffect = Child(page, "lose effect");
-		loader.winEffect = Child(page, "win effect");
+		loader.playArea = TestGame.Child(page, "play area");
+		loader.startEffect = TestGame.Child(page, "start effect");
+		loader.loseEffect = TestGame.Child(page, "lose effect");
+		loader.winEffect = TestGame.Child(page, "win effect");
 		loader.winEffect.AddComponent<Animation>();
 		var setting = new BattlePageSetting {
 			AI = new AISetting(), dropItem = new DropItemSetting(), combo = new ComboSetting { comboBonuses = new ComboBonus[0] }, stage = new BattlePageSetting.StageSetting(),
@@ -327,22 +320,22 @@ public class BattleTests
 		font.dynamicFont = new Font();
 		setting.dropItem.killRewardItemPrefab = MakeItem(false);
 		setting.dropItem.powerNormalItemPrefab = setting.dropItem.powerCompleteItemPrefab = setting.dropItem.hpItemPrefab = MakeItem(true);
-		var camera = Child(page, "camera").AddComponent<BattleCamera>();
+		var camera = TestGame.Child(page, "camera").AddComponent<BattleCamera>();
 		camera.gameObject.AddComponent<Camera>();
-		var ui = Child(page, "ui").AddComponent<BattleUI>();
+		var ui = TestGame.Child(page, "ui").AddComponent<BattleUI>();
 		ui.uiCamera = ui.gameObject.AddComponent<Camera>();
 		ui.gameObject.AddComponent<UICamera>();
 		ui.gameObject.tag = "BattleUICamera";
-		ui.PauseButton = Child(page, "pause");
+		ui.PauseButton = TestGame.Child(page, "pause");
 		ui.boxImage = new GameObject("box").AddComponent<UISprite>();
 		ui.comboCounter = new GameObject("combo").AddComponent<UILabel>();
 		ui.rewardItemCountLabel = new GameObject("reward").AddComponent<UILabel>();
-		ui.feverModeCountLabel = Child(page, "fever count").AddComponent<UILabel>();
-		ui.spModeCountLabel = Child(page, "distance").AddComponent<UILabel>();
+		ui.feverModeCountLabel = TestGame.Child(page, "fever count").AddComponent<UILabel>();
+		ui.spModeCountLabel = TestGame.Child(page, "distance").AddComponent<UILabel>();
 		ui.thumbnails = new BattleThumbnail[0];
 		camera.enabled = false;
-		camera.stageFilterAnimation = Child(page, "filter").AddComponent<Animation>();
-		var context = new BattleContext { setting = setting, startData = startData, useServerValues = false, rootObject = page, mainCamera = camera, ui = ui, surfaceEffectCamera = Child(page, "surface") };
+		camera.stageFilterAnimation = TestGame.Child(page, "filter").AddComponent<Animation>();
+		var context = new BattleContext { setting = setting, startData = startData, useServerValues = false, rootObject = page, mainCamera = camera, ui = ui, surfaceEffectCamera = TestGame.Child(page, "surface") };
 		context.ApplyServerSetting();
 		context.runtimeSetting = new BattlePageRuntimeSetting();
 		context.ResetRuntimeSetting();
@@ -374,7 +367,7 @@ public class BattleTests
 	{
 		// Battle data from the server, as BattlePreTask hands it to the battle page.
 		SelectQuest();
-		TestGame.Switch("battle_page", new BattlePreTask());
+		TestGame.StartBattle();
 		BattleDataModel model = TestGame.Model<BattleDataModel>();
 		Assert.Equal(11, model.questStepId);
 
@@ -400,7 +393,7 @@ public class BattleTests
 		// The pause page as its prefab holds it, loaded once and hidden: the page loader shows it again when asked for it.
 		var prefab = new GameObject("battle_scene_pages/battle_pause_page");
 		prefab.transform.parent = Prefabs.transform;
-		TestGame.Fill(prefab.AddComponent<BattlePausePageController>(), "RetireButton");
+		TestGame.Fill(prefab.AddComponent<BattlePausePageController>());
 		Singleton<PageLoader>.Instance.AddLoad(prefab);
 		GameObject shown = Singleton<PageLoader>.Instance.GetPage(prefab.name).gameObject;
 		shown.SetActive(false);
@@ -493,16 +486,15 @@ public class BattleTests
 	public void RetireSendsLostResult()
 	{
 		SelectQuest();
-		TestGame.Switch("battle_page", new BattlePreTask());
-		Assert.NotNull(TestGame.Model<BattleDataModel>());
+		Assert.NotNull(TestGame.StartBattle());
 
 		// The retire page asks twice, then its home button sends the lost result and goes home.
 		var go = new GameObject("battle_retire_page");
 		go.SetActive(false);
 		var retire = go.AddComponent<BattleRetirePageController>();
-		retire.OKButton = Child(go, "ok"); retire.CancelButton = Child(go, "cancel"); retire.HomeButton = Child(go, "home");
-		retire.RetireTextLabel = Child(go, "text").AddComponent<UILabel>();
-		retire.PopUpPanel = Child(go, "popup");
+		retire.OKButton = TestGame.Child(go, "ok"); retire.CancelButton = TestGame.Child(go, "cancel"); retire.HomeButton = TestGame.Child(go, "home");
+		retire.RetireTextLabel = TestGame.Child(go, "text").AddComponent<UILabel>();
+		retire.PopUpPanel = TestGame.Child(go, "popup");
 		retire.PopUpPanel.AddComponent<TweenScale>();
 		go.SetActive(true);
 		retire.OnOKButtonClicked();
@@ -539,14 +531,9 @@ public class BattleTests
 	[Fact]
 	public void UnfinishedBattleIsPendingAtTitleResumesAndCanBeDropped()
 	{
-		// A battle started and left without a result (on stamina lent by the test, not the other tests').
+		// A battle started and left without a result.
 		SelectQuest();
-		UserDataModel user = TestGame.Server.User;
-		int stamina = user.stamina;
-		user.stamina = user.staminaMax;
-		TestGame.Switch("battle_page", new BattlePreTask());
-		user.stamina = stamina;
-		long id = TestGame.Model<BattleDataModel>().battleId;
+		long id = TestGame.StartBattle().battleId;
 
 		// The title's pending battle check (of a fresh start: nothing kept) finds it and fetches its ids.
 		Title();

@@ -1,49 +1,9 @@
 using System;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
 public class MenuTests
 {
-	// A page controller as its prefab would hold it: every public object field filled (and set up), then enabled.
-	static T Page<T>(Action<T> setup = null) where T : MonoBehaviour
-	{
-		var go = new GameObject(typeof(T).Name);
-		go.SetActive(false);
-		T c = go.AddComponent<T>();
-		Fill(c, go, 1);
-		if (setup != null) setup(c);
-		go.SetActive(true);
-		return c;
-	}
-
-	static void Fill(object o, GameObject root, int depth)
-	{
-		foreach (FieldInfo f in o.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance)) {
-			Type t = f.FieldType;
-			if (f.GetValue(o) != null && !(f.GetValue(o) is UnityEngine.Object u && u == null)) continue;
-			object v = null;
-			if (t == typeof(GameObject)) v = new GameObject(f.Name);
-			else if (typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && !t.Name.EndsWith("Controller")) v = new GameObject(f.Name).AddComponent(t);
-			else if (depth > 0 && t.IsClass && t.IsSerializable && t.DeclaringType == o.GetType()) { v = Activator.CreateInstance(t); Fill(v, root, depth - 1); }
-			// The prefab's objects are sprites with colliders.
-			if (v is GameObject g) { g.AddComponent<BoxCollider>(); g.AddComponent<UISprite>(); g.transform.parent = root.transform; }
-			if (v is Component c) c.transform.parent = root.transform;
-			if (v is Camera cam) cam.gameObject.AddComponent<UICamera>();
-			if (v != null) f.SetValue(o, v);
-		}
-	}
-
-	static UserDataModel ReadUser()
-	{
-		UserDataModel read = null;
-		var request = new UserRequest();
-		request.SetOnSuccessEvent<UserDataModel>(model => read = model);
-		Singleton<APIManager>.Instance.StartConnection(request);
-		Assert.True(TestGame.Run(() => read != null));
-		return read;
-	}
-
 	[Fact]
 	public void PlayerInfoSavesNameAndCommentThroughItsButtons()
 	{
@@ -51,8 +11,8 @@ public class MenuTests
 		Assert.NotNull(TestGame.Model<MenuDataModel>());
 		TestGame.Switch("menu_playerinfo_page", new MenuPlayerinfoPagePretask(false, 0));
 		Assert.False(TestGame.Model<MenuPlayerinfoModel>().otherPlayerInfo);
-		MenuPlayerinfoPageController page = Page<MenuPlayerinfoPageController>();
-		UserDataModel before = ReadUser();
+		MenuPlayerinfoPageController page = TestGame.Prefab<MenuPlayerinfoPageController>();
+		UserDataModel before = TestGame.ReadUser();
 		string name = before.name == "Bob" ? "Carol" : "Bob", comment = before.comment + "!";
 
 		page.OnChangeButtonClicked();
@@ -64,7 +24,7 @@ public class MenuTests
 		page.OnCommentConfirmButtonClicked();
 		Assert.True(TestGame.Run(() => page.CommentLabel.text == comment));
 		Assert.Equal(name, TestGame.Model<UserDataModel>().name);
-		UserDataModel after = ReadUser();
+		UserDataModel after = TestGame.ReadUser();
 		Assert.Equal(new[] { name, comment }, new[] { after.name, after.comment });
 
 		// A name over ten characters is refused; the error popup shows the server's message.
@@ -74,7 +34,7 @@ public class MenuTests
 		page.OnConfirmButtonClicked();
 		Assert.True(TestGame.Run(() => page.ReturnPopup.activeSelf));
 		Assert.NotEmpty(page.ReturnPopupLabel.text);
-		Assert.Equal(name, ReadUser().name);
+		Assert.Equal(name, TestGame.ReadUser().name);
 		UnityEngine.Object.Destroy(page.gameObject);
 	}
 
@@ -83,7 +43,7 @@ public class MenuTests
 	{
 		TestGame.Switch("menu_serial_code_page", new MenuSerialCodePagePretask());
 		SerialEventDataModel[] events = TestGame.Model<SerialEventDataModel[]>();
-		MenuSerialCodePageController page = Page<MenuSerialCodePageController>();
+		MenuSerialCodePageController page = TestGame.Prefab<MenuSerialCodePageController>();
 		Assert.Contains(events[0].eventName, page.ScheduleLabel.text);
 		new GameObject("label").AddComponent<UILabel>().transform.parent = page.SerialFormPullDown.transform;
 
@@ -95,7 +55,7 @@ public class MenuTests
 		page.ExecuteSortMessage(new[] { 0 });
 		Assert.True(TestGame.Run(() => page.SerialFormPullDown.GetComponentInChildren<UILabel>().text == events[0].eventName && !Singleton<PageSwitchManager>.Instance.IsPageSwitching()));
 
-		int before = Presents().Length;
+		int before = TestGame.PresentBox().presentList.Length;
 		string code = "GIFT" + Guid.NewGuid().ToString("N").Substring(0, 8).ToUpperInvariant();
 		// Accepted once; used again or unknown, the same error popup.
 		string[] entered = { code, code, "NOPE1234" }, titles = { "認証成功", "エラー", "エラー" };
@@ -107,8 +67,8 @@ public class MenuTests
 			Assert.Equal(titles[i], page.TitleLabel.text);
 		}
 		Assert.Equal("シリアルコードに誤りがあるか\n既に受け取りされています", page.BodyLabel.text);
-		Assert.Equal(before + 1, Presents().Length);
-		Assert.Contains(Presents(), p => p.message.Contains(code));
+		Assert.Equal(before + 1, TestGame.PresentBox().presentList.Length);
+		Assert.Contains(TestGame.PresentBox().presentList, p => p.message.Contains(code));
 		UnityEngine.Object.Destroy(page.gameObject);
 	}
 
@@ -116,7 +76,7 @@ public class MenuTests
 	public void MigrationIdPublishedWithAPasswordIsEnteredWithIt()
 	{
 		TestGame.Switch("menu_migration_publication_page", new MenuMigrationPublicationPretask());
-		MenuMigrationPublicationPageController publication = Page<MenuMigrationPublicationPageController>();
+		MenuMigrationPublicationPageController publication = TestGame.Prefab<MenuMigrationPublicationPageController>();
 		Assert.True(publication.PWWindow.activeSelf);
 		// A password not of four digits is refused; the enter page takes only the one set.
 		foreach (string pw in new[] { "12345", "4321" }) {
@@ -131,7 +91,7 @@ public class MenuTests
 		Assert.Equal(id, TestGame.Model<MigrationInfoModel>().migrationData.migrationId);
 
 		TestGame.Switch("menu_migration_enter_page", new MenuMigrationPublicationPretask());
-		MenuMigrationEnterPageController enter = Page<MenuMigrationEnterPageController>();
+		MenuMigrationEnterPageController enter = TestGame.Prefab<MenuMigrationEnterPageController>();
 		foreach (string pw in new[] { "1111", "4321" }) {
 			enter.InputIDLabel.text = id;
 			enter.InputPWLabel.text = pw;
@@ -150,14 +110,14 @@ public class MenuTests
 	public void SoundVolumeIsSavedAndReadBackThroughPlayerPrefs()
 	{
 		TestGame.Switch("menu_setting_page", new MenuSettingPagePretask());
-		MenuSettingPageController page = Page<MenuSettingPageController>();
+		MenuSettingPageController page = TestGame.Prefab<MenuSettingPageController>();
 		float volume = page.BgmSlider.value > 0.5f ? 0.25f : 0.75f;
 		page.BgmSlider.value = volume;
 		page.SaveBgmVolumeSetting();
 		Assert.Equal(volume, Singleton<SoundManager>.Instance.VOLUME.BGM);
 		Assert.Equal(volume, PlayerPrefs.GetFloat("bgm_value"));
 		UnityEngine.Object.Destroy(page.gameObject);
-		Assert.Equal(volume, Page<MenuSettingPageController>().BgmSlider.value);
+		Assert.Equal(volume, TestGame.Prefab<MenuSettingPageController>().BgmSlider.value);
 		// The test voice's bundle the page's pretask reserved is loaded.
 		Assert.NotNull(AssetbundleListModel.GetAssetbundleModel("se", "se_50001_hero_Main").Assetbundle);
 	}
@@ -172,7 +132,7 @@ public class MenuTests
 		TutorialManager.inTutorial = true;
 		ConversationPageController talk = null;
 		TutorialStoryPageController page = null;
-		string name = ReadUser().name == "Noa" ? "Kai" : "Noa";
+		string name = TestGame.ReadUser().name == "Noa" ? "Kai" : "Noa";
 		try {
 			debug.StartFrom = TutorialDebugMode.TutorialStep.Step4;
 			debug.StartTutorial();
@@ -180,7 +140,7 @@ public class MenuTests
 
 			// A line a tap (the first tap finishes the typing) from the resumed line to its block's end, which opens the name input.
 			Singleton<DataBase>.Instance.DeleteModel<StoryMstModel>();
-			talk = Page<ConversationPageController>(p => p.Icon.AddComponent<TweenScale>());
+			talk = TestGame.Prefab<ConversationPageController>(p => p.Icon.AddComponent<TweenScale>());
 			var shown = new System.Collections.Generic.List<int>();
 			Assert.True(TestGame.Run(() => {
 				if (shown.Count == 0 || shown[shown.Count - 1] != talk.currentOrder) shown.Add(talk.currentOrder);
@@ -190,11 +150,11 @@ public class MenuTests
 			Assert.Equal(System.Linq.Enumerable.Range(18, 8), shown);
 			Assert.NotNull(TextureListModel.GetTextureModel("unit/full", "50001.png").Texture);
 
-			page = Page<TutorialStoryPageController>();
+			page = TestGame.Prefab<TutorialStoryPageController>();
 			page.LabelName.text = name;
 			page.OnConfirmButtonClicked();
 			page.OnButtonYesClicked(page.ButtonYes);
-			Assert.True(TestGame.Run(() => { UserDataModel read = ReadUser(); return read.name == name && read.tutorialStep == 4; }));
+			Assert.True(TestGame.Run(() => { UserDataModel read = TestGame.ReadUser(); return read.name == name && read.tutorialStep == 4; }));
 			Assert.True(TutorialManager.inTutorial);
 		} finally {
 			if (talk != null) UnityEngine.Object.Destroy(talk.gameObject);
@@ -202,7 +162,7 @@ public class MenuTests
 			TutorialManager.SetTutorialStatus(TutorialManager.TutorialStatus.LastStepEnd);
 		}
 		Assert.False(TutorialManager.inTutorial);
-		Assert.True(TestGame.Run(() => ReadUser().tutorialStep > TutorialManager.lastStep));
+		Assert.True(TestGame.Run(() => TestGame.ReadUser().tutorialStep > TutorialManager.lastStep));
 	}
 
 	[Fact]
@@ -254,7 +214,7 @@ public class MenuTests
 	public void HelpOpensTheServersPageInTheWebView()
 	{
 		TestGame.Switch("menu_top_page", new MenuPagePretask());
-		MenuTopPageController page = Page<MenuTopPageController>();
+		MenuTopPageController page = TestGame.Prefab<MenuTopPageController>();
 		EngineLoop.RunFrame();
 		page.OnHelpButtonClicked();
 		EngineLoop.RunFrame();
@@ -267,22 +227,20 @@ public class MenuTests
 		UnityEngine.Object.Destroy(page.gameObject);
 	}
 
-	static PresentDataModel[] Presents() => TestGame.Call<PresentBoxTopRes>(done => MsgPackDataAPI.CreateConnection("/present", done)).presentIndex.presentList;
-
 	[Fact]
 	public void InvitationFromTheMenuGivesStonesOnceThroughThePresentBox()
 	{
 		TestGame.Switch("menu_top_page", new MenuPagePretask());
-		MenuTopPageController top = Page<MenuTopPageController>();
+		MenuTopPageController top = TestGame.Prefab<MenuTopPageController>();
 		Assert.True(top.IsInviteEnabled());
 		Assert.Equal("招待", top.PresentButtonLabel.text);
 		UnityEngine.Object.Destroy(top.gameObject);
 
 		TestGame.Switch("menu_invitation_page", new MenuInvitationPagePretask());
-		MenuInvitationPageController page = Page<MenuInvitationPageController>();
+		MenuInvitationPageController page = TestGame.Prefab<MenuInvitationPageController>();
 		string own = TestGame.Model<InviteDataModel>().inviteId;
 		Assert.Contains(own, page.IDLabel.text);
-		int before = Presents().Length;
+		int before = TestGame.PresentBox().presentList.Length;
 		// One's own id is refused; a friend's is taken once.
 		string[] entered = { own, "2", "2" }, titles = { "認証エラー", "認証成功", "認証エラー" };
 		for (int i = 0; i < entered.Length; i++) {
@@ -293,7 +251,7 @@ public class MenuTests
 			Assert.True(TestGame.Run(() => page.PopupWindow.activeSelf));
 			Assert.Equal(titles[i], page.TitleLabel.text);
 		}
-		Assert.Equal(before + 1, Presents().Length);
+		Assert.Equal(before + 1, TestGame.PresentBox().presentList.Length);
 		Assert.StartsWith("Summon stone", page.InviteReceivedItemLabel.text);
 
 		// Inviting on Twitter, confirmed in the popup: the tweet's result (this device has no account) comes back to this page.

@@ -65,60 +65,35 @@ public class QuestTests
 		Assert.Equal(200, route.Sum(n => n.fromEdgeCost));
 	}
 
-	// A prefab's component as the editor held it: each unset object or widget field a child object holding it (another page's controller left unset).
-	static T Fill<T>(T c) where T : Component
-	{
-		foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance)) {
-			System.Type t = f.FieldType;
-			if (f.GetValue(c) != null || t != typeof(GameObject) && (!typeof(Component).IsAssignableFrom(t) || t.IsAbstract || t.Name.EndsWith("Controller"))) continue;
-			GameObject part = Part(c.gameObject, f.Name);
-			f.SetValue(c, t == typeof(GameObject) ? (object)part : part.AddComponent(t));
-		}
-		return c;
-	}
-
-	static GameObject Part(GameObject parent, string name)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent.transform;
-		return go;
-	}
-
-	// A card or row prefab: its controller's parts, its reward icon prefab.
-	static GameObject Prefab<T>(GameObject prefabs, string name) where T : Component
-	{
-		GameObject go = Part(prefabs, name);
-		go.AddComponent<UISprite>();
-		T c = Fill(go.AddComponent<T>());
+	// A card or row prefab, kept under the hidden holder: its controller's parts, its reward icon's.
+	static GameObject CardPrefab<T>(GameObject prefabs, string name) where T : MonoBehaviour => TestGame.Prefab<T>(c => {
+		c.name = name;
+		c.transform.parent = prefabs.transform;
+		c.gameObject.AddComponent<UISprite>();
 		FieldInfo icon = typeof(T).GetField("ItemIcon");
-		if (icon != null) Fill(((GameObject)icon.GetValue(c)).AddComponent<ItemIconController>());
-		return go;
-	}
+		if (icon != null) TestGame.Fill(((GameObject)icon.GetValue(c)).AddComponent<ItemIconController>());
+	}).gameObject;
 
 	// The quest selection page as its prefab held it, shown: the quest grid centred in its draggable panel, the card and step row prefabs.
 	static QuestSelectionPageController QuestPage()
 	{
-		GameObject prefabs = new GameObject("prefabs"), go = new GameObject("QuestSelectionPageController");
+		GameObject prefabs = new GameObject("prefabs");
 		prefabs.SetActive(false);
-		go.SetActive(false);
-		var page = go.AddComponent<QuestSelectionPageController>();
-		page.QuestUIGrid = Part(go, "QuestPanel").AddComponent<UIDraggablePanel>().gameObject.AddComponent<UIGrid>();
-		page.QuestUIGrid = Part(page.QuestUIGrid.gameObject, "QuestGrid").AddComponent<UIGrid>();
-		page.UICOC = page.QuestUIGrid.gameObject.AddComponent<CustomUICenterOnChild>();
-		page.SubQuestUIGrid = Part(go, "SubQuestGrid").AddComponent<UIGrid>();
-		page.SubQuestUIGrid.gameObject.AddComponent<UIGridAutoCenter>();
-		page.MainStoryBase = Prefab<MainStoryBaseController>(prefabs, "MainStoryBase");
-		page.FreeEventQuestBase = Prefab<MainStoryBaseController>(prefabs, "FreeEventQuestBase");
-		foreach (GameObject card in new[] { page.MainStoryBase, page.FreeEventQuestBase }) card.GetComponent<MainStoryBaseController>().ProgressSprite = new[] { Part(card, "Pip1").AddComponent<UISprite>(), Part(card, "Pip2").AddComponent<UISprite>() };
-		page.FreeQuestBase = Prefab<FreeQuestBaseController>(prefabs, "FreeQuestBase");
-		page.SubQuestBase = Prefab<SubQuestBaseController>(prefabs, "SubQuestBase");
-		page.SubQuestBase.GetComponent<SubQuestBaseController>().BossButton.AddComponent<UISprite>();
-		Fill(page);
-		page.NGUICamera.AddComponent<Camera>();
-		page.NGUICamera.AddComponent<UICamera>();
-		page.AllClearTextureObj.AddComponent<UITexture>();
-		go.SetActive(true);
-		return page;
+		return TestGame.Prefab<QuestSelectionPageController>(page => {
+			page.QuestUIGrid = TestGame.Child(page.gameObject, "QuestPanel").AddComponent<UIDraggablePanel>().gameObject.AddComponent<UIGrid>();
+			page.QuestUIGrid = TestGame.Child(page.QuestUIGrid.gameObject, "QuestGrid").AddComponent<UIGrid>();
+			page.UICOC = page.QuestUIGrid.gameObject.AddComponent<CustomUICenterOnChild>();
+			page.SubQuestUIGrid = TestGame.Child(page.gameObject, "SubQuestGrid").AddComponent<UIGrid>();
+			page.SubQuestUIGrid.gameObject.AddComponent<UIGridAutoCenter>();
+			page.MainStoryBase = CardPrefab<MainStoryBaseController>(prefabs, "MainStoryBase");
+			page.FreeEventQuestBase = CardPrefab<MainStoryBaseController>(prefabs, "FreeEventQuestBase");
+			foreach (GameObject card in new[] { page.MainStoryBase, page.FreeEventQuestBase }) card.GetComponent<MainStoryBaseController>().ProgressSprite = new[] { TestGame.Child(card, "Pip1").AddComponent<UISprite>(), TestGame.Child(card, "Pip2").AddComponent<UISprite>() };
+			page.FreeQuestBase = CardPrefab<FreeQuestBaseController>(prefabs, "FreeQuestBase");
+			page.SubQuestBase = CardPrefab<SubQuestBaseController>(prefabs, "SubQuestBase");
+			page.NGUICamera.AddComponent<Camera>();
+			page.NGUICamera.AddComponent<UICamera>();
+			page.AllClearTextureObj.AddComponent<UITexture>();
+		});
 	}
 
 	static QuestDataModel[] Cards(QuestSelectionPageController page) => page.QuestUIGrid.transform.Cast<Transform>()
@@ -156,12 +131,7 @@ public class QuestTests
 		bsm.questStepId = 11;
 		bsm.partyDataId = 1;
 		bsm.IsPendingBattle = false;
-		// On stamina lent by the test, not the other tests'.
-		UserDataModel user = TestGame.Server.User;
-		int stamina = user.stamina;
-		user.stamina = user.staminaMax;
-		TestGame.Switch("battle_page", new BattlePreTask());
-		user.stamina = stamina;
+		TestGame.StartBattle();
 		BattleResultModel result = ScriptableObject.CreateInstance<BattleResultModel>();
 		result.battleId = TestGame.Model<BattleDataModel>().battleId;
 		result.questId = 1;
@@ -186,32 +156,31 @@ public class QuestTests
 	// the map graph and point popup (beside the page) its Awake makes; the map drawn and the character on the latest area as its OnEnable does.
 	static AreaPageController AreaPage()
 	{
-		GameObject root = new GameObject("area_page"), go = Part(root, "AreaPageController");
-		go.SetActive(false);
-		AreaPageController page = Fill(go.AddComponent<AreaPageController>());
+		GameObject root = new GameObject("area_page");
+		AreaPageController page = TestGame.Prefab<AreaPageController>(wake: false);
+		page.transform.parent = root.transform;
 		page.CityEnableColor = Color.white;
 		page.charaIcon.AddComponent<Animator>();
 		page.NextArrow.AddComponent<TweenPosition>();
-		Part(page.RoadPrefab, "Sprite_Road").AddComponent<UISprite>();
+		TestGame.Child(page.RoadPrefab, "Sprite_Road").AddComponent<UISprite>();
 		AreaMapDataModel[] areas = TestGame.Model<AreaMapDataModel[]>();
 		foreach (AreaMapDataModel a in areas) {
-			GameObject city = Part(page.AreaRoot, "City_" + a.areaId);
+			GameObject city = TestGame.Child(page.AreaRoot, "City_" + a.areaId);
 			city.transform.localPosition = new Vector3(a.mapX, a.mapY, 0);
 			city.AddComponent<AreaMapBtnId>();
-			Part(city, "Sprite_Img_On").AddComponent<UITexture>();
-			Part(Part(city, "Sprite_Name"), "Sprite_Quest_Num");
+			TestGame.Child(city, "Sprite_Img_On").AddComponent<UITexture>();
+			TestGame.Child(TestGame.Child(city, "Sprite_Name"), "Sprite_Quest_Num");
 			foreach (AreaMassDataModel m in a.nextAreas.SelectMany(r => r.areaMass)) {
-				GameObject mass = Part(page.MassRoot, "Mass_" + m.massId);
+				GameObject mass = TestGame.Child(page.MassRoot, "Mass_" + m.massId);
 				mass.transform.localPosition = new Vector3(m.massX, m.massY, 0);
 				mass.AddComponent<AreaMapBtnId>();
 				mass.AddComponent<BoxCollider>();
-				foreach (string sprite in new[] { "Sprite_Point_Clear", "Sprite_Point_Off", "Sprite_Point_On" }) Part(mass, sprite).AddComponent<UISprite>();
+				foreach (string sprite in new[] { "Sprite_Point_Clear", "Sprite_Point_Off", "Sprite_Point_On" }) TestGame.Child(mass, sprite).AddComponent<UISprite>();
 			}
 		}
 		((AreaMapGraph)typeof(AreaPageController).GetField("mapGraph", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(page)).initList();
-		MassPopupController popup = Fill(Part(root, "MassPopup").AddComponent<MassPopupController>());
-		Fill(popup.itemIcon.AddComponent<ItemIconController>());
-		popup.yesButton.AddComponent<BoxCollider>();
+		MassPopupController popup = TestGame.Fill(TestGame.Child(root, "MassPopup").AddComponent<MassPopupController>());
+		TestGame.Fill(popup.itemIcon.AddComponent<ItemIconController>());
 		popup.AreaCamera = page.MainCamera;
 		popup.FooterCamera = page.FooterCamera;
 		popup.areaPageController = page;
@@ -234,8 +203,6 @@ public class QuestTests
 		return mass;
 	}
 
-	static int PresentCount() => TestGame.Call<HomeDataRes>(done => MsgPackDataAPI.CreateConnection<HomeDataRes>("/present/getCount/", done)).homeData.presentNumOnCircle;
-
 	[Fact]
 	public void MapPointGivesItsRewardOnceAndReadsClearedAndABattlePointStartsItsBattle()
 	{
@@ -246,7 +213,7 @@ public class QuestTests
 		user.stamina = user.staminaMax;
 		BattleSelectedModel.Get().fieldId = 1;
 		TestGame.Switch("area_page", new AreaPagePretask(1, 1));
-		int presents = PresentCount();
+		int presents = TestGame.PresentCount();
 		AreaPageController page = AreaPage();
 		MassPopupController popup = page.transform.parent.GetComponentInChildren<MassPopupController>();
 		Singleton<DataBase>.Instance.DeleteModel<AreaMapDataModel[]>();
@@ -256,13 +223,13 @@ public class QuestTests
 		Assert.True(TestGame.Run(() => TestGame.Model<AreaMapDataModel[]>() != null));
 		Assert.True(popup.treasureGetAnim.activeSelf);
 		Assert.Equal("×3", popup.itemCountLabel.text);
-		Assert.Equal(presents + 1, PresentCount());
+		Assert.Equal(presents + 1, TestGame.PresentCount());
 		Assert.Equal(1, TestGame.Model<AreaMapDataModel[]>().SelectMany(a => a.nextAreas).SelectMany(r => r.areaMass).First(m => m.massId == 21).massStatus);
 		Assert.True(mass.transform.Find("Sprite_Point_Clear").GetComponent<UISprite>().enabled);
 		Assert.False(mass.GetComponent<BoxCollider>().enabled);
 		// Asked again, it gives nothing.
 		Assert.False(TestGame.Call<MassRewardRes>(done => MsgPackDataAPI.CreateConnection<MassRewardRes>("/mass/get_mass_reward?mass_id=21", done)).header.IsSuccess());
-		Assert.Equal(presents + 1, PresentCount());
+		Assert.Equal(presents + 1, TestGame.PresentCount());
 		Object.Destroy(page.transform.parent.gameObject);
 
 		// The battle point on the road from area 1 to 2: its popup, then Yes goes to the partner choice, and the battle starts for its stamina.
@@ -345,7 +312,7 @@ public class QuestTests
 		selected.battleType = BattleType.Competition;
 		selected.questId = competition.competitionQuestId;
 		selected.IsPendingBattle = false;
-		selected.partyDataId = TestGame.Call<PartyRes>(done => MsgPackDataAPI.CreateConnection("/battle/get_parties", done)).partyList.First(p => p.partyUnit.Any(u => u.unitDataId != 0)).partyDataId;
+		selected.partyDataId = TestGame.PartyWithUnits();
 		TestGame.Server.User.gateKey = Mathf.Max(1, TestGame.Server.User.gateKey);
 		TestGame.Switch("battle_page", new BattlePreTask());
 		BattleResultModel result = ScriptableObject.CreateInstance<BattleResultModel>();
@@ -364,10 +331,9 @@ public class QuestTests
 		ranking.resultPageController = resultPage.AddComponent<QuestResultPageController>();
 		ranking.resultPageController.NGUICamera = new GameObject("Camera");
 		ranking.resultPageController.NGUICamera.AddComponent<UICamera>();
-		TestGame.Parts(ranking);
+		TestGame.Fill(ranking);
 		foreach (GameObject grid in new[] { ranking.GridAll, ranking.GridFriend, ranking.GridBorder, ranking.pageNumBaseGrid }) grid.AddComponent<UIGrid>();
-		TestGame.Parts(ranking.RankingBase.AddComponent<RankingUnitBaseController>());
-		ranking.pageNumBase.AddComponent<BoxCollider>();
+		TestGame.Fill(ranking.RankingBase.AddComponent<RankingUnitBaseController>());
 		foreach (var part in new[] { new { name = "LabelLoading", parent = ranking.ScrollPanel }, new { name = "SpriteBg", parent = ranking.RankingBase }, new { name = "Label", parent = ranking.pageNumBase }, new { name = "Background", parent = ranking.pageNumBase } }) {
 			GameObject go = new GameObject(part.name);
 			go.transform.parent = part.parent.transform;
@@ -408,7 +374,7 @@ public class QuestTests
 		BattleSelectedModel selected = BattleSelectedModel.Get();
 		selected.questStepId = shown.difficulties[0].dayQuestDifficulty;
 		selected.IsPendingBattle = false;
-		selected.partyDataId = TestGame.Call<PartyRes>(done => MsgPackDataAPI.CreateConnection("/battle/get_parties", done)).partyList.First(p => p.partyUnit.Any(u => u.unitDataId != 0)).partyDataId;
+		selected.partyDataId = TestGame.PartyWithUnits();
 		TestGame.Server.User.stamina = TestGame.Server.User.staminaMax;
 		TestGame.Switch("battle_page", new BattlePreTask());
 		BattleResultModel result = ScriptableObject.CreateInstance<BattleResultModel>();
@@ -420,8 +386,8 @@ public class QuestTests
 		Singleton<DataBase>.Instance.SetModel<DayQuestDataModel>(null);
 		TestGame.Switch("events/daily_quest_detail_page", new DailyQuestDatailPagePretask());
 		GameObject row = new GameObject("difficulty");
-		DailyQuestDetailBannerInfoBaseController banner = TestGame.Parts(row.AddComponent<DailyQuestDetailBannerInfoBaseController>());
-		TestGame.Parts(banner.ItemIconBase.AddComponent<ItemIconController>());
+		DailyQuestDetailBannerInfoBaseController banner = TestGame.Fill(row.AddComponent<DailyQuestDetailBannerInfoBaseController>());
+		TestGame.Fill(banner.ItemIconBase.AddComponent<ItemIconController>());
 		banner.ItemGrid.AddComponent<UIGrid>();
 		banner.model = TestGame.Model<DayQuestDataModel>().difficulties[0];
 		banner.Init();

@@ -20,17 +20,15 @@ public class SocialTests
 		return Enumerable.Range(2, 5).First(u => !known.Contains(u));
 	}
 
-	static PresentBoxTopModel Box() => Get<PresentBoxTopRes>("/present").presentIndex;
-
 	[Fact]
 	public void PentagramTopLandsAndTakingAnAbilitySpendsApAndOpensTheOneAfterIt()
 	{
 		TestGame.Switch("pentagram_page", new PentagramPagePretask());
 		UserAbilityDetailModel open = TestGame.Model<PentagramTopModel>().userAbilityDetailList.First(a => a.status == 1);
-		int ap = Get<UserDataRes>("/user").user.ap;
+		int ap = ReadUser().ap;
 
 		// The page draws the chart from the models landed: nodes and lines under the five area roots.
-		PentagramPageController page = Controller<PentagramPageController>(p => {
+		PentagramPageController page = Prefab<PentagramPageController>(p => {
 			p.PentagramCamera.AddComponent<Camera>();
 			p.PentagramCamera.AddComponent<UICamera>();
 			GameObject chart = new GameObject("chart");
@@ -41,8 +39,6 @@ public class SocialTests
 			node.Effect = new GameObject("effect", typeof(UISprite));
 			node.Effect.transform.parent = p.PentagramBase.transform;
 			new GameObject("Sprite_Line", typeof(UISprite)).transform.parent = p.LineBase.transform;
-			p.Sliders = Many<UISlider>(5);
-			p.AttributLabel = Many<UILabel>(5);
 		});
 		Func<int, PentagramBaseController> nodeOf = id => page.AbilityRoots.SelectMany(r => r.GetComponentsInChildren<PentagramBaseController>()).Single(n => n.model.abilityMstId == id);
 		Assert.Equal(open.abilityImg + "_on", nodeOf(open.abilityMstId).Img.spriteName);
@@ -60,7 +56,7 @@ public class SocialTests
 		Assert.False(page.PopupYesButton.activeSelf);
 		page.OnPopupYesButtonClicked();
 		Assert.True(TestGame.Run(() => page.ErrorMsg.text.Length > 0));
-		Assert.Equal(ap - open.abilityCostAp, Get<UserDataRes>("/user").user.ap);
+		Assert.Equal(ap - open.abilityCostAp, ReadUser().ap);
 	}
 
 	[Fact]
@@ -72,7 +68,7 @@ public class SocialTests
 		Assert.NotNull(top);
 
 		// Its prefab: the parts the steps show, colliders on the speech frame and step buttons, the finger's tween.
-		TutorialPentagramController page = Controller<TutorialPentagramController>(p => {
+		TutorialPentagramController page = Prefab<TutorialPentagramController>(p => {
 			foreach (string part in "BG1,BG2,BG3,BG4,BG5,Luu1,Luu3,step5,step7,step9,step12,step18,step19,step21".Split(',')) new GameObject(part).transform.parent = p.partsContainer.transform;
 			foreach (GameObject b in new[] { p.serihuFrame, p.Step7button, p.Step9button, p.Step12button, p.Step21button }) b.AddComponent<BoxCollider>();
 			p.PopupFinger.AddComponent<TweenPosition>();
@@ -101,7 +97,7 @@ public class SocialTests
 	{
 		// From a unit's detail page: the item list to use a materia on the selected unit.
 		UnitSelectedModel selected = ScriptableObject.CreateInstance<UnitSelectedModel>();
-		selected.unitModel = Get<UnitListRes>("/unit/get_unit_list").unitList.unitList.First(u => u.materia == 0 && u.limitBreakLevel == 0);
+		selected.unitModel = Units().First(u => u.materia == 0 && u.limitBreakLevel == 0);
 		Singleton<DataBase>.Instance.SetModel(selected);
 		TestGame.Switch("item_list_page", new ItemListPagePretask(ItemListPageController.SETTINGS_RIZE_MATERIA, ItemListPageController.SEND_TYPE_USE_MATERIAL));
 		Assert.NotNull(TestGame.Model<BoostItemInfoDataModel>());
@@ -111,7 +107,7 @@ public class SocialTests
 		MateriaData rise = owned.First(m => m.type == ItemListPageController.TYPE_RIZE && m.num > 0), limit = owned.First(m => m.type == ItemListPageController.TYPE_LIMIT && m.num > 0);
 
 		// The page lists the materia of each tab in its grid, a row per materia; a tapped row opens its confirm, OK arms it, and the selected unit becomes the server's.
-		ItemListPageController page = Controller<ItemListPageController>(p => {
+		ItemListPageController page = Prefab<ItemListPageController>(p => {
 			var r = p.Material.RiseMaterial;
 			foreach (GameObject label in new[] { r.Confirm1PopupLeftExplain, r.Confirm1PopupRightExplain, r.Confirm2Title, r.Confirm2Explain, r.Confirm3MaterialName, r.Confirm3MaterialDescription }) label.AddComponent<UILabel>();
 			foreach (GameObject popup in new[] { r.Confirm1Popup, r.Confirm2Popup, r.Confirm3Popup, p.Material.LimitMaterial.Confirm1Popup, p.Material.LimitMaterial.Confirm3Popup }) popup.SetActive(false);
@@ -154,7 +150,7 @@ public class SocialTests
 		Assert.Equal(limit.num - 1, TestGame.Model<UserMateriaDataModel>().userMateriaData.Single(m => m.materiaMstId == limit.materiaMstId).num);
 
 		// A material icon whose image is not loaded yet shows once the background download ends.
-		ItemIconController icon = Controller<ItemIconController>();
+		ItemIconController icon = Prefab<ItemIconController>();
 		icon.CategoryId = ItemIconUtility.CATEGORY_MATERIA;
 		icon.CardImg = "materia_" + Guid.NewGuid().ToString("N");
 		icon.Init();
@@ -172,7 +168,7 @@ public class SocialTests
 		Singleton<DataBase>.Instance.DeleteModel<FriendSearchConfigModel>();
 		TestGame.Switch("friend_search_popup_page", new FriendSearchPagePretask());
 		Assert.NotNull(TestGame.Model<FriendSearchConfigModel>());
-		FriendSearchPopupPageController popup = Controller<FriendSearchPopupPageController>(p => {
+		FriendSearchPopupPageController popup = Prefab<FriendSearchPopupPageController>(p => {
 			foreach (UIGrid grid in new[] { p.UIGridCategory, p.UIGridValue }) {
 				grid.gameObject.AddComponent<CustomUICenterOnChild>();
 				GameObject panel = new GameObject("panel", typeof(UIPanel), typeof(UIDraggablePanel));
@@ -211,7 +207,10 @@ public class SocialTests
 		Assert.Equal(uid, found.userData.uid);
 
 		// The result page's request button on the found row, then its confirm.
-		FriendSearchResultPageController page = Controller<FriendSearchResultPageController>(p => p.InfoPopup.SetActive(false), "FriendInfoBase");
+		FriendSearchResultPageController page = Prefab<FriendSearchResultPageController>(p => {
+			p.InfoPopup.SetActive(false);
+			p.FriendInfoBase = null;
+		});
 		GameObject row = new GameObject("row");
 		row.SetActive(false);
 		row.AddComponent<FriendSearchResultBaseController>().FriendData = found;
@@ -248,7 +247,7 @@ public class SocialTests
 		// The list page shows a row for each friend, the new one among them.
 		TestGame.Switch("friend_list_page", new FriendListPagePretask());
 		Assert.DoesNotContain(TestGame.Model<FriendListModel>().applyFriendList, f => f.userData.uid == uid);
-		FriendListPageController page = Controller<FriendListPageController>(p => {
+		FriendListPageController page = Prefab<FriendListPageController>(p => {
 			p.Grid.gameObject.AddComponent<UIWrapContent>();
 			p.UIGrid = p.Grid.gameObject;
 			p.Grid.transform.parent = new GameObject("panel", typeof(UIDraggablePanel)).transform;
@@ -274,10 +273,10 @@ public class SocialTests
 	{
 		TestGame.Switch("mission_top_page", new MissionTopPagePretask());
 		MissionDataModel cleared = TestGame.Model<MissionListModel>().normalMission[0].missionDataList.First(m => m.condition.status == (int)MissionCondition.CLEAR);
-		int[] before = Box().presentList.Select(p => p.presentDataId).ToArray();
+		int[] before = PresentBox().presentList.Select(p => p.presentDataId).ToArray();
 
 		// The page lists each mission not yet received, with a reward icon; the cleared one's get button receives it.
-		MissionTopPageController page = Controller<MissionTopPageController>(p => {
+		MissionTopPageController page = Prefab<MissionTopPageController>(p => {
 			foreach (GameObject button in new[] { p.LeftButton.NormalButton, p.LeftButton.EventButton }) button.AddComponent<UISprite>();
 			foreach (GameObject grid in new[] { p.MissionListNormal.Grid, p.MissionListEvent.Grid }) {
 				grid.AddComponent<UIGrid>();
@@ -295,7 +294,7 @@ public class SocialTests
 		Assert.True(page.PopupWindow.OkButton.activeSelf);
 
 		// The reward waits in the present box, and the mission is done.
-		PresentDataModel[] added = Box().presentList.Where(p => !before.Contains(p.presentDataId)).OrderBy(p => p.presentDataId).Take(cleared.rewardList.Length).ToArray();
+		PresentDataModel[] added = PresentBox().presentList.Where(p => !before.Contains(p.presentDataId)).OrderBy(p => p.presentDataId).Take(cleared.rewardList.Length).ToArray();
 		Assert.Equal(cleared.rewardList.Select(r => r.rewardType + ":" + r.num), added.Select(p => p.categoryId + ":" + p.num));
 		TestGame.Switch("mission_top_page", new MissionTopPagePretask());
 		Assert.Equal((int)MissionCondition.COMPLETE, TestGame.Model<MissionListModel>().normalMission[0].missionDataList.Single(m => m.missionMst.missionId == cleared.missionMst.missionId).condition.status);
@@ -324,9 +323,9 @@ public class SocialTests
 		Assert.Same(ev, shown);
 
 		MissionDataModel cleared = shown.missionDataList.First(m => m.condition.status == (int)MissionCondition.CLEAR);
-		int[] before = Box().presentList.Select(p => p.presentDataId).ToArray();
+		int[] before = PresentBox().presentList.Select(p => p.presentDataId).ToArray();
 		Get<MissionDataRes>("/mission/receive_event_reward?event_id=" + cleared.missionMst.eventId + "&mission_id=" + cleared.missionMst.missionId);
-		Assert.Equal(cleared.rewardList.Length, Box().presentList.Count(p => !before.Contains(p.presentDataId)));
+		Assert.Equal(cleared.rewardList.Length, PresentBox().presentList.Count(p => !before.Contains(p.presentDataId)));
 
 		TestGame.Switch("mission_history_page", new MissionHistoryPagePretask());
 		Assert.Equal((int)MissionCondition.COMPLETE, TestGame.Model<MissionListModel>().eventMission.Single(e => e.eventId == ev.eventId).missionDataList.Single(m => m.missionMst.missionId == cleared.missionMst.missionId).condition.status);
@@ -345,7 +344,7 @@ public class SocialTests
 		PresentDataModel one = box.presentList.Single(p => p.message.EndsWith(codes[0]));
 
 		// The page lists the first 20 presents, each row named by its id; as it pages on, the rows are the box's first presents, one each.
-		PresentBoxPageController page = Controller<PresentBoxPageController>(p => {
+		PresentBoxPageController page = Prefab<PresentBoxPageController>(p => {
 			p.NGUICamera.AddComponent<UICamera>();
 			p.UIGrid.AddComponent<UIGrid>();
 			PresentBaseController row = Fill(p.PresentBase.AddComponent<PresentBaseController>());

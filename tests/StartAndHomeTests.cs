@@ -11,22 +11,6 @@ public class StartAndHomeTests
 	// The page the last finished switch landed on, as the footer reads it.
 	static string Page => FooterMenuRuntimeModel.Get().PageName;
 
-	// A controller of a page prefab (not held): created inactive, each unset object field given an object.
-	static T Controller<T>() where T : MonoBehaviour
-	{
-		GameObject go = new GameObject(typeof(T).Name);
-		go.SetActive(false);
-		T c = go.AddComponent<T>();
-		foreach (FieldInfo f in typeof(T).GetFields(BindingFlags.Public | BindingFlags.Instance)) {
-			if (f.FieldType == typeof(GameObject) && f.GetValue(c) == null) {
-				GameObject part = new GameObject(f.Name);
-				part.transform.parent = go.transform;
-				f.SetValue(c, part);
-			}
-		}
-		return c;
-	}
-
 	// Waits until a re-login (the error dialog's or the maintenance page's button) has reopened the title page.
 	static void BackToTitle()
 	{
@@ -38,7 +22,7 @@ public class StartAndHomeTests
 	{
 		TestGame.Start();
 		Singleton<DataBase>.Instance.DeleteModel<HomeDataModel>();
-		LoginPageController title = Controller<LoginPageController>();
+		LoginPageController title = TestGame.Prefab<LoginPageController>(wake: false);
 
 		typeof(LoginPageController).GetMethod("OnLoginButtonClicked", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(title, null);
 
@@ -51,7 +35,7 @@ public class StartAndHomeTests
 	public void FooterHomeButtonOpensTheHomePageWithItsModels()
 	{
 		TestGame.Start();
-		FooterMenuPageController footer = Controller<FooterMenuPageController>();
+		FooterMenuPageController footer = TestGame.Prefab<FooterMenuPageController>(wake: false);
 		Singleton<DataBase>.Instance.DeleteModel<HomeDataModel>();
 
 		footer.OnHomeButtonClicked();
@@ -68,25 +52,21 @@ public class StartAndHomeTests
 		UnityEngine.Object.Destroy(footer.gameObject);
 
 		// The home page as its prefab holds it shows the served banners of its kinds, each with its image, in the banner row.
-		HomePageController home = TestGame.Parts(Controller<HomePageController>());
-		home.competitionRanking = new HomePageController.CompetitionRanking();
-		home.competitionEventRanking = new HomePageController.CompetitionRanking();
-		home.NGUICamera.gameObject.AddComponent<Camera>();
-		home.PentaButton.AddComponent<UISprite>();
-		home.RankProgressBar.AddComponent<UISlider>();
-		home.StaminaProgressBar.AddComponent<UISlider>();
-		home.BannerGrid.AddComponent<UIGrid>();
-		GameObject infoBadge = new GameObject("InfoBadge");
-		infoBadge.transform.parent = home.transform;
-		home.LabelInfo.transform.parent = infoBadge.transform;
-		foreach (GameObject bubble in new[] { home.BubblePresent, home.BubblePentagram }) new GameObject("Label").AddComponent<UILabel>().transform.parent = bubble.transform;
-		home.BannerGrid.transform.parent = home.BannerContainer.AddComponent<UIDraggablePanel>().transform;
-		var appear = new[] { (home.PresentButton, "present"), (home.InfoButton, "info"), (home.PentaButton, "mission"), (home.MissionButton, "penta"), (home.BannerContainer, "banner"), (home.MiddleButton, "middle"), (home.Header, "header") };
-		foreach (var (part, name) in appear) part.AddComponent<Animation>().AddClip(new AnimationClip(), "homepage" + name + "buttonin");
-		home.EventBannerBase.AddComponent<BoxCollider>();
-		new GameObject("Banner").AddComponent<UITexture>().transform.parent = home.EventBannerBase.transform;
-		new GameObject("bg").transform.parent = home.EventBannerBase.transform;
-		home.gameObject.SetActive(true);
+		HomePageController home = TestGame.Prefab<HomePageController>(h => {
+			h.NGUICamera.gameObject.AddComponent<Camera>();
+			h.RankProgressBar.AddComponent<UISlider>();
+			h.StaminaProgressBar.AddComponent<UISlider>();
+			h.BannerGrid.AddComponent<UIGrid>();
+			GameObject infoBadge = new GameObject("InfoBadge");
+			infoBadge.transform.parent = h.transform;
+			h.LabelInfo.transform.parent = infoBadge.transform;
+			foreach (GameObject bubble in new[] { h.BubblePresent, h.BubblePentagram }) new GameObject("Label").AddComponent<UILabel>().transform.parent = bubble.transform;
+			h.BannerGrid.transform.parent = h.BannerContainer.AddComponent<UIDraggablePanel>().transform;
+			var appear = new[] { (h.PresentButton, "present"), (h.InfoButton, "info"), (h.PentaButton, "mission"), (h.MissionButton, "penta"), (h.BannerContainer, "banner"), (h.MiddleButton, "middle"), (h.Header, "header") };
+			foreach (var (part, name) in appear) part.AddComponent<Animation>().AddClip(new AnimationClip(), "homepage" + name + "buttonin");
+			new GameObject("Banner").AddComponent<UITexture>().transform.parent = h.EventBannerBase.transform;
+			new GameObject("bg").transform.parent = h.EventBannerBase.transform;
+		});
 		UITexture[] banners = home.BannerGrid.GetComponentsInChildren<UITexture>();
 		Assert.NotEmpty(banners);
 		Assert.All(banners, b => Assert.NotNull(b.mainTexture));
@@ -99,21 +79,7 @@ public class StartAndHomeTests
 	{
 		TestGame.Switch("footer_menu_page", new FooterMenuPagePretask());
 		NextStoryDataModel next = TestGame.Model<NextStoryDataModel>();
-		FooterMenuPageController footer = Controller<FooterMenuPageController>();
-		GameObject[] Buttons(string name, int n) => Enumerable.Range(0, n).Select(i => { GameObject b = new GameObject(name + i); b.transform.parent = footer.transform; return b; }).ToArray();
-		footer.FooterButtonArray = Buttons("Footer", 6);
-		footer.UnitButtonArray = Buttons("Unit", 5);
-		footer.QuestButtonArray = Buttons("Quest", 3);
-		footer.OtherButtonArray = Buttons("Other", 5);
-		new GameObject("Sprite_Event").transform.parent = footer.SummonButtonBubble.transform;
-		footer.NGUICamera = footer.gameObject.AddComponent<UICamera>();
-		footer.gameObject.AddComponent<Camera>();
-		footer.EffectCamera = new GameObject("EffectCamera").AddComponent<Camera>();
-		footer.EffectCamera.transform.parent = footer.transform;
-		// The page holds the controller two levels down.
-		footer.transform.parent = new GameObject("Anchor").transform;
-		footer.transform.parent.parent = new GameObject("footer_menu_page").transform;
-		footer.gameObject.SetActive(true);
+		FooterMenuPageController footer = TestGame.FooterPage();
 
 		// The quest submenu opens; the Story button is registered when the shortcut is on, and opens the next story's field and world.
 		footer.SetQuestSubMenuButtonStatus();
@@ -131,15 +97,15 @@ public class StartAndHomeTests
 	public void LoginBonusComesOncePerDayAndTheHomePageOpensItsList()
 	{
 		TestGame.Start();
-		int presents = PresentCount();
-		HomePageController home = Controller<HomePageController>();
+		int presents = TestGame.PresentCount();
+		HomePageController home = TestGame.Prefab<HomePageController>(wake: false);
 		TestGame.Server.DaysLater++;
 
 		// The check the title and the home page make: a new day brings the next step, sent to the present box.
 		LoginBonusResultModel bonus = CheckLoginBonus();
 		Assert.Equal(7, bonus.loginBonusList.Length);
 		Assert.Contains(bonus.loginBonusToday.step, bonus.loginBonusList.Select(b => b.step));
-		Assert.Equal(presents + 1, PresentCount());
+		Assert.Equal(presents + 1, TestGame.PresentCount());
 
 		home.CheckLoginBonus();
 		Assert.True(TestGame.Run(() => !Pages.IsPageSwitching()));
@@ -149,7 +115,7 @@ public class StartAndHomeTests
 
 		// The same day again: nothing.
 		Assert.Null(CheckLoginBonus());
-		Assert.Equal(presents + 1, PresentCount());
+		Assert.Equal(presents + 1, TestGame.PresentCount());
 		UnityEngine.Object.Destroy(home.gameObject);
 	}
 
@@ -159,11 +125,6 @@ public class StartAndHomeTests
 		GroupConnectionTask.EnqueuedRequest<LoginbonusCheckRequest, LoginBonusResultModel>();
 		Assert.True(TestGame.Run(() => !Pages.IsPageSwitching()));
 		return TestGame.Model<LoginBonusResultModel>();
-	}
-
-	static int PresentCount()
-	{
-		return TestGame.Call<HomeDataRes>(done => MsgPackDataAPI.CreateConnection<HomeDataRes>("/present/getCount/", done)).homeData.presentNumOnCircle;
 	}
 
 	[Fact]
@@ -242,7 +203,7 @@ public class StartAndHomeTests
 			TestGame.Server.Maintenance = null;
 		}
 
-		Controller<MaintenanceController>().OnReloadButtonClicked();
+		TestGame.Prefab<MaintenanceController>(wake: false).OnReloadButtonClicked();
 
 		BackToTitle();
 		Assert.False(Pages.isMaintenance);

@@ -1,46 +1,23 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Boomlagoon.JSON;
 using UnityEngine;
 using Xunit;
 
 public class SummonShopTests
 {
-	// A page controller as its prefab held it, not yet enabled: each unset object or component field
-	// (also inside its nested window classes) gets a hidden child holding it.
-	static T Controller<T>() where T : MonoBehaviour
+	// A page's parts as its prefab held them: hidden until the page shows them.
+	static void Hide(Component page)
 	{
-		GameObject go = new GameObject(typeof(T).Name);
-		go.SetActive(false);
-		T c = go.AddComponent<T>();
-		FieldInfo netUI = typeof(T).GetField("NetUICon");
-		if (netUI != null) netUI.SetValue(c, UnityEngine.Object.FindObjectOfType<NetUIController>());
-		return (T)Fill(c, go.transform);
+		foreach (Transform part in page.transform) part.gameObject.SetActive(false);
 	}
 
-	static object Fill(object target, Transform parent)
-	{
-		foreach (FieldInfo f in target.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance)) {
-			Type t = f.FieldType;
-			if (f.GetValue(target) != null) continue;
-			if (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t)) {
-				GameObject go = new GameObject(f.Name);
-				go.transform.parent = parent;
-				go.SetActive(false);
-				f.SetValue(target, t == typeof(GameObject) ? (object)go : go.AddComponent(t));
-			} else if (t.IsNested && t.IsClass && t.GetConstructor(Type.EmptyTypes) != null) {
-				f.SetValue(target, Fill(Activator.CreateInstance(t), parent));
-			}
-		}
-		return target;
-	}
-
-	static UserDataModel UserRead()
-	{
-		return TestGame.Call<UserDataRes>(done => MsgPackDataAPI.CreateConnection<UserDataRes>("/user", done)).user;
-	}
+	// The summon top page as its prefab held it, not woken, with the scene's NetUICon.
+	static SummonTopPageController SummonTop() => TestGame.Prefab<SummonTopPageController>(top => {
+		Hide(top);
+		top.NetUICon = UnityEngine.Object.FindObjectOfType<NetUIController>();
+	}, wake: false);
 
 	static bool Idle()
 	{
@@ -72,23 +49,24 @@ public class SummonShopTests
 		Assert.NotEmpty(fields);
 
 		// The field selector rings the active fields and puts the event field in front.
-		SummonFieldSelectorController selector = Controller<SummonFieldSelectorController>();
-		selector.FieldIconBase.AddComponent<FieldIconBaseController>();
-		selector.FieldIconBase.transform.parent = selector.UiCircle.transform;
-		selector.gameObject.SetActive(true);
+		SummonFieldSelectorController selector = TestGame.Prefab<SummonFieldSelectorController>(s => {
+			Hide(s);
+			s.FieldIconBase.AddComponent<FieldIconBaseController>();
+			s.FieldIconBase.transform.parent = s.UiCircle.transform;
+		});
 		Assert.Equal(fields.Length + 1, selector.UiCircle.transform.childCount);
 		Assert.True(selector.FirstItem.GetComponent<FieldIconBaseController>().IsEvent);
 
-		UserDataModel before = UserRead();
-		SummonTopPageController top = Controller<SummonTopPageController>();
+		UserDataModel before = TestGame.ReadUser();
+		SummonTopPageController top = SummonTop();
 		UnitMstModel got = Summon(top, 1, "rare");
-		Assert.Equal(before.coin - 5, UserRead().coin);
+		Assert.Equal(before.coin - 5, TestGame.ReadUser().coin);
 
 		// The medal summon (id 3) is paid in medals.
 		UnitMstModel medal = Summon(top, 3, "medal");
 		Assert.Equal(SummonTopPageController.SummonType.Medal, TestGame.Model<SummonSelectedModel>().type);
-		Assert.Equal(before.medal - 5, UserRead().medal);
-		Assert.Equal(before.coin - 5, UserRead().coin);
+		Assert.Equal(before.medal - 5, TestGame.ReadUser().medal);
+		Assert.Equal(before.coin - 5, TestGame.ReadUser().coin);
 		TestGame.Switch("unit_list_page", new UnitListPretask());
 		Assert.Contains(TestGame.Model<UnitListModel>().unitList, u => u.unitDataId == got.sellInfo.unitDataId && u.unitMstId == got.unitMstId);
 		Assert.Contains(TestGame.Model<UnitListModel>().unitList, u => u.unitDataId == medal.sellInfo.unitDataId);
@@ -98,7 +76,7 @@ public class SummonShopTests
 	public void SummonEffectOfANormalSummonSpendsPointsAndOpensTheUnitDetail()
 	{
 		TestGame.Start();
-		int points = UserRead().gachaPoint;
+		int points = TestGame.ReadUser().gachaPoint;
 		SummonSelectedModel selected = ScriptableObject.CreateInstance<SummonSelectedModel>();
 		selected.type = SummonTopPageController.SummonType.Normal;
 		Singleton<DataBase>.Instance.SetModel<SummonSelectedModel>(selected);
@@ -106,13 +84,14 @@ public class SummonShopTests
 		Singleton<DataBase>.Instance.DeleteModel<OnErrorModel>();
 		TestGame.Switch("summon_effect_page", new SummonEffectPagePretask(2, 1));
 		UnitMstModel got = TestGame.Model<SummonResultModel>().summonResultUnitList[0];
-		Assert.Equal(points - 10, UserRead().gachaPoint);
+		Assert.Equal(points - 10, TestGame.ReadUser().gachaPoint);
 
 		// The effect lays out its point items; its skip button ends it on the new unit's detail.
-		SummonEffectController effect = Controller<SummonEffectController>();
-		effect.PointPositionList = new List<Vector3> { Vector3.zero };
-		effect.JewelPositionList = new List<Vector3> { Vector3.zero };
-		effect.gameObject.SetActive(true);
+		SummonEffectController effect = TestGame.Prefab<SummonEffectController>(e => {
+			Hide(e);
+			e.PointPositionList = new List<Vector3> { Vector3.zero };
+			e.JewelPositionList = new List<Vector3> { Vector3.zero };
+		});
 		Assert.Equal(1, effect.PointRootAnimation.transform.childCount);
 
 		// The reveal its animation calls puts the unit's model in the animation's unit box, its stars and rarity claw shown.
@@ -134,7 +113,7 @@ public class SummonShopTests
 	public void MedalTradeGivesTheChosenItemThatManyTimesAndARefusedSummonOrTradeChangesNothing()
 	{
 		TestGame.Start();
-		UserDataModel before = UserRead();
+		UserDataModel before = TestGame.ReadUser();
 		Singleton<DataBase>.Instance.SetModel<SummonResultModel>(null);
 		Singleton<DataBase>.Instance.DeleteModel<OnErrorModel>();
 		TestGame.Switch("summon_effect_page", new SummonEffectPagePretask(1, before.coin / 5 + 1));
@@ -145,25 +124,24 @@ public class SummonShopTests
 
 		// The effect page sees the error and goes back to the summon top page.
 		Singleton<DataBase>.Instance.DeleteModel<AreaSummonInfoModel>();
-		SummonEffectController effect = Controller<SummonEffectController>();
-		effect.gameObject.SetActive(true);
+		SummonEffectController effect = TestGame.Prefab<SummonEffectController>(Hide);
 		Assert.True(TestGame.Run(() => Idle() && TestGame.Model<AreaSummonInfoModel>() != null));
 		error.willShowMessage = false;	// as the summon top page does once it has shown it
 
-		SummonTopPageController top = Controller<SummonTopPageController>();
+		SummonTopPageController top = SummonTop();
 		top.ExecuteMedalTradeStart(JSONObject.Parse("{\"medal_shop_mst_id\":1,\"medal_shop_trade_num\":" + (before.medal / 10 + 1) + ",\"use_medal_num\":10,\"tab\":\"card\",\"medal_shop_mst_name\":\"VW5pdA==\"}"));
 		Assert.True(TestGame.Run(() => top.Popup.activeSelf));
 		top.OnPopupOKButtonClicked();
 		Assert.True(TestGame.Run(() => top.PopupReturnButton.activeSelf));
 		Assert.Equal("not enough medals", top.PopupContent.text);
 
-		UserDataModel after = UserRead();
+		UserDataModel after = TestGame.ReadUser();
 		Assert.Equal(before.coin, after.coin);
 		Assert.Equal(before.medal, after.medal);
 
 		// Two of entry 1 (unit 401 for 10 medals each), confirmed, as the unit list is held.
 		TestGame.Switch("unit_list_page", new UnitListPretask());
-		Func<int> owned = () => TestGame.Call<UnitListRes>(done => MsgPackDataAPI.CreateConnection<UnitListRes>("/unit/get_unit_list", done)).unitList.unitList.Count(u => u.unitMstId == 401);
+		Func<int> owned = () => TestGame.Units().Count(u => u.unitMstId == 401);
 		int units = owned();
 		Singleton<DataBase>.Instance.DeleteModel<MedalShopTradeResultModel>();
 		top.OnPopupCancelButtonClicked();
@@ -173,7 +151,7 @@ public class SummonShopTests
 		Assert.True(TestGame.Run(() => top.PopupReturnButton.activeSelf && TestGame.Model<MedalShopTradeResultModel>() != null));
 		Assert.Equal(401, TestGame.Model<MedalShopTradeResultModel>().addUnitDetail.unitMstId);
 		Assert.True(TestGame.Model<UnitListModel>().needGetApi);
-		Assert.Equal(before.medal - 20, UserRead().medal);
+		Assert.Equal(before.medal - 20, TestGame.ReadUser().medal);
 		Assert.Equal(units + 2, owned());
 	}
 
@@ -181,7 +159,7 @@ public class SummonShopTests
 	public void MedalShopApResetGivesBackTheSpentAbilityPointsAndOpensThePentagram()
 	{
 		TestGame.Start();
-		SummonTopPageController top = Controller<SummonTopPageController>();
+		SummonTopPageController top = SummonTop();
 		Func<UserAbilityDetailModel> first = () => TestGame.Model<PentagramTopModel>().userAbilityDetailList[0];
 		Singleton<DataBase>.Instance.DeleteModel<PentagramTopModel>();
 		top.ResetAP();
@@ -191,26 +169,26 @@ public class SummonShopTests
 
 		ProcessAbilityRes taken = TestGame.Call<ProcessAbilityRes>(done => MsgPackDataAPI.CreateConnection<ProcessAbilityRes>("/pentagram/processAbility?data_id=" + first().userAbilityDataId, done));
 		Assert.Equal(2, taken.abilityDetail.status);
-		Assert.Equal(ap - taken.abilityDetail.abilityCostAp, UserRead().ap);
+		Assert.Equal(ap - taken.abilityDetail.abilityCostAp, TestGame.ReadUser().ap);
 
 		// Each reset costs 5 medals.
-		int medals = UserRead().medal;
+		int medals = TestGame.ReadUser().medal;
 		Singleton<DataBase>.Instance.DeleteModel<PentagramTopModel>();
 		top.ResetAP();
 		Assert.True(TestGame.Run(() => Idle() && TestGame.Model<PentagramTopModel>() != null && TestGame.Model<UserDataModel>() != null));
 		Assert.Equal(ap, TestGame.Model<UserDataModel>().ap);
 		Assert.Equal(1, first().status);
-		Assert.Equal(medals - 5, UserRead().medal);
+		Assert.Equal(medals - 5, TestGame.ReadUser().medal);
 	}
 
 	// The shop page as its prefab held it, with its product rows built by Init.
 	static ShopPageController ShopPage()
 	{
 		TestGame.Switch("shop_top_page", new ShopTopPagePretask());
-		ShopPageController page = Controller<ShopPageController>();
+		ShopPageController page = TestGame.Prefab<ShopPageController>(Hide, wake: false);
 		page.ShopViewGrid = new GameObject("ShopViewGrid").AddComponent<UIGrid>().gameObject;
 		page.ShopViewBase.transform.parent = page.ShopViewGrid.transform;
-		page.ShopBasePrefab = Controller<ShopBaseController>().gameObject;
+		page.ShopBasePrefab = TestGame.Prefab<ShopBaseController>(Hide, wake: false).gameObject;
 		page.UnitYesButton.AddComponent<BoxCollider>();
 		page.UnitNoButton.AddComponent<BoxCollider>();
 		foreach (GameObject label in new[] { page.EneryAfterLabel, page.UnitBeforeLabel, page.UnitAfterLabel }) label.AddComponent<UILabel>();
@@ -223,7 +201,7 @@ public class SummonShopTests
 	{
 		ShopPageController page = ShopPage();
 		Assert.NotEmpty(TestGame.Model<ShopTopModel>().productList);
-		UserDataModel before = UserRead();
+		UserDataModel before = TestGame.ReadUser();
 
 		page.OnBuyEneryButtonClicked();
 		page.OnEneryYesButtonClicked();
@@ -233,7 +211,7 @@ public class SummonShopTests
 		page.OnUnitYesButtonClicked();
 		Assert.True(TestGame.Run(() => page.UnitCloseButton.activeSelf && Idle()));
 
-		UserDataModel after = UserRead();
+		UserDataModel after = TestGame.ReadUser();
 		Assert.Equal(before.coin - 2, after.coin);
 		Assert.Equal(after.staminaMax, after.stamina);
 		Assert.Equal(before.maxUnit + " ≫ [0b7a02]" + after.maxUnit + "[-]", page.UnitBeforeLabel.GetComponent<UILabel>().text);
@@ -244,7 +222,7 @@ public class SummonShopTests
 	public void ShopPurchaseAnsweredUnpaidGrantsNothing()
 	{
 		ShopPageController page = ShopPage();
-		int stones = UserRead().coin;
+		int stones = TestGame.ReadUser().coin;
 		ShopTopModel shop = TestGame.Model<ShopTopModel>();
 
 		ShopBaseController row = page.Grid.transform.GetChild(0).GetComponent<ShopBaseController>();
@@ -254,6 +232,6 @@ public class SummonShopTests
 		Assert.True(TestGame.Run(() => TestGame.Model<ShopTopModel>() != shop && Idle()));
 
 		Assert.Equal(stones, TestGame.Model<ShopTopModel>().summonStoneNum);
-		Assert.Equal(stones, UserRead().coin);
+		Assert.Equal(stones, TestGame.ReadUser().coin);
 	}
 }

@@ -79,20 +79,6 @@ public static class TestGame
 		return res;
 	}
 
-	// A controller as its page prefab holds it, woken once `setup` has added what its code finds by name or index: each unset
-	// object, widget or camera field (grouped ones in [Serializable] classes too) a child of its own, an object a sprite button,
-	// a camera an NGUI one, a part with a controller of the game's filled the same way; lists empty.
-	public static T Prefab<T>(Action<T> setup = null) where T : MonoBehaviour
-	{
-		GameObject go = new GameObject(typeof(T).Name);
-		go.SetActive(false);
-		T c = go.AddComponent<T>();
-		Fill(c, go.transform, 2);
-		if (setup != null) setup(c);
-		go.SetActive(true);
-		return c;
-	}
-
 	// The battle of the quest chosen (of any kind), started by its pretask on stamina and gate keys lent by the test.
 	public static BattleDataModel StartBattle()
 	{
@@ -113,47 +99,6 @@ public static class TestGame
 		bool done = false;
 		Singleton<PageSwitchManager>.Instance.SwitchPage("battle_scene_pages/quest_result_page", PageSwitchManager.Effect.None, PageSwitchManager.LoadType.Additional, new BattleEndPreTask(result), () => done = true);
 		Assert.True(Run(() => done && !Singleton<PageSwitchManager>.Instance.IsPageSwitching()));
-	}
-
-	// A controller as its page prefab holds it: object, widget and camera fields shown in the editor filled (but those named), set up, then woken.
-	public static T Controller<T>(Action<T> setup = null, params string[] unset) where T : MonoBehaviour
-	{
-		GameObject go = new GameObject(typeof(T).Name);
-		go.SetActive(false);
-		T c = Fill(go.AddComponent<T>(), unset);
-		if (setup != null) setup(c);
-		go.SetActive(true);
-		return c;
-	}
-
-	static void Fill(object o, Transform at, int depth)
-	{
-		foreach (FieldInfo f in o.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance).Where(f => !f.IsDefined(typeof(HideInInspector), true))) {
-			Type t = f.FieldType;
-			object v = f.GetValue(o);
-			if (v != null && !(v is UnityEngine.Object && (UnityEngine.Object)v == null)) continue;
-			if (t.IsArray) {
-				f.SetValue(o, Array.CreateInstance(t.GetElementType(), 0));
-			} else if (t.IsClass && t.IsSerializable && t.Assembly == typeof(PageRoot).Assembly && !typeof(UnityEngine.Object).IsAssignableFrom(t)) {
-				object group = Activator.CreateInstance(t);
-				Fill(group, at, depth);
-				f.SetValue(o, group);
-			} else if (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t) && !t.IsAbstract) {
-				GameObject part = new GameObject(f.Name);
-				part.transform.parent = at;
-				if (t == typeof(GameObject)) {
-					part.AddComponent<BoxCollider>();
-					part.AddComponent<UISprite>();
-					part.AddComponent<UIButton>();
-					f.SetValue(o, part);
-					continue;
-				}
-				if (t == typeof(Camera)) part.AddComponent<UICamera>();
-				Component c = part.AddComponent(t);
-				if (depth > 0 && t.Assembly == typeof(PageRoot).Assembly) Fill(c, part.transform, depth - 1);
-				f.SetValue(o, c);
-			}
-		}
 	}
 
 	// A named child (with these components) that the code finds by its path; the path's missing parents are made too.
@@ -180,42 +125,61 @@ public static class TestGame
 		button.SendMessage("OnClick");
 	}
 
-	// A component's parts as its prefab held them: each unset object or widget field a child of its own (other pages' controllers not).
-	public static T Parts<T>(T c) where T : Component
+	// A controller as its page prefab holds it (its parts as Fill makes them), woken once `setup` has added what its code finds by name
+	// or index; one that the test drives before it wakes (or a hidden template) is left asleep.
+	public static T Prefab<T>(Action<T> setup = null, bool wake = true) where T : MonoBehaviour
 	{
-		foreach (System.Reflection.FieldInfo f in c.GetType().GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance)) {
-			if (f.GetValue(c) as UnityEngine.Object != null || f.FieldType != typeof(GameObject) && (!typeof(Component).IsAssignableFrom(f.FieldType) || f.FieldType.IsAbstract || f.FieldType.Name.EndsWith("Controller"))) continue;
-			GameObject part = new GameObject(f.Name);
-			part.transform.parent = c.transform;
-			f.SetValue(c, f.FieldType == typeof(GameObject) ? (object)part : part.AddComponent(f.FieldType));
-		}
+		GameObject go = new GameObject(typeof(T).Name);
+		go.SetActive(false);
+		T c = Fill(go.AddComponent<T>());
+		if (setup != null) setup(c);
+		if (wake) go.SetActive(true);
 		return c;
 	}
 
-	// Each field gets a child of the component's object, so a cloned row has its own; grouped fields ([Serializable] classes) too.
-	public static T Fill<T>(T c, params string[] unset) where T : Component
+	// A component's parts as its prefab held them, each a child of the component's object (so a cloned row has its own): each unset
+	// field shown in the editor that holds an object, a widget or a camera gets a child of its own (an object a sprite button with a
+	// collider, a camera an NGUI one; five for an array, other arrays empty); grouped fields ([Serializable] classes) are filled the
+	// same way. Another controller (the scene's NetUICon, another page's) is not the prefab's: its code finds it.
+	public static T Fill<T>(T c) where T : Component
 	{
-		FillIn(c, c.transform, unset);
+		Fill(c, c.transform);
 		return c;
 	}
 
-	static void FillIn(object o, Transform at, string[] unset)
+	static void Fill(object o, Transform at)
 	{
-		foreach (FieldInfo f in o.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance).Where(f => !unset.Contains(f.Name) && !f.IsDefined(typeof(HideInInspector), true))) {
-			if (f.FieldType.IsSerializable && f.FieldType.IsClass && !f.FieldType.IsArray && f.FieldType.Assembly == typeof(PageRoot).Assembly) {
-				object group = f.GetValue(o) ?? Activator.CreateInstance(f.FieldType);
-				FillIn(group, at, unset);
-				f.SetValue(o, group);
+		foreach (FieldInfo f in o.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance).Where(f => !f.IsDefined(typeof(HideInInspector), true))) {
+			Type t = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType;
+			object v = f.GetValue(o);
+			if (!f.FieldType.IsArray && t.IsClass && t.IsSerializable && t.Assembly == typeof(PageRoot).Assembly && !typeof(UnityEngine.Object).IsAssignableFrom(t)) {
+				if (v == null) f.SetValue(o, v = Activator.CreateInstance(t));
+				Fill(v, at);
+				continue;
 			}
-			if (f.GetValue(o) != null || f.FieldType != typeof(GameObject) && f.FieldType != typeof(Camera) && (!typeof(Component).IsAssignableFrom(f.FieldType) || f.FieldType.IsAbstract)) continue;
-			GameObject go = new GameObject(f.Name);
-			go.transform.parent = at;
-			if (f.FieldType == typeof(Camera)) go.AddComponent<UICamera>();
-			f.SetValue(o, f.FieldType == typeof(GameObject) ? (object)go : go.AddComponent(f.FieldType));
+			if (v is UnityEngine.Object u && u != null || v is Array a && a.Length > 0) continue;
+			if (t != typeof(GameObject) && (!typeof(Component).IsAssignableFrom(t) || t.IsAbstract || t.Name.EndsWith("Controller"))) {
+				if (f.FieldType.IsArray && v == null) f.SetValue(o, Array.CreateInstance(t, 0));
+				continue;
+			}
+			Array parts = Array.CreateInstance(t, f.FieldType.IsArray ? 5 : 1);
+			for (int i = 0; i < parts.Length; i++) {
+				GameObject part = new GameObject(f.Name);
+				part.transform.parent = at;
+				if (t == typeof(GameObject)) {
+					part.AddComponent<BoxCollider>();
+					part.AddComponent<UISprite>();
+					part.AddComponent<UIButton>();
+				}
+				if (t == typeof(Camera)) part.AddComponent<UICamera>();
+				parts.SetValue(t == typeof(GameObject) ? (object)part : part.AddComponent(t), i);
+			}
+			f.SetValue(o, f.FieldType.IsArray ? parts : parts.GetValue(0));
 		}
 	}
 
-	public static T[] Many<T>(int n) where T : Component => Enumerable.Range(0, n).Select(i => new GameObject(typeof(T).Name + i).AddComponent<T>()).ToArray();
+	// Numbered parts (name0, name1, …) of a page for a list its code indexes, each a child with a collider and this component.
+	public static T[] Parts<T>(Component page, string name, int count) where T : Component => Enumerable.Range(0, count).Select(i => Child(page.gameObject, name + i, typeof(BoxCollider), typeof(T)).GetComponent<T>()).ToArray();
 
 	// The quest result page as its prefab holds it over the battle, with these steps (hidden until it shows them); the player's taps on it
 	// go on until it has left for the page that the battle returns to.
@@ -236,13 +200,23 @@ public static class TestGame
 		}, 60));
 	}
 
-	// A result step as the page prefab holds it: its fields filled, set up, hidden.
-	public static T Step<T>(Action<T> setup = null) where T : QuestResultStepController
-	{
-		GameObject go = new GameObject(typeof(T).Name);
-		go.SetActive(false);
-		T step = Fill(go.AddComponent<T>());
-		if (setup != null) setup(step);
-		return step;
-	}
+	// The footer menu as its page prefab holds it, two levels down: its rows of buttons and the summon button's event badge.
+	public static FooterMenuPageController FooterPage() => Prefab<FooterMenuPageController>(f => {
+		f.transform.parent = Child(new GameObject("footer_menu_page"), "Anchor").transform;
+		f.FooterButtonArray = Parts<UISprite>(f, "Footer", 6).Select(b => b.gameObject).ToArray();
+		f.UnitButtonArray = Parts<UISprite>(f, "Unit", 6).Select(b => b.gameObject).ToArray();
+		f.QuestButtonArray = Parts<UISprite>(f, "Quest", 3).Select(b => b.gameObject).ToArray();
+		Child(f.SummonButtonBubble, "Sprite_Event");
+	});
+
+	// Reads from the server, as the pages' pretasks read them: the user, the present box and its count, the units, a party holding units.
+	public static UserDataModel ReadUser() => Call<UserDataRes>(done => MsgPackDataAPI.CreateConnection("/user", done)).user;
+
+	public static PresentBoxTopModel PresentBox() => Call<PresentBoxTopRes>(done => MsgPackDataAPI.CreateConnection("/present", done)).presentIndex;
+
+	public static int PresentCount() => Call<HomeDataRes>(done => MsgPackDataAPI.CreateConnection("/present/getCount/", done)).homeData.presentNumOnCircle;
+
+	public static UnitSimpleModel[] Units() => Call<UnitListRes>(done => MsgPackDataAPI.CreateConnection("/unit/get_unit_list", done)).unitList.unitList;
+
+	public static int PartyWithUnits() => Call<PartyRes>(done => MsgPackDataAPI.CreateConnection("/battle/get_parties", done)).partyList.First(p => p.partyUnit.Any(u => u.unitDataId != 0)).partyDataId;
 }

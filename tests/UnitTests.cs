@@ -1,13 +1,10 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
 public class UnitTests
 {
-	static UnitSimpleModel[] Units() => TestGame.Call<UnitListRes>(done => MsgPackDataAPI.CreateConnection<UnitListRes>("/unit/get_unit_list", done)).unitList.unitList;
-
 	// A page switch whose pretask reads the units and parties afresh (other tests change them on the server).
 	static void Switch(string page, ConnectionTask pretask)
 	{
@@ -16,82 +13,26 @@ public class UnitTests
 		TestGame.Switch(page, pretask);
 	}
 
-	static UserDataModel User() => TestGame.Call<UserDataRes>(done => MsgPackDataAPI.CreateConnection<UserDataRes>("/user", done)).user;
-
-	// A page controller as its prefab holds it: empty public widget and object fields get blank ones (objects are buttons with a
-	// collider, a sprite and a button; five of an array; grouped fields too); setup adds the parts its code finds by name.
-	static T Page<T>(Action<T> setup = null) where T : MonoBehaviour
-	{
-		GameObject go = new GameObject(typeof(T).Name);
-		go.SetActive(false);
-		T page = Part<T>(go);
-		setup?.Invoke(page);
-		go.SetActive(true);
-		return page;
-	}
-
 	// The unit card prefab (UnitBaseController), kept hidden: its stars drawn from the card atlas (a sprite for each count), its
 	// phase frames holding their card animation, a list card taking taps.
-	static GameObject Card()
-	{
-		GameObject card = TestGame.Prefab<UnitBaseController>(c => {
-			c.StarSprite.atlas = new GameObject("card_atlas").AddComponent<UIAtlas>();
-			foreach (string kind in new[] { "s", "g" }) {
-				for (int n = 1; n <= 6; n++) c.StarSprite.atlas.spriteList.Add(new UISpriteData { name = "card_star_" + kind + "_0" + n, width = 20 * n });
-			}
-			foreach (GameObject phase in new[] { c.PhaseSprite, c.PhaseSprite2, c.PhaseSprite3, c.PhaseSprite4 }) TestGame.Child(phase, "Card_Animation");
-			c.gameObject.AddComponent<BoxCollider>();
-			c.gameObject.AddComponent<UIButtonColorCurve>();
-		}).gameObject;
-		card.SetActive(false);
-		return card;
-	}
-
-	static T[] Parts<T>(Component page, string name, int count) where T : Component => Enumerable.Range(0, count).Select(i => TestGame.Child(page.gameObject, name + i, typeof(BoxCollider), typeof(T)).GetComponent<T>()).ToArray();
-
-	static T Part<T>(GameObject go) where T : Component
-	{
-		T c = go.AddComponent<T>();
-		Fill(c, go.transform);
-		return c;
-	}
-
-	static void Fill(object o, Transform at)
-	{
-		foreach (FieldInfo f in o.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance)) {
-			Type t = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType;
-			object v = f.GetValue(o);
-			if (t.IsClass && t.IsSerializable && !f.FieldType.IsArray && t.Assembly == typeof(PageRoot).Assembly) {
-				f.SetValue(o, v ?? Activator.CreateInstance(t));
-				Fill(f.GetValue(o), at);
-				continue;
-			}
-			if (v is UnityEngine.Object u && u != null || v is Array a && a.Length > 0 || t != typeof(GameObject) && (!typeof(Component).IsAssignableFrom(t) || t.IsAbstract)) continue;
-			Array parts = Array.CreateInstance(t, f.FieldType.IsArray ? 5 : 1);
-			for (int i = 0; i < parts.Length; i++) {
-				GameObject part = new GameObject(f.Name);
-				part.transform.parent = at;
-				if (t == typeof(GameObject)) {
-					part.AddComponent<BoxCollider>();
-					part.AddComponent<UISprite>();
-					part.AddComponent<UIButton>();
-				}
-				parts.SetValue(t == typeof(GameObject) ? (object)part : part.AddComponent(t), i);
-			}
-			f.SetValue(o, f.FieldType.IsArray ? parts : parts.GetValue(0));
-		}
-	}
+	static UnitBaseController Card() => TestGame.Prefab<UnitBaseController>(c => {
+		c.StarSprite.atlas = new GameObject("card_atlas").AddComponent<UIAtlas>();
+		c.StarSprite.atlas.spriteList = Enumerable.Range(1, 7).SelectMany(n => new[] { "s", "g" }.Select(kind => new UISpriteData { name = "card_star_" + kind + "_0" + n, width = 20 * n })).ToList();
+		foreach (GameObject phase in new[] { c.PhaseSprite, c.PhaseSprite2, c.PhaseSprite3, c.PhaseSprite4 }) TestGame.Child(phase, "Card_Animation");
+		c.gameObject.AddComponent<BoxCollider>();
+		c.gameObject.AddComponent<UIButtonColorCurve>();
+	}, wake: false);
 
 	[Fact]
 	public void UnitListsLoadAndTheGamesSortFiltersAndOrdersThem()
 	{
 		Switch("unit_top_page", new UnitTopPretask(false));
-		UnitSimpleModel[] served = Units();
+		UnitSimpleModel[] served = TestGame.Units();
 		Assert.Equal(served.Select(u => u.unitDataId).OrderBy(id => id), TestGame.Model<UnitListModel>().unitList.Select(u => u.unitDataId).OrderBy(id => id));
 
 		TestGame.Switch("unit_list_page", new UnitListPretask());
 		// The sort page's choice broadcast to the pages beside it: fire units only (filter 5), rarest first (order 3).
-		UnitListPageController page = Page<UnitListPageController>();
+		UnitListPageController page = TestGame.Prefab<UnitListPageController>();
 		GameObject pages = new GameObject("pages");
 		page.transform.parent = pages.transform;
 		Action<int, int> sort = (filter, order) => pages.BroadcastMessage("ExecuteSortMessage", new[] { filter, order }, SendMessageOptions.DontRequireReceiver);
@@ -119,13 +60,13 @@ public class UnitTests
 	{
 		TestGame.Switch("menu_unitlist_page", new MenuUnitlistPagePretask());
 		CollectionListModel collection = TestGame.Model<CollectionListModel>();
-		Assert.Equal(Units().Select(u => u.unitMstId).Distinct().OrderBy(id => id), collection.collectionList.Select(c => c.unitDetail.unitMstId));
+		Assert.Equal(TestGame.Units().Select(u => u.unitMstId).Distinct().OrderBy(id => id), collection.collectionList.Select(c => c.unitDetail.unitMstId));
 		Assert.True(collection.unitMstSortList.Length >= collection.collectionList.Length);
 
 		// A tapped book entry goes to the unit detail page, whose pretask loads the unit's stories.
 		GameObject book = new GameObject("book");
 		book.AddComponent<BookBaseController>().model = collection.collectionList[0];
-		MenuUnitlistPageController list = Page<MenuUnitlistPageController>();
+		MenuUnitlistPageController list = TestGame.Prefab<MenuUnitlistPageController>();
 		list.OnUnitClicked(book);
 		UnityEngine.Object.Destroy(list.gameObject);
 		Assert.True(TestGame.Run(() => TestGame.Model<UnitStoryMstModel[]>() != null && !Singleton<PageSwitchManager>.Instance.IsPageSwitching()));
@@ -135,12 +76,12 @@ public class UnitTests
 		Assert.Equal(3, stories[0].userQuestState);
 
 		// The detail page's story button (named by the story's quest) plays its lines a tap each, then the detail page opens again.
-		UnitDetailPageController detail = Page<UnitDetailPageController>(p => p.NGUICamera.AddComponent<UICamera>());
+		UnitDetailPageController detail = TestGame.Prefab<UnitDetailPageController>(p => p.NGUICamera.AddComponent<UICamera>());
 		detail.OnStoryButtonClicked(new GameObject(stories[0].questId.ToString()));
 		Assert.True(TestGame.Run(() => UnitDetailPageController.IsShowUnitStoryConversation && FooterMenuRuntimeModel.Get().PageName == "conversation_page" && !Singleton<PageSwitchManager>.Instance.IsPageSwitching()));
 		UnityEngine.Object.Destroy(detail.gameObject);
 		Singleton<DataBase>.Instance.DeleteModel<StoryMstModel>();
-		ConversationPageController talk = Page<ConversationPageController>(p => {
+		ConversationPageController talk = TestGame.Prefab<ConversationPageController>(p => {
 			p.Icon.AddComponent<TweenScale>();
 			p.blackFadeEffect.AddComponent<TweenAlpha>().onFinished.Add(new EventDelegate(p.OnFadeFinished));
 		});
@@ -154,17 +95,6 @@ public class UnitTests
 		}));
 		UnityEngine.Object.Destroy(talk.gameObject);
 		Assert.Equal(TestGame.Model<SerifListModel>().serifList.Select(l => l.serif), lines);
-	}
-
-	// A unit card as the unit_base prefab holds it (inactive, as a prefab is): its stars drawn from the card atlas, its phase marks animated.
-	static UnitBaseController Card(GameObject go)
-	{
-		go.SetActive(false);
-		UnitBaseController card = Part<UnitBaseController>(go);
-		card.StarSprite.atlas = new GameObject("card_atlas").AddComponent<UIAtlas>();
-		card.StarSprite.atlas.spriteList = Enumerable.Range(1, 7).SelectMany(r => new[] { "s", "g" }.Select(c => new UISpriteData { name = "card_star_" + c + "_0" + r, width = 20 * r })).ToList();
-		foreach (GameObject phase in new[] { card.PhaseSprite, card.PhaseSprite2, card.PhaseSprite3, card.PhaseSprite4 }) new GameObject("Card_Animation").transform.parent = phase.transform;
-		return card;
 	}
 
 	// The party edit page's prefab: five parties on a selector panel, each of five slots (a frame controller with its status and a change button).
@@ -185,13 +115,13 @@ public class UnitTests
 				slot.parent = slots;
 				GameObject frame = new GameObject("Unit_Sprite_BG", typeof(BoxCollider));
 				frame.transform.parent = slot;
-				PartySelectBaseController c = Part<PartySelectBaseController>(frame);
+				PartySelectBaseController c = TestGame.Fill(frame.AddComponent<PartySelectBaseController>());
 				c.BGSprite = frame.AddComponent<UISprite>();
 				c.LeaderBG = "frame_leader";
 				c.FriendBG = "frame_partner";
 				c.NormalBG = "frame_normal";
 				c.Status.name = "Sprite_Status_Bg";
-				Part<UnitStatusBaseController>(c.Status);
+				TestGame.Fill(c.Status.AddComponent<UnitStatusBaseController>());
 				new GameObject("Button") { tag = "PartyEditUnit" }.transform.parent = c.ChangeUnit.transform;
 			}
 		}
@@ -204,7 +134,7 @@ public class UnitTests
 		PartyModel party = TestGame.Model<PartyModel[]>()[0];
 		int slot = Array.FindIndex(party.partyUnit, m => m.unitDataId == 0 && m.isPartnerUnit == 0);
 		UnitSimpleModel pick = TestGame.Model<UnitListModel>().unitList.First(u => party.partyUnit.All(m => m.unitUniqueId != u.unitMst.unitUniqueId));
-		PartyEditPageController page = Page<PartyEditPageController>(PartyEditPrefab);
+		PartyEditPageController page = TestGame.Prefab<PartyEditPageController>(PartyEditPrefab);
 		Transform frame = page.Parties[0].transform.GetChild(0).GetChild(slot).GetChild(0);
 		Assert.True(TestGame.Run(() => frame.GetComponent<UISprite>().spriteName != null));
 
@@ -212,7 +142,7 @@ public class UnitTests
 		page.OnChangeUnitButtonClicked(frame.GetComponent<PartySelectBaseController>().ChangeUnit.transform.GetChild(0).gameObject);
 		Assert.True(TestGame.Run(() => FooterMenuRuntimeModel.Get().PageName == "unit_top_page" && !Singleton<PageSwitchManager>.Instance.IsPageSwitching()));
 		page.gameObject.SetActive(false);	// suspended by the switch
-		UnitBaseController card = Card(new GameObject("card"));
+		UnitBaseController card = Card();
 		card.UnitModel = pick;
 		GameObject list = new GameObject("unit_top_page");
 		list.SetActive(false);
@@ -241,10 +171,10 @@ public class UnitTests
 		Switch("enhancement_page", new EnhancementPagePretask());
 		UnitSimpleModel unit = TestGame.Model<UnitListModel>().unitList.First(u => u.unitLevel < 10);
 		Singleton<DataBase>.Instance.SetModel(new UnitSelectedModel { unitModel = unit });
-		UserDataModel user = User();
+		UserDataModel user = TestGame.ReadUser();
 
 		// The page's preview of one level more (growth points to the level's exp in the table, and gold), from the labels its Init fills.
-		EnhancementPageController page = Page<EnhancementPageController>();
+		EnhancementPageController page = TestGame.Prefab<EnhancementPageController>();
 		page.LabelLv.text = unit.unitLevel + "/" + unit.unitStatusMst.defaultMaxLevel;
 		page.LabelHp.text = unit.hp.ToString();
 		page.LabelAtk.text = unit.attack.ToString();
@@ -259,10 +189,10 @@ public class UnitTests
 		// The call the enhance button sends.
 		UnitPowerUpRes res = TestGame.Call<UnitPowerUpRes>(done => MsgPackDataAPI.CreateConnection<UnitPowerUpRes>(string.Format("/unit/power_up?unit_data_id={0}&unit_growth_point={1}&ts={2}", unit.unitDataId, points, DateTimeUtility.GetUnixTimeStampNow()), done));
 		Assert.Equal(unit.unitLevel + 1, res.powerUp.unitData.unitLevel);
-		UserDataModel later = User();
+		UserDataModel later = TestGame.ReadUser();
 		Assert.Equal(user.unitGrowthPoint - points, later.unitGrowthPoint);
 		Assert.Equal(user.virtualMoney - gold, later.virtualMoney);
-		Assert.Equal(unit.unitLevel + 1, Units().Single(u => u.unitDataId == unit.unitDataId).unitLevel);
+		Assert.Equal(unit.unitLevel + 1, TestGame.Units().Single(u => u.unitDataId == unit.unitDataId).unitLevel);
 	}
 
 	static UnitEvolutionDetailRes Evolve(UnitSimpleModel unit) => TestGame.Call<UnitEvolutionDetailRes>(done => MsgPackDataAPI.CreateConnection<UnitEvolutionDetailRes>("/unit/evolution?unit_data_id=" + unit.unitDataId, done));
@@ -271,7 +201,7 @@ public class UnitTests
 	static void EvolutionPrefab(EvolutionMaterialCardSelectionPageController page)
 	{
 		page.NGUICamera.AddComponent<UICamera>();
-		Card(page.UnitBase);
+		page.UnitBase = Card().gameObject;
 		new GameObject("Background").transform.parent = page.EvolutionButton.transform;
 		new GameObject("Label", typeof(UIGradientLabel)).transform.parent = page.EvolutionButton.transform.GetChild(0);
 		foreach (UISprite material in page.SpriteMaterial) new GameObject("Transparent_Black").transform.parent = material.transform;
@@ -292,14 +222,14 @@ public class UnitTests
 		}
 
 		// The material page of the first card tapped: the materials its master needs and the user's stock (the seed holds three of the two needed), all conditions met.
-		Singleton<DataBase>.Instance.SetModel(new UnitSelectedModel { unitModel = bases[0], unit = Card(new GameObject("card")).gameObject });
+		Singleton<DataBase>.Instance.SetModel(new UnitSelectedModel { unitModel = bases[0], unit = Card().gameObject });
 		TestGame.Switch("evolution_material_card_selection_page", new EnvolutionMaterialCardSelectionPagePretask());
 		UnitEvolutionDetailModel detail = TestGame.Model<UnitEvolutionDetailModel>();
 		UnitEvolutionMaterialDataModel need = detail.unitData.unitMst.unitLostEvolutionMaterial.Single();
 		int stock = detail.GetEvolutionMaterialById(need.evolutionMaterialMstId).num;
 		Assert.InRange(stock, need.num, 2 * need.num - 1);
-		int gold = User().virtualMoney;
-		EvolutionMaterialCardSelectionPageController page = Page<EvolutionMaterialCardSelectionPageController>(EvolutionPrefab);
+		int gold = TestGame.ReadUser().virtualMoney;
+		EvolutionMaterialCardSelectionPageController page = TestGame.Prefab<EvolutionMaterialCardSelectionPageController>(EvolutionPrefab);
 		if (page.HelpWindow.activeSelf) page.OnHelpCloseButtonClicked();	// the help a first visit opens
 		Assert.True(page.EvolutionConditions.LvOK.activeSelf && page.EvolutionConditions.BaseOK.activeSelf && page.EvolutionConditions.GoldOK.activeSelf);
 		Assert.Equal((need.num * need.evolutionMaterialMst.gold).ToString(), page.LabelConsumeGold.text);
@@ -309,9 +239,9 @@ public class UnitTests
 		page.OnEvolutionButtonClicked();
 		Assert.True(TestGame.Run(() => FooterMenuRuntimeModel.Get().PageName == "evolution_effect_page" && !Singleton<PageSwitchManager>.Instance.IsPageSwitching()));
 		page.gameObject.SetActive(false);	// suspended by the switch
-		Assert.Equal(bases[0].unitMst.evolutionUnitId, Units().Single(u => u.unitDataId == bases[0].unitDataId).unitMstId);
-		Assert.Equal(gold - need.num * need.evolutionMaterialMst.gold, User().virtualMoney);
-		EvolutionEffectPageController effect = Page<EvolutionEffectPageController>();
+		Assert.Equal(bases[0].unitMst.evolutionUnitId, TestGame.Units().Single(u => u.unitDataId == bases[0].unitDataId).unitMstId);
+		Assert.Equal(gold - need.num * need.evolutionMaterialMst.gold, TestGame.ReadUser().virtualMoney);
+		EvolutionEffectPageController effect = TestGame.Prefab<EvolutionEffectPageController>();
 		Assert.True(effect.Effect.activeSelf);
 		Assert.Equal(1, effect.UnitParentTrans.childCount);
 		UnityEngine.Object.Destroy(effect.gameObject);
@@ -320,21 +250,21 @@ public class UnitTests
 		Assert.Equal(stock - need.num, TestGame.Model<UserEvolutionMaterialDataModel>().userEvolutionMaterialData.Single(m => m.evolutionMaterialMstId == need.evolutionMaterialMstId).num);
 
 		// Too few left for the second: its page shows the materials missing and turns the Evolve button off; the server refuses it too.
-		Singleton<DataBase>.Instance.SetModel(new UnitSelectedModel { unitModel = bases[1], unit = Card(new GameObject("card")).gameObject });
+		Singleton<DataBase>.Instance.SetModel(new UnitSelectedModel { unitModel = bases[1], unit = Card().gameObject });
 		TestGame.Switch("evolution_material_card_selection_page", new EnvolutionMaterialCardSelectionPagePretask());
-		page = Page<EvolutionMaterialCardSelectionPageController>(EvolutionPrefab);
+		page = TestGame.Prefab<EvolutionMaterialCardSelectionPageController>(EvolutionPrefab);
 		Assert.True(page.EvolutionConditions.BaseNO.activeSelf);
 		Assert.False(page.EvolutionButton.collider.enabled);
 		UnityEngine.Object.Destroy(page.gameObject);
 		UnitEvolutionDetailRes refused = Evolve(bases[1]);
 		Assert.False(refused.header.IsSuccess());
-		Assert.Equal(bases[1].unitMstId, Units().Single(u => u.unitDataId == bases[1].unitDataId).unitMstId);
+		Assert.Equal(bases[1].unitMstId, TestGame.Units().Single(u => u.unitDataId == bases[1].unitDataId).unitMstId);
 	}
 
 	[Fact]
 	public void UnionConfirmedOnTheUnitListRunsOnTheUnionPageByTheListsCount()
 	{
-		UnitSimpleModel[] free = Units().Where(u => !u.includeParty && u.unitMst.evolutionUnitId == 0).ToArray();
+		UnitSimpleModel[] free = TestGame.Units().Where(u => !u.includeParty && u.unitMst.evolutionUnitId == 0).ToArray();
 		UnitSimpleModel unit = free.First(u => free.Count(x => x.unitMstId == u.unitMstId) > 1), material = free.First(u => u != unit && u.unitMstId == unit.unitMstId);
 		UnitListProperties.SelectedModel = unit;
 		UnitListProperties.DoUnion = false;
@@ -345,7 +275,7 @@ public class UnitTests
 		TestGame.Switch("unit_list_page", new UnitListPretask());
 		UnitListProperties.clearSelectList();
 		UnitListProperties.addSelectList(material);
-		int points = UnitListProperties.maybeGetUnionPoint, cost = UnitListProperties.consumePt, growth = User().unitGrowthPoint;
+		int points = UnitListProperties.maybeGetUnionPoint, cost = UnitListProperties.consumePt, growth = TestGame.ReadUser().unitGrowthPoint;
 		Assert.True(points > 0);
 		UnitListProperties.DoUnion = true;
 		TestGame.Switch("unit_union_page", new UnitUnionPagePretask());
@@ -355,18 +285,18 @@ public class UnitTests
 		Assert.Equal(unit.limitBreakLevel + 1, after.limitBreakLevel);
 		Assert.True(UnitUnionPageController.playAnimation);
 		Assert.Equal(growth - cost, TestGame.Model<UserDataModel>().unitGrowthPoint);
-		Assert.DoesNotContain(Units(), u => u.unitDataId == material.unitDataId);
+		Assert.DoesNotContain(TestGame.Units(), u => u.unitDataId == material.unitDataId);
 
 		// The page as its root opens it after the pretask (Init) shows the result against the unit before: the limit break popup
 		// holds the united unit; past it and the result, the page shows the united unit.
 		UnitUnionPageController page = TestGame.Prefab<UnitUnionPageController>(p => {
-			p.UnitBase = Card();
-			p.PlusButtons = Parts<UISprite>(p, "Plus", 3).Select(b => b.gameObject).ToArray();
-			p.MinusButtons = Parts<UISprite>(p, "Minus", 3).Select(b => b.gameObject).ToArray();
-			p.LabelHp = Parts<UILabel>(p, "Hp", 7);
-			p.LabelAttack = Parts<UILabel>(p, "Attack", 7);
-			p.LabelDefense = Parts<UILabel>(p, "Defense", 7);
-			p.LabelLimitBreak = Parts<UILabel>(p, "LimitBreak", 8);
+			p.UnitBase = Card().gameObject;
+			p.PlusButtons = TestGame.Parts<UISprite>(p, "Plus", 3).Select(b => b.gameObject).ToArray();
+			p.MinusButtons = TestGame.Parts<UISprite>(p, "Minus", 3).Select(b => b.gameObject).ToArray();
+			p.LabelHp = TestGame.Parts<UILabel>(p, "Hp", 7);
+			p.LabelAttack = TestGame.Parts<UILabel>(p, "Attack", 7);
+			p.LabelDefense = TestGame.Parts<UILabel>(p, "Defense", 7);
+			p.LabelLimitBreak = TestGame.Parts<UILabel>(p, "LimitBreak", 8);
 			TestGame.Child(p.FuriwakeButton, "Label", typeof(UIGradientLabel));
 			TestGame.Child(p.LimitBreakPopup, "Window/Unit");
 		});
@@ -388,12 +318,7 @@ public class UnitTests
 		TestGame.Switch("home_page", new HomePagePretask(false));
 		// Nothing has read the union table yet, as at the start.
 		Singleton<DataBase>.Instance.DeleteModel<UnitUnionMstModel>();
-		FooterMenuPageController footer = TestGame.Prefab<FooterMenuPageController>(f => {
-			f.transform.parent = TestGame.Child(new GameObject("footer_menu_page"), "Anchor").transform;
-			f.FooterButtonArray = Parts<UISprite>(f, "Footer", 6).Select(b => b.gameObject).ToArray();
-			f.UnitButtonArray = Parts<UISprite>(f, "Unit", 6).Select(b => b.gameObject).ToArray();
-			TestGame.Child(f.SummonButtonBubble, "Sprite_Event");
-		});
+		FooterMenuPageController footer = TestGame.FooterPage();
 		TestGame.Click(footer.UnitButtonArray[(int)FooterMenuUtility.UnitButtonType.Union]);
 		Assert.True(TestGame.Run(() => FooterMenuRuntimeModel.Get().PageName == "unit_list_page" && !Singleton<PageSwitchManager>.Instance.IsPageSwitching()));
 		UnityEngine.Object.Destroy(footer.transform.root.gameObject);
@@ -401,7 +326,9 @@ public class UnitTests
 		// The list page as its root opens it after the pretask (Init): a card for each unit, from the grid's pooled cards.
 		UnitListModel units = TestGame.Model<UnitListModel>();
 		UnitListPageController list = TestGame.Prefab<UnitListPageController>(l => {
-			l.UnitBase = Card();
+			l.UnitBase = Card().gameObject;
+			foreach (Component part in new Component[] { l.UnitCounter, l.UnitListConfirmPopup, l.UnitDetail }) TestGame.Fill(part);
+			l.UnitCounter.LblTitle = TestGame.Parts<UILabel>(l.UnitCounter, "LblTitle", UnitListProperties.UnitCounterTitles.Length);
 			l.UIGrid.transform.parent = TestGame.Child(l.gameObject, "Panel", typeof(UIPanel), typeof(UIDraggablePanel)).transform;
 			l.UIGrid.AddComponent<UIGrid>().cellHeight = 10;
 			l.UIGrid.AddComponent<UIWrapContent>();
@@ -420,7 +347,7 @@ public class UnitTests
 	{
 		Switch("unit_sale_page", new UnitSalePretask());
 		UnitSimpleModel sold = TestGame.Model<UnitListModel>().unitList.Last(u => !u.includeParty);
-		int gold = User().virtualMoney;
+		int gold = TestGame.ReadUser().virtualMoney;
 
 		// What the page's OK button sends: the sale, then the unit list again.
 		UnitSellResultModel result = null;
@@ -431,12 +358,12 @@ public class UnitTests
 		Assert.True(TestGame.Run(() => result != null && TestGame.Model<UnitListModel>() != null));
 		Assert.Equal(sold.sellInfo.virtualMoney, result.sellResult.virtualMoney);
 
-		Assert.DoesNotContain(Units(), u => u.unitDataId == sold.unitDataId);
-		Assert.Equal(gold + sold.sellInfo.virtualMoney, User().virtualMoney);
+		Assert.DoesNotContain(TestGame.Units(), u => u.unitDataId == sold.unitDataId);
+		Assert.Equal(gold + sold.sellInfo.virtualMoney, TestGame.ReadUser().virtualMoney);
 
 		// A unit in a party is not sold (the detail page's sale call): refused in the header, kept.
-		UnitSimpleModel member = Units().First(u => u.includeParty);
+		UnitSimpleModel member = TestGame.Units().First(u => u.includeParty);
 		Assert.False(TestGame.Call<UnitSellResultRes>(done => MsgPackDataAPI.CreateConnection<UnitSellResultRes>("/unit/sell_unit?unit_data_ids=" + member.unitDataId, done)).header.IsSuccess());
-		Assert.Contains(Units(), u => u.unitDataId == member.unitDataId);
+		Assert.Contains(TestGame.Units(), u => u.unitDataId == member.unitDataId);
 	}
 }
