@@ -30,29 +30,77 @@ public class UnitTests
 		UnitSimpleModel[] served = TestGame.Units();
 		Assert.Equal(served.Select(u => u.unitDataId).OrderBy(id => id), TestGame.Model<UnitListModel>().unitList.Select(u => u.unitDataId).OrderBy(id => id));
 
-		TestGame.Switch("unit_list_page", new UnitListPretask());
-		// The sort page's choice broadcast to the pages beside it: fire units only (filter 5), rarest first (order 3).
-		UnitListPageController page = TestGame.Prefab<UnitListPageController>();
-		GameObject pages = new GameObject("pages");
-		page.transform.parent = pages.transform;
-		Action<int, int> sort = (filter, order) => pages.BroadcastMessage("ExecuteSortMessage", new[] { filter, order }, SendMessageOptions.DontRequireReceiver);
+		// The page as its root opens it after the pretask (Init): a card for each unit shown, from the grid's pooled cards, and the count.
+		GameObject scene = new GameObject("scene");
+		UnitTopPageController top = TestGame.Prefab<UnitTopPageController>(p => {
+			p.transform.parent = scene.transform;
+			p.UnitBase = Card().gameObject;
+			TestGame.Child(p.UnitTopTitle, "Label_title", typeof(UIGradientLabel));
+			TestGame.Child(p.UnitTopTitle, "Label_Hint", typeof(UILabel));
+			p.DetailGroupWindow.SetActive(false);
+			p.UIGrid.transform.parent = TestGame.Child(p.gameObject, "Panel", typeof(UIPanel), typeof(UIDraggablePanel)).transform;
+			p.UIGrid.transform.parent.GetComponent<UIPanel>().clipRange = new Vector4(0, 0, 600, 600);
+			p.UIGrid.AddComponent<UIGrid>().cellHeight = 10;
+			p.UIGrid.AddComponent<UIWrapContent>();
+			foreach (UnitSimpleModel u in served) NGUITools.AddChild(p.UIGrid, p.UnitBase).SetActive(true);
+		});
+		top.Init();
+		Func<UnitSimpleModel[]> visible = () => TestGame.Model<UnitListModel>().unitList.Where(u => u.isVisible).ToArray();
+		Action shown = () => Assert.Equal(visible().Select(u => u.unitDataId), top.UIGrid.GetComponentsInChildren<UnitBaseController>().Select(c => c.UnitModel.unitDataId));
+		shown();
+		Assert.Equal("[ffd11b]" + served.Length + "[-]/" + TestGame.ReadUser().maxUnit, top.LabelUnit.text);
+
+		// The sort button opens the sort page over the list; its wheels turned to a filter and an order, its search button sorts the list
+		// the page shows. Opened again, it stands on the last choice.
+		UnitSortPageController sort = null;
+		int[] last = null;
+		Action<int, int> search = (filter, order) => {
+			TestGame.Click(top.SortButton);
+			Assert.True(TestGame.Run(() => !Singleton<PageSwitchManager>.Instance.IsPageSwitching()));
+			// The sort page's prefab, under the scene root that holds the list page: its close clip, and its two wheels of choices (filters,
+			// orders), each child named by a six-letter prefix and the choice's number.
+			if (sort == null) sort = TestGame.Prefab<UnitSortPageController>(p => {
+				p.transform.parent = scene.transform;
+				p.Page = p.gameObject;
+				p.animation_off_name = "sort_off";
+				p.SortGroup.AddComponent<Animation>().AddClip(new AnimationClip { length = 0.5f }, p.animation_off_name);
+				for (int i = 0; i < 15; i++) TestGame.Child(p.UIGridSortType.gameObject, "Orders" + i);
+				for (int i = 0; i < 10; i++) TestGame.Child(p.UIGridBattleType.gameObject, "Filter" + i);
+				p.UIGridSortType.gameObject.AddComponent<CustomUICenterOnChild>();
+				p.UIGridBattleType.gameObject.AddComponent<CustomUICenterOnChild>();
+			});
+			else sort.gameObject.SetActive(true);
+			Assert.Equal("入手が新しい順", sort.newestDateLabel.text);
+			CustomUICenterOnChild filters = sort.UIGridBattleType.GetComponent<CustomUICenterOnChild>(), orders = sort.UIGridSortType.GetComponent<CustomUICenterOnChild>();
+			EngineLoop.RunFrame();
+			EngineLoop.RunFrame();
+			if (last != null) Assert.Equal(new[] { "Filter" + last[0], "Orders" + last[1] }, new[] { filters.centeredObject.name, orders.centeredObject.name });
+			filters.Recenter(filters.transform.Find("Filter" + filter));
+			orders.Recenter(orders.transform.Find("Orders" + order));
+			TestGame.Click(sort.SearchButton);
+			bool switched = false;
+			Assert.True(TestGame.Run(() => (switched |= Singleton<PageSwitchManager>.Instance.IsPageSwitching()) && !Singleton<PageSwitchManager>.Instance.IsPageSwitching()));
+			sort.gameObject.SetActive(false);	// suspended by the switch back
+			last = new[] { filter, order };
+			shown();
+		};
 		// The four battle-type filters (1 near, 2 far, 3 magic, 4 recovery) each show the units of their type.
 		for (int type = 1; type <= 4; type++) {
-			sort(type, 0);
-			Assert.Equal(served.Count(u => u.unitMst.battleType == type), TestGame.Model<UnitListModel>().VisibleLength);
-			Assert.All(TestGame.Model<UnitListModel>().unitList.Where(u => u.isVisible), u => Assert.Equal(type, u.unitMst.battleType));
+			search(type, 0);
+			Assert.Equal(served.Count(u => u.unitMst.battleType == type), visible().Length);
+			Assert.All(visible(), u => Assert.Equal(type, u.unitMst.battleType));
 		}
 		Assert.NotEqual(0, served.Count(u => u.unitMst.battleType == 1));
-		sort(5, 3);
-		UnityEngine.Object.Destroy(pages);
-		UnitListModel list = TestGame.Model<UnitListModel>();
+		// Fire units only (filter 5), rarest first (order 3); then all again.
+		search(5, 3);
 		int[] fire = { (int)UnitBaseController.UnitAttribute.Fire, (int)UnitBaseController.UnitAttribute.Flame };
-		Assert.Equal(served.Count(u => fire.Contains(u.unitMst.attribute)), list.VisibleLength);
-		Assert.All(list.unitList.Where(u => u.isVisible), u => Assert.Contains(u.unitMst.attribute, fire));
-		int[] rarity = list.unitList.Select(u => u.unitMst.rarity).ToArray();
+		Assert.Equal(served.Count(u => fire.Contains(u.unitMst.attribute)), visible().Length);
+		Assert.All(visible(), u => Assert.Contains(u.unitMst.attribute, fire));
+		int[] rarity = TestGame.Model<UnitListModel>().unitList.Select(u => u.unitMst.rarity).ToArray();
 		Assert.Equal(rarity.OrderByDescending(r => r), rarity);
-		UIUnitSortUtility.SortUnits(0, 0);
-		Assert.Equal(served.Length, list.VisibleLength);
+		search(0, 0);
+		Assert.Equal(served.Length, visible().Length);
+		UnityEngine.Object.Destroy(scene);
 	}
 
 	[Fact]
@@ -264,43 +312,74 @@ public class UnitTests
 	[Fact]
 	public void UnionConfirmedOnTheUnitListRunsOnTheUnionPageByTheListsCount()
 	{
-		UnitSimpleModel[] free = TestGame.Units().Where(u => !u.includeParty && u.unitMst.evolutionUnitId == 0).ToArray();
+		// The base list, as the footer's union button opens it; the list page as its root opens it after the pretask (Init), a card
+		// for each unit from the grid's pooled cards.
+		UnitListProperties.Mode = UnitListProperties.UnitListMode.UnionBaseSelect;
+		Switch("unit_list_page", new UnitListPretask());
+		UnitSimpleModel[] free = TestGame.Model<UnitListModel>().unitList.Where(u => !u.includeParty && u.unitMst.evolutionUnitId == 0).ToArray();
 		UnitSimpleModel unit = free.First(u => free.Count(x => x.unitMstId == u.unitMstId) > 1), material = free.First(u => u != unit && u.unitMstId == unit.unitMstId);
-		UnitListProperties.SelectedModel = unit;
-		UnitListProperties.DoUnion = false;
-		TestGame.Switch("unit_union_page", new UnitUnionPagePretask());
-		Assert.NotNull(TestGame.Model<UnitUnionMstModel>());
+		UnitListPageController list = TestGame.Prefab<UnitListPageController>(l => {
+			l.UnitBase = Card().gameObject;
+			foreach (Component part in new Component[] { l.UnitCounter, l.UnitListConfirmPopup, l.UnitDetail }) TestGame.Fill(part);
+			l.UnitCounter.LblTitle = TestGame.Parts<UILabel>(l.UnitCounter, "LblTitle", UnitListProperties.UnitCounterTitles.Length);
+			for (int i = 0; i < 5; i++) TestGame.Child(l.UnitListConfirmPopup.PopupGrid, "Slot" + i);
+			l.UIGrid.transform.parent = TestGame.Child(l.gameObject, "Panel", typeof(UIPanel), typeof(UIDraggablePanel)).transform;
+			l.UIGrid.AddComponent<UIGrid>().cellHeight = 10;
+			l.UIGrid.AddComponent<UIWrapContent>();
+			foreach (UnitSimpleModel u in TestGame.Model<UnitListModel>().unitList) NGUITools.AddChild(l.UIGrid, l.UnitBase).SetActive(true);
+		});
+		Func<UnitSimpleModel, GameObject> card = u => list.UIGrid.GetComponentsInChildren<UnitBaseController>().Single(c => c.UnitModel.unitDataId == u.unitDataId).gameObject;
+		list.Init();
+		UnitUnionPageController page = null;
+		Action union = () => {
+			Assert.True(TestGame.Run(() => FooterMenuRuntimeModel.Get().PageName == "unit_union_page" && !Singleton<PageSwitchManager>.Instance.IsPageSwitching()));
+			list.gameObject.SetActive(false);	// suspended by the switch
+			page = TestGame.Prefab<UnitUnionPageController>(p => {
+				p.UnitBase = Card().gameObject;
+				p.PlusButtons = TestGame.Parts<UISprite>(p, "Plus", 3).Select(b => b.gameObject).ToArray();
+				p.MinusButtons = TestGame.Parts<UISprite>(p, "Minus", 3).Select(b => b.gameObject).ToArray();
+				p.LabelHp = TestGame.Parts<UILabel>(p, "Hp", 7);
+				p.LabelAttack = TestGame.Parts<UILabel>(p, "Attack", 7);
+				p.LabelDefense = TestGame.Parts<UILabel>(p, "Defense", 7);
+				p.LabelLimitBreak = TestGame.Parts<UILabel>(p, "LimitBreak", 8);
+				TestGame.Child(p.FuriwakeButton, "Label", typeof(UIGradientLabel));
+				TestGame.Child(p.LimitBreakPopup, "Window/Unit");
+			});
+			page.Init();
+		};
 
-		// Materials chosen on the unit list; its confirm popup sets DoUnion and opens the union page.
-		TestGame.Switch("unit_list_page", new UnitListPretask());
-		UnitListProperties.clearSelectList();
-		UnitListProperties.addSelectList(material);
+		// The base's card opens the union page for it; its material list button opens the list again for the materials.
+		TestGame.Click(card(unit));
+		union();
+		Assert.Same(unit, UnitListProperties.SelectedModel);
+		Assert.NotNull(TestGame.Model<UnitUnionMstModel>());
+		TestGame.Click(page.UnionListButton);
+		Assert.True(TestGame.Run(() => FooterMenuRuntimeModel.Get().PageName == "unit_list_page" && !Singleton<PageSwitchManager>.Instance.IsPageSwitching()));
+		UnityEngine.Object.Destroy(page.gameObject);
+		list.gameObject.SetActive(true);
+		list.Init();
+
+		// The material's card counts it in the counter, whose button opens the confirm popup; its OK runs the union on the union page.
+		TestGame.Click(card(material));
 		int points = UnitListProperties.maybeGetUnionPoint, cost = UnitListProperties.consumePt, growth = TestGame.ReadUser().unitGrowthPoint;
 		Assert.True(points > 0);
-		UnitListProperties.DoUnion = true;
-		TestGame.Switch("unit_union_page", new UnitUnionPagePretask());
+		Assert.Equal("[ffcc00]1[-]/5", list.UnitCounter.LblUnitCnt.text);
+		Assert.Equal(points.ToString(), list.UnitCounter.LblCurrentPt[0].text);
+		TestGame.Click(list.UnitCounter.ButtonOk);
+		Assert.True(list.UnitListConfirmPopup.gameObject.activeSelf);
+		Assert.Same(material, list.UnitListConfirmPopup.PopupGrid.GetComponentInChildren<UnitBaseController>().UnitModel);
+		TestGame.Click(list.UnitListConfirmPopup.ButtonOk);
+		union();
+		UnityEngine.Object.Destroy(list.gameObject);
 
 		UnitSimpleModel after = TestGame.Model<UnitUnionResultModel>().afterBaseUnitData;
 		Assert.Equal(unit.extendPoint + points, after.extendPoint);
 		Assert.Equal(unit.limitBreakLevel + 1, after.limitBreakLevel);
-		Assert.True(UnitUnionPageController.playAnimation);
 		Assert.Equal(growth - cost, TestGame.Model<UserDataModel>().unitGrowthPoint);
 		Assert.DoesNotContain(TestGame.Units(), u => u.unitDataId == material.unitDataId);
 
-		// The page as its root opens it after the pretask (Init) shows the result against the unit before: the limit break popup
-		// holds the united unit; past it and the result, the page shows the united unit.
-		UnitUnionPageController page = TestGame.Prefab<UnitUnionPageController>(p => {
-			p.UnitBase = Card().gameObject;
-			p.PlusButtons = TestGame.Parts<UISprite>(p, "Plus", 3).Select(b => b.gameObject).ToArray();
-			p.MinusButtons = TestGame.Parts<UISprite>(p, "Minus", 3).Select(b => b.gameObject).ToArray();
-			p.LabelHp = TestGame.Parts<UILabel>(p, "Hp", 7);
-			p.LabelAttack = TestGame.Parts<UILabel>(p, "Attack", 7);
-			p.LabelDefense = TestGame.Parts<UILabel>(p, "Defense", 7);
-			p.LabelLimitBreak = TestGame.Parts<UILabel>(p, "LimitBreak", 8);
-			TestGame.Child(p.FuriwakeButton, "Label", typeof(UIGradientLabel));
-			TestGame.Child(p.LimitBreakPopup, "Window/Unit");
-		});
-		page.Init();
+		// The page's Init shows the result against the unit before: the limit break popup holds the united unit; past it and the result,
+		// the page shows the united unit.
 		Assert.Equal(unit.extendPoint.ToString(), page.UnionSkillLabel.text);
 		Assert.Equal("[4ac11a]" + after.extendPoint + "[-]", page.UnionSkillUpLabel.text);
 		Assert.Equal("[4ac11a]" + after.limitBreakLevel + "[-]", page.GenkaiUpLabel.text);
