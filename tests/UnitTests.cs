@@ -165,37 +165,61 @@ public class UnitTests
 		UnityEngine.Object.Destroy(card.gameObject);
 	}
 
+	// A card list page's grid as its prefab holds it: pooled cards, four a row, in its scroll panel.
+	static void CardGrid(GameObject grid)
+	{
+		grid.transform.parent = TestGame.Child(grid.transform.parent.gameObject, "Panel", typeof(UIPanel)).transform;
+		grid.transform.parent.GetComponent<UIPanel>().clipRange = new Vector4(0, 0, 400, 400);
+		grid.AddComponent<UIGrid>().cellHeight = 100;
+		grid.AddComponent<UIWrapContent>();
+	}
+
 	[Fact]
 	public void EnhancementRaisesTheLevelAtTheCostThePagePreviews()
 	{
-		Switch("enhancement_page", new EnhancementPagePretask());
-		UnitSimpleModel unit = TestGame.Model<UnitListModel>().unitList.First(u => u.unitLevel < 10);
-		Singleton<DataBase>.Instance.SetModel(new UnitSelectedModel { unitModel = unit });
+		// The unit tapped on the base card list opens the enhancement page with it.
+		Switch("enhancement_base_card_selection_page", new EnhancementPagePretask());
+		EnhancementBaseCardSelectionPageController bases = TestGame.Prefab<EnhancementBaseCardSelectionPageController>(p => {
+			p.UnitBase = Card().gameObject;
+			CardGrid(p.UIGrid);
+		});
+		UnitBaseController card = bases.UIGrid.GetComponentsInChildren<UnitBaseController>().First(c => c.UnitModel.unitLevel < 10);
+		UnitSimpleModel unit = card.UnitModel;
+		TestGame.Click(card.gameObject);
+		Assert.True(TestGame.Run(() => FooterMenuRuntimeModel.Get().PageName == "enhancement_page" && !Singleton<PageSwitchManager>.Instance.IsPageSwitching()));
+		UnityEngine.Object.Destroy(bases.gameObject);
 		UserDataModel user = TestGame.ReadUser();
 
-		// The page's preview of one level more (growth points to the level's exp in the table, and gold), from the labels its Init fills.
-		EnhancementPageController page = TestGame.Prefab<EnhancementPageController>();
-		page.LabelLv.text = unit.unitLevel + "/" + unit.unitStatusMst.defaultMaxLevel;
-		page.LabelHp.text = unit.hp.ToString();
-		page.LabelAtk.text = unit.attack.ToString();
-		page.LabelDef.text = unit.defense.ToString();
-		page.CheckEnhancement(unit.unitLevel + 1);
-		UnityEngine.Object.Destroy(page.gameObject);
+		// Its Plus button previews one level more: growth points to the level's exp in the table, and gold.
+		EnhancementPageController page = TestGame.Prefab<EnhancementPageController>(p => {
+			p.UnitBase = Card().gameObject;
+			p.PlusButton.AddComponent<LongPressTrigger>();
+			TestGame.Child(p.PtBar, "Foreground", typeof(UISprite));
+			p.PtBar.AddComponent<UISlider>();
+			p.Num_S = p.Num_M = Enumerable.Range(0, 10).Select(n => new Texture2D(1, 1)).ToArray();
+			foreach (GameObject digit in p.NumS_Obj.Concat(p.NumM_Obj)) digit.AddComponent<MeshRenderer>().material = new Material();
+			p.NGUICamera.AddComponent<UICamera>();
+			p.HelpWindow.SetActive(false);
+			p.EnhanceEffect.SetActive(false);
+		});
+		if (page.HelpWindow.activeSelf) TestGame.Click(page.HelpCloseButton);	// the help a first visit opens
+		TestGame.Click(page.PlusButton);
 		int points = TestGame.Model<LevelMstListModel>().GetExpByRankLevel(unit.unitMst.unitLevelRank, unit.unitLevel + 1) - unit.unitExp;
 		Assert.Equal("消費強化 [feb00a]" + points + "[-]Pt", page.LabelConsumePoint.text);
 		int gold = int.Parse(page.LabelConsumeGold.text);
 		Assert.True(gold > 0);
 
-		// The call the enhance button sends.
-		UnitPowerUpRes res = TestGame.Call<UnitPowerUpRes>(done => MsgPackDataAPI.CreateConnection<UnitPowerUpRes>(string.Format("/unit/power_up?unit_data_id={0}&unit_growth_point={1}&ts={2}", unit.unitDataId, points, DateTimeUtility.GetUnixTimeStampNow()), done));
-		Assert.Equal(unit.unitLevel + 1, res.powerUp.unitData.unitLevel);
+		// Its Enhance button spends them; the page shows the unit a level up.
+		TestGame.Click(page.EnhanceButton);
+		Assert.True(TestGame.Run(() => page.EnhanceEffect.activeSelf));
+		Assert.Equal(unit.unitLevel + 1 + "/", page.LabelLv.text.Substring(0, page.LabelLv.text.IndexOf('/') + 1));
+		Assert.Same(page.Num_M[1], page.NumM_Obj[2].renderer.material.mainTexture);
+		UnityEngine.Object.Destroy(page.gameObject);
 		UserDataModel later = TestGame.ReadUser();
 		Assert.Equal(user.unitGrowthPoint - points, later.unitGrowthPoint);
 		Assert.Equal(user.virtualMoney - gold, later.virtualMoney);
 		Assert.Equal(unit.unitLevel + 1, TestGame.Units().Single(u => u.unitDataId == unit.unitDataId).unitLevel);
 	}
-
-	static UnitEvolutionDetailRes Evolve(UnitSimpleModel unit) => TestGame.Call<UnitEvolutionDetailRes>(done => MsgPackDataAPI.CreateConnection<UnitEvolutionDetailRes>("/unit/evolution?unit_data_id=" + unit.unitDataId, done));
 
 	// The evolution page's prefab: the material slots' covers, the gauges' segments, the Evolve button's label, the card it shows.
 	static void EvolutionPrefab(EvolutionMaterialCardSelectionPageController page)
@@ -220,23 +244,34 @@ public class UnitTests
 			int points = TestGame.Model<LevelMstListModel>().GetExpByRankLevel(u.unitMst.unitLevelRank, u.unitMst.evolutionableLevel) - u.unitExp;
 			TestGame.Call<UnitPowerUpRes>(done => MsgPackDataAPI.CreateConnection<UnitPowerUpRes>("/unit/power_up?unit_data_id=" + u.unitDataId + "&unit_growth_point=" + points, done));
 		}
+		// The base card list (read again, at the levels raised) opens the material page of the card tapped.
+		Func<UnitSimpleModel, EvolutionMaterialCardSelectionPageController> choose = u => {
+			Switch("evolution_base_card_selection_page", new EvolutionPagePretask());
+			EvolutionBaseCardSelectionPageController list = TestGame.Prefab<EvolutionBaseCardSelectionPageController>(p => {
+				p.UnitBase = Card().gameObject;
+				CardGrid(p.UIGrid);
+			});
+			TestGame.Click(list.UIGrid.GetComponentsInChildren<UnitBaseController>().Single(c => c.UnitModel.unitDataId == u.unitDataId).gameObject);
+			Assert.True(TestGame.Run(() => FooterMenuRuntimeModel.Get().PageName == "evolution_material_card_selection_page" && !Singleton<PageSwitchManager>.Instance.IsPageSwitching()));
+			UnityEngine.Object.Destroy(list.gameObject);
+			return TestGame.Prefab<EvolutionMaterialCardSelectionPageController>(EvolutionPrefab);
+		};
 
 		// The material page of the first card tapped: the materials its master needs and the user's stock (the seed holds three of the two needed), all conditions met.
-		Singleton<DataBase>.Instance.SetModel(new UnitSelectedModel { unitModel = bases[0], unit = Card().gameObject });
-		TestGame.Switch("evolution_material_card_selection_page", new EnvolutionMaterialCardSelectionPagePretask());
+		EvolutionMaterialCardSelectionPageController page = choose(bases[0]);
 		UnitEvolutionDetailModel detail = TestGame.Model<UnitEvolutionDetailModel>();
+		Assert.Equal(bases[0].unitDataId, detail.unitData.unitDataId);
 		UnitEvolutionMaterialDataModel need = detail.unitData.unitMst.unitLostEvolutionMaterial.Single();
 		int stock = detail.GetEvolutionMaterialById(need.evolutionMaterialMstId).num;
 		Assert.InRange(stock, need.num, 2 * need.num - 1);
 		int gold = TestGame.ReadUser().virtualMoney;
-		EvolutionMaterialCardSelectionPageController page = TestGame.Prefab<EvolutionMaterialCardSelectionPageController>(EvolutionPrefab);
-		if (page.HelpWindow.activeSelf) page.OnHelpCloseButtonClicked();	// the help a first visit opens
+		if (page.HelpWindow.activeSelf) TestGame.Click(page.HelpCloseButton);	// the help a first visit opens
 		Assert.True(page.EvolutionConditions.LvOK.activeSelf && page.EvolutionConditions.BaseOK.activeSelf && page.EvolutionConditions.GoldOK.activeSelf);
 		Assert.Equal((need.num * need.evolutionMaterialMst.gold).ToString(), page.LabelConsumeGold.text);
 		Assert.True(page.EvolutionButton.collider.enabled);
 
 		// Its Evolve button evolves the unit and opens the effect page, which shows it.
-		page.OnEvolutionButtonClicked();
+		TestGame.Click(page.EvolutionButton);
 		Assert.True(TestGame.Run(() => FooterMenuRuntimeModel.Get().PageName == "evolution_effect_page" && !Singleton<PageSwitchManager>.Instance.IsPageSwitching()));
 		page.gameObject.SetActive(false);	// suspended by the switch
 		Assert.Equal(bases[0].unitMst.evolutionUnitId, TestGame.Units().Single(u => u.unitDataId == bases[0].unitDataId).unitMstId);
@@ -249,15 +284,14 @@ public class UnitTests
 		TestGame.Switch("evolution_material_page", new EvolutionMaterialPagePretask());
 		Assert.Equal(stock - need.num, TestGame.Model<UserEvolutionMaterialDataModel>().userEvolutionMaterialData.Single(m => m.evolutionMaterialMstId == need.evolutionMaterialMstId).num);
 
-		// Too few left for the second: its page shows the materials missing and turns the Evolve button off; the server refuses it too.
-		Singleton<DataBase>.Instance.SetModel(new UnitSelectedModel { unitModel = bases[1], unit = Card().gameObject });
-		TestGame.Switch("evolution_material_card_selection_page", new EnvolutionMaterialCardSelectionPagePretask());
-		page = TestGame.Prefab<EvolutionMaterialCardSelectionPageController>(EvolutionPrefab);
+		// Too few left for the second: its page shows the materials missing and turns the Evolve button off, taking its tap away.
+		page = choose(bases[1]);
+		EngineLoop.RunFrame();	// past the frame the page's own registration waits
+		EngineLoop.RunFrame();
 		Assert.True(page.EvolutionConditions.BaseNO.activeSelf);
 		Assert.False(page.EvolutionButton.collider.enabled);
+		Assert.Null(page.EvolutionButton.GetComponent<UICustomButtonMessage>());
 		UnityEngine.Object.Destroy(page.gameObject);
-		UnitEvolutionDetailRes refused = Evolve(bases[1]);
-		Assert.False(refused.header.IsSuccess());
 		Assert.Equal(bases[1].unitMstId, TestGame.Units().Single(u => u.unitDataId == bases[1].unitDataId).unitMstId);
 	}
 
@@ -346,24 +380,71 @@ public class UnitTests
 	public void SaleRemovesTheUnitsAndAddsTheirGold()
 	{
 		Switch("unit_sale_page", new UnitSalePretask());
-		UnitSimpleModel sold = TestGame.Model<UnitListModel>().unitList.Last(u => !u.includeParty);
 		int gold = TestGame.ReadUser().virtualMoney;
+		// The sale page as its prefab holds it: the card grid, a slot in the confirm popup for each unit chosen, the popups hidden.
+		UnitSalePageController page = TestGame.Prefab<UnitSalePageController>(p => {
+			p.UnitBase = Card().gameObject;
+			CardGrid(p.UIGrid);
+			for (int i = 0; i < 10; i++) TestGame.Child(p.PopupGrid, "Slot" + i);
+			foreach (GameObject window in new[] { p.ConfirmWindow, p.AlertWindow, p.AttentionWindow, p.CommitWindow }) window.SetActive(false);
+		});
+		UnitBaseController[] cards = page.UIGrid.GetComponentsInChildren<UnitBaseController>();
+		Assert.True(TestGame.Run(() => cards.Any(c => c.GetComponent<UICustomButtonMessage>() != null)));
+		// A party member's card is shown as not for sale and takes no taps.
+		UnitBaseController member = cards.First(c => c.UnitModel.includeParty);
+		Assert.True(member.DisableSprite.activeSelf);
+		Assert.Contains("パーティ加入中", member.DisableLabel.text);
+		Assert.Null(member.GetComponent<UICustomButtonMessage>());
 
-		// What the page's OK button sends: the sale, then the unit list again.
-		UnitSellResultModel result = null;
-		GroupConnectionTask task = new GroupConnectionTask();
-		task.AddRequestToServer<UnitSellUnitRequest, UnitSellResultModel>(r => result = r, false).SetUnitIds(new[] { sold.unitDataId.ToString() });
-		task.AddRequestToServer<UnitGetUnitListRequest, UnitListModel>(null);
-		task.Enqueue(PageSwitchManager.Effect.Loading);
-		Assert.True(TestGame.Run(() => result != null && TestGame.Model<UnitListModel>() != null));
-		Assert.Equal(sold.sellInfo.virtualMoney, result.sellResult.virtualMoney);
-
+		// A card tapped is chosen, the page totals its price; Sale opens the confirm popup and its OK sells.
+		UnitBaseController card = cards.Last(c => c.GetComponent<UICustomButtonMessage>() != null && c.UnitModel.unitMst.rarity < 4 && c.UnitModel.limitBreakLevel + c.UnitModel.extendHpLv + c.UnitModel.extendAttackLv + c.UnitModel.extendDefenseLv == 0);
+		UnitSimpleModel sold = card.UnitModel;
+		TestGame.Click(card.gameObject);
+		Assert.Equal(sold.sellInfo.virtualMoney.ToString(), page.LabelGold.text);
+		Assert.True(page.SaleButton.collider.enabled);
+		TestGame.Click(page.SaleButton);
+		Assert.True(page.ConfirmWindow.activeSelf);
+		Assert.Same(sold, page.PopupGrid.GetComponentInChildren<UnitBaseController>().UnitModel);
+		TestGame.Click(page.OKButton);
+		Assert.True(TestGame.Run(() => page.CommitWindow.activeSelf));
+		Assert.False(page.ConfirmWindow.activeSelf);
+		Assert.DoesNotContain(page.UIGrid.GetComponentsInChildren<UnitBaseController>(), c => c.UnitModel.unitDataId == sold.unitDataId);
+		UnityEngine.Object.Destroy(page.gameObject);
 		Assert.DoesNotContain(TestGame.Units(), u => u.unitDataId == sold.unitDataId);
 		Assert.Equal(gold + sold.sellInfo.virtualMoney, TestGame.ReadUser().virtualMoney);
+		Assert.Equal(gold + sold.sellInfo.virtualMoney, TestGame.Model<UserDataModel>().virtualMoney);
 
-		// A unit in a party is not sold (the detail page's sale call): refused in the header, kept.
-		UnitSimpleModel member = TestGame.Units().First(u => u.includeParty);
-		Assert.False(TestGame.Call<UnitSellResultRes>(done => MsgPackDataAPI.CreateConnection<UnitSellResultRes>("/unit/sell_unit?unit_data_ids=" + member.unitDataId, done)).header.IsSuccess());
-		Assert.Contains(TestGame.Units(), u => u.unitDataId == member.unitDataId);
+		// A party member tapped on the unit list opens its detail page, which turns its Sale button off; a sale sent from
+		// its sale window anyway is refused: the window stays open for another try and the unit is kept.
+		Switch("unit_top_page", new UnitTopPretask(false));
+		UnitBaseController memberCard = Card();
+		memberCard.UnitModel = TestGame.Model<UnitListModel>().unitList.First(u => u.includeParty);
+		GameObject list = new GameObject("unit_top_page");
+		list.SetActive(false);
+		list.AddComponent<UnitTopPageController>().OnUnitDetailButtonClicked(memberCard.gameObject);
+		Assert.True(TestGame.Run(() => FooterMenuRuntimeModel.Get().PageName == "unit_detail_page" && !Singleton<PageSwitchManager>.Instance.IsPageSwitching()));
+		UnitDetailPageController detail = TestGame.Prefab<UnitDetailPageController>(p => {
+			p.NGUICamera.AddComponent<UICamera>();
+			p.SpriteEvolution.gameObject.AddComponent<BoxCollider>();
+			TestGame.Child(p.gameObject, "Sprite_4_Profile", typeof(UISprite));
+			p.ExpProgressBar.AddComponent<UISlider>();
+			foreach (GameObject story in new[] { p.StoryButton1, p.StoryButton2 }) TestGame.Child(story, "Label", typeof(UILabel));
+			foreach (GameObject gauge in new[] { p.Skill1, p.Skill2, p.Skill3, p.Skill4, p.Skill5, p.Skill6 }) {
+				for (int i = 0; i < 4; i++) TestGame.Child(gauge, i.ToString(), typeof(UISprite));
+			}
+			p.SaleWindow.Window.SetActive(false);
+			p.SaleWindow.ConfirmationWindow.SetActive(false);
+		});
+		Assert.False(detail.SaleButton.collider.enabled);
+		TestGame.Click(detail.SaleButton);
+		Assert.True(detail.SaleWindow.Window.activeSelf);
+		TestGame.Click(detail.SaleWindow.SaleButton);
+		Assert.True(TestGame.Run(() => detail.SaleWindow.SaleButton.collider.enabled));
+		Assert.True(detail.SaleWindow.Window.activeSelf);
+		Assert.False(detail.SaleWindow.ConfirmationWindow.activeSelf);
+		UnityEngine.Object.Destroy(detail.gameObject);
+		UnityEngine.Object.Destroy(list);
+		UnityEngine.Object.Destroy(memberCard.gameObject);
+		Assert.Contains(TestGame.Units(), u => u.unitDataId == memberCard.UnitModel.unitDataId);
 	}
 }

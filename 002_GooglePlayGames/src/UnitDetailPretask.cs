@@ -66,6 +66,7 @@ public class UnitDetailPretask : ConnectionTask
 		}
 
 		GetData<UnitGetUnitLevelMstRequest, LevelMstListModel>(null);
+		GetData<UnitGetUnitUnionMstRequest, UnitUnionMstModel>(null);
 		GetData<UserRequest, UserDataModel>(null);
 	}
 

@@ -524,7 +524,7 @@ public class UnitSalePageController : UIControllerBase
             // owned-currency labels.
             reset();
 
-        });
+        }, ConnectionTask.IN_ORDER);
 
         task.Enqueue(PageSwitchManager.Effect.Loading);
     }
