@@ -493,27 +493,35 @@ public class UnitTests
 		Assert.Equal(gold + sold.sellInfo.virtualMoney, TestGame.ReadUser().virtualMoney);
 		Assert.Equal(gold + sold.sellInfo.virtualMoney, TestGame.Model<UserDataModel>().virtualMoney);
 
-		// A party member tapped on the unit list opens its detail page, which turns its Sale button off; a sale sent from
-		// its sale window anyway is refused: the window stays open for another try and the unit is kept.
-		Switch("unit_top_page", new UnitTopPretask(false));
-		UnitBaseController memberCard = Card();
-		memberCard.UnitModel = TestGame.Model<UnitListModel>().unitList.First(u => u.includeParty);
-		GameObject list = new GameObject("unit_top_page");
-		list.SetActive(false);
-		list.AddComponent<UnitTopPageController>().OnUnitDetailButtonClicked(memberCard.gameObject);
-		Assert.True(TestGame.Run(() => FooterMenuRuntimeModel.Get().PageName == "unit_detail_page" && !Singleton<PageSwitchManager>.Instance.IsPageSwitching()));
-		UnitDetailPageController detail = TestGame.Prefab<UnitDetailPageController>(p => {
-			p.NGUICamera.AddComponent<UICamera>();
-			p.SpriteEvolution.gameObject.AddComponent<BoxCollider>();
-			TestGame.Child(p.gameObject, "Sprite_4_Profile", typeof(UISprite));
-			p.ExpProgressBar.AddComponent<UISlider>();
-			foreach (GameObject story in new[] { p.StoryButton1, p.StoryButton2 }) TestGame.Child(story, "Label", typeof(UILabel));
-			foreach (GameObject gauge in new[] { p.Skill1, p.Skill2, p.Skill3, p.Skill4, p.Skill5, p.Skill6 }) {
-				for (int i = 0; i < 4; i++) TestGame.Child(gauge, i.ToString(), typeof(UISprite));
-			}
-			p.SaleWindow.Window.SetActive(false);
-			p.SaleWindow.ConfirmationWindow.SetActive(false);
-		});
+		// A unit tapped on the unit list opens its detail page as its prefab holds it.
+		System.Func<System.Func<UnitSimpleModel, bool>, UnitDetailPageController> detailOf = pick => {
+			Switch("unit_top_page", new UnitTopPretask(false));
+			UnitBaseController unitCard = Card();
+			unitCard.UnitModel = TestGame.Model<UnitListModel>().unitList.First(pick);
+			GameObject list = new GameObject("unit_top_page");
+			list.SetActive(false);
+			list.AddComponent<UnitTopPageController>().OnUnitDetailButtonClicked(unitCard.gameObject);
+			Assert.True(TestGame.Run(() => FooterMenuRuntimeModel.Get().PageName == "unit_detail_page" && !Singleton<PageSwitchManager>.Instance.IsPageSwitching()));
+			UnityEngine.Object.Destroy(list);
+			UnityEngine.Object.Destroy(unitCard.gameObject);
+			return TestGame.Prefab<UnitDetailPageController>(p => {
+				p.NGUICamera.AddComponent<UICamera>();
+				p.SpriteEvolution.gameObject.AddComponent<BoxCollider>();
+				TestGame.Child(p.gameObject, "Sprite_4_Profile", typeof(UISprite));
+				p.ExpProgressBar.AddComponent<UISlider>();
+				foreach (GameObject story in new[] { p.StoryButton1, p.StoryButton2 }) TestGame.Child(story, "Label", typeof(UILabel));
+				foreach (GameObject gauge in new[] { p.Skill1, p.Skill2, p.Skill3, p.Skill4, p.Skill5, p.Skill6 }) {
+					for (int i = 0; i < 4; i++) TestGame.Child(gauge, i.ToString(), typeof(UISprite));
+				}
+				p.SaleWindow.Window.SetActive(false);
+				p.SaleWindow.ConfirmationWindow.SetActive(false);
+			});
+		};
+
+		// A party member's detail page turns its Sale button off; a sale sent from its sale window anyway is refused: the
+		// window stays open for another try and the unit is kept.
+		UnitDetailPageController detail = detailOf(u => u.includeParty);
+		UnitSimpleModel kept = TestGame.Model<UnitSelectedModel>().unitModel;
 		Assert.False(detail.SaleButton.collider.enabled);
 		TestGame.Click(detail.SaleButton);
 		Assert.True(detail.SaleWindow.Window.activeSelf);
@@ -522,8 +530,17 @@ public class UnitTests
 		Assert.True(detail.SaleWindow.Window.activeSelf);
 		Assert.False(detail.SaleWindow.ConfirmationWindow.activeSelf);
 		UnityEngine.Object.Destroy(detail.gameObject);
-		UnityEngine.Object.Destroy(list);
-		UnityEngine.Object.Destroy(memberCard.gameObject);
-		Assert.Contains(TestGame.Units(), u => u.unitDataId == memberCard.UnitModel.unitDataId);
+		Assert.Contains(TestGame.Units(), u => u.unitDataId == kept.unitDataId);
+
+		// A spare unit sells from its detail page's sale window: the done window opens and the game's own gold gains its price.
+		detail = detailOf(u => !u.includeParty && u.unitMst.rarity < 4);
+		UnitSimpleModel spare = TestGame.Model<UnitSelectedModel>().unitModel;
+		gold = TestGame.Model<UserDataModel>().virtualMoney;
+		TestGame.Click(detail.SaleButton);
+		TestGame.Click(detail.SaleWindow.SaleButton);
+		Assert.True(TestGame.Run(() => detail.SaleWindow.ConfirmationWindow.activeSelf));
+		UnityEngine.Object.Destroy(detail.gameObject);
+		Assert.Equal(gold + spare.sellInfo.virtualMoney, TestGame.Model<UserDataModel>().virtualMoney);
+		Assert.DoesNotContain(TestGame.Units(), u => u.unitDataId == spare.unitDataId);
 	}
 }

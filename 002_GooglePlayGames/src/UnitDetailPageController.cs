@@ -2946,10 +2946,10 @@ public class UnitDetailPageController : UIControllerBase
 
             // ユーザのお金情報を更新
             UserDataModel userData = Singleton<DataBase>.Instance.GetModel<UserDataModel>();
-            // The shared user totals are adjusted by the amounts the server returned.
-            userData.virtualMoney -= res.sellUnit.sellResult.virtualMoney;
-            userData.medal -= res.sellUnit.sellResult.medal;
-            userData.unitGrowthPoint -= res.sellUnit.sellResult.unitGrowthPoint;
+            // The shared user totals gain the amounts the server returned for the sale.
+            userData.virtualMoney += res.sellUnit.sellResult.virtualMoney;
+            userData.medal += res.sellUnit.sellResult.medal;
+            userData.unitGrowthPoint += res.sellUnit.sellResult.unitGrowthPoint;
             SaleWindow.Window.SetActive(false);
 
             // 所持ユニットリストを取得
