@@ -10,8 +10,8 @@ public class BattleFlowTests
 
 	static int[] Uids(FriendDataModel[] list) => list.Select(f => f.userData.uid).ToArray();
 
-	// Quest 1 step 1 as the quest selection page stores it, the partner and party pages with their pretasks,
-	// then the battle scene with the battle's own pretask, and the way back to the quest selection.
+	// Quest 1 step 1 (played before) as the quest selection page stores it, the partner and party pages with their pretasks, the
+	// party page's boost item and start buttons, the battle scene with the battle's own pretask, and the way back to the quest selection.
 	static PartnerDataModel Battle(Func<PartnerDataModel, bool> pick, Action inBattle)
 	{
 		TestGame.Start();
@@ -19,30 +19,14 @@ public class BattleFlowTests
 		bsm.battleType = BattleType.Normal;
 		bsm.questId = 1;
 		bsm.questStepId = 1;
-		bsm.questStepStatus = 1;
+		bsm.questStepStatus = 2;
 		bsm.areaId = 1;
 		bsm.IsPendingBattle = false;
-		TestGame.Switch("friend_select_page", new FriendSelectPretask(false));
-		Assert.NotNull(TestGame.Model<LoadingTipsModel>());
-		PartnerDataModel partner = TestGame.Model<PartnerDataModel[]>().First(pick);
-
-		// The partner page's button on the entry showing this partner opens the party page with its pretask.
-		GameObject entry = new GameObject("partner"), page = new GameObject("friend_select_page");
-		entry.SetActive(false);
-		page.SetActive(false);
-		entry.AddComponent<FriendSelectBaseController>().model = partner;
-		FriendSelectPageController friendSelect = page.AddComponent<FriendSelectPageController>();
-		friendSelect.Cam = page.AddComponent<UICamera>();
-		friendSelect.OnFriendSelectButtonClicked(entry);
-		Assert.True(TestGame.Run(() => !Singleton<PageSwitchManager>.Instance.IsPageSwitching()));
-		Object.Destroy(entry);
-		Object.Destroy(page);
+		PartnerDataModel partner = TestGame.ChoosePartner(pick);
 		Assert.Equal(partner.userData.uid, PartyRuntimeModel.Get().Uid);
-		bsm.partyDataId = TestGame.Model<PartyModel[]>().First(p => p.partyUnit.Any(u => u.unitDataId != 0 && u.isPartnerUnit == 0)).partyDataId;
-		// The boost item checked on the party page, as its start button stores it.
-		bsm.UseBoostItemList = TestGame.Model<BoostItemInfoDataModel>().boostItemInfoData.Where(b => b.num > 0).Select(b => b.boostItemMstId.ToString()).FirstOrDefault() ?? string.Empty;
-
-		PageSwitchUtility.GotoBattleScene();
+		PartySelectPageController page = TestGame.PartySelectPage();
+		TestGame.Click(page.UseItemGrid.GetComponentsInChildren<PartySelectBoostItemBaseController>().First(b => b.IsSetBoostItemInfoData() && b.isEnable).gameObject);
+		TestGame.Click(page.StartButton);
 		try {
 			Assert.True(TestGame.Run(() => GameObject.Find("battle_scene") != null && !Singleton<PageSwitchManager>.Instance.IsPageSwitching()));
 			inBattle();
@@ -84,6 +68,7 @@ public class BattleFlowTests
 		QuestResultPentagramController pentagram = null;
 		QuestResultPlayerExpController exp = null;
 		QuestResultDropItemController drops = null;
+		QuestResultFriendApllyController friend = null;
 		PartnerDataModel partner = Battle(p => !known.Contains(p.userData.uid), () => {
 			BattleDataModel battle = TestGame.Model<BattleDataModel>();
 			BattleResultModel result = ScriptableObject.CreateInstance<BattleResultModel>();
@@ -103,6 +88,24 @@ public class BattleFlowTests
 			TestGame.ShowResult(result);
 			effect = TestGame.Model<BattleEffectModel>();
 			battlePartner = TestGame.Model<BattlePartnerModel>();
+
+			// The result page's friend apply step offers the partner; its OK (once the partner's icon is in) sends the request, and
+			// the step shows it was sent; its back button goes on.
+			bool next = false;
+			friend = TestGame.Prefab<QuestResultFriendApllyController>(s => {
+				s.resultPageController = TestGame.Prefab<QuestResultPageController>(wake: false);
+				s.resultPageController.NGUICamera.AddComponent<UICamera>();
+				s.GoNext = () => next = true;
+				TestGame.UnitCard(s.UnitBase);
+				s.ResultPopupPanel.SetActive(false);
+			});
+			TestGame.Click(friend.ConfirmOKButton);
+			Assert.True(TestGame.Run(() => {
+				if (friend.ConfirmOKButton.GetComponent<BoxCollider>().enabled) friend.ConfirmOKButton.SendMessage("OnClick");
+				return friend.ResultPopupPanel.activeSelf;
+			}));
+			TestGame.Click(friend.ResultBackButton);
+			Assert.True(next);
 
 			// The result page shows its pentagram, exp and drop steps, tapped through, then leaves for the story's next lines.
 			pentagram = TestGame.Prefab<QuestResultPentagramController>(s => s.panelTween = s.gameObject.AddComponent<TweenScale>(), wake: false);
@@ -136,9 +139,9 @@ public class BattleFlowTests
 		Assert.Equal(effect.playerAfter.level, after.level);
 		Assert.Equal("S", TestGame.Model<QuestDataModel[]>().First(q => q.questId == 1).steps.First(s => s.questStepId == 1).stepRank);
 
-		// The result page's friend apply step offers the partner and sends its request.
+		// The friend apply step offered the partner, and its request was sent.
 		Assert.Equal(partner.userData.uid, battlePartner.userData.uid);
-		Assert.True(TestGame.Call<EmptyRes>(done => MsgPackDataAPI.CreateConnection("/friend/apply_friend?friend_uid=" + battlePartner.userData.uid, done)).header.IsSuccess());
+		Assert.Equal("申請完了", friend.ResultTitle.text);
 		Assert.Contains(partner.userData.uid, Uids(Friends().applyingFriendList));
 	}
 
@@ -150,22 +153,39 @@ public class BattleFlowTests
 		bsm.battleType = BattleType.Joint;
 		bsm.jointQuestId = 1;
 		bsm.IsPendingBattle = false;
+		bsm.jointPartnerParty1 = bsm.jointPartnerParty2 = null;
 		TestGame.Switch("events/event_quest_partner_select_page", new EventQuestPartnerSelectPagePretask());
 		JointPartnerPartyDataModel[] offered = TestGame.Model<JointPartnerPartyDataModel[]>();
-		// The partner page's SetPartner fills the two slots; the confirm page's Go starts the battle.
-		bsm.jointPartnerParty1 = offered[0];
-		bsm.jointPartnerParty2 = offered[1];
+		// The partner page as its prefab holds it: a row for each party offered; a row and the popup's OK choose it, the second
+		// opens the confirm popup, whose OK starts the battle.
+		EventQuestPartnerSelectPageController page = TestGame.Prefab<EventQuestPartnerSelectPageController>(p => {
+			TestGame.Child(TestGame.Fill(p.PartnerSelectBase.AddComponent<JointFriendSelectBaseController>()).gameObject, "Unit");
+			foreach (GameObject unit in new[] { p.SelectPartyUnitBase, p.ConfirmPartyUnitBase }) TestGame.UnitCard(TestGame.Fill(unit.AddComponent<JointQuestPartnerPartyUnitBaseController>()).unitBase);
+			foreach (GameObject grid in new[] { p.SelectPartyUnitContainer, p.ConfirmParty1UnitContainer, p.ConfirmParty2UnitContainer }) grid.AddComponent<UIGrid>();
+			foreach (GameObject template in new[] { p.PartnerSelectBase, p.SelectPartyUnitBase, p.ConfirmPartyUnitBase }) template.SetActive(false);
+		});
+		foreach (JointPartnerPartyDataModel party in offered.Take(2)) {
+			TestGame.Click(page.GridPartnerList.GetComponentsInChildren<JointFriendSelectBaseController>().First(r => r.model == party).gameObject);
+			Assert.True(TestGame.Run(() => {
+				if (page.SelectPartyPopup.activeSelf && page.SelectPartyPopupOkBtn.GetComponent<UICustomButtonMessage>() != null) page.SelectPartyPopupOkBtn.SendMessage("OnClick");
+				return !page.SelectPartyPopup.activeSelf;
+			}));
+		}
+		Assert.Same(offered[0], bsm.jointPartnerParty1);
+		Assert.Same(offered[1], bsm.jointPartnerParty2);
+		Assert.True(page.ConfirmPartyPopup.activeSelf);
 		int keys = TestGame.ReadUser().gateKey;
-		TestGame.Switch("battle_page", new BattlePreTask());
+		int before = TestGame.Call<JointQuestListRes>(done => MsgPackDataAPI.CreateConnection("/joint/get_joint_quest", done)).jointQuestList[0].userDistance;
+		TestGame.Click(page.ConfirmPartyPopupOkBtn);
+		Assert.True(TestGame.Run(() => GameObject.Find("battle_scene") != null && !Singleton<PageSwitchManager>.Instance.IsPageSwitching()));
 
 		BattleDataModel battle = TestGame.Model<BattleDataModel>();
 		Assert.Equal((int)BattleType.Joint, battle.battleType);
 		Assert.Equal(new[] { offered[0].partyList[0].partyUnit[0].unitDataId, offered[1].partyList[0].partyUnit[0].unitDataId }, battle.friendParty.Select(f => f.friendUnit[1].unitDataId));
-		Assert.Equal(keys - 1, TestGame.ReadUser().gateKey);
+		Assert.Equal(keys - 1, TestGame.Server.User.gateKey);
 
 		// The run ends where the party falls: its result, kept by the lose handler, carries the distance, which the joint quest's page
 		// (where the result page returns) counts.
-		int before = TestGame.Call<JointQuestListRes>(done => MsgPackDataAPI.CreateConnection("/joint/get_joint_quest", done)).jointQuestList[0].userDistance;
 		BattleResultModel result = ScriptableObject.CreateInstance<BattleResultModel>();
 		result.battleId = battle.battleId;
 		result.jointQuestId = battle.jointQuestId;
@@ -212,23 +232,58 @@ public class BattleFlowTests
 		Assert.All(TestGame.Model<DayQuestDataModel[]>()[0].difficulties, d => Assert.Equal(DayQuestDifficultyModel.STATUS_CLEARED, d.status));
 	}
 
+	// The joint party edit page's prefab: its one party of four slots (a frame controller with its status and a change button).
+	static void JointPartyEditPrefab(JointPartyEditPageController page)
+	{
+		page.Panel.AddComponent<SelectorPanel>();
+		page.Parties = new[] { TestGame.Child(page.gameObject, "Party_1") };
+		GameObject grid = TestGame.Child(page.Parties[0], "Units", typeof(UIGrid));
+		for (int k = 1; k <= 4; k++) {
+			GameObject frame = TestGame.Child(grid, "Unit_" + k + "/Unit_Sprite_BG", typeof(BoxCollider));
+			PartySelectBaseController c = TestGame.Fill(frame.AddComponent<PartySelectBaseController>());
+			c.BGSprite = frame.AddComponent<UISprite>();
+			c.LeaderBG = "frame_leader";
+			c.FriendBG = "frame_partner";
+			c.NormalBG = "frame_normal";
+			c.Status.name = "Sprite_Status_Bg";
+			TestGame.Fill(c.Status.AddComponent<UnitStatusBaseController>());
+			new GameObject("Button") { tag = "PartyEditUnit" }.transform.parent = c.ChangeUnit.transform;
+		}
+	}
+
 	[Fact]
 	public void JointPartyEditSavesParty()
 	{
 		TestGame.Switch("joint_party_edit_page", new JointPartyEditPagePretask(1));
 		JointPartyModel party = TestGame.Model<JointPartyModel[]>()[0];
-		int[] owned = TestGame.Units().Select(u => u.unitDataId).ToArray();
-		int[] chosen = owned.Except(party.partyUnit.Select(u => u.unitDataId)).Take(2).ToArray();
+		int slot = Enumerable.Range(0, 4).Last(i => party.partyUnit[i].isPartnerUnit == 0 && party.partyUnit[i].isLeaderUnit == 0);
+		int[] before = party.partyUnit.Take(4).Select(m => m.unitDataId).ToArray();
+		UnitSimpleModel pick = TestGame.Units().First(u => party.partyUnit.All(m => m.unitDataId != u.unitDataId));
+		JointPartyEditPageController page = TestGame.Prefab<JointPartyEditPageController>(JointPartyEditPrefab);
+		PartySelectBaseController frame = page.Parties[0].transform.GetChild(0).GetChild(slot).GetChild(0).GetComponent<PartySelectBaseController>();
 
-		// The page's SaveParty: four slots in order, the empty ones with no unit.
-		PartyModel save = ScriptableObject.CreateInstance<PartyModel>();
-		save.partyDataId = party.partyDataId;
-		save.partyName = "Party0";
-		save.partyUnit = Enumerable.Range(0, 4).Select(i => new PartyUnitModel { unitDataId = i < chosen.Length ? chosen[i] : 0, unitOrder = i }).ToArray();
-		TestGame.Call<JointPartyRes>(done => MsgPackDataAPI.CreatePostConnection("/party/saveJointParties", new SavePartiesReq(new[] { save }), done));
+		// The slot's change button opens the unit list, whose unit button brings the unit back to this page (edit mode 3) into the slot.
+		TestGame.Click(frame.ChangeUnit.transform.GetChild(0).gameObject);
+		Assert.True(TestGame.Run(() => FooterMenuRuntimeModel.Get().PageName == "party_card_selection_page" && !Singleton<PageSwitchManager>.Instance.IsPageSwitching()));
+		page.gameObject.SetActive(false);	// suspended by the switch
+		UnitBaseController card = TestGame.Prefab<UnitBaseController>(wake: false);
+		card.UnitModel = pick;
+		GameObject list = new GameObject("party_card_selection_page");
+		list.SetActive(false);
+		list.AddComponent<UnitTopPageController>().OnUnitButtonClicked(card.gameObject);
+		Assert.True(TestGame.Run(() => FooterMenuRuntimeModel.Get().PageName == "joint_party_edit_page" && !Singleton<PageSwitchManager>.Instance.IsPageSwitching()));
+		page.gameObject.SetActive(true);
+		Assert.Equal(pick.unitDataId, frame.model.unitDataId);
 
+		// The decision button saves the party; a later read shows the unit in its slot and the others kept.
+		JointPartyModel[] shown = TestGame.Model<JointPartyModel[]>();
+		TestGame.Click(page.DecisionButton);
+		Assert.True(TestGame.Run(() => TestGame.Model<JointPartyModel[]>() != shown));
 		JointPartyModel read = TestGame.Call<JointPartyRes>(done => MsgPackDataAPI.CreateConnection("/party/edit_joint_parties", done)).partyList.First(p => p.partyDataId == party.partyDataId);
-		Assert.Equal(chosen, read.partyUnit.Where(u => u.unitDataId != 0).Select(u => u.unitDataId));
+		Assert.Equal(before.Select((id, i) => i == slot ? pick.unitDataId : id), read.partyUnit.Take(4).Select(m => m.unitDataId));
+		Object.Destroy(page.gameObject);
+		Object.Destroy(list);
+		Object.Destroy(card.gameObject);
 	}
 
 	[Fact]
@@ -239,28 +294,32 @@ public class BattleFlowTests
 		bsm.battleType = BattleType.Normal;
 		bsm.questId = 1;
 		bsm.questStepId = 1;
-		bsm.partyDataId = TestGame.Call<PartyRes>(done => MsgPackDataAPI.CreateConnection("/battle/get_parties", done)).partyList.First(p => p.partyUnit.Any(u => u.unitDataId != 0)).partyDataId;
+		bsm.questStepStatus = 2;
 		bsm.IsPendingBattle = false;
+		TestGame.ChoosePartner(p => true);
+		PartySelectPageController page = TestGame.PartySelectPage();
 		UserDataModel user = TestGame.Server.User;
 		int stamina = user.stamina;
 		user.stamina = 0;
 		try {
-			// The party page's start check: a refusal turns its start button back on.
-			MsgPackDataHeader refused = null;
-			GroupConnectionTask check = new GroupConnectionTask();
-			BattleCanPlayBattleRequest request = check.AddRequest<BattleCanPlayBattleRequest>(null, false);
-			request.SetIds(bsm.questId, bsm.questStepId, bsm.partyDataId);
-			request.SetOnError(header => refused = header);
-			check.Enqueue(PageSwitchManager.Effect.InPageLoading);
-			Assert.True(TestGame.Run(() => refused != null));
+			// The party page's start check is refused: its refusal handler turns the start button back on, and no battle starts.
+			TestGame.Click(page.StartButton);
+			bool off = false;
+			Assert.True(TestGame.Run(() => {
+				off |= !page.StartButton.GetComponent<UIButton>().enabled;
+				return off && page.StartButton.GetComponent<UIButton>().enabled;
+			}));
+			Assert.True(TestGame.Run(() => !Singleton<PageSwitchManager>.Instance.IsPageSwitching()));
+			Assert.Null(GameObject.Find("battle_scene"));
 
 			// The battle's pretask keeps the refusal for the battle page and stores no battle.
 			Singleton<DataBase>.Instance.DeleteModel<OnErrorModel>();
 			TestGame.Switch("battle_page", new BattlePreTask());
 			Assert.Null(TestGame.Model<BattleDataModel>());
-			Assert.Equal(refused.status, TestGame.Model<OnErrorModel>().header.status);
+			Assert.Equal(GameServer.STATUS_NOT_ENOUGH_STONE, TestGame.Model<OnErrorModel>().header.status);
 		} finally {
 			user.stamina = stamina;
+			Object.Destroy(page.gameObject);
 		}
 	}
 }

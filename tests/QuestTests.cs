@@ -280,18 +280,23 @@ public class QuestTests
 	[Fact]
 	public void StorySerifsLandAndTheConversationLoadsWhatTheyShow()
 	{
+		// A new step of quest 1: the party page's start button fetches its story and lines, and opens the conversation before the battle.
 		TestGame.Start();
-		Singleton<DataBase>.Instance.SetModel<SerifListModel>(null);
-		bool done = false;
-		var connection = new GroupConnectionTask();
-		connection.AddRequest<QuestGetSerifListRequest, SerifListModel>(null, false).SetIds(1, 1, 1);
-		connection.OnSuccess = () => done = true;
-		connection.Enqueue(PageSwitchManager.Effect.InPageLoading);
-		Assert.True(TestGame.Run(() => done && !Pages.IsPageSwitching()));
+		BattleSelectedModel bsm = BattleSelectedModel.Get();
+		bsm.battleType = BattleType.Normal;
+		bsm.questId = 1;
+		bsm.questStepId = 1;
+		bsm.questStepStatus = 1;
+		bsm.IsPendingBattle = false;
+		TestGame.ChoosePartner(p => true);
+		PartySelectPageController page = TestGame.PartySelectPage();
+		TestGame.Click(page.StartButton);
+		Assert.True(TestGame.Run(() => FooterMenuRuntimeModel.Get().PageName == "conversation_page" && !Pages.IsPageSwitching()));
+		Object.Destroy(page.gameObject);
+		Assert.Equal(BattleSelectedModel.ConversationState.Before, bsm.conversationState);
+		Assert.Equal(1, TestGame.Model<StoryMstModel>().questId);
 		SerifListModel serifs = TestGame.Model<SerifListModel>();
 		Assert.Equal(new[] { 1, 2, 3 }, serifs.serifList.Select(s => s.serifOrder));
-
-		TestGame.Switch("conversation_page", new ConversationPagePretask());
 		Assert.NotNull(TextureListModel.GetTextureModel("background", serifs.serifList[0].backgroundImg + ".jpg"));
 		Assert.NotNull(TextureListModel.GetTextureModel("unit/full", serifs.serifList[0].charaLeftImg + ".png"));
 	}

@@ -219,4 +219,67 @@ public static class TestGame
 	public static UnitSimpleModel[] Units() => Call<UnitListRes>(done => MsgPackDataAPI.CreateConnection("/unit/get_unit_list", done)).unitList.unitList;
 
 	public static int PartyWithUnits() => Call<PartyRes>(done => MsgPackDataAPI.CreateConnection("/battle/get_parties", done)).partyList.First(p => p.partyUnit.Any(u => u.unitDataId != 0)).partyDataId;
+
+	// The partner page (with its pretask) and its button on the entry of the partner picked, which opens the party page with its pretask.
+	public static PartnerDataModel ChoosePartner(Func<PartnerDataModel, bool> pick)
+	{
+		Switch("friend_select_page", new FriendSelectPretask(false));
+		Assert.NotNull(Model<LoadingTipsModel>());
+		PartnerDataModel partner = Model<PartnerDataModel[]>().First(pick);
+		GameObject entry = new GameObject("partner"), page = new GameObject("friend_select_page");
+		entry.SetActive(false);
+		page.SetActive(false);
+		entry.AddComponent<FriendSelectBaseController>().model = partner;
+		FriendSelectPageController friendSelect = page.AddComponent<FriendSelectPageController>();
+		friendSelect.Cam = page.AddComponent<UICamera>();
+		friendSelect.OnFriendSelectButtonClicked(entry);
+		Assert.True(Run(() => !Singleton<PageSwitchManager>.Instance.IsPageSwitching()));
+		UnityEngine.Object.Destroy(entry);
+		UnityEngine.Object.Destroy(page);
+		return partner;
+	}
+
+	// The party page as its prefab holds it (five parties of five slots, each a frame with its status, on a selector panel; the party buttons;
+	// the boost items' row template in its grid). Once its start button is registered, an empty party's button hides it, and the button of
+	// the party holding units shows it again and chooses that party.
+	public static PartySelectPageController PartySelectPage()
+	{
+		PartySelectPageController page = Prefab<PartySelectPageController>(p => {
+			p.Panel.AddComponent<SelectorPanel>();
+			GameObject grid = Child(p.Panel, "Grid", typeof(UIGrid));
+			for (int i = 0; i < 5; i++) {
+				p.PartyButton[i].name = "Button_Party_" + (i + 1);
+				p.PartyButton[i].AddComponent<UIToggle>();
+				p.Parties[i].transform.parent = grid.transform;
+				for (int k = 1; k <= 5; k++) {
+					GameObject frame = Child(p.Parties[i], "Units/Unit_Sprite_BG_" + k);
+					PartySelectBaseController c = frame.AddComponent<PartySelectBaseController>();
+					c.BGSprite = frame.AddComponent<UISprite>();
+					c.Status = Child(frame, "Sprite_Bg/Sprite_Status_Bg");
+					Fill(Fill(c).Status.AddComponent<UnitStatusBaseController>());
+				}
+			}
+			p.UseItemGrid.AddComponent<UIGrid>();
+			p.PartySelectBoostItemBase.transform.parent = p.UseItemGrid.transform;
+			Fill(p.PartySelectBoostItemBase.AddComponent<PartySelectBoostItemBaseController>());
+		});
+		Assert.True(Run(() => page.StartButton.GetComponent<UICustomButtonMessage>() != null));
+		Func<PartyModel, bool> units = p => p.partyUnit.Any(u => u.unitDataId != 0 && u.isPartnerUnit == 0);
+		Click(page.PartyButton[Array.FindIndex(Model<PartyModel[]>(), p => !units(p))]);
+		Assert.False(page.StartButton.activeSelf);
+		Click(page.PartyButton[Array.FindIndex(Model<PartyModel[]>(), p => units(p))]);
+		Assert.True(page.StartButton.activeSelf);
+		Assert.True(Run(() => page.StartButton.GetComponent<BoxCollider>().enabled));
+		return page;
+	}
+
+	// A unit card as its prefab holds it (its phases' animations, its stars' atlas), on this object.
+	public static UnitBaseController UnitCard(GameObject go)
+	{
+		UnitBaseController c = Fill(go.AddComponent<UnitBaseController>());
+		c.StarSprite.atlas = new GameObject("card_atlas").AddComponent<UIAtlas>();
+		c.StarSprite.atlas.spriteList = Enumerable.Range(1, 7).SelectMany(n => new[] { "s", "g" }.Select(kind => new UISpriteData { name = "card_star_" + kind + "_0" + n, width = 20 * n })).ToList();
+		foreach (GameObject phase in new[] { c.PhaseSprite, c.PhaseSprite2, c.PhaseSprite3, c.PhaseSprite4 }) Child(phase, "Card_Animation");
+		return c;
+	}
 }

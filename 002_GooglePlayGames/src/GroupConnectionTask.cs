@@ -7,6 +7,7 @@ using UnityEngine;
 public class GroupConnectionTask : ConnectionTask
 {
     bool started;
+    System.Collections.Generic.List<APIRequestBase> requests = new System.Collections.Generic.List<APIRequestBase>();
     public System.Action OnSuccess;
 
 	public GroupConnectionTask()
@@ -24,6 +25,7 @@ public class GroupConnectionTask : ConnectionTask
             Debug.LogWarning("Adding request after group has started");
         }
 		var ret = GetData<R>(onSuccess, inOrder);
+		requests.Add(ret);
 		return ret;
 	}
 
@@ -36,6 +38,7 @@ public class GroupConnectionTask : ConnectionTask
             Debug.LogWarning("Adding request after group has started");
         }
         var ret = GetData<R, M>(onSuccess, inOrder);
+        requests.Add(ret);
         return ret;
     }
 
@@ -48,17 +51,19 @@ public class GroupConnectionTask : ConnectionTask
             Debug.LogWarning("Adding request after group has started");
         }
         var ret = GetDataFromServer<R, M>(onSuccess, inOrder);
+        requests.Add(ret);
         return ret;
     }
 
 	/// <summary>
 	/// Marks the group as started and hands it to the page switcher; OnSuccess is read at this
-	/// point, so it must be set beforehand.
+	/// point, so it must be set beforehand, and runs only when none of the requests was refused.
 	/// </summary>
 	public void Enqueue(PageSwitchManager.Effect effect = PageSwitchManager.Effect.PretaskNone)
 	{
         started = true;
-        Singleton<PageSwitchManager>.Instance.RunPreTask(this, OnSuccess, effect);
+        System.Action onSuccess = OnSuccess;
+        Singleton<PageSwitchManager>.Instance.RunPreTask(this, () => { if (onSuccess != null && requests.TrueForAll(r => !(r is MsgPackDataAPI) || ((MsgPackDataAPI)r).sysErrorStatus == MsgPackDataHeader.STATUS_SUCCESS)) onSuccess(); }, effect);
 	}
 
 	#region static

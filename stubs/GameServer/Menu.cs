@@ -40,9 +40,10 @@ public partial class GameServer
 	};
 
 	// One chapter of the story quests; a quest with all steps cleared can be replayed.
-	object[] FlashBack(Call c) => One(new ChapterListModel { chapterHierarchyList = new[] { new ChapterHierarchyModel {
-		stories = quests.Select(q => new StoryMstModel { questId = q.questId, questName = q.questName, title = q.areaName, subtitle = "Story " + q.questId, questType = 1, questStatus = q.steps.All(s => s.stepStatus == 3) ? 3 : 1 }).ToArray()
-	} } });
+	object[] FlashBack(Call c) => One(new ChapterListModel { chapterHierarchyList = new[] { new ChapterHierarchyModel { stories = quests.Select(Story).ToArray() } } });
+
+	// A story quest's title, as the story list and the conversation's title card show it.
+	static StoryMstModel Story(QuestDataModel q) => new StoryMstModel { questId = q.questId, questName = q.questName, title = q.areaName, subtitle = "Story " + q.questId, questType = 1, questStatus = q.steps.All(s => s.stepStatus == 3) ? 3 : 1 };
 
 	// A story quest's lines, or an open unit story's.
 	object[] QuestSerifs(Call c)

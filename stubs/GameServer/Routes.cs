@@ -70,6 +70,7 @@ public partial class GameServer
 		On<QuestFlashBackQuestListRes>("/quest/flashBackQuestList", FlashBack);
 		On<SerifListRes>("/quest/getQuestSerif", QuestSerifs);
 		On<SerifListRes>("/quest/get_serif_list", Serifs);
+		On<StoryTitleRes>("/quest/storyTitle", c => One(Story(quests.Concat(tutorialQuests).FirstOrDefault(q => q.questId == c.Int("quest_id")) ?? throw new Fail(STATUS_BAD, "no quest " + c.Int("quest_id")))));
 		On<QuestListRes>("/quest/quest", c => new object[] { N("questList", quests.Where(q => q.areaId == c.Int("area_id")).ToArray()) });
 		On<AreaMapListRes>("/map/get_area_map", AreaMap);
 		On<MassBattlePopupRes>("/mass/popup_mass_battle", MassBattlePopup);
