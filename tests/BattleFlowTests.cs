@@ -33,6 +33,7 @@ public class BattleFlowTests
 		} finally {
 			PageSwitchUtility.ReturnFromBattleScene();
 			Assert.True(TestGame.Run(() => GameObject.Find("main_scene") != null && !Singleton<PageSwitchManager>.Instance.IsPageSwitching()));
+			TestGame.DropPartner();
 		}
 		return partner;
 	}
@@ -320,6 +321,7 @@ public class BattleFlowTests
 		} finally {
 			user.stamina = stamina;
 			Object.Destroy(page.gameObject);
+			TestGame.DropPartner();
 		}
 	}
 }

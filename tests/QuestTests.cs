@@ -293,6 +293,7 @@ public class QuestTests
 		TestGame.Click(page.StartButton);
 		Assert.True(TestGame.Run(() => FooterMenuRuntimeModel.Get().PageName == "conversation_page" && !Pages.IsPageSwitching()));
 		Object.Destroy(page.gameObject);
+		TestGame.DropPartner();
 		Assert.Equal(BattleSelectedModel.ConversationState.Before, bsm.conversationState);
 		Assert.Equal(1, TestGame.Model<StoryMstModel>().questId);
 		SerifListModel serifs = TestGame.Model<SerifListModel>();

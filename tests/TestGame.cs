@@ -239,6 +239,10 @@ public static class TestGame
 		return partner;
 	}
 
+	// The parties read again with no partner, so that later battles are fought without the one a test chose (the server keeps a choice until
+	// the next).
+	public static void DropPartner() => Call<PartyRes>(done => MsgPackDataAPI.CreateConnection("/battle/get_parties", done));
+
 	// The party page as its prefab holds it (five parties of five slots, each a frame with its status, on a selector panel; the party buttons;
 	// the boost items' row template in its grid). Once its start button is registered, an empty party's button hides it, and the button of
 	// the party holding units shows it again and chooses that party.
