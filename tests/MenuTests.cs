@@ -41,19 +41,9 @@ public class MenuTests
 	[Fact]
 	public void SerialCodeGoesToThePresentBoxOnceAndAWrongOneIsRefused()
 	{
-		TestGame.Switch("menu_serial_code_page", new MenuSerialCodePagePretask());
-		SerialEventDataModel[] events = TestGame.Model<SerialEventDataModel[]>();
-		MenuSerialCodePageController page = TestGame.Prefab<MenuSerialCodePageController>();
-		Assert.Contains(events[0].eventName, page.ScheduleLabel.text);
-		new GameObject("label").AddComponent<UILabel>().transform.parent = page.SerialFormPullDown.transform;
-
-		// The event pull-down opens the form page over this one; its search switches back with the
-		// loading overlay and hands the chosen event over.
-		page.OnSerialFormPullDownClicked();
-		Assert.True(TestGame.Run(() => !Singleton<PageSwitchManager>.Instance.IsPageSwitching()));
-		Singleton<PageSwitchManager>.Instance.SwitchPage("menu_serial_code_page", PageSwitchManager.Effect.Loading, PageSwitchManager.LoadType.Normal);
-		page.ExecuteSortMessage(new[] { 0 });
-		Assert.True(TestGame.Run(() => page.SerialFormPullDown.GetComponentInChildren<UILabel>().text == events[0].eventName && !Singleton<PageSwitchManager>.Instance.IsPageSwitching()));
+		// The page lists the events; its pull-down opens the form page, whose search switches back with the loading overlay and hands the chosen event over.
+		MenuSerialCodePageController page = TestGame.SerialCodePage();
+		Assert.Contains(TestGame.Model<SerialEventDataModel[]>()[0].eventName, page.ScheduleLabel.text);
 
 		int before = TestGame.PresentBox().presentList.Length;
 		string code = "GIFT" + Guid.NewGuid().ToString("N").Substring(0, 8).ToUpperInvariant();
@@ -69,7 +59,7 @@ public class MenuTests
 		Assert.Equal("シリアルコードに誤りがあるか\n既に受け取りされています", page.BodyLabel.text);
 		Assert.Equal(before + 1, TestGame.PresentBox().presentList.Length);
 		Assert.Contains(TestGame.PresentBox().presentList, p => p.message.Contains(code));
-		UnityEngine.Object.Destroy(page.gameObject);
+		UnityEngine.Object.Destroy(page.transform.parent.gameObject);
 	}
 
 	[Fact]

@@ -28,19 +28,8 @@ public class SocialTests
 		int ap = ReadUser().ap;
 
 		// The page draws the chart from the models landed: nodes and lines under the five area roots.
-		PentagramPageController page = Prefab<PentagramPageController>(p => {
-			p.PentagramCamera.AddComponent<Camera>();
-			p.PentagramCamera.AddComponent<UICamera>();
-			GameObject chart = new GameObject("chart");
-			p.AbilityRoots = Enumerable.Range(1, 5).Select(i => new GameObject("area" + i)).ToArray();
-			foreach (GameObject root in p.AbilityRoots) root.transform.parent = chart.transform;
-			PentagramBaseController node = p.PentagramBase.AddComponent<PentagramBaseController>();
-			node.Img = p.PentagramBase.AddComponent<UISprite>();
-			node.Effect = new GameObject("effect", typeof(UISprite));
-			node.Effect.transform.parent = p.PentagramBase.transform;
-			new GameObject("Sprite_Line", typeof(UISprite)).transform.parent = p.LineBase.transform;
-		});
-		Func<int, PentagramBaseController> nodeOf = id => page.AbilityRoots.SelectMany(r => r.GetComponentsInChildren<PentagramBaseController>()).Single(n => n.model.abilityMstId == id);
+		PentagramPageController page = PentagramPage();
+		Func<int, PentagramBaseController> nodeOf = id => PentagramNode(page, id);
 		Assert.Equal(open.abilityImg + "_on", nodeOf(open.abilityMstId).Img.spriteName);
 
 		// Tapping the node and its popup's Yes sends its data id; the page then reads the user and the top again.
@@ -237,12 +226,24 @@ public class SocialTests
 		TestGame.Server.ApplyFrom(uid);
 		TestGame.Switch("friend_list_page", new FriendListPagePretask());
 		int count = TestGame.Model<FriendListModel>().friendApplyCount;
-		// The notice page shows the applications the friend list page stored; accepting one is applying back.
+		// The notice page shows the applications the friend list page stored; accepting one is applying back: the request button on its row, then OK.
 		TestGame.Switch("friend_notice_page", new FriendNoticePagePretask());
-		Assert.Contains(TestGame.Model<FriendListModel>().applyFriendList, f => f.userData.uid == uid);
-		FriendListRes accepted = Get<FriendListRes>("/friend/apply_friend?friend_uid=" + uid);
-		Assert.Equal(count - 1, accepted.friendApplyCount);
-		Assert.DoesNotContain(accepted.applyingFriendList, f => f.userData.uid == uid);
+		FriendDataModel applicant = TestGame.Model<FriendListModel>().applyFriendList.Single(f => f.userData.uid == uid);
+		FriendSearchResultPageController notice = Prefab<FriendSearchResultPageController>(p => {
+			p.InfoPopup.SetActive(false);
+			p.FriendInfoBase = null;
+		});
+		GameObject row = new GameObject("row");
+		row.SetActive(false);
+		row.AddComponent<FriendSearchResultBaseController>().FriendData = applicant;
+		notice.OnRequestButtonClicked(row);
+		notice.OnOKButtonClicked();
+		Assert.True(TestGame.Run(() => !notice.isWorking));
+		Assert.False(notice.InfoPopup.activeSelf);
+		Assert.Equal(count - 1, TestGame.Model<FriendListModel>().friendApplyCount);
+		Assert.DoesNotContain(TestGame.Model<FriendListModel>().applyingFriendList, f => f.userData.uid == uid);
+		UnityEngine.Object.Destroy(notice.gameObject);
+		UnityEngine.Object.Destroy(row);
 
 		// The list page shows a row for each friend, the new one among them.
 		TestGame.Switch("friend_list_page", new FriendListPagePretask());
@@ -276,7 +277,7 @@ public class SocialTests
 		int[] before = PresentBox().presentList.Select(p => p.presentDataId).ToArray();
 
 		// The page lists each mission not yet received, with a reward icon; the cleared one's get button receives it.
-		MissionTopPageController page = Prefab<MissionTopPageController>(p => {
+		Func<MissionTopPageController> open = () => Prefab<MissionTopPageController>(p => {
 			foreach (GameObject button in new[] { p.LeftButton.NormalButton, p.LeftButton.EventButton }) button.AddComponent<UISprite>();
 			foreach (GameObject grid in new[] { p.MissionListNormal.Grid, p.MissionListEvent.Grid }) {
 				grid.AddComponent<UIGrid>();
@@ -285,7 +286,9 @@ public class SocialTests
 			foreach (GameObject row in new[] { p.MissionListNormal.MissionBase, p.MissionListEvent.MissionBase }) Fill(Fill(row.AddComponent<MissionBaseController>()).ItemBasePrefab.AddComponent<ItemIconController>());
 			Fill(p.CompleteReward.itemIcon.AddComponent<ItemIconController>());
 		});
-		MissionBaseController mission = page.MissionListNormal.Grid.GetComponentsInChildren<MissionBaseController>().Single(m => m.Model.missionMst.missionId == cleared.missionMst.missionId);
+		MissionTopPageController page = open();
+		Func<MissionBaseController> rowOf = () => page.MissionListNormal.Grid.GetComponentsInChildren<MissionBaseController>().SingleOrDefault(m => m.Model.missionMst.missionId == cleared.missionMst.missionId);
+		MissionBaseController mission = rowOf();
 		FooterMenuRuntimeModel.Get().FooterLayer = Config.LAYER_NONE;
 		mission.OnGetButtonClicked();
 		// The answer handled to its end puts the footer behind the popup.
@@ -298,11 +301,16 @@ public class SocialTests
 		Assert.Equal(cleared.rewardList.Select(r => r.rewardType + ":" + r.num), added.Select(p => p.categoryId + ":" + p.num));
 		TestGame.Switch("mission_top_page", new MissionTopPagePretask());
 		Assert.Equal((int)MissionCondition.COMPLETE, TestGame.Model<MissionListModel>().normalMission[0].missionDataList.Single(m => m.missionMst.missionId == cleared.missionMst.missionId).condition.status);
-		Assert.False(TestGame.Call<MissionDataRes>(done => MsgPackDataAPI.CreateConnection("/mission/receive_reward?mission_id=" + cleared.missionMst.missionId, done)).header.IsSuccess());
+		// Shown again, the page offers it no more.
+		UnityEngine.Object.Destroy(page.gameObject);
+		page = open();
+		Assert.NotEmpty(page.MissionListNormal.Grid.GetComponentsInChildren<MissionBaseController>());
+		Assert.Null(rowOf());
+		UnityEngine.Object.Destroy(page.gameObject);
 	}
 
 	[Fact]
-	public void MissionHistoryDetailReceivesAnEventRewardIntoThePresentBox()
+	public void MissionHistoryDetailReceivesAnEventRewardByItsGetButtonAndTheRestByReceiveAll()
 	{
 		TestGame.Switch("mission_history_page", new MissionHistoryPagePretask());
 		MissionInfoModel ev = TestGame.Model<MissionListModel>().eventMission.First();
@@ -322,23 +330,47 @@ public class SocialTests
 		MissionInfoModel shown = TestGame.Model<MissionInfoModel>();
 		Assert.Same(ev, shown);
 
-		MissionDataModel cleared = shown.missionDataList.First(m => m.condition.status == (int)MissionCondition.CLEAR);
+		// The detail page lists the event's missions; the first cleared one's get button receives its reward.
+		MissionDataModel[] cleared = shown.missionDataList.Where(m => m.condition.status == (int)MissionCondition.CLEAR).ToArray();
 		int[] before = PresentBox().presentList.Select(p => p.presentDataId).ToArray();
-		Get<MissionDataRes>("/mission/receive_event_reward?event_id=" + cleared.missionMst.eventId + "&mission_id=" + cleared.missionMst.missionId);
-		Assert.Equal(cleared.rewardList.Length, PresentBox().presentList.Count(p => !before.Contains(p.presentDataId)));
+		MissionHistoryDetailPageController page = Prefab<MissionHistoryDetailPageController>(p => {
+			p.MissionListEventDetailHistory.Grid.AddComponent<UIGrid>();
+			Fill(Fill(p.MissionListEventDetailHistory.MissionBase.AddComponent<MissionBaseController>()).ItemBasePrefab.AddComponent<ItemIconController>());
+			Fill(p.CompleteReward.itemIcon.AddComponent<ItemIconController>());
+		});
+		Func<MissionDataModel, MissionBaseController> rowOf = m => page.MissionListEventDetailHistory.Grid.GetComponentsInChildren<MissionBaseController>().SingleOrDefault(r => r.Model.missionMst.missionId == m.missionMst.missionId);
+		TestGame.Click(rowOf(cleared[0]).GetButton);
+		Assert.True(TestGame.Run(() => page.PopupWindow.OkButton.activeSelf && rowOf(cleared[0]) == null));
+		Assert.Contains(cleared[0].rewardList[0].itemName + "×" + cleared[0].rewardList[0].num, page.PopupWindow.ExplainLabel.text);
+		Assert.Equal(cleared[0].rewardList.Length, PresentBox().presentList.Count(p => !before.Contains(p.presentDataId)));
+
+		// OK, then receive-all takes the rest; the page lists them received.
+		TestGame.Click(page.PopupWindow.OkButton);
+		Assert.False(page.PopupWindow.Contents.activeSelf);
+		TestGame.Click(page.AllReceiveButton);
+		Assert.True(TestGame.Run(() => page.PopupWindow.Contents.activeSelf && rowOf(cleared[1]).Model.condition.status == (int)MissionCondition.COMPLETE));
+		Assert.Equal("一括受け取り", page.PopupWindow.Title.text);
+		Assert.Equal(cleared.Sum(m => m.rewardList.Length), PresentBox().presentList.Count(p => !before.Contains(p.presentDataId)));
+		UnityEngine.Object.Destroy(page.gameObject);
 
 		TestGame.Switch("mission_history_page", new MissionHistoryPagePretask());
-		Assert.Equal((int)MissionCondition.COMPLETE, TestGame.Model<MissionListModel>().eventMission.Single(e => e.eventId == ev.eventId).missionDataList.Single(m => m.missionMst.missionId == cleared.missionMst.missionId).condition.status);
+		Assert.All(cleared, m => Assert.Equal((int)MissionCondition.COMPLETE, TestGame.Model<MissionListModel>().eventMission.Single(e => e.eventId == ev.eventId).missionDataList.Single(d => d.missionMst.missionId == m.missionMst.missionId).condition.status));
 	}
 
 	[Fact]
 	public void PresentBoxReceivesOneThenAllLeavingARowPerPresentAndTheEmptyBoxSaysSo()
 	{
-		// Two gifts to receive, entered as the serial code page sends codes.
+		// Two gifts to receive, entered on the serial code page.
 		string[] codes = { "GIFT" + Guid.NewGuid().ToString("N").ToUpper(), "GIFT" + Guid.NewGuid().ToString("N").ToUpper() };
+		MenuSerialCodePageController serial = SerialCodePage();
 		foreach (string code in codes) {
-			Assert.Equal(1, TestGame.Call<InputSerialCodeRes>(done => MsgPackDataAPI.CreatePostConnection("/serial_code/input_serial_code", new InputSerialCodeReq(1, code), done)).inputSerialCodeResult.resultCode);
+			serial.SerialCodeInput.text = code;
+			serial.PopupWindow.SetActive(false);
+			serial.OnSubmitSerialCodeButtonClicked();
+			Assert.True(TestGame.Run(() => serial.PopupWindow.activeSelf));
+			Assert.Equal("認証成功", serial.TitleLabel.text);
 		}
+		UnityEngine.Object.Destroy(serial.transform.parent.gameObject);
 		TestGame.Switch("present_box_page", new PresentBoxPagePretask());
 		PresentBoxTopModel box = TestGame.Model<PresentBoxTopModel>();
 		PresentDataModel one = box.presentList.Single(p => p.message.EndsWith(codes[0]));

@@ -31,6 +31,29 @@ public class StartAndHomeTests
 		UnityEngine.Object.Destroy(title.gameObject);
 	}
 
+	// The home page as its prefab holds it (its banner row, badges, appearing animations and ranking result rows), shown.
+	static HomePageController HomePage() => TestGame.Prefab<HomePageController>(h => {
+		h.NGUICamera.gameObject.AddComponent<Camera>();
+		h.RankProgressBar.AddComponent<UISlider>();
+		h.StaminaProgressBar.AddComponent<UISlider>();
+		h.BannerGrid.AddComponent<UIGrid>();
+		GameObject infoBadge = new GameObject("InfoBadge");
+		infoBadge.transform.parent = h.transform;
+		h.LabelInfo.transform.parent = infoBadge.transform;
+		foreach (GameObject bubble in new[] { h.BubblePresent, h.BubblePentagram }) new GameObject("Label").AddComponent<UILabel>().transform.parent = bubble.transform;
+		h.BannerGrid.transform.parent = h.BannerContainer.AddComponent<UIDraggablePanel>().transform;
+		h.BannerContainer.AddComponent<SelectorPanel>();
+		var appear = new[] { (h.PresentButton, "present"), (h.InfoButton, "info"), (h.PentaButton, "mission"), (h.MissionButton, "penta"), (h.BannerContainer, "banner"), (h.MiddleButton, "middle"), (h.Header, "header") };
+		foreach (var (part, name) in appear) part.AddComponent<Animation>().AddClip(new AnimationClip(), "homepage" + name + "buttonin");
+		new GameObject("Banner").AddComponent<UITexture>().transform.parent = h.EventBannerBase.transform;
+		new GameObject("bg").transform.parent = h.EventBannerBase.transform;
+		foreach (HomePageController.CompetitionRanking ranking in new[] { h.competitionRanking, h.competitionEventRanking }) {
+			TestGame.Child(ranking.rankBase, "RankingIcon", typeof(UISprite));
+			foreach (string label in new[] { "RankingLabel", "User_Name", "Range_Label", "Total_Range_Label" }) TestGame.Child(ranking.rankBase, label, typeof(UILabel));
+			TestGame.Child(ranking.rankBase, "UnitBase");
+		}
+	});
+
 	[Fact]
 	public void FooterHomeButtonOpensTheHomePageWithItsModels()
 	{
@@ -52,21 +75,7 @@ public class StartAndHomeTests
 		UnityEngine.Object.Destroy(footer.gameObject);
 
 		// The home page as its prefab holds it shows the served banners of its kinds, each with its image, in the banner row.
-		HomePageController home = TestGame.Prefab<HomePageController>(h => {
-			h.NGUICamera.gameObject.AddComponent<Camera>();
-			h.RankProgressBar.AddComponent<UISlider>();
-			h.StaminaProgressBar.AddComponent<UISlider>();
-			h.BannerGrid.AddComponent<UIGrid>();
-			GameObject infoBadge = new GameObject("InfoBadge");
-			infoBadge.transform.parent = h.transform;
-			h.LabelInfo.transform.parent = infoBadge.transform;
-			foreach (GameObject bubble in new[] { h.BubblePresent, h.BubblePentagram }) new GameObject("Label").AddComponent<UILabel>().transform.parent = bubble.transform;
-			h.BannerGrid.transform.parent = h.BannerContainer.AddComponent<UIDraggablePanel>().transform;
-			var appear = new[] { (h.PresentButton, "present"), (h.InfoButton, "info"), (h.PentaButton, "mission"), (h.MissionButton, "penta"), (h.BannerContainer, "banner"), (h.MiddleButton, "middle"), (h.Header, "header") };
-			foreach (var (part, name) in appear) part.AddComponent<Animation>().AddClip(new AnimationClip(), "homepage" + name + "buttonin");
-			new GameObject("Banner").AddComponent<UITexture>().transform.parent = h.EventBannerBase.transform;
-			new GameObject("bg").transform.parent = h.EventBannerBase.transform;
-		});
+		HomePageController home = HomePage();
 		UITexture[] banners = home.BannerGrid.GetComponentsInChildren<UITexture>();
 		Assert.NotEmpty(banners);
 		Assert.All(banners, b => Assert.NotNull(b.mainTexture));
@@ -96,35 +105,54 @@ public class StartAndHomeTests
 	[Fact]
 	public void LoginBonusComesOncePerDayAndTheHomePageOpensItsList()
 	{
-		TestGame.Start();
+		TestGame.Switch("home_page", new HomePagePretask(true));
 		int presents = TestGame.PresentCount();
-		HomePageController home = TestGame.Prefab<HomePageController>(wake: false);
+		Singleton<DataBase>.Instance.DeleteModel<LoginBonusResultModel>();
 		TestGame.Server.DaysLater++;
 
-		// The check the title and the home page make: a new day brings the next step, sent to the present box.
-		LoginBonusResultModel bonus = CheckLoginBonus();
+		// The home page's own check: a new day brings the next step, sent to the present box; the home page shown again opens its list.
+		HomePageController home = HomePage();
+		Assert.True(TestGame.Run(() => !Pages.IsPageSwitching() && TestGame.Model<LoginBonusResultModel>() != null));
+		LoginBonusResultModel bonus = TestGame.Model<LoginBonusResultModel>();
 		Assert.Equal(7, bonus.loginBonusList.Length);
 		Assert.Contains(bonus.loginBonusToday.step, bonus.loginBonusList.Select(b => b.step));
 		Assert.Equal(presents + 1, TestGame.PresentCount());
-
-		home.CheckLoginBonus();
+		Singleton<DataBase>.Instance.DeleteModel<TextureListModel>();
+		home.gameObject.SetActive(false);
+		home.gameObject.SetActive(true);
 		Assert.True(TestGame.Run(() => !Pages.IsPageSwitching()));
 		Assert.NotNull(TextureListModel.GetTextureModel("atlas", "login_bonus_parts.png"));
-		home.OpenInfoPageAfterLoginBonus();
+
+		// The list as its prefab holds it plays up to today's stamp; a touch plays today's detail, and OK closes it for the news.
+		UIAtlas atlas = new GameObject("Atlas").AddComponent<UIAtlas>();
+		LoginBonusListPageController list = TestGame.Prefab<LoginBonusListPageController>(l => {
+			foreach (string part in new[] { "Sprite_Next_Bonus/Label_Reward_Name", "Sprite_Next_Bonus/Sprite_Bonus_Bg", "Sprite_Next_Bonus/Sprite_Bonus_Step" })
+				TestGame.Child(l.Page, part, typeof(UILabel), typeof(UISprite));
+			foreach (LoginBonusMstModel step in bonus.loginBonusList)
+				TestGame.Child(l.Page, "Sprite_Item_Bg/Sprite_" + step.step + "_Item/Sprite_Days", typeof(UISprite)).transform.parent.gameObject.AddComponent<UISprite>();
+			foreach (UISprite sprite in l.GetComponentsInChildren<UISprite>(true)) sprite.atlas = atlas;
+			Animation anim = l.BonusAnimParent.AddComponent<Animation>();
+			anim.clip = new AnimationClip { name = "sort_panel_loginB", length = 30 };
+			anim.AddClip(anim.clip, anim.clip.name);
+		});
+		Animation bonusAnim = list.BonusAnimParent.GetComponent<Animation>();
+		Assert.True(TestGame.Run(() => bonusAnim.isPlaying));
+		Assert.True(TestGame.Run(() => !bonusAnim.isPlaying));
+		TestGame.Click(list.TouchScreenButton);
+		Assert.True(bonusAnim.isPlaying);
+		Assert.True(TestGame.Run(() => !bonusAnim.isPlaying, 5));
+		TestGame.Click(list.TouchOKButton);
 		Assert.True(bonus.processed);
+		Object.Destroy(list.gameObject);
 
 		// The same day again: nothing.
-		Assert.Null(CheckLoginBonus());
-		Assert.Equal(presents + 1, TestGame.PresentCount());
-		UnityEngine.Object.Destroy(home.gameObject);
-	}
-
-	static LoginBonusResultModel CheckLoginBonus()
-	{
-		Singleton<DataBase>.Instance.DeleteModel<LoginBonusResultModel>();
-		GroupConnectionTask.EnqueuedRequest<LoginbonusCheckRequest, LoginBonusResultModel>();
+		home.gameObject.SetActive(false);
+		home.gameObject.SetActive(true);
 		Assert.True(TestGame.Run(() => !Pages.IsPageSwitching()));
-		return TestGame.Model<LoginBonusResultModel>();
+		Assert.Null(TestGame.Model<LoginBonusResultModel>());
+		Assert.Equal(presents + 1, TestGame.PresentCount());
+		Object.Destroy(home.gameObject);
+		Object.Destroy(atlas.gameObject);
 	}
 
 	[Fact]

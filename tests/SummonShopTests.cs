@@ -165,11 +165,16 @@ public class SummonShopTests
 		top.ResetAP();
 		Assert.True(TestGame.Run(() => Idle() && TestGame.Model<PentagramTopModel>() != null && TestGame.Model<UserDataModel>() != null));
 		int ap = TestGame.Model<UserDataModel>().ap;
-		Assert.Equal(1, first().status);
+		UserAbilityDetailModel open = first();
+		Assert.Equal(1, open.status);
 
-		ProcessAbilityRes taken = TestGame.Call<ProcessAbilityRes>(done => MsgPackDataAPI.CreateConnection<ProcessAbilityRes>("/pentagram/processAbility?data_id=" + first().userAbilityDataId, done));
-		Assert.Equal(2, taken.abilityDetail.status);
-		Assert.Equal(ap - taken.abilityDetail.abilityCostAp, TestGame.ReadUser().ap);
+		// Taken on the pentagram page: its node, then its popup's Yes.
+		PentagramPageController page = TestGame.PentagramPage();
+		page.OnAbilityClicked(TestGame.PentagramNode(page, open.abilityMstId).gameObject);
+		page.OnPopupYesButtonClicked();
+		Assert.True(TestGame.Run(() => Idle() && first().status == 2 && TestGame.Model<UserDataModel>()?.ap == ap - open.abilityCostAp));
+		Assert.Equal(ap - open.abilityCostAp, TestGame.ReadUser().ap);
+		UnityEngine.Object.Destroy(page.gameObject);
 
 		// Each reset costs 5 medals.
 		int medals = TestGame.ReadUser().medal;

@@ -219,4 +219,48 @@ public static class TestGame
 	public static UnitSimpleModel[] Units() => Call<UnitListRes>(done => MsgPackDataAPI.CreateConnection("/unit/get_unit_list", done)).unitList.unitList;
 
 	public static int PartyWithUnits() => Call<PartyRes>(done => MsgPackDataAPI.CreateConnection("/battle/get_parties", done)).partyList.First(p => p.partyUnit.Any(u => u.unitDataId != 0)).partyDataId;
+
+	// The pentagram page as its prefab holds it: the chart's five area roots that its nodes and lines are drawn under, their templates.
+	public static PentagramPageController PentagramPage() => Prefab<PentagramPageController>(p => {
+		p.PentagramCamera.AddComponent<Camera>();
+		p.PentagramCamera.AddComponent<UICamera>();
+		GameObject chart = new GameObject("chart");
+		p.AbilityRoots = Enumerable.Range(1, 5).Select(i => new GameObject("area" + i)).ToArray();
+		foreach (GameObject root in p.AbilityRoots) root.transform.parent = chart.transform;
+		PentagramBaseController node = p.PentagramBase.AddComponent<PentagramBaseController>();
+		node.Img = p.PentagramBase.AddComponent<UISprite>();
+		node.Effect = new GameObject("effect", typeof(UISprite));
+		node.Effect.transform.parent = p.PentagramBase.transform;
+		new GameObject("Sprite_Line", typeof(UISprite)).transform.parent = p.LineBase.transform;
+	});
+
+	// The node the pentagram page drew for an ability.
+	public static PentagramBaseController PentagramNode(PentagramPageController page, int abilityMstId) => page.AbilityRoots.SelectMany(r => r.GetComponentsInChildren<PentagramBaseController>()).Single(n => n.model.abilityMstId == abilityMstId);
+
+	// The serial code page as its prefab holds it, its event chosen as a player chooses it: its pull-down opens the form page beside it,
+	// whose event wheel is centred on the first event, and the form's search button hands that event back.
+	public static MenuSerialCodePageController SerialCodePage()
+	{
+		Switch("menu_serial_code_page", new MenuSerialCodePagePretask());
+		GameObject scene = new GameObject("serial_pages");
+		MenuSerialCodePageController page = Prefab<MenuSerialCodePageController>(p => {
+			p.transform.parent = scene.transform;
+			Child(p.SerialFormPullDown, "label", typeof(UILabel));
+		});
+		Click(page.SerialFormPullDown);
+		Assert.True(Run(() => !Singleton<PageSwitchManager>.Instance.IsPageSwitching()));
+		SerialFormPageController form = Prefab<SerialFormPageController>(f => {
+			f.Page = f.gameObject;
+			f.transform.parent = scene.transform;
+			f.UIGridSerialEvent.transform.parent = Child(f.gameObject, "panel", typeof(UIPanel), typeof(UIDraggablePanel)).transform;
+			f.UIGridSerialEvent.gameObject.AddComponent<UICenterOnChild>();
+			Child(f.UIGridSerialEvent.gameObject, "DragPanelContentsBase/Label", typeof(UILabel));
+			f.animation_off_name = "sort_panel_off";
+			f.SortGroup.AddComponent<Animation>().AddClip(new AnimationClip { length = 0.3f }, f.animation_off_name);
+		});
+		Click(form.SearchButton);
+		Assert.True(Run(() => page.SerialFormPullDown.GetComponentInChildren<UILabel>().text == Model<SerialEventDataModel[]>()[0].eventName && !Singleton<PageSwitchManager>.Instance.IsPageSwitching()));
+		UnityEngine.Object.Destroy(form.gameObject);
+		return page;
+	}
 }

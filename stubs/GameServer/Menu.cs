@@ -44,13 +44,13 @@ public partial class GameServer
 		stories = quests.Select(q => new StoryMstModel { questId = q.questId, questName = q.questName, title = q.areaName, subtitle = "Story " + q.questId, questType = 1, questStatus = q.steps.All(s => s.stepStatus == 3) ? 3 : 1 }).ToArray()
 	} } });
 
-	// A story quest's lines, or an open unit story's.
+	// A story quest's lines, or an open unit story's (numbered after the tutorial's conversations, as a quest step's are).
 	object[] QuestSerifs(Call c)
 	{
 		int id = c.Int("quest_id");
 		string name = quests.Where(q => q.questId == id).Select(q => q.questName).Concat(masters.Keys.SelectMany(m => Stories(m)).Where(s => s.questId == id && s.userQuestState == 3).Select(s => s.title)).FirstOrDefault() ?? throw new Fail(STATUS_BAD, "no quest " + id);
 		return One(new SerifListModel { serifList = Enumerable.Range(1, 3).Select(i => Deep(new SerifDetailModel {
-			serifId = id, serifOrder = i, serifGoto = i == 3 ? -1 : i + 1, speaker = "Unit101", serif = name + ", line " + i, fontSize = 24,
+			serifId = 20000 + id * 100, serifOrder = i, serifGoto = i == 3 ? -1 : i + 1, speaker = "Unit101", serif = name + ", line " + i, fontSize = 24,
 			backgroundImg = "bg_" + id, bgm = "bgm_story", charaLeftImg = "unit_101", charaLeftFaceImg = "unit_101_face", charaLeftStatus = 1
 		}, 0)).ToArray() });
 	}

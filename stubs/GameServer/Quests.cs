@@ -147,13 +147,14 @@ public partial class GameServer
 		return new object[] { areaMaps.Where(a => a.fieldId == field && a.worldId == world).ToArray(), new LatestPositionModel { latestType = 0, latestAreaId = 1 } };
 	}
 
-	// The lines told before a story quest's step; none for other steps.
+	// The lines told before a story quest's step (a conversation numbered after the tutorial's 1 and 10002..10032, which the
+	// conversation page and the tutorial's pretask tell apart by id); none for other steps.
 	object[] Serifs(Call c)
 	{
 		int questId = c.Int("quest_id"), stepId = c.Int("quest_step_id");
 		bool known = quests.Any(q => q.questId == questId && q.steps.Any(s => s.questStepId == stepId));
 		return One(new SerifListModel { serifList = Enumerable.Range(1, known ? 3 : 0).Select(i => Deep(new SerifDetailModel {
-			serifId = stepId, serifOrder = i, serifGoto = i == 3 ? -1 : i + 1, speaker = "Unit101", serif = "Quest " + questId + ", line " + i, fontSize = 24,
+			serifId = 20000 + questId * 100 + stepId, serifOrder = i, serifGoto = i == 3 ? -1 : i + 1, speaker = "Unit101", serif = "Quest " + questId + ", line " + i, fontSize = 24,
 			backgroundImg = "bg_" + questId, bgm = "bgm_story", charaLeftImg = "unit_101", charaLeftFaceImg = "unit_101_face", charaLeftStatus = 1
 		}, 0)).ToArray() });
 	}

@@ -96,7 +96,7 @@ public partial class GameServer
 			normalMission = new[] { new MissionInfoModel { missionLevel = 1, isOpen = true, eventName = string.Empty, compRewardList = CompleteReward(), nextMissionDataList = new MissionDataModel[0],
 				missionDataList = new[] { Mission(1, "Log in", 1), Mission(2, "Win a battle", 0), Mission(3, "Summon a unit", 0) } } },
 			eventMission = new[] { new MissionInfoModel { eventId = 1, missionLevel = 1, isOpen = true, eventName = "Spring event", dispDate = "~" + DateTime.Today.AddDays(30).ToString("MM/dd"), endDate = DateTime.Today.AddDays(30).ToString("yyyy-MM-dd HH:mm:ss"), compRewardList = CompleteReward(), nextMissionDataList = new MissionDataModel[0],
-				missionDataList = new[] { Mission(11, "Join the event", 1, 1), Mission(12, "Clear an event quest", 0, 1) } } }
+				missionDataList = new[] { Mission(11, "Join the event", 1, 1), Mission(12, "Clear an event quest", 0, 1), Mission(13, "Log in during the event", 1, 1) } } }
 		};
 		// Quest id, area, type: the story runs 1, 2 (area 1), 3 (area 2), each opened by clearing the last; a free quest in area 1,
 		// a unit quest and an event story in area 3. Steps are numbered 1, 2 within their quest and start new (1); ongoingStep counts the cleared ones.

@@ -154,8 +154,9 @@ namespace UnityEngine
 		{
 			if (name.Contains("/"))
 			{
+				// "/a/b" starts at a root named a; "a/b" at any object named a.
 				string[] parts = name.TrimStart('/').Split(new[] { '/' }, 2);
-				foreach (GameObject r in all.Where(g => g.transform.parent == null && g.name == parts[0] && g.activeInHierarchy))
+				foreach (GameObject r in all.Where(g => (g.transform.parent == null || name[0] != '/') && g.name == parts[0] && g.activeInHierarchy))
 				{
 					Transform t = parts.Length > 1 ? r.transform.Find(parts[1]) : r.transform;
 					if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
