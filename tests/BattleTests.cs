@@ -509,17 +509,13 @@ public class BattleTests
 		Object.Destroy(go);
 	}
 
-	// What the title's pending battle popup sends: Yes asks whether it can start, No then Yes drops it.
-	static void Send<T>(long pendingBattleId) where T : MsgPackDataAPIRetryable, new()
-	{
-		bool done = false;
-		var task = new GroupConnectionTask();
-		T req = task.AddRequest<T>(null);
-		if (req is BattleCanStartPendingBattleRequest) (req as BattleCanStartPendingBattleRequest).SetId(pendingBattleId);
-		task.OnSuccess = () => done = true;
-		task.Enqueue(PageSwitchManager.Effect.InPageLoading);
-		Assert.True(TestGame.Run(() => done));
-	}
+	// The title page as its prefab holds it: the opening, the pending battle popup's texts and its two buttons.
+	static LoginPageController TitlePage() => TestGame.Prefab<LoginPageController>(p => {
+		p.OpeningCI.AddComponent<Animation>();
+		p.PendingBattleNoticeTitle = "Resume?";
+		p.PendingBattleNoticeText = "Until {0}, {1} left.";
+		p.PendingBattleConfirmTitle = "Drop?";
+	});
 
 	static void Title()
 	{
@@ -543,18 +539,31 @@ public class BattleTests
 		Assert.Equal(id, TestGame.Model<BattleIdsInfoModel>().battleId);
 		Assert.Equal(1, TestGame.Model<BattleIdsInfoModel>().questStep);
 
-		// Yes: the battle pretask resumes the same battle and its quest selection.
-		Send<BattleCanStartPendingBattleRequest>(pending.pendingBattleId);
+		// The login button asks; Yes resumes the same battle and its quest selection in the battle scene.
+		LoginPageController title = TitlePage();
+		TestGame.Click(title.LoginButton);
+		Assert.True(title.PendingBattlePopupWindow.activeSelf);
+		Assert.Equal("Resume?", title.PendingBattleTitleLabel.text);
 		BattleSelectedModel.Get().questStepId = 0;
-		BattleSelectedModel.Get().IsPendingBattle = true;
 		Singleton<DataBase>.Instance.DeleteModel<StartPendingBattleModel>();
-		TestGame.Switch("battle_page", new BattlePreTask());
+		TestGame.Click(title.PendingBattlePopupYesButton);
+		Assert.True(TestGame.Run(() => GameObject.Find("battle_scene") != null && !Singleton<PageSwitchManager>.Instance.IsPageSwitching()));
 		Assert.Equal(id, TestGame.Model<BattleDataModel>().battleId);
 		Assert.Equal(1, BattleSelectedModel.Get().questStepId);
 		Assert.False(BattleSelectedModel.Get().IsPendingBattle);
+		PageSwitchUtility.ReturnFromBattleScene();
+		Assert.True(TestGame.Run(() => GameObject.Find("main_scene") != null && !Singleton<PageSwitchManager>.Instance.IsPageSwitching()));
 
-		// Dropped, it is no longer pending at the title.
-		Send<BattleDenyPendingBattleRequest>(0);
+		// Still pending at the title: No, then Yes on the question that follows, drops it and the game goes on to the home page.
+		Title();
+		title = TitlePage();
+		TestGame.Click(title.LoginButton);
+		TestGame.Click(title.PendingBattlePopupNoButton);
+		Assert.Equal("Drop?", title.PendingBattleTitleLabel.text);
+		TestGame.Run(() => false, 0.1); // the buttons take their new handlers a frame later
+		TestGame.Click(title.PendingBattlePopupYesButton);
+		Assert.True(TestGame.Run(() => FooterMenuRuntimeModel.Get().PageName == "home_page" && !Singleton<PageSwitchManager>.Instance.IsPageSwitching()));
+		Object.Destroy(title.gameObject);
 		Title();
 		Assert.Equal(0, TestGame.Model<PendingBattleModel>().pendingBattleId);
 	}

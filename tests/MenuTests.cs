@@ -273,7 +273,20 @@ public class MenuTests
 		long full = (long)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds + 3600;
 		var set = (System.Collections.Generic.Dictionary<string, object>)Facebook.MiniJSON.Json.Deserialize(device.LocalNotifications["cross_hp_max"]);
 		Assert.InRange(Convert.ToInt64(set["end"]), full + 299, full + 301);
-		LocalNotificationUtility.RemoveStaminaNotification();
+
+		// The refill that the quest selection page offers for a step the stamina does not cover fills it for a stone, and drops the notice.
+		UserDataModel user = TestGame.Server.User;
+		user.stamina = 0;
+		user.coin = Math.Max(user.coin, 1);
+		int coin = user.coin;
+		TestGame.Switch("quest_selection_page", new QuestSelectionPagePretask(1));
+		QuestSelectionPageController page = TestGame.QuestPage();
+		TestGame.Click(TestGame.QuestSteps(page)[0].gameObject);
+		Assert.Equal("体力が不足しています", page.EnergyTitleLabel.text);
+		TestGame.Click(page.EnergyYesButton);
+		Assert.True(TestGame.Run(() => page.EnergyTitleLabel.text == "体力回復"));
 		Assert.False(device.LocalNotifications.ContainsKey("cross_hp_max"));
+		Assert.Equal(new[] { user.staminaMax, coin - 1 }, new[] { user.stamina, user.coin });
+		UnityEngine.Object.Destroy(page.gameObject);
 	}
 }

@@ -65,37 +65,6 @@ public class QuestTests
 		Assert.Equal(200, route.Sum(n => n.fromEdgeCost));
 	}
 
-	// A card or row prefab, kept under the hidden holder: its controller's parts, its reward icon's.
-	static GameObject CardPrefab<T>(GameObject prefabs, string name) where T : MonoBehaviour => TestGame.Prefab<T>(c => {
-		c.name = name;
-		c.transform.parent = prefabs.transform;
-		c.gameObject.AddComponent<UISprite>();
-		FieldInfo icon = typeof(T).GetField("ItemIcon");
-		if (icon != null) TestGame.Fill(((GameObject)icon.GetValue(c)).AddComponent<ItemIconController>());
-	}).gameObject;
-
-	// The quest selection page as its prefab held it, shown: the quest grid centred in its draggable panel, the card and step row prefabs.
-	static QuestSelectionPageController QuestPage()
-	{
-		GameObject prefabs = new GameObject("prefabs");
-		prefabs.SetActive(false);
-		return TestGame.Prefab<QuestSelectionPageController>(page => {
-			page.QuestUIGrid = TestGame.Child(page.gameObject, "QuestPanel").AddComponent<UIDraggablePanel>().gameObject.AddComponent<UIGrid>();
-			page.QuestUIGrid = TestGame.Child(page.QuestUIGrid.gameObject, "QuestGrid").AddComponent<UIGrid>();
-			page.UICOC = page.QuestUIGrid.gameObject.AddComponent<CustomUICenterOnChild>();
-			page.SubQuestUIGrid = TestGame.Child(page.gameObject, "SubQuestGrid").AddComponent<UIGrid>();
-			page.SubQuestUIGrid.gameObject.AddComponent<UIGridAutoCenter>();
-			page.MainStoryBase = CardPrefab<MainStoryBaseController>(prefabs, "MainStoryBase");
-			page.FreeEventQuestBase = CardPrefab<MainStoryBaseController>(prefabs, "FreeEventQuestBase");
-			foreach (GameObject card in new[] { page.MainStoryBase, page.FreeEventQuestBase }) card.GetComponent<MainStoryBaseController>().ProgressSprite = new[] { TestGame.Child(card, "Pip1").AddComponent<UISprite>(), TestGame.Child(card, "Pip2").AddComponent<UISprite>() };
-			page.FreeQuestBase = CardPrefab<FreeQuestBaseController>(prefabs, "FreeQuestBase");
-			page.SubQuestBase = CardPrefab<SubQuestBaseController>(prefabs, "SubQuestBase");
-			page.NGUICamera.AddComponent<Camera>();
-			page.NGUICamera.AddComponent<UICamera>();
-			page.AllClearTextureObj.AddComponent<UITexture>();
-		});
-	}
-
 	static QuestDataModel[] Cards(QuestSelectionPageController page) => page.QuestUIGrid.transform.Cast<Transform>()
 		.Select(t => t.GetComponent<MainStoryBaseController>()?.QuestData ?? t.GetComponent<FreeQuestBaseController>().QuestData).ToArray();
 
@@ -105,17 +74,22 @@ public class QuestTests
 		TestGame.Start();
 		BattleSelectedModel.Get().fieldId = 1;
 		TestGame.Switch("quest_selection_page", new QuestSelectionPagePretask(1, false, 2));
-		QuestSelectionPageController page = QuestPage();
+		QuestSelectionPageController page = TestGame.QuestPage();
 		QuestDataModel[] cards = Cards(page);
 		Assert.Equal(TestGame.Model<QuestDataModel[]>().Select(q => q.questId), cards.Select(q => q.questId));
 		Assert.Equal(new[] { EquestType.MainStory, EquestType.MainStory, EquestType.FreeQuest }, cards.Select(q => q.eQuestType).ToArray());
 		Assert.Equal(System.Array.FindIndex(cards, q => q.questId == 2), BattleSelectedModel.Get().selectedIndex);
 		Assert.Equal("Area 1", page.AreaName.text);
+		// The page centres the asked quest and lists its steps (none while it is locked); a tap on the first card lists that one's.
+		QuestDataModel asked = cards.First(q => q.questId == 2);
+		Assert.True(TestGame.Run(() => page.UICOC.centeredObject?.GetComponent<MainStoryBaseController>().QuestData == asked && TestGame.QuestSteps(page).All(r => asked.steps.Contains(r.StepData))));
+		TestGame.Click(page.QuestUIGrid.transform.GetChild(0).gameObject);
+		Assert.True(TestGame.Run(() => TestGame.QuestSteps(page).FirstOrDefault()?.StepData == cards[0].steps[0]));
 		Object.Destroy(page.gameObject);
 
 		// Another area shows its own: a unit quest's card and an event story's.
 		TestGame.Switch("quest_selection_page", new QuestSelectionPagePretask(3));
-		page = QuestPage();
+		page = TestGame.QuestPage();
 		Assert.Equal(new[] { 3, 3 }, Cards(page).Select(q => q.areaId));
 		Assert.Equal(new[] { "0_MainStoryBase", "1_FreeEventQuestBase" }, page.QuestUIGrid.transform.Cast<Transform>().Select(t => t.name.Replace("(Clone)", string.Empty)).ToArray());
 		Object.Destroy(page.gameObject);
@@ -126,16 +100,18 @@ public class QuestTests
 	{
 		TestGame.Start();
 		BattleSelectedModel bsm = BattleSelectedModel.Get();
-		bsm.battleType = BattleType.Normal;
-		bsm.questId = 1;
-		bsm.partyDataId = 1;
-		bsm.IsPendingBattle = false;
 		UserDataModel user = TestGame.Server.User;
-		// A step of quest 1 as its row stores it, won in the tutorial's step 38,
+		user.stamina = user.staminaMax;
+		// A step of quest 1 tapped on the quest selection page, which stores it and opens the partner choice, won in the tutorial's step 38,
 		// whose battle BattleEndPreTask ends (step 41, saved) only on the quest's last step; the tutorial step it leaves.
-		System.Func<QuestStepDataModel, int> win = step => {
-			bsm.questStepId = step.questStepId;
-			bsm.questStepStatus = step.stepStatus;
+		System.Func<QuestSelectionPageController, int, int> win = (page, row) => {
+			QuestStepDataModel step = TestGame.QuestSteps(page)[row].StepData;
+			TestGame.Click(TestGame.QuestSteps(page)[row].gameObject);
+			Assert.True(TestGame.Run(() => !Pages.IsPageSwitching()));
+			Object.Destroy(page.gameObject);
+			Assert.Equal(new[] { 1, step.questStepId, step.stepStatus }, new[] { bsm.questId, bsm.questStepId, bsm.questStepStatus });
+			bsm.partyDataId = 1;
+			bsm.IsPendingBattle = false;
 			TestGame.StartBattle();
 			BattleResultModel result = ScriptableObject.CreateInstance<BattleResultModel>();
 			result.battleId = TestGame.Model<BattleDataModel>().battleId;
@@ -151,20 +127,19 @@ public class QuestTests
 		};
 		try {
 			TestGame.Switch("quest_selection_page", new QuestSelectionPagePretask(1));
-			Assert.Equal(38, win(TestGame.Model<QuestDataModel[]>().First(q => q.questId == 1).steps[0]));
+			Assert.Equal(38, win(TestGame.QuestPage(), 0));
 
 			TestGame.Switch("quest_selection_page", new QuestSelectionPagePretask(1));
-			QuestSelectionPageController page = QuestPage();
-			SubQuestBaseController[] rows = page.SubQuestUIGrid.GetComponentsInChildren<SubQuestBaseController>();
+			QuestSelectionPageController page = TestGame.QuestPage();
+			SubQuestBaseController[] rows = TestGame.QuestSteps(page);
 			Assert.Equal(new[] { 1, 2 }, rows.Select(r => r.StepData.questStepId));
 			Assert.True(rows[0].Finished);
 			Assert.True(rows[1].IsNew);
 			MainStoryBaseController card = page.QuestUIGrid.GetComponentsInChildren<MainStoryBaseController>().First(c => c.QuestData.questId == 1);
 			Assert.Equal(1, card.FinishedSubQuest);
 			Assert.False(card.IsNew);
-			Object.Destroy(page.gameObject);
 
-			Assert.Equal(41, win(rows[1].StepData));
+			Assert.Equal(41, win(page, 1));
 			Assert.Equal(41, user.tutorialStep);
 		} finally {
 			TutorialManager.SetTutorialStatus(TutorialManager.TutorialStatus.LastStepEnd);
@@ -246,8 +221,14 @@ public class QuestTests
 		Assert.Equal(1, TestGame.Model<AreaMapDataModel[]>().SelectMany(a => a.nextAreas).SelectMany(r => r.areaMass).First(m => m.massId == 21).massStatus);
 		Assert.True(mass.transform.Find("Sprite_Point_Clear").GetComponent<UISprite>().enabled);
 		Assert.False(mass.GetComponent<BoxCollider>().enabled);
-		// Asked again, it gives nothing.
-		Assert.False(TestGame.Call<MassRewardRes>(done => MsgPackDataAPI.CreateConnection<MassRewardRes>("/mass/get_mass_reward?mass_id=21", done)).header.IsSuccess());
+		Object.Destroy(page.transform.parent.gameObject);
+
+		// Tapped again on the map opened afresh, it gives nothing.
+		page = AreaPage();
+		Singleton<DataBase>.Instance.DeleteModel<MassRewardModel>();
+		Tap(page, 21);
+		Assert.True(TestGame.Run(() => !Pages.IsPageSwitching()));
+		Assert.Null(TestGame.Model<MassRewardModel>());
 		Assert.Equal(presents + 1, TestGame.PresentCount());
 		Object.Destroy(page.transform.parent.gameObject);
 
@@ -318,21 +299,43 @@ public class QuestTests
 		Object.Destroy(page);
 	}
 
+	// The event top as its prefab holds it: the daily, competition and joint rows (hidden in its list) that it clones for each event quest.
+	static EventQuestTopPageController EventTop() => TestGame.Prefab<EventQuestTopPageController>(p => {
+		p.DailyBannerInfo = Row<DailyQuestBannerInfoBaseController>(p.Grid);
+		p.CompetitionBannerInfo = Row<CompetitionQuestBannerInfoBaseController>(p.Grid);
+		p.JointBannerInfo = Row<JointQuestBannerInfoBaseController>(p.Grid);
+	});
+
+	// A list's row template, hidden in its grid, with the reward icon it clones.
+	static GameObject Row<T>(GameObject grid) where T : MonoBehaviour => TestGame.Prefab<T>(r => {
+		r.transform.parent = grid.transform;
+		TestGame.Fill(((GameObject)typeof(T).GetField("ItemIconBase").GetValue(r)).AddComponent<ItemIconController>());
+	}, wake: false).gameObject;
+
+	// An event quest chosen on the event top: a tap on the first row of its kind opens the quest's page with its pretask.
+	static T Choose<T>() where T : EventQuestTopPageBannerBaseController
+	{
+		TestGame.Switch("events/event_quest_top_page", new EventQuestTopPagePretask());
+		EventQuestTopPageController top = EventTop();
+		T row = top.Grid.GetComponentsInChildren<T>().First();
+		TestGame.Click(row.gameObject);
+		Assert.True(TestGame.Run(() => FooterMenuRuntimeModel.Get().PageName != "events/event_quest_top_page" && !Pages.IsPageSwitching()));
+		Object.Destroy(top.gameObject);
+		return row;
+	}
+
 	[Fact]
 	public void CompetitionRunAddsItsDistanceWhichTheResultRankingShowsAsTheUsersScore()
 	{
-		TestGame.Switch("events/event_quest_top_page", new EventQuestTopPagePretask());
+		TestGame.Server.User.gateKey = Mathf.Max(1, TestGame.Server.User.gateKey);
+		CompetitionQuestDataModel competition = Choose<CompetitionQuestBannerInfoBaseController>().model;
 		Assert.NotEmpty(TestGame.Model<DayQuestDataModel[]>());
-		CompetitionQuestDataModel competition = TestGame.Model<CompetitionQuestDataModel[]>()[0];
 		int distance = competition.userDistance;
 
 		// A run of 40 m in the competition chosen on the event top, from its battle to its result.
 		BattleSelectedModel selected = BattleSelectedModel.Get();
-		selected.battleType = BattleType.Competition;
-		selected.questId = competition.competitionQuestId;
 		selected.IsPendingBattle = false;
 		selected.partyDataId = TestGame.PartyWithUnits();
-		TestGame.Server.User.gateKey = Mathf.Max(1, TestGame.Server.User.gateKey);
 		TestGame.Switch("battle_page", new BattlePreTask());
 		BattleResultModel result = ScriptableObject.CreateInstance<BattleResultModel>();
 		result.battleId = TestGame.Model<BattleDataModel>().battleId;
@@ -377,24 +380,23 @@ public class QuestTests
 	[Fact]
 	public void DailyDetailKeepsTheChosenQuestAndLoadsItsRewardIcons()
 	{
-		TestGame.Switch("events/event_quest_top_page", new EventQuestTopPagePretask());
-		DayQuestDataModel daily = TestGame.Model<DayQuestDataModel[]>()[0];
-		BattleSelectedModel.Get().battleType = BattleType.DAILY;
-		BattleSelectedModel.Get().questId = daily.dayQuestId;
+		TestGame.Server.User.stamina = TestGame.Server.User.staminaMax;
 		Singleton<DataBase>.Instance.SetModel<DayQuestDataModel>(null);
-
-		TestGame.Switch("events/daily_quest_detail_page", new DailyQuestDatailPagePretask());
+		DayQuestDataModel daily = Choose<DailyQuestBannerInfoBaseController>().model;
 		DayQuestDataModel shown = TestGame.Model<DayQuestDataModel>();
 		Assert.Equal(daily.dayQuestId, shown.dayQuestId);
 		RewardDataModel reward = shown.difficulties[0].obtainableItem[0];
 		Assert.NotNull(TextureListModel.GetTextureModel(reward.itemType == 1 ? "unit/icon" : "item/material", reward.unitImg + (reward.itemType == 1 ? ".png" : ".jpg")));
 
-		// Its first difficulty won in 30 s without damage: the difficulty's row on the detail page shows the S rank.
+		// Its first difficulty, tapped on the detail page, won in 30 s without damage: the difficulty's row then shows the S rank.
+		DailyQuestDetailPageController page = DailyDetail();
+		TestGame.Click(page.Grid.GetComponentsInChildren<DailyQuestDetailBannerInfoBaseController>().First().gameObject);
+		Assert.True(TestGame.Run(() => !Pages.IsPageSwitching() && TestGame.Model<PartnerDataModel[]>() != null));
+		Object.Destroy(page.gameObject);
 		BattleSelectedModel selected = BattleSelectedModel.Get();
-		selected.questStepId = shown.difficulties[0].dayQuestDifficulty;
+		Assert.Equal(new[] { daily.dayQuestId, shown.difficulties[0].dayQuestDifficulty }, new[] { selected.questId, selected.questStepId });
 		selected.IsPendingBattle = false;
 		selected.partyDataId = TestGame.PartyWithUnits();
-		TestGame.Server.User.stamina = TestGame.Server.User.staminaMax;
 		TestGame.Switch("battle_page", new BattlePreTask());
 		BattleResultModel result = ScriptableObject.CreateInstance<BattleResultModel>();
 		result.battleId = TestGame.Model<BattleDataModel>().battleId;
@@ -404,37 +406,47 @@ public class QuestTests
 		Assert.Equal("S", TestGame.Model<BattleEffectModel>().scoreRank);
 		Singleton<DataBase>.Instance.SetModel<DayQuestDataModel>(null);
 		TestGame.Switch("events/daily_quest_detail_page", new DailyQuestDatailPagePretask());
-		GameObject row = new GameObject("difficulty");
-		DailyQuestDetailBannerInfoBaseController banner = TestGame.Fill(row.AddComponent<DailyQuestDetailBannerInfoBaseController>());
-		TestGame.Fill(banner.ItemIconBase.AddComponent<ItemIconController>());
-		banner.ItemGrid.AddComponent<UIGrid>();
-		banner.model = TestGame.Model<DayQuestDataModel>().difficulties[0];
-		banner.Init();
-		Assert.Equal("icon_s", banner.RankIcon.spriteName);
-		Object.Destroy(row);
+		page = DailyDetail();
+		Assert.Equal("icon_s", page.Grid.GetComponentsInChildren<DailyQuestDetailBannerInfoBaseController>().First().RankIcon.spriteName);
+		Object.Destroy(page.gameObject);
 	}
+
+	// The daily quest's page as its prefab holds it: the difficulty row (hidden in its list) that it clones for each difficulty.
+	static DailyQuestDetailPageController DailyDetail() => TestGame.Prefab<DailyQuestDetailPageController>(p => {
+		p.BannerInfo = Row<DailyQuestDetailBannerInfoBaseController>(p.Grid);
+		p.BannerInfo.GetComponent<DailyQuestDetailBannerInfoBaseController>().ItemGrid.AddComponent<UIGrid>();
+	});
 
 	[Fact]
 	public void ChargingGateKeysFillsTheJointQuestKeysForOneStone()
 	{
 		TestGame.Start();
-		BattleSelectedModel.Get().battleType = BattleType.JOINT;
-		TestGame.Switch("events/event_quest_detail_page", new EventQuestDetailPagePretask());
-		JointQuestDataModel joint = TestGame.Model<JointQuestDataModel[]>()[0];
+		UserDataModel user = TestGame.Server.User;
+		user.gateKey = 0;
+		user.coin = System.Math.Max(user.coin, 1);
+		Choose<JointQuestBannerInfoBaseController>();
 		int coin = TestGame.Model<UserDataModel>().coin;
 
-		EmptyRes res = TestGame.Call<EmptyRes>(done => MsgPackDataAPI.CreateConnection<EmptyRes>("/competition/charge_gate_key", done));
-		Assert.Equal(6, res.header.status);
+		// The detail page's charge button asks, and its OK charges: the popup tells so and every key lights.
+		EventQuestJointDetailPageController page = DetailPage<EventQuestJointDetailPageController>();
+		UISprite[] keys = page.GateKeyGrid.GetComponentsInChildren<UISprite>();
+		Assert.All(keys, k => Assert.Equal(Color.gray, k.color));
+		TestGame.Click(page.ChargeGateKeyBtn);
+		TestGame.Click(page.GatekeyChargeOkBtn);
+		Assert.True(TestGame.Run(() => page.ConfirmPopupBody.text == "Gate keys charged."));
+		Assert.All(keys, k => Assert.Equal(Color.white, k.color));
+		Object.Destroy(page.gameObject);
 
 		TestGame.Switch("events/event_quest_detail_page", new EventQuestDetailPagePretask());
-		joint = TestGame.Model<JointQuestDataModel[]>()[0];
+		JointQuestDataModel joint = TestGame.Model<JointQuestDataModel[]>()[0];
 		Assert.Equal(joint.gateKeyMax, joint.userGateKey);
 		Assert.Equal(coin - 1, TestGame.Model<UserDataModel>().coin);
 	}
 
-	// An event detail page as its prefab holds it: the reward list's row and item icon, a friend ranking of two rows.
+	// An event detail page as its prefab holds it: the reward list's row and item icon, a friend ranking of two rows, the gate keys.
 	static T DetailPage<T>() where T : EventQuestDetailPageController => TestGame.Prefab<T>(p => {
 		p.NGUICamera.AddComponent<UICamera>();
+		for (int i = 0; i < 4; i++) TestGame.Child(p.GateKeyGrid.gameObject, "GateKey" + i, typeof(UISprite));
 		p.RewardListContainer.AddComponent<UIGrid>();
 		TestGame.Child(p.RewardListItemBase, "ItemIconContainer");
 		TestGame.Child(p.RewardListItemBase, "RangeText", typeof(UILabel));
@@ -448,11 +460,8 @@ public class QuestTests
 	{
 		TestGame.Start();
 		foreach (BattleType type in new[] { BattleType.Joint, BattleType.Competition }) {
-			BattleSelectedModel selected = BattleSelectedModel.Get();
-			selected.battleType = type;
-			TestGame.Switch("events/event_quest_detail_page", new EventQuestDetailPagePretask());
-			if (type == BattleType.Joint) selected.jointQuestId = TestGame.Model<JointQuestDataModel[]>()[0].jointQuestId;
-			else selected.questId = TestGame.Model<CompetitionQuestDataModel[]>()[0].competitionQuestId;
+			if (type == BattleType.Joint) Choose<JointQuestBannerInfoBaseController>();
+			else Choose<CompetitionQuestBannerInfoBaseController>();
 			Singleton<DataBase>.Instance.DeleteModel<RealtimeRankingModel>();
 			EventQuestDetailPageController page = type == BattleType.Joint ? (EventQuestDetailPageController)DetailPage<EventQuestJointDetailPageController>() : DetailPage<EventQuestCompetitionDetailPageController>();
 

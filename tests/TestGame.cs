@@ -219,4 +219,41 @@ public static class TestGame
 	public static UnitSimpleModel[] Units() => Call<UnitListRes>(done => MsgPackDataAPI.CreateConnection("/unit/get_unit_list", done)).unitList.unitList;
 
 	public static int PartyWithUnits() => Call<PartyRes>(done => MsgPackDataAPI.CreateConnection("/battle/get_parties", done)).partyList.First(p => p.partyUnit.Any(u => u.unitDataId != 0)).partyDataId;
+
+	// A card or row prefab, kept under the hidden holder: its controller's parts, its reward icon's.
+	static GameObject CardPrefab<T>(GameObject prefabs, string name) where T : MonoBehaviour => Prefab<T>(c => {
+		c.name = name;
+		c.transform.parent = prefabs.transform;
+		c.gameObject.AddComponent<UISprite>();
+		FieldInfo icon = typeof(T).GetField("ItemIcon");
+		if (icon != null) Fill(((GameObject)icon.GetValue(c)).AddComponent<ItemIconController>());
+	}).gameObject;
+
+	// The quest selection page as its prefab held it, shown: the quest grid centred in its draggable panel, the card and step row prefabs.
+	public static QuestSelectionPageController QuestPage()
+	{
+		GameObject prefabs = new GameObject("prefabs");
+		prefabs.SetActive(false);
+		return Prefab<QuestSelectionPageController>(page => {
+			GameObject panel = Child(page.gameObject, "QuestPanel", typeof(UIPanel), typeof(UIDraggablePanel));
+			page.QuestUIGrid = Child(panel, "QuestGrid").AddComponent<UIGrid>();
+			page.UICOC = page.QuestUIGrid.gameObject.AddComponent<CustomUICenterOnChild>();
+			page.SubQuestUIGrid = Child(page.gameObject, "SubQuestGrid").AddComponent<UIGrid>();
+			page.SubQuestUIGrid.gameObject.AddComponent<UIGridAutoCenter>();
+			page.MainStoryBase = CardPrefab<MainStoryBaseController>(prefabs, "MainStoryBase");
+			page.FreeEventQuestBase = CardPrefab<MainStoryBaseController>(prefabs, "FreeEventQuestBase");
+			foreach (GameObject card in new[] { page.MainStoryBase, page.FreeEventQuestBase }) card.GetComponent<MainStoryBaseController>().ProgressSprite = new[] { Child(card, "Pip1").AddComponent<UISprite>(), Child(card, "Pip2").AddComponent<UISprite>() };
+			page.FreeQuestBase = CardPrefab<FreeQuestBaseController>(prefabs, "FreeQuestBase");
+			page.SubQuestBase = CardPrefab<SubQuestBaseController>(prefabs, "SubQuestBase");
+			page.NGUICamera.AddComponent<Camera>();
+			page.NGUICamera.AddComponent<UICamera>();
+			page.AllClearTextureObj.AddComponent<UITexture>();
+			// The black cover's fade, started when another quest is centred, lists that quest's steps when it ends.
+			EventDelegate.Add(page.BlackTexture.AddComponent<TweenAlpha>().onFinished, page.CreateQuestGrid);
+			page.BlackTexture.GetComponent<TweenAlpha>().duration = 0.1f;
+		});
+	}
+
+	// The step rows the quest selection page lists for the quest it centres.
+	public static SubQuestBaseController[] QuestSteps(QuestSelectionPageController page) => page.SubQuestUIGrid.GetComponentsInChildren<SubQuestBaseController>();
 }

@@ -39,6 +39,12 @@ public class EventQuestTopPagePretask : ConnectionTask {
 			OnCompetitionQuestConnectionFinished
 			));
 
+		// 協力クエスト
+		AddApiRequest(MsgPackDataAPI.CreateConnection<JointQuestListRes>(
+			"/joint/get_joint_quest",
+			OnJointQuestConnectionFinished
+			));
+
 		var bgmList = new List<string> {
 			"bgm_home"
 		};
