@@ -289,7 +289,7 @@ public class BattleTests
 		var battleStage = stage.AddComponent<BattleStage>();
 		battleStage.ground = new GameObject("ground");
 		battleStage.ground.transform.parent = stage.transform;
-		battleStage.playersPosition = Slots(stage, -1.5f, -2f, -2.5f, -3f);
+		battleStage.playersPosition = Slots(stage, -1.5f, -2f, -2.5f, -3f, -3.5f);
 		battleStage.enemiesPosition = Slots(stage, 1.5f, 2f, 2.5f);
 		battleStage.panels = new BattleStage.StagePanel[0];
 		battleStage.walls = Slots(stage, -10f, 1000f).Select((t, i) => { t.gameObject.AddComponent<StageWall>().type = (StageWall.WallType)i; return t.gameObject; }).ToArray();
@@ -348,6 +348,7 @@ public class BattleTests
 		main.mainCamera = camera; main.ui = ui; main.setting = setting; main.surfaceEffectArea = context.surfaceEffectCamera; main.battleContext = context;
 		bool sp = startData.battleType == BattleType.EventCoop || startData.battleType == BattleType.VersusRankingRound;
 		GameObject at = page;
+		context.OnWinBattle += () => at.SendMessage("OnWinBattle");
 		context.OnLoseBattle += () => at.SendMessage(sp ? "OnLoseBattleOfCompetition" : "OnLoseBattle");
 		if (sp) page.AddComponent<BattleFeverComponent>().Init(context);
 		loader.LoadInitial(startData, context);
@@ -375,12 +376,16 @@ public class BattleTests
 		var context = BattlePage(model, out page);
 		bool won = false;
 		context.OnWinBattle += () => won = true;
+		Singleton<DataBase>.Instance.DeleteModel<BattleEffectModel>();
 		Assert.Equal(context.startData.players.Count(u => u != null), context.players.Count);
 		Assert.Equal(model.partyUnit.Count(u => u.unitDataId > 0), context.players.Count); // every party member takes a slot
 		Assert.True(EngineLoop.RunUntil(() => won, 20000));
 		Assert.Equal(context.startData.waveCount, context.waveNumber);
 		Assert.Empty(context.enemies);
 		Assert.True(context.endData.maxDamage > 0);
+		// The page's win handler sends the result with its pretask, whose answer lands the exp won.
+		Assert.True(TestGame.Run(() => TestGame.Model<BattleEffectModel>() != null && !Singleton<PageSwitchManager>.Instance.IsPageSwitching()));
+		Assert.True(TestGame.Model<BattleEffectModel>().playerGainExp > 0);
 		Object.Destroy(page);
 	}
 
