@@ -62,12 +62,16 @@ public class BattleFlowTests
 	{
 		FriendListRes friends = Friends();
 		int[] known = Uids(friends.friendList).Concat(Uids(friends.applyFriendList)).Concat(Uids(friends.applyingFriendList)).ToArray();
+		// One exp short of the next level, so that the win ranks the player up.
+		TestGame.Server.User.exp = TestGame.Server.User.playerParameterMst.nextExp - 1;
 		UserDataModel before = TestGame.ReadUser();
 		BattleEffectModel effect = null;
 		BattlePartnerModel battlePartner = null;
 		OnErrorModel refused = null;
 		QuestResultPentagramController pentagram = null;
 		QuestResultPlayerExpController exp = null;
+		QuestResultRankUpController rankUp = null;
+		QuestResultUnitExpController unitExp = null;
 		QuestResultDropItemController drops = null;
 		QuestResultFriendApllyController friend = null;
 		PartnerDataModel partner = Battle(p => !known.Contains(p.userData.uid), () => {
@@ -108,14 +112,19 @@ public class BattleFlowTests
 			TestGame.Click(friend.ResultBackButton);
 			Assert.True(next);
 
-			// The result page shows its pentagram, exp and drop steps, tapped through, then leaves for the story's next lines.
+			// The result page shows its pentagram, exp, rank up, unit exp and drop steps, tapped through, then leaves for the story's next lines.
 			pentagram = TestGame.Prefab<QuestResultPentagramController>(s => s.panelTween = s.gameObject.AddComponent<TweenScale>(), wake: false);
 			exp = TestGame.Prefab<QuestResultPlayerExpController>(s => s.panelTween = s.gameObject.AddComponent<TweenScale>(), wake: false);
+			rankUp = TestGame.Prefab<QuestResultRankUpController>(s => s.upValueColor = Color.red, wake: false);
+			unitExp = TestGame.Prefab<QuestResultUnitExpController>(s => {
+				s.panelTween = s.gameObject.AddComponent<TweenScale>();
+				TestGame.Fill(s.unitPrefab.AddComponent<QuestResultUnitController>());
+			}, wake: false);
 			drops = TestGame.Prefab<QuestResultDropItemController>(s => {
 				s.panelTween = s.gameObject.AddComponent<TweenScale>();
 				TestGame.Fill(TestGame.Fill(s.dropItemBase.AddComponent<DropItemBaseController>()).itemIcon.AddComponent<ItemIconController>());
 			}, wake: false);
-			TestGame.ResultPage(pentagram, exp, drops);
+			TestGame.ResultPage(pentagram, exp, rankUp, unitExp, drops);
 			Assert.Equal(BattleSelectedModel.ConversationState.After, BattleSelectedModel.Get().conversationState);
 
 			// The same result sent again is refused; the result page finds the error kept for it.
@@ -138,6 +147,10 @@ public class BattleFlowTests
 		UserDataModel after = TestGame.ReadUser();
 		Assert.Equal(before.exp + effect.playerGainExp + effect.playerGainExpBoost, after.exp);
 		Assert.Equal(effect.playerAfter.level, after.level);
+		// The rank up step shows the level gained; the unit exp step the units' exp and its boost.
+		Assert.Equal(new[] { before.level, before.level + 1 }.Select(l => l.ToString()), new[] { rankUp.rankLabel.text, rankUp.rankNewLabel.text });
+		Assert.Equal(Color.red, rankUp.rankNewLabel.color);
+		Assert.Equal(new[] { effect.unitEffect.Max(u => u.unitGainExp), effect.unitEffect.Max(u => u.unitGainExpBoost) }.Select(e => e.ToString()), new[] { unitExp.unitExpLabel.text, unitExp.BoostBonusLabel.text });
 		Assert.Equal("S", TestGame.Model<QuestDataModel[]>().First(q => q.questId == 1).steps.First(s => s.questStepId == 1).stepRank);
 
 		// The friend apply step offered the partner, and its request was sent.

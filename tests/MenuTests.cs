@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -200,20 +201,196 @@ public class MenuTests
 		Assert.StartsWith("file://", TextureListModel.ReserveLoad("atlas", "home_page_parts.png").GetLoadUrl());
 	}
 
+	// The menu top as its prefab holds it (a camera beside its NGUI camera), a button tapped there and the page it opens with its pretask.
+	static void OpenFromMenuTop(Func<MenuTopPageController, GameObject> button, string page)
+	{
+		TestGame.Switch("menu_top_page", new MenuPagePretask());
+		MenuTopPageController top = TestGame.Prefab<MenuTopPageController>(p => p.NGUICamera.gameObject.AddComponent<Camera>());
+		TestGame.Click(button(top));
+		Assert.True(TestGame.Run(() => FooterMenuRuntimeModel.Get().PageName == page && !Singleton<PageSwitchManager>.Instance.IsPageSwitching()));
+		UnityEngine.Object.Destroy(top.gameObject);
+	}
+
 	[Fact]
-	public void HelpOpensTheServersPageInTheWebView()
+	public void MenuTopButtonsOpenTheirPages()
+	{
+		TestGame.Switch("menu_top_page", new MenuPagePretask());
+		MenuTopPageController top = TestGame.Prefab<MenuTopPageController>(p => p.NGUICamera.gameObject.AddComponent<Camera>());
+		var buttons = new[] { (top.HomeButton, "home_page"), (top.PlayerButton, "menu_playerinfo_page"), (top.UnitButton, "menu_unitlist_page"), (top.SerialCodeButton, "menu_serial_code_page"),
+			(top.LinkButton, "menu_link_page"), (top.MigrationButton, "menu_migration_publication_page"), (top.SettingButton, "menu_setting_page"), (top.MateriaButton, "item_list_page"),
+			(top.PentagramButton, "pentagram_page"), (top.BoostItemButton, "item_list_page"), (top.EvolutionMaterialsButton, "evolution_material_page"), (top.MissionButton, "mission_top_page") };
+		foreach (var (button, page) in buttons) {
+			// A tap masks the page's input until the next page opens (Home's tap is taken a second after the page opens).
+			top.NGUICamera.eventReceiverMask = 1 << Config.LAYER_DEFAULT;
+			TestGame.Click(button);
+			Assert.True(TestGame.Run(() => FooterMenuRuntimeModel.Get().PageName == page && !Singleton<PageSwitchManager>.Instance.IsPageSwitching()));
+		}
+		UnityEngine.Object.Destroy(top.gameObject);
+	}
+
+	[Fact]
+	public void InfoAndHelpOpenTheServersPagesInTheWebViewAndTheHelpPagesButtonsItsPopup()
 	{
 		TestGame.Switch("menu_top_page", new MenuPagePretask());
 		MenuTopPageController page = TestGame.Prefab<MenuTopPageController>();
 		EngineLoop.RunFrame();
-		page.OnHelpButtonClicked();
+		// Each page in the web view under its title; once it is closed the menu takes taps again.
+		foreach (var (button, path, title) in new[] { (page.InfoButton, "/info/top/", WebviewConfig.MENU_INFO_TEXT), (page.HelpButton, "/help/", WebviewConfig.MENU_HELP_TEXT) }) {
+			TestGame.Click(button);
+			EngineLoop.RunFrame();
+			WebViewObject view = page.NetUICon.WebviewUI.GetComponent<WebviewLoader>().DefaultWebviewObject.GetComponent<WebViewObject>();
+			Assert.Equal(Environment.GetEnvironmentVariable("GAME_SERVER_URL") + path, view.Url);
+			Assert.True(view.Visibility);
+			Assert.Equal(title, page.NetUICon.WebviewUI.GetComponent<WebviewUIController>().LabelTitle.text);
+			page.NetUICon.WebviewUI.GetComponent<WebviewUIController>().OnCloseButtonClicked();
+			Assert.False(page.NetUICon.WebviewUI.activeSelf);
+			Assert.True(TestGame.Run(() => page.NGUICamera.eventReceiverMask == 1 << Config.LAYER_DEFAULT));
+		}
+		UnityEngine.Object.Destroy(page.gameObject);
+
+		// The help page's buttons open its popup, which alone takes taps (on the popup layer) until its background closes it.
+		MenuHelpPageController help = TestGame.Prefab<MenuHelpPageController>(p => {
+			p.NGUICamera.AddComponent<UICamera>();
+			p.PopupWindow.SetActive(false);
+		});
+		UICamera camera = help.NGUICamera.GetComponent<UICamera>();
+		TestGame.Click(help.Button8);
+		Assert.True(help.PopupWindow.activeSelf);
+		Assert.Equal(1 << Config.LAYER_2DPOPUP, (int)camera.eventReceiverMask);
+		TestGame.Click(help.BgButton);
+		Assert.False(help.PopupWindow.activeSelf);
+		Assert.Equal(1 << Config.LAYER_DEFAULT, (int)camera.eventReceiverMask);
+		UnityEngine.Object.Destroy(help.gameObject);
+	}
+
+	[Fact]
+	public void StoryListReplaysAClearedQuestsConversationAndComesBack()
+	{
+		// Quest 6 (the event story no other test plays) cleared, both steps won: only a cleared quest's story can be replayed.
+		TestGame.Start();
+		BattleSelectedModel bsm = BattleSelectedModel.Get();
+		foreach (int step in new[] { 1, 2 }) {
+			bsm.battleType = BattleType.Normal;
+			bsm.questId = 6;
+			bsm.questStepId = step;
+			bsm.partyDataId = 1;
+			bsm.IsPendingBattle = false;
+			BattleResultModel result = ScriptableObject.CreateInstance<BattleResultModel>();
+			result.battleId = TestGame.StartBattle().battleId;
+			result.questId = 6;
+			result.questStepId = step;
+			result.partyDataId = 1;
+			result.win = true;
+			TestGame.ShowResult(result);
+		}
+		OpenFromMenuTop(top => top.StoryButton, "menu_story_page");
+		StoryMstModel[] stories = TestGame.Model<ChapterListModel>().chapterHierarchyList[0].stories;
+
+		// The first chapter's stories in rows named by their quests (the template row kept in the grid); a cleared one's row takes a tap.
+		MenuStoryPageController.StaticIndex = 0;
+		MenuStoryPageController page = TestGame.Prefab<MenuStoryPageController>(p => {
+			p.StoryGrid.AddComponent<UIGrid>();
+			p.StoryBase.transform.parent = p.StoryGrid.transform;
+			p.StoryBase.AddComponent<UIButtonScaleCurve>();
+			p.StoryBase.AddComponent<UIButtonColorCurve>();
+			TestGame.Child(p.StoryBase, "Label", typeof(UILabel));
+		});
+		Assert.True(TestGame.Run(() => page.StoryGrid.transform.childCount == stories.Length + 1));
 		EngineLoop.RunFrame();
-		WebViewObject view = page.NetUICon.WebviewUI.GetComponent<WebviewLoader>().DefaultWebviewObject.GetComponent<WebViewObject>();
-		Assert.Equal(Environment.GetEnvironmentVariable("GAME_SERVER_URL") + "/help/", view.Url);
-		Assert.True(view.Visibility);
-		Assert.Equal(WebviewConfig.MENU_HELP_TEXT, page.NetUICon.WebviewUI.GetComponent<WebviewUIController>().LabelTitle.text);
-		page.NetUICon.WebviewUI.GetComponent<WebviewUIController>().OnCloseButtonClicked();
-		Assert.False(page.NetUICon.WebviewUI.activeSelf);
+		Assert.Equal(stories.Select(s => s.questStatus == 3), stories.Select(s => page.StoryGrid.transform.Find(s.questId.ToString()).GetComponent<UICustomButtonMessage>() != null));
+		StoryMstModel story = stories.First(s => s.questId == 6);
+		Assert.Equal(story.subtitle + "　" + story.questName, page.StoryGrid.transform.Find("6").GetComponentInChildren<UILabel>().text);
+		TestGame.Click(page.StoryGrid.transform.Find("6").gameObject);
+		Assert.True(TestGame.Run(() => MenuStoryPageController.IsShowingMenuStorySerif && FooterMenuRuntimeModel.Get().PageName == "conversation_page" && !Singleton<PageSwitchManager>.Instance.IsPageSwitching()));
+		UnityEngine.Object.Destroy(page.gameObject);
+
+		// Its lines a tap each, then the story list again.
+		Singleton<DataBase>.Instance.DeleteModel<StoryMstModel>();
+		ConversationPageController talk = TestGame.Prefab<ConversationPageController>(p => {
+			p.Icon.AddComponent<TweenScale>();
+			p.blackFadeEffect.AddComponent<TweenAlpha>().onFinished.Add(new EventDelegate(p.OnFadeFinished));
+		});
+		EngineLoop.RunFrame();
+		var lines = new System.Collections.Generic.List<string>();
+		Assert.True(TestGame.Run(() => {
+			if (!MenuStoryPageController.IsShowingMenuStorySerif) return FooterMenuRuntimeModel.Get().PageName == "menu_story_page" && !Singleton<PageSwitchManager>.Instance.IsPageSwitching();
+			if (talk.LabelContent.GetComponent<CustomTypewriterEffect>() == null && !lines.Contains(talk.LabelContent.text)) lines.Add(talk.LabelContent.text);
+			if (talk.NGUICamera.eventReceiverMask != 1 << Config.LAYER_NONE) talk.OnFrameButtonClicked();
+			return false;
+		}));
+		UnityEngine.Object.Destroy(talk.gameObject);
+		Assert.Equal(TestGame.Model<SerifListModel>().serifList.Select(l => l.serif), lines);
+		Assert.Contains("Quest 6", lines[0]);
+	}
+
+	[Fact]
+	public void CreditsListTheServersNamesAndRollUpToTheLastPicture()
+	{
+		OpenFromMenuTop(top => top.CreditButton, "menu_credit_page");
+		CreditDataModel credits = TestGame.Model<CreditDataModel>();
+		CopyrightsDataModel copyrights = TestGame.Model<CopyrightsDataModel>();
+		// Its prefab under the UI root's scale: the label templates, the copyrights' root and the last picture on the copyrights panel.
+		GameObject root = new GameObject("UI Root");
+		root.transform.localScale = Vector3.one * 2f / 640;
+		MenuCreditPageController page = TestGame.Prefab<MenuCreditPageController>(p => {
+			p.transform.parent = root.transform;
+			foreach (GameObject label in new[] { p.CreditsBasePositionLabel, p.CreditsBaseNameLabel, p.CreditsBaseSubNameLabel, p.CopyrightsBaseTitleLabel, p.CopyrightsBaseContentsLabel }) label.AddComponent<UILabel>();
+			p.Copyright.transform.parent = p.CopyrightsPanel.transform;
+			p.FinalTexture.transform.parent = p.CopyrightsPanel.transform;
+			// rolled faster than the prefab's speed, so the test need not wait the whole roll
+			p.creditSpeed = 2f;
+		});
+		// Each position over its names, in the server's order; then the copyrights.
+		Assert.Equal(new[] { credits.positionsList[0], credits.projectManager[0], credits.positionsList[1], credits.direction[0] }, page.CreditPanel.GetComponentsInChildren<UILabel>().Select(l => l.text));
+		Assert.Equal(new[] { copyrights.list[0], copyrights.contents[0] }, page.Copyright.GetComponentsInChildren<UILabel>().Select(l => l.text));
+		// After a pause the roll goes up until the last picture is in the middle, and stays there.
+		Assert.True(TestGame.Run(() => !page.DraggablePanel.enabled));
+		Assert.Equal(0f, page.FinalTexture.transform.position.y);
+		Assert.True(page.CreditPanel.transform.localPosition.y > 0);
+		Assert.False(page.CopyrightsPanel.GetComponent<BoxCollider>().enabled);
+		UnityEngine.Object.Destroy(root);
+	}
+
+	[Fact]
+	public void AgreementOpensEachRuleInTheWebView()
+	{
+		OpenFromMenuTop(top => top.AgreementButton, "menu_agreement_page");
+		MenuAgreementPageController page = TestGame.Prefab<MenuAgreementPageController>();
+		EngineLoop.RunFrame();
+		// From the menu there is no return to the title.
+		Assert.False(page.ReturnButton.activeSelf);
+		var rules = new[] { (page.Button1, WebviewConfig.URL_MENU_SERVICE_RULE, WebviewConfig.MENU_SERVICE_RULE_TEXT), (page.Button2, WebviewConfig.URL_MENU_COMMERCIAL_RULE, WebviewConfig.MENU_COMMERCIAL_RULE_TEXT),
+			(page.Button3, WebviewConfig.URL_MENU_FUND_SETTLEMENT, WebviewConfig.MENU_FUND_SETTLEMENT_TEXT), (page.Button4, WebviewConfig.URL_MENU_PRIVACY_POLICY, WebviewConfig.MENU_PRIVACY_POLICY_TEXT),
+			(page.Button5, WebviewConfig.URL_MENU_CONFIRM_STONE, WebviewConfig.MENU_CONFIRM_STONE_TEXT) };
+		foreach (var (button, url, title) in rules) {
+			TestGame.Click(button);
+			EngineLoop.RunFrame();
+			WebviewUIController ui = page.NetUICon.WebviewUI.GetComponent<WebviewUIController>();
+			WebViewObject view = ui.GetComponent<WebviewLoader>().DefaultWebviewObject.GetComponent<WebViewObject>();
+			Assert.Equal(new[] { url, title }, new[] { view.Url, ui.LabelTitle.text });
+			Assert.True(view.Visibility);
+			ui.OnCloseButtonClicked();
+			Assert.True(TestGame.Run(() => page.NGUICamera.eventReceiverMask == 1 << Config.LAYER_DEFAULT));
+		}
+		UnityEngine.Object.Destroy(page.gameObject);
+	}
+
+	[Fact]
+	public void DownloadPageStartsAndStopsShowingItsProgressAndGoesBackToTheMenu()
+	{
+		OpenFromMenuTop(top => top.DLButton, "menu_DL_page");
+		MenuDLPageController page = TestGame.Prefab<MenuDLPageController>();
+		Assert.False(page.DownloadStopButton.activeSelf);
+		TestGame.Click(page.DownloadStartButton);
+		Assert.Equal(new[] { false, true }, new[] { page.DownloadStartButton.activeSelf, page.DownloadStopButton.activeSelf });
+		// The bar's change (the prefab's slider calls the page) shows it in whole percent.
+		page.ProgressBar.value = 0.999f;
+		page.OnDownloadPercentChange();
+		Assert.Equal("99%", page.Percent.text);
+		TestGame.Click(page.DownloadStopButton);
+		Assert.Equal(new[] { true, false }, new[] { page.DownloadStartButton.activeSelf, page.DownloadStopButton.activeSelf });
+		TestGame.Click(page.MenuButton);
+		Assert.True(TestGame.Run(() => FooterMenuRuntimeModel.Get().PageName == "menu_top_page" && !Singleton<PageSwitchManager>.Instance.IsPageSwitching()));
 		UnityEngine.Object.Destroy(page.gameObject);
 	}
 
@@ -224,9 +401,10 @@ public class MenuTests
 		MenuTopPageController top = TestGame.Prefab<MenuTopPageController>();
 		Assert.True(top.IsInviteEnabled());
 		Assert.Equal("招待", top.PresentButtonLabel.text);
+		TestGame.Click(top.PresentButton);
+		Assert.True(TestGame.Run(() => FooterMenuRuntimeModel.Get().PageName == "menu_invitation_page" && !Singleton<PageSwitchManager>.Instance.IsPageSwitching()));
 		UnityEngine.Object.Destroy(top.gameObject);
 
-		TestGame.Switch("menu_invitation_page", new MenuInvitationPagePretask());
 		MenuInvitationPageController page = TestGame.Prefab<MenuInvitationPageController>();
 		string own = TestGame.Model<InviteDataModel>().inviteId;
 		Assert.Contains(own, page.IDLabel.text);

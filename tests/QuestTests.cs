@@ -87,10 +87,15 @@ public class QuestTests
 		Assert.True(TestGame.Run(() => TestGame.QuestSteps(page).FirstOrDefault()?.StepData == cards[0].steps[0]));
 		Object.Destroy(page.gameObject);
 
-		// Another area shows its own: a unit quest's card and an event story's.
-		TestGame.Switch("quest_selection_page", new QuestSelectionPagePretask(3));
+		// Another area, tapped on the area map (the character walks there), shows its own: a unit quest's card and an event story's.
+		TestGame.Switch("area_page", new AreaPagePretask(1, 1));
+		AreaPageController area = AreaPage();
+		Tap(area, "City_3");
+		Assert.True(TestGame.Run(() => !Pages.IsPageSwitching()));
+		Object.Destroy(area.transform.parent.gameObject);
 		page = TestGame.QuestPage();
 		Assert.Equal(new[] { 3, 3 }, Cards(page).Select(q => q.areaId));
+		Assert.Equal("Area 3", page.AreaName.text);
 		Assert.Equal(new[] { "0_MainStoryBase", "1_FreeEventQuestBase" }, page.QuestUIGrid.transform.Cast<Transform>().Select(t => t.name.Replace("(Clone)", string.Empty)).ToArray());
 		Object.Destroy(page.gameObject);
 	}
@@ -173,6 +178,7 @@ public class QuestTests
 			}
 		}
 		((AreaMapGraph)typeof(AreaPageController).GetField("mapGraph", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(page)).initList();
+		typeof(AreaPageController).GetField("areas", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(page, areas);
 		MassPopupController popup = TestGame.Fill(TestGame.Child(root, "MassPopup").AddComponent<MassPopupController>());
 		TestGame.Fill(popup.itemIcon.AddComponent<ItemIconController>());
 		popup.AreaCamera = page.MainCamera;
@@ -186,11 +192,11 @@ public class QuestTests
 		return page;
 	}
 
-	// A tap on a map point: the character walks there (iTween calls back at each leg's end) and the point's popup opens.
-	static GameObject Tap(AreaPageController page, int massId)
+	// A tap on a city or a map point: the character walks there (iTween calls back at each leg's end) and the city's quests or the point's popup open.
+	static GameObject Tap(AreaPageController page, string name)
 	{
-		GameObject mass = page.MassRoot.transform.Find("Mass_" + massId).gameObject;
-		page.OnMassButtonClicked(mass);
+		GameObject mass = (page.AreaRoot.transform.Find(name) ?? page.MassRoot.transform.Find(name)).gameObject;
+		if (name.StartsWith("City_")) page.OnAreaButtonClicked(mass); else page.OnMassButtonClicked(mass);
 		MethodInfo legEnd = typeof(AreaPageController).GetMethod("OnCompleteCharaMoveTween", BindingFlags.NonPublic | BindingFlags.Instance);
 		FieldInfo moving = typeof(AreaPageController).GetField("isCharaMoving", BindingFlags.NonPublic | BindingFlags.Instance);
 		while ((bool)moving.GetValue(page)) legEnd.Invoke(page, null);
@@ -213,7 +219,7 @@ public class QuestTests
 		Singleton<DataBase>.Instance.DeleteModel<AreaMapDataModel[]>();
 
 		// The event point on the road from area 2 to 3: its three summon stones go to the present box, and the map read again shows it cleared.
-		GameObject mass = Tap(page, 21);
+		GameObject mass = Tap(page, "Mass_21");
 		Assert.True(TestGame.Run(() => TestGame.Model<AreaMapDataModel[]>() != null));
 		Assert.True(popup.treasureGetAnim.activeSelf);
 		Assert.Equal("×3", popup.itemCountLabel.text);
@@ -226,7 +232,7 @@ public class QuestTests
 		// Tapped again on the map opened afresh, it gives nothing.
 		page = AreaPage();
 		Singleton<DataBase>.Instance.DeleteModel<MassRewardModel>();
-		Tap(page, 21);
+		Tap(page, "Mass_21");
 		Assert.True(TestGame.Run(() => !Pages.IsPageSwitching()));
 		Assert.Null(TestGame.Model<MassRewardModel>());
 		Assert.Equal(presents + 1, TestGame.PresentCount());
@@ -236,7 +242,7 @@ public class QuestTests
 		page = AreaPage();
 		popup = page.transform.parent.GetComponentInChildren<MassPopupController>();
 		Singleton<DataBase>.Instance.DeleteModel<MassBattlePopupModel>();
-		Tap(page, 11);
+		Tap(page, "Mass_11");
 		Assert.True(TestGame.Run(() => TestGame.Model<MassBattlePopupModel>() != null));
 		Assert.Equal("Battle point 11", popup.questNameLabel.text);
 		typeof(AreaPageController).GetMethod("OnBattleMassYesClicked", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(page, null);

@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -17,18 +16,63 @@ public class StartAndHomeTests
 		Assert.True(TestGame.Run(() => Page == "login_page" && !Pages.IsPageSwitching() && TestGame.Model<UserDataModel>() != null));
 	}
 
+	static bool Landed(string page) => TestGame.Run(() => Page == page && !Pages.IsPageSwitching());
+
 	[Fact]
-	public void TitleLoginButtonOpensTheHomePage()
+	public void TitleButtonsOpenTheMigrationAndAgreementPagesWhichReturnAndLoginOpensTheHomePage()
 	{
 		TestGame.Start();
+		// The title as its prefab holds it shows the player's invitation id.
+		LoginPageController title = TestGame.Prefab<LoginPageController>(t => t.OpeningCI.AddComponent<Animation>());
+		Assert.Equal(TestGame.Model<UserDataModel>().inviteId, title.InviteIDLabel.text);
+
+		// Continue opens the data migration entry with its migration data, as from the title (its return shown, not the menu's publish link).
+		MenuMigrationEnterPageController.IS_FROM_TOP_PAGE = false;
+		Singleton<DataBase>.Instance.DeleteModel<MigrationInfoModel>();
+		TestGame.Click(title.ContinueButton);
+		Assert.True(Landed("menu_migration_enter_page"));
+		Assert.NotNull(TestGame.Model<MigrationInfoModel>());
+		MenuMigrationEnterPageController enter = TestGame.Prefab<MenuMigrationEnterPageController>();
+		Assert.False(enter.PubPageButton.activeSelf);
+		TestGame.Click(enter.ReturnButton);
+		BackToTitle();
+
+		// The agreement link opens the agreement page with its return button, back to the title.
+		TestGame.Click(title.ToAgreementPageButton);
+		Assert.True(Landed("menu_agreement_page"));
+		MenuAgreementPageController agreement = TestGame.Prefab<MenuAgreementPageController>();
+		Assert.True(agreement.ReturnButton.activeSelf);
+		TestGame.Click(agreement.ReturnButton);
+		BackToTitle();
+
+		// Login (a battle another test left pending is not this one's) opens the home page with its data.
+		Singleton<DataBase>.Instance.DeleteModel<PendingBattleModel>();
 		Singleton<DataBase>.Instance.DeleteModel<HomeDataModel>();
-		LoginPageController title = TestGame.Prefab<LoginPageController>(wake: false);
-
-		typeof(LoginPageController).GetMethod("OnLoginButtonClicked", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(title, null);
-
-		Assert.True(TestGame.Run(() => Page == "home_page" && !Pages.IsPageSwitching()));
+		TestGame.Click(title.LoginButton);
+		Assert.True(Landed("home_page"));
 		Assert.NotNull(TestGame.Model<HomeDataModel>());
-		UnityEngine.Object.Destroy(title.gameObject);
+		foreach (Component page in new Component[] { title, enter, agreement }) Object.Destroy(page.gameObject);
+	}
+
+	[Fact]
+	public void UserAgreementRefusedOnlyGoesBackAndAcceptedIsKeptAndOpensTheTitle()
+	{
+		TestGame.Start();
+		PlayerPrefs.DeleteKey("UserAgreement");
+		UserAgreementPageController page = TestGame.Prefab<UserAgreementPageController>(p => p.transform.parent = new GameObject("user_agreement_page").transform);
+		TestGame.Click(page.RefuseButton);
+		Assert.True(page.PopupReturnButton.activeSelf);
+		Assert.False(page.PopupYesButton.activeSelf);
+		TestGame.Click(page.PopupReturnButton);
+		Assert.False(page.AgreementWindow.activeSelf);
+
+		TestGame.Click(page.AcceptButton);
+		Assert.True(page.AgreementWindow.activeSelf);
+		Singleton<DataBase>.Instance.DeleteModel<UserDataModel>();
+		TestGame.Click(page.PopupYesButton);
+		Assert.Equal(1, PlayerPrefs.GetInt("UserAgreement"));
+		BackToTitle();
+		Object.Destroy(page.transform.parent.gameObject);
 	}
 
 	// The home page as its prefab holds it (its banner row, badges, appearing animations and ranking result rows), shown.
@@ -161,10 +205,14 @@ public class StartAndHomeTests
 		TestGame.Start();
 		UserDataModel user = TestGame.Server.User;
 		try {
-			user.appVersion = new AppVersionModel { isNeedUpdate = true, latestVersion = "1.8.0", storeUrl = "market://details", rewardNum = 5 };
+			user.appVersion = new AppVersionModel { isNeedUpdate = true, latestVersion = "1.8.0", storeUrl = "market://details", rewardNum = 15 };
 			TestGame.Switch("home_page", new HomePagePretask(true));
 			Assert.Equal("version_up_page", Page);
 			Assert.True(PageSwitchManager.IsAppVersionUp());
+			// The version up page as its prefab holds it shows the served reward in its two digits.
+			VersionUpPageController versionUp = TestGame.Prefab<VersionUpPageController>(p => p.transform.parent = new GameObject("version_up_page").transform);
+			Assert.Equal(new[] { "1", "5" }, new[] { versionUp.RewardNum.num10.spriteName, versionUp.RewardNum.num01.spriteName });
+			Object.Destroy(versionUp.transform.parent.gameObject);
 			user.appVersion = null;
 
 			// Old requests are no longer sent; the title's pretask drops the user record and fetches it again.
@@ -238,7 +286,7 @@ public class StartAndHomeTests
 	}
 
 	[Fact]
-	public void LoginSampleScreensButtonSignsInThroughThePlugin()
+	public void LoginSampleScreensButtonSignsInThroughThePluginAndTheHudsRetrySignsInAgain()
 	{
 		TestGame.Start();
 		bool signedIn = false;
@@ -247,5 +295,13 @@ public class StartAndHomeTests
 		GUI.Press("LoginAndRegister");
 		Assert.True(TestGame.Run(() => signedIn, 5));
 		Object.Destroy(sample);
+
+		// The sample HUD's error dialog (the plug-in's retry message) shows Retry after its countdown, which signs in again.
+		signedIn = false;
+		Singleton<LoginManager>.Instance.AddLoginOnFinishCallBack(() => signedIn = true);
+		GameObject hud = new GameObject("HUD_LoginRegisterButton", typeof(LoginPlugin.HUD_LoginRegisterButton));
+		hud.SendMessage("retry");
+		Assert.True(TestGame.Run(() => { GUI.Press("Retry"); return signedIn; }, 5));
+		Object.Destroy(hud);
 	}
 }

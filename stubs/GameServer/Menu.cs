@@ -16,7 +16,7 @@ public partial class GameServer
 	void SeedMenu()
 	{
 		provided["MenuDataModel"] = () => new MenuDataModel { inviteEnabled = true, inviteConfig = InviteConfig() };
-		provided["InviteDataModel"] = () => new InviteDataModel { inviteConfig = InviteConfig(), inviteId = user.uid.ToString(), inviteCount = 0, receivedReward = inviteRewards };
+		provided["InviteDataModel"] = () => new InviteDataModel { inviteConfig = InviteConfig(), inviteId = user.inviteId, inviteCount = 0, receivedReward = inviteRewards };
 		provided["CreditDataModel"] = () => Deep(new CreditDataModel { positionsList = new[] { "Producer", "Programming" }, projectManager = new[] { "Staff A" }, direction = new[] { "Staff B" } }, 0);
 		provided["CopyrightsDataModel"] = () => new CopyrightsDataModel { list = new[] { "Music" }, transform = new[] { "0" }, contents = new[] { "(C) Staff C" } };
 	}

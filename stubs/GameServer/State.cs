@@ -55,7 +55,7 @@ public partial class GameServer
 	void Seed()
 	{
 		user = new UserDataModel {
-			uid = 1, name = "Player", comment = string.Empty, level = 1, exp = 0, coin = 10, virtualMoney = 20000, medal = 50,
+			uid = 1, inviteId = "1", name = "Player", comment = string.Empty, level = 1, exp = 0, coin = 10, virtualMoney = 20000, medal = 50,
 			gachaPoint = 100, unitGrowthPoint = 3000, stamina = 20, staminaMax = 20, staminaRecoveryIntervalSec = 300, staminaRecoveryVal = 1,
 			gateKey = 2, deckCost = 50, maxFriend = 20, maxUnit = 100, ap = 3, tutorialStep = 9999, questId = 1,
 			playerParameterMst = new PlayerParameterMstModel(), updateDate = Now()

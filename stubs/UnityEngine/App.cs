@@ -144,11 +144,12 @@ namespace UnityEngine
 
 	public struct LayerMask
 	{
-		static readonly List<string> names = new List<string> { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "" };
+		// the project's own layers that its Config numbers (2dPOPUP 9, Unit 16) stand at those numbers, up to its last (17)
+		static readonly List<string> names = new List<string> { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "", "2dPOPUP", "", "", "", "", "", "", "Unit", "" };
 		public int value { get; set; }
 		public static implicit operator int(LayerMask m) => m.value;
 		public static implicit operator LayerMask(int v) => new LayerMask { value = v };
-		// the project's own layers are not held here: a new name takes the next user layer
+		// another name the project uses is not held here: a new name takes the next user layer
 		public static int NameToLayer(string layerName)
 		{
 			int i = names.IndexOf(layerName);
