@@ -333,12 +333,10 @@ public class MenuTests
 		GameObject root = new GameObject("UI Root");
 		root.transform.localScale = Vector3.one * 2f / 640;
 		MenuCreditPageController page = TestGame.Prefab<MenuCreditPageController>(p => {
-			p.transform.parent = root.transform;
+			p.transform.SetParent(root.transform, false);
 			foreach (GameObject label in new[] { p.CreditsBasePositionLabel, p.CreditsBaseNameLabel, p.CreditsBaseSubNameLabel, p.CopyrightsBaseTitleLabel, p.CopyrightsBaseContentsLabel }) label.AddComponent<UILabel>();
 			p.Copyright.transform.parent = p.CopyrightsPanel.transform;
 			p.FinalTexture.transform.parent = p.CopyrightsPanel.transform;
-			// rolled faster than the prefab's speed, so the test need not wait the whole roll
-			p.creditSpeed = 2f;
 		});
 		// Each position over its names, in the server's order; then the copyrights.
 		Assert.Equal(new[] { credits.positionsList[0], credits.projectManager[0], credits.positionsList[1], credits.direction[0] }, page.CreditPanel.GetComponentsInChildren<UILabel>().Select(l => l.text));
