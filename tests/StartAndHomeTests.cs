@@ -304,4 +304,28 @@ public class StartAndHomeTests
 		Assert.True(TestGame.Run(() => { GUI.Press("Retry"); return signedIn; }, 5));
 		Object.Destroy(hud);
 	}
+
+	[Fact]
+	public void ParticleTestListsTheSystemsUnderItParentsFirstAndShowsTheirStateEachFrame()
+	{
+		TestGame.Start();
+		GameObject fx = new GameObject("fx");
+		fx.SetActive(false);
+		ParticleTest watcher = fx.AddComponent<ParticleTest>();
+		ParticleSystem root = fx.AddComponent<ParticleSystem>();
+		ParticleSystem spark = TestGame.Child(fx, "trail/spark", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+		root.Play();
+		spark.Play();
+		spark.Pause();
+		fx.SetActive(true);
+		Assert.True(TestGame.Run(() => watcher.particlesData != null && watcher.particlesData.All(d => d.state != ParticleTest.State.Unknown), 5));
+		Assert.Equal(new[] { "fx", "spark" }, watcher.particlesData.Select(d => d.name));
+		Assert.Equal(new[] { ParticleTest.State.Playing, ParticleTest.State.Paused }, watcher.particlesData.Select(d => d.state).ToArray());
+		Assert.True(watcher.particlesData[0].isAlive);
+
+		root.Stop();
+		Assert.True(TestGame.Run(() => watcher.particlesData[0].state == ParticleTest.State.Stopped, 5));
+		Assert.False(watcher.particlesData[0].isAlive);
+		Object.Destroy(fx);
+	}
 }
