@@ -183,6 +183,87 @@ public class MenuTests
 	}
 
 	[Fact]
+	public void TutorialOverlayAndUnitDetailGuideGoOnByTapsAndTheOpeningsSkipLeadsThroughTheFirstConversationIntoTheFirstBattle()
+	{
+		TestGame.Start();
+		TutorialDebugMode debug = UnityEngine.Object.FindObjectOfType<TutorialDebugMode>();
+		var pages = Singleton<PageSwitchManager>.Instance;
+		ConversationPageController talk = null;
+		try {
+			// The map step's overlay shows its info and points its arrow at the map; a tap on the info shows the next one, and the next tap
+			// opens the third area's quests.
+			TutorialManager.SetTutorialStatus(TutorialManager.TutorialStatus.ReleaseFirstMapEnd);
+			TutorialOverlayPageController overlay = TestGame.Prefab<TutorialOverlayPageController>(p => {
+				p.Label.transform.parent = p.Info.transform;
+				TestGame.Child(p.Info.gameObject, "Sprite_Next", typeof(UISprite));
+				foreach (Transform anchor in new[] { p.AnchorCenter, p.AnchorTopRight }) {
+					foreach (string part in new[] { "Arrow", "Hand" }) TestGame.Child(anchor.gameObject, "Panel/" + part, typeof(UISprite));
+					foreach (string part in new[] { "Circle", "Square" }) TestGame.Child(anchor.gameObject, "Panel/" + part, typeof(UITexture));
+				}
+			});
+			Transform arrow = overlay.AnchorCenter.Find("Panel/Arrow");
+			Assert.Contains("マップ画面", overlay.Label.text);
+			Assert.Equal(new Vector3(-350f, -180f), arrow.localPosition);
+			Assert.True(overlay.AnchorCenter.Find("Panel/Circle").gameObject.activeSelf);
+			TestGame.Click(overlay.Info.gameObject);
+			Assert.Contains("ユニット固有のストーリー", overlay.Label.text);
+			Assert.Equal(new Vector3(10f, -70f), arrow.localPosition);
+			TestGame.Run(() => false, 0.5); // the button takes a second tap only after its wait
+			overlay.Info.SendMessage("OnClick");
+			Assert.True(TestGame.Run(() => FooterMenuRuntimeModel.Get().PageName == "quest_selection_page" && !pages.IsPageSwitching()));
+			Assert.Equal(3, BattleSelectedModel.Get().areaId);
+			UnityEngine.Object.Destroy(overlay.gameObject);
+
+			// The unit detail guide goes a tap a line (the first finishes the typing) to its last line, then marks itself seen and opens the
+			// unit detail again.
+			TutorialManager.SetTutorialStatus(TutorialManager.TutorialStatus.LastStepEnd);
+			TutorialManager.SetTutorialStatus(TutorialManager.TutorialStatus.FirstUnitDetailStart);
+			TestGame.Switch("tutorial_unit_detail_basic_page", new TutorialCommonPretask("first_unit"));
+			TutorialUnitDetailBasicPageController guide = TestGame.Prefab<TutorialUnitDetailBasicPageController>(p => {
+				p.Steps = Enumerable.Range(1, 29).Select(i => TestGame.Child(p.gameObject, "Step" + i)).ToArray();
+				foreach (GameObject eris in new[] { p.Step4Eris, p.Step7Eris, p.Step10Eris, p.Step14Eris, p.Step17Eris, p.Step20Eris, p.Step23Eris, p.Step26Eris, p.Step29Eris }) TestGame.Child(eris, "Panel/Label_Content", typeof(UILabel));
+			});
+			Assert.True(TestGame.Run(() => {
+				if (FooterMenuRuntimeModel.Get().PageName == "tutorial_unit_detail_basic_page") guide.TouchButton.SendMessage("OnClick");
+				return FooterMenuRuntimeModel.Get().PageName == "unit_detail_page" && !pages.IsPageSwitching();
+			}));
+			Assert.StartsWith("最後まで", guide.Step29Eris.GetComponentInChildren<UILabel>().text);
+			Assert.False(TutorialManager.IsFirstUnitDetail());
+			UnityEngine.Object.Destroy(guide.gameObject);
+
+			// A new player's tutorial starts at the opening.
+			TutorialManager.inTutorial = true;
+			debug.StartFrom = TutorialDebugMode.TutorialStep.Step1;
+			debug.StartTutorial();
+			Assert.True(TestGame.Run(() => !pages.IsPageSwitching()));
+			Singleton<DataBase>.Instance.DeleteModel<SerifListModel>();
+			// The skip button shows once the opening's background download is over; a tap saves the start and opens the first conversation.
+			TutorialOpeningPageController page = TestGame.Prefab<TutorialOpeningPageController>(p => p.SkipButton.SetActive(false));
+			Assert.True(TestGame.Run(() => page.SkipButton.activeSelf));
+			TestGame.Click(page.SkipButton);
+			Assert.True(TestGame.Run(() => TestGame.Model<SerifListModel>()?.GetSerifId() == 1 && !pages.IsPageSwitching()));
+			Assert.Equal(2, TestGame.Server.User.tutorialStep);
+			UnityEngine.Object.Destroy(page.gameObject);
+			// Taps run the conversation to its end, which saves the first battle's step and starts the tutorial battle.
+			Singleton<DataBase>.Instance.DeleteModel<BattleDataModel>();
+			talk = TestGame.Prefab<ConversationPageController>(p => p.Icon.AddComponent<TweenScale>());
+			Assert.True(TestGame.Run(() => {
+				if (TutorialManager.step == 2 && talk.NGUICamera.eventReceiverMask != 1 << Config.LAYER_NONE) talk.OnFrameButtonClicked();
+				return GameObject.Find("battle_scene") != null && !pages.IsPageSwitching() && TestGame.Model<BattleDataModel>() != null;
+			}, 60));
+			Assert.Equal(90001, TestGame.Model<BattleDataModel>().questId);
+			Assert.Equal(3, TestGame.Server.User.tutorialStep);
+		} finally {
+			if (talk != null) UnityEngine.Object.Destroy(talk.gameObject);
+			TutorialManager.SetTutorialStatus(TutorialManager.TutorialStatus.LastStepEnd);
+			// The unit detail guide is left unseen, as a new player has it.
+			TutorialManager.SetTutorialStatus(TutorialManager.TutorialStatus.FirstUnitDetailStart);
+			pages.SwitchScene("main_scene", "home_page", PageSwitchManager.Effect.Loading, new HomePagePretask(true));
+			Assert.True(TestGame.Run(() => GameObject.Find("main_scene") != null && !pages.IsPageSwitching()));
+		}
+	}
+
+	[Fact]
 	public void BackgroundTexturesAreDownloadedWithProgressAndCached()
 	{
 		TestGame.Start();
