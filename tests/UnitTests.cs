@@ -357,6 +357,8 @@ public class UnitTests
 			foreach (Component part in new Component[] { l.UnitCounter, l.UnitListConfirmPopup, l.UnitDetail }) TestGame.Fill(part);
 			l.UnitCounter.LblTitle = TestGame.Parts<UILabel>(l.UnitCounter, "LblTitle", UnitListProperties.UnitCounterTitles.Length);
 			for (int i = 0; i < 5; i++) TestGame.Child(l.UnitListConfirmPopup.PopupGrid, "Slot" + i);
+			TestGame.Fill(l.UnitListConfirmPopup.AttentionPopup.AddComponent<UnitListConfirmPopup>());
+			l.UnitListConfirmPopup.AttentionPopup.SetActive(false);
 			l.UIGrid.transform.parent = TestGame.Child(l.gameObject, "Panel", typeof(UIPanel), typeof(UIDraggablePanel)).transform;
 			l.UIGrid.AddComponent<UIGrid>().cellHeight = 10;
 			l.UIGrid.AddComponent<UIWrapContent>();
@@ -403,6 +405,10 @@ public class UnitTests
 		Assert.True(list.UnitListConfirmPopup.gameObject.activeSelf);
 		Assert.Same(material, list.UnitListConfirmPopup.PopupGrid.GetComponentInChildren<UnitBaseController>().UnitModel);
 		TestGame.Click(list.UnitListConfirmPopup.ButtonOk);
+		// A material of high rarity or already enhanced (what earlier tests left) is warned of first, and the warning's OK goes on.
+		bool warned = material.unitMst.rarity >= 4 || material.extendHpLv + material.extendAttackLv + material.extendDefenseLv > 0;
+		Assert.Equal(warned, list.UnitListConfirmPopup.AttentionPopup.activeSelf);
+		if (warned) list.UnitListConfirmPopup.OnAttentionOkClicked();
 		union();
 		UnityEngine.Object.Destroy(list.gameObject);
 
