@@ -458,8 +458,9 @@ public class BattleTests
 			debug.StartTutorial();
 			Assert.True(TestGame.Run(() => GameObject.Find("battle_scene") != null && !pages.IsPageSwitching() && TestGame.Model<BattleDataModel>() != null));
 			BattleDataModel model = TestGame.Model<BattleDataModel>();
-			model.wave = model.wave.Take(1).ToArray(); // one wave of slimes that the stand-in party fells
+			model.wave = model.wave.Take(1).ToArray(); // one wave of slimes that the stand-in party fells, and none fells it
 			foreach (EnemyModel e in model.wave[0].enemy) e.hp = 1;
+			foreach (PartyUnitDetailModel u in model.partyUnit) u.hp = 99999;
 			var context = BattlePage(model, out page, true);
 			Assert.NotNull(page.GetComponent<BattleSlimeTutorial>());
 			Assert.Equal(model.partyUnit.Count(u => u.unitDataId > 0), context.players.Count);
