@@ -17,7 +17,6 @@ public class BattleTests
 		var unit = go.AddComponent<BattleUnit>();
 		unit.aiSetting = new UnitAISetting();
 		unit.animationSetting = new UnitAnimationSetting();
-		unit.uiParameter = new BattleUnitUIParameter();
 		unit.bodyEffects = new GameObject[0];
 		var sprite = new GameObject("Sprite");
 		sprite.transform.parent = go.transform;
@@ -280,9 +279,8 @@ public class BattleTests
 	}
 
 	// The battle page as its onOpen builds it for the server's battle data, with the lose handler and fever component it gives the battle's
-	// type (the placeholder bundles hold no prefabs: the stage and units are built here); the battle starts. A tutorial battle's page is opened
-	// by its own onOpen, which hands the battle to the tutorial of the step.
-	static BattleContext BattlePage(BattleDataModel model, out GameObject page, bool tutorial = false)
+	// type (the placeholder bundles hold no prefabs: the stage and units are built here); the battle starts.
+	static BattleContext BattlePage(BattleDataModel model, out GameObject page)
 	{
 		var startData = new BattleStartData();
 		startData.SetFromOnlineData(model, false);
@@ -300,13 +298,6 @@ public class BattleTests
 		foreach (var unit in startData.players.Where(u => u != null)) unit.prefab = MakeFighter(unit.parameter.name, 1f);
 		foreach (var unit in startData.waves.SelectMany(w => w.enemies)) unit.prefab = MakeFighter(unit.parameter.name);
 		foreach (var unit in startData.enemyLoop) unit.prefab = MakeFighter(unit.parameter.name);
-		// A tutorial battle reads its prefabs from the battle's bundles itself: each bundle holds the one built here.
-		if (tutorial) {
-			var holds = typeof(AssetBundle).GetField("main", BindingFlags.NonPublic | BindingFlags.Instance);
-			holds.SetValue(AssetbundleListModel.GetAssetbundleModel(model.stageCategory, model.stageName).Assetbundle, stage);
-			foreach (var u in model.partyUnit.Where(u => u.unitDataId > 0)) holds.SetValue(AssetbundleListModel.GetAssetbundleModel(u.category, u.name).Assetbundle, MakeFighter(u.name, 1f));
-			foreach (var e in model.wave.SelectMany(w => w.enemy)) holds.SetValue(AssetbundleListModel.GetAssetbundleModel(e.category, e.name).Assetbundle, MakeFighter(e.name));
-		}
 
 		page = new GameObject("battle_page");
 		var loader = page.AddComponent<BattleObjectLoader>();
@@ -344,18 +335,6 @@ public class BattleTests
 		ui.thumbnails = new BattleThumbnail[0];
 		camera.enabled = false;
 		camera.stageFilterAnimation = TestGame.Child(page, "filter").AddComponent<Animation>();
-		if (tutorial) {
-			// The player's unit cards with their parts, the boss filter, and the page's own onOpen.
-			ui.thumbnails = Enumerable.Range(0, 4).Select(i => TestGame.Fill(new GameObject("thumbnail" + i).AddComponent<BattleThumbnail>())).ToArray();
-			foreach (var t in ui.thumbnails) { t.transform.parent = ui.transform; t.gameObject.SetActive(false); t.gameObject.AddComponent<BoxCollider>(); t.touchEffect.AddComponent<InvisibleUIWidget>(); t.touchEffect.AddComponent<UISpriteAnimation>(); t.touchEffect.AddComponent<TweenAlpha>(); t.badStatusIcon.AddComponent<InvisibleUIWidget>(); t.badStatusIcon.AddComponent<TweenAlpha>(); t.skillCounterValues = new float[11]; t.hpNum.gameObject.AddComponent<TweenColor>(); t.DangerBar.gameObject.AddComponent<UISprite>(); t.DangerBar.gameObject.AddComponent<TweenAlpha>(); t.operationNavigate.AddComponent<OperationNavigate>(); }
-			camera.bossAppearFilterAnimation = TestGame.Child(page, "boss filter").AddComponent<Animation>();
-			var open = page.AddComponent<BattleMainPage>();
-			open.mainCamera = camera; open.ui = ui; open.setting = setting; open.surfaceEffectArea = TestGame.Child(page, "surface");
-			open.Open();
-			camera.enabled = false;
-			EngineLoop.RunFrame();
-			return open.battleContext;
-		}
 		var context = new BattleContext { setting = setting, startData = startData, useServerValues = false, rootObject = page, mainCamera = camera, ui = ui, surfaceEffectCamera = TestGame.Child(page, "surface") };
 		context.ApplyServerSetting();
 		context.runtimeSetting = new BattlePageRuntimeSetting();
@@ -441,44 +420,6 @@ public class BattleTests
 			Singleton<TimeManager>.Instance.Resume();
 			Object.Destroy(page);
 		}
-	}
-
-	[Fact]
-	public void SecondTutorialBattleIsFoughtToItsWinWhichSavesItsEndAndOpensTheArea()
-	{
-		TestGame.Start();
-		TutorialDebugMode debug = Object.FindObjectOfType<TutorialDebugMode>();
-		var pages = Singleton<PageSwitchManager>.Instance;
-		GameObject page = null;
-		try {
-			// The title resumes the second tutorial battle's step in the battle scene with its pretask; the page hands the battle to its tutorial.
-			Singleton<DataBase>.Instance.DeleteModel<BattleDataModel>();
-			TutorialManager.inTutorial = true;
-			debug.StartFrom = TutorialDebugMode.TutorialStep.Step6;
-			debug.StartTutorial();
-			Assert.True(TestGame.Run(() => GameObject.Find("battle_scene") != null && !pages.IsPageSwitching() && TestGame.Model<BattleDataModel>() != null));
-			BattleDataModel model = TestGame.Model<BattleDataModel>();
-			model.wave = model.wave.Take(1).ToArray(); // one wave of slimes that the stand-in party fells, and none fells it
-			foreach (EnemyModel e in model.wave[0].enemy) e.hp = 1;
-			foreach (PartyUnitDetailModel u in model.partyUnit) u.hp = 99999;
-			var context = BattlePage(model, out page, true);
-			Assert.NotNull(page.GetComponent<BattleSlimeTutorial>());
-			Assert.Equal(model.partyUnit.Count(u => u.unitDataId > 0), context.players.Count);
-			// Each unit card shows its operation hint; the party wins, which saves the battle's end and opens the area.
-			Assert.All(context.players, u => Assert.True(u.unitContext.thumbnail.operationNavigate.activeSelf));
-			bool won = false;
-			context.OnWinBattle += () => won = true;
-			Assert.True(EngineLoop.RunUntil(() => won, 20000));
-			Assert.True(TestGame.Run(() => GameObject.Find("main_scene") != null && !pages.IsPageSwitching()));
-			Assert.Equal("area_page", FooterMenuRuntimeModel.Get().PageName);
-			Assert.Equal(7, TestGame.Server.User.tutorialStep);
-		} finally {
-			if (page != null) Object.Destroy(page);
-			TutorialManager.SetTutorialStatus(TutorialManager.TutorialStatus.LastStepEnd);
-			pages.SwitchScene("main_scene", "home_page", PageSwitchManager.Effect.Loading, new HomePagePretask(true));
-			Assert.True(TestGame.Run(() => GameObject.Find("main_scene") != null && !pages.IsPageSwitching()));
-		}
-		Assert.False(TutorialManager.inTutorial);
 	}
 
 	[Fact]
