@@ -254,14 +254,7 @@ public class BattleFlowTests
 		GameObject grid = TestGame.Child(page.Parties[0], "Units", typeof(UIGrid));
 		for (int k = 1; k <= 4; k++) {
 			GameObject frame = TestGame.Child(grid, "Unit_" + k + "/Unit_Sprite_BG", typeof(BoxCollider));
-			PartySelectBaseController c = TestGame.Fill(frame.AddComponent<PartySelectBaseController>());
-			c.BGSprite = frame.AddComponent<UISprite>();
-			c.LeaderBG = "frame_leader";
-			c.FriendBG = "frame_partner";
-			c.NormalBG = "frame_normal";
-			c.Status.name = "Sprite_Status_Bg";
-			TestGame.Fill(c.Status.AddComponent<UnitStatusBaseController>());
-			new GameObject("Button") { tag = "PartyEditUnit" }.transform.parent = c.ChangeUnit.transform;
+			TestGame.PartySlot(frame);
 		}
 	}
 

@@ -386,20 +386,7 @@ public class MenuTests
 		UnityEngine.Object.Destroy(page.gameObject);
 
 		// Its lines a tap each, then the story list again.
-		Singleton<DataBase>.Instance.DeleteModel<StoryMstModel>();
-		ConversationPageController talk = TestGame.Prefab<ConversationPageController>(p => {
-			p.Icon.AddComponent<TweenScale>();
-			p.blackFadeEffect.AddComponent<TweenAlpha>().onFinished.Add(new EventDelegate(p.OnFadeFinished));
-		});
-		EngineLoop.RunFrame();
-		var lines = new System.Collections.Generic.List<string>();
-		Assert.True(TestGame.Run(() => {
-			if (!MenuStoryPageController.IsShowingMenuStorySerif) return FooterMenuRuntimeModel.Get().PageName == "menu_story_page" && !Singleton<PageSwitchManager>.Instance.IsPageSwitching();
-			if (talk.LabelContent.GetComponent<CustomTypewriterEffect>() == null && !lines.Contains(talk.LabelContent.text)) lines.Add(talk.LabelContent.text);
-			if (talk.NGUICamera.eventReceiverMask != 1 << Config.LAYER_NONE) talk.OnFrameButtonClicked();
-			return false;
-		}));
-		UnityEngine.Object.Destroy(talk.gameObject);
+		var lines = TestGame.Conversation(() => MenuStoryPageController.IsShowingMenuStorySerif, "menu_story_page");
 		Assert.Equal(TestGame.Model<SerifListModel>().serifList.Select(l => l.serif), lines);
 		Assert.Contains("Quest 6", lines[0]);
 	}

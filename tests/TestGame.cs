@@ -367,4 +367,37 @@ public static class TestGame
 
 	// The step rows the quest selection page lists for the quest it centres.
 	public static SubQuestBaseController[] QuestSteps(QuestSelectionPageController page) => page.SubQuestUIGrid.GetComponentsInChildren<SubQuestBaseController>();
+
+	// A party slot's frame as the party pages' prefabs hold it: its controller with its backgrounds, status and change button.
+	public static void PartySlot(GameObject frame)
+	{
+		PartySelectBaseController c = Fill(frame.AddComponent<PartySelectBaseController>());
+		c.BGSprite = frame.AddComponent<UISprite>();
+		c.LeaderBG = "frame_leader";
+		c.FriendBG = "frame_partner";
+		c.NormalBG = "frame_normal";
+		c.Status.name = "Sprite_Status_Bg";
+		Fill(c.Status.AddComponent<UnitStatusBaseController>());
+		new GameObject("Button") { tag = "PartyEditUnit" }.transform.parent = c.ChangeUnit.transform;
+	}
+
+	// The conversation page as its prefab holds it, tapped a line at a time while `showing` holds; the lines it showed, once `page` is open again.
+	public static System.Collections.Generic.List<string> Conversation(Func<bool> showing, string page)
+	{
+		Singleton<DataBase>.Instance.DeleteModel<StoryMstModel>();
+		ConversationPageController talk = Prefab<ConversationPageController>(p => {
+			p.Icon.AddComponent<TweenScale>();
+			p.blackFadeEffect.AddComponent<TweenAlpha>().onFinished.Add(new EventDelegate(p.OnFadeFinished));
+		});
+		EngineLoop.RunFrame();
+		var lines = new System.Collections.Generic.List<string>();
+		Assert.True(Run(() => {
+			if (!showing()) return FooterMenuRuntimeModel.Get().PageName == page && !Singleton<PageSwitchManager>.Instance.IsPageSwitching();
+			if (talk.LabelContent.GetComponent<CustomTypewriterEffect>() == null && !lines.Contains(talk.LabelContent.text)) lines.Add(talk.LabelContent.text);
+			if (talk.NGUICamera.eventReceiverMask != 1 << Config.LAYER_NONE) talk.OnFrameButtonClicked();
+			return false;
+		}));
+		UnityEngine.Object.Destroy(talk.gameObject);
+		return lines;
+	}
 }

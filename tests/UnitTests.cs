@@ -128,20 +128,7 @@ public class UnitTests
 		detail.OnStoryButtonClicked(new GameObject(stories[0].questId.ToString()));
 		Assert.True(TestGame.Run(() => UnitDetailPageController.IsShowUnitStoryConversation && FooterMenuRuntimeModel.Get().PageName == "conversation_page" && !Singleton<PageSwitchManager>.Instance.IsPageSwitching()));
 		UnityEngine.Object.Destroy(detail.gameObject);
-		Singleton<DataBase>.Instance.DeleteModel<StoryMstModel>();
-		ConversationPageController talk = TestGame.Prefab<ConversationPageController>(p => {
-			p.Icon.AddComponent<TweenScale>();
-			p.blackFadeEffect.AddComponent<TweenAlpha>().onFinished.Add(new EventDelegate(p.OnFadeFinished));
-		});
-		EngineLoop.RunFrame();
-		var lines = new System.Collections.Generic.List<string>();
-		Assert.True(TestGame.Run(() => {
-			if (!UnitDetailPageController.IsShowUnitStoryConversation) return FooterMenuRuntimeModel.Get().PageName == "unit_detail_page" && !Singleton<PageSwitchManager>.Instance.IsPageSwitching();
-			if (talk.LabelContent.GetComponent<CustomTypewriterEffect>() == null && !lines.Contains(talk.LabelContent.text)) lines.Add(talk.LabelContent.text);
-			if (talk.NGUICamera.eventReceiverMask != 1 << Config.LAYER_NONE) talk.OnFrameButtonClicked();
-			return false;
-		}));
-		UnityEngine.Object.Destroy(talk.gameObject);
+		var lines = TestGame.Conversation(() => UnitDetailPageController.IsShowUnitStoryConversation, "unit_detail_page");
 		Assert.Equal(TestGame.Model<SerifListModel>().serifList.Select(l => l.serif), lines);
 	}
 
@@ -163,14 +150,7 @@ public class UnitTests
 				slot.parent = slots;
 				GameObject frame = new GameObject("Unit_Sprite_BG", typeof(BoxCollider));
 				frame.transform.parent = slot;
-				PartySelectBaseController c = TestGame.Fill(frame.AddComponent<PartySelectBaseController>());
-				c.BGSprite = frame.AddComponent<UISprite>();
-				c.LeaderBG = "frame_leader";
-				c.FriendBG = "frame_partner";
-				c.NormalBG = "frame_normal";
-				c.Status.name = "Sprite_Status_Bg";
-				TestGame.Fill(c.Status.AddComponent<UnitStatusBaseController>());
-				new GameObject("Button") { tag = "PartyEditUnit" }.transform.parent = c.ChangeUnit.transform;
+				TestGame.PartySlot(frame);
 			}
 		}
 	}
