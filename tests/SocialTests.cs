@@ -38,7 +38,8 @@ public class SocialTests
 		page.OnPopupYesButtonClicked();
 		Assert.True(TestGame.Run(() => TestGame.Model<UserDataModel>().ap == ap - open.abilityCostAp && TestGame.Model<PentagramTopModel>().userAbilityDetailList.Single(a => a.abilityMstId == open.abilityMstId).status == 2));
 		Assert.Equal(2, nodeOf(open.abilityMstId).model.status);
-		Assert.All(TestGame.Model<PentagramTopModel>().userAbilityDetailList.Where(a => a.abilityConditionList.Any(k => k.conditionType == 6 && k.conditionValue == open.abilityMstId)), a => Assert.Equal(1, a.status));
+		// Those derived from it open where the page draws them in an open ring (lit).
+		Assert.All(TestGame.Model<PentagramTopModel>().userAbilityDetailList.Where(a => a.abilityConditionList.Any(k => k.conditionType == 6 && k.conditionValue == open.abilityMstId) && !Dark(nodeOf(a.abilityMstId))), a => Assert.Equal(1, a.status));
 
 		// Taken once, it is refused: the popup shows the server's message.
 		page.OnAbilityClicked(nodeOf(open.abilityMstId).gameObject);
@@ -46,6 +47,39 @@ public class SocialTests
 		page.OnPopupYesButtonClicked();
 		Assert.True(TestGame.Run(() => page.ErrorMsg.text.Length > 0));
 		Assert.Equal(ap - open.abilityCostAp, ReadUser().ap);
+	}
+
+	// A node the pentagram page draws dark: outside the rings open.
+	static bool Dark(PentagramBaseController node) => node.Img.color == new Color(0.2f, 0.2f, 0.2f);
+
+	[Fact]
+	public void PentagramDrawsTheOpenRingLitAndTakingItsLimitAbilityOpensTheNextRing()
+	{
+		TestGame.Switch("pentagram_page", new PentagramPagePretask());
+		PentagramPageController page = PentagramPage();
+		Func<int, UserAbilityDetailModel> served = id => TestGame.Model<PentagramTopModel>().userAbilityDetailList.Single(a => a.abilityMstId == id);
+		Func<int, bool> ringLit = ring => page.Parts[0].transform.FindChild("Sprite_bg_on" + ring).gameObject.activeSelf;
+
+		// Area 1's ring 1 (abilities 1-40) is open, lit with its nodes; its limit ring 2 (41-125) is closed, dark with its nodes.
+		Assert.True(ringLit(1));
+		Assert.False(ringLit(2));
+		Assert.False(Dark(PentagramNode(page, 1)));
+		Assert.False(Dark(PentagramNode(page, 8)));
+		Assert.True(Dark(PentagramNode(page, 41)));
+		Assert.Equal(0, served(41).status);
+
+		// Taking the ring's limit ability (8, after the one it derives from) opens ring 2: it and its nodes are lit, the next one can be taken.
+		foreach (int id in new[] { 1, 8 }.Where(id => served(id).status != 2)) {
+			TestGame.Server.User.ap += served(id).abilityCostAp;	// lent for it
+			page.OnAbilityClicked(PentagramNode(page, id).gameObject);
+			page.OnPopupYesButtonClicked();
+			Assert.True(TestGame.Run(() => served(id).status == 2));
+			page.OnPopupOKButtonClicked();
+		}
+		Assert.True(ringLit(2));
+		Assert.False(Dark(PentagramNode(page, 41)));
+		Assert.Equal(1, PentagramNode(page, 41).model.status);
+		UnityEngine.Object.Destroy(page.gameObject);
 	}
 
 	[Fact]

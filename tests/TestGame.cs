@@ -287,10 +287,12 @@ public static class TestGame
 		return c;
 	}
 
-	// The pentagram page as its prefab holds it: the chart's five area roots that its nodes and lines are drawn under, their templates.
+	// The pentagram page as its prefab holds it: the chart's five area roots that its nodes and lines are drawn under, their templates,
+	// each area's part with the backgrounds of its three rings lit when open.
 	public static PentagramPageController PentagramPage() => Prefab<PentagramPageController>(p => {
 		p.PentagramCamera.AddComponent<Camera>();
 		p.PentagramCamera.AddComponent<UICamera>();
+		foreach (GameObject part in p.Parts) for (int ring = 1; ring <= 3; ring++) Child(part, "Sprite_bg_on" + ring, typeof(UISprite));
 		GameObject chart = new GameObject("chart");
 		p.AbilityRoots = Enumerable.Range(1, 5).Select(i => new GameObject("area" + i)).ToArray();
 		foreach (GameObject root in p.AbilityRoots) root.transform.parent = chart.transform;

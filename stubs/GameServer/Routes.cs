@@ -208,6 +208,7 @@ public partial class GameServer
 			Use(c.Int("materia_mst_id"));
 			u.limitBreakLevel++;
 			u.limitMateriaCount++;
+			Stats(u);
 			return One(new LimitBreakResultModel { unitData = u, limitBreakInfo = new LimitBreakInfoModel { beforeUnitDetail = before, afterUnitDetail = u, price = new SellPriceModel() } });
 		});
 		On<UnitArmMateriaRes>("/unit/armMateria", c => {
@@ -235,19 +236,20 @@ public partial class GameServer
 			Medals(medalShop[4][2]);
 			foreach (UserAbilityDetailModel a in abilities) {
 				if (a.status == 2) user.ap += a.abilityCostAp;
-				a.status = a.abilityConditionList.Any(k => k.conditionType == 6) ? 0 : 1;
+				a.status = 0;
 			}
+			OpenAbilities();
 			return new object[] { N("info", "Ability points reset."), user };
 		});
 		On<PentagramTopRes>("/pentagram/top", null);
-		// Taking an ability spends its AP and opens those whose derived conditions (type 6) are all taken.
+		// Taking an ability spends its AP and opens those whose derived conditions (type 6) are all taken, in the rings open.
 		On<ProcessAbilityRes>("/pentagram/processAbility", c => {
 			UserAbilityDetailModel a = abilities.FirstOrDefault(x => x.userAbilityDataId == c.Int("data_id")) ?? throw new Fail(STATUS_BAD, "no ability " + c.Int("data_id"));
 			if (a.status != 1) throw new Fail(STATUS_BAD, "this ability cannot be taken");
 			if (user.ap < a.abilityCostAp) throw new Fail(STATUS_BAD, "not enough ability points");
 			user.ap -= a.abilityCostAp;
 			a.status = 2;
-			foreach (UserAbilityDetailModel n in abilities.Where(x => x.status == 0 && x.abilityConditionList.Where(k => k.conditionType == 6).All(k => abilities.Any(t => t.abilityMstId == k.conditionValue && t.status == 2)))) n.status = 1;
+			OpenAbilities();
 			return One(a);
 		});
 
@@ -526,7 +528,8 @@ public partial class GameServer
 	{
 		bool lump = c.Query["mission_id"] == null;
 		MissionDataModel[] done = info.missionDataList.Where(m => m.condition.status == 1 && (lump || m.missionMst.missionId == c.Int("mission_id"))).ToArray();
-		if (done.Length == 0) throw new Fail(STATUS_BAD, "no reward to receive");
+		// The pages read a refusal other than a full box as the error dialog's (status ERROR_API_STATUS and up).
+		if (done.Length == 0) throw new Fail(NetUIErrorController.ERROR_API_STATUS, "There is no reward to receive.");
 		if (presents.Count >= PRESENT_MAX) throw new Fail(STATUS_PRESENT_BOX_FULL, "The present box is full.");
 		MissionRewardModel[] rewards = done.SelectMany(m => m.rewardList).ToArray();
 		foreach (MissionDataModel m in done) m.condition.status = 2;
@@ -696,7 +699,7 @@ public partial class GameServer
 			foreach (PartyUnitDetailModel p in b.partyUnit) {
 				UnitSimpleModel u = units.FirstOrDefault(x => x.unitDataId == p.unitDataId);
 				if (u == null) continue;
-				unitEffects.Add(new UnitEffectModel { unitDataId = u.unitDataId, unitMstId = u.unitMstId, beforeExp = u.unitExp, beforeExpRaw = u.unitExp, beforeLevel = u.unitLevel, unitGainExp = unitExp, unitGainExpBoost = unitBoost, unitLevelMax = UNIT_MAX_LEVEL, unitLevelRank = u.unitMst.unitLevelRank });
+				unitEffects.Add(new UnitEffectModel { unitDataId = u.unitDataId, unitMstId = u.unitMstId, beforeExp = u.unitExp, beforeExpRaw = u.unitExp, beforeLevel = u.unitLevel, unitGainExp = unitExp, unitGainExpBoost = unitBoost, unitLevelMax = MaxLevel(u), unitLevelRank = u.unitMst.unitLevelRank });
 				u.unitExp += unitExp + unitBoost;
 				Stats(u);
 				unitEffects.Last().unitLevel = u.unitLevel;

@@ -44,6 +44,8 @@ public partial class GameServer
 
 	// Gate keys: four, as the competition top shows them (CompetitionTopPageController.GATE_KEY_MAX).
 	const int ATTRIBUTE_LEVEL_EXP = 100, GATE_KEY_MAX = 4, SUMMON_COST = 5, PRESENT_MAX = 100, UNIT_MAX_LEVEL = 50, NORMAL_SUMMON_ID = 2, NORMAL_SUMMON_POINTS = 10;
+	// Each of a unit's 4 limit breaks raises its max level by UNIT_ADD_LEVEL; its stats grow along their curve up to the top level.
+	const int UNIT_ADD_LEVEL = 5, UNIT_TOP_LEVEL = UNIT_MAX_LEVEL + UNIT_ADD_LEVEL * 4;
 	// The medal summon and its price in medals a summon; the limit materia a unit may take.
 	const int MEDAL_SUMMON_ID = 3, MEDAL_SUMMON_COST = 5, LIMIT_MATERIA_USES = 2;
 
@@ -66,7 +68,7 @@ public partial class GameServer
 			UnitMstModel u = Deep(new UnitMstModel {
 				unitMstId = m[0], name = "Unit" + m[0], shortName = "U" + m[0], rarity = m[1], attribute = m[2], evolutionUnitId = m[3], unitUniqueId = m[0] / 100, battleType = (m[0] / 100 - 1) % 4 + 1,
 				evolutionLevel = m[0] % 100 - 1, evolutionableLevel = 3, unitLevelRank = m[1], deckCost = m[1] * 3, img = "unit_" + m[0], assetName = "unit_" + m[0],
-				unitStatusMst = new UnitStatusMstModel { defaultHp = 300 * m[1], defaultAttack = 100 * m[1], defaultDefense = 50 * m[1], addHp = 30, addAttack = 10, addDefense = 5, defaultMaxLevel = UNIT_MAX_LEVEL, limitBreakLimit = 4, maxHp = 9999, maxAttack = 9999, maxDefense = 9999 }
+				unitStatusMst = new UnitStatusMstModel { defaultHp = 300 * m[1], defaultAttack = 100 * m[1], defaultDefense = 50 * m[1], addHp = 30, addAttack = 10, addDefense = 5, defaultMaxLevel = UNIT_MAX_LEVEL, addLevel = UNIT_ADD_LEVEL, limitBreakLimit = 4, maxHp = 9999, maxAttack = 9999, maxDefense = 9999, growthFactor = 1.2, growthLimitLevel = UNIT_TOP_LEVEL }
 			}, 2);
 			masters[u.unitMstId] = u;
 		}
@@ -123,7 +125,10 @@ public partial class GameServer
 		provided["PresentBoxTopModel"] = () => new PresentBoxTopModel { presentList = Newest().ToArray(), unitCount = units.Count, user = user, presentDeleteInfo = new PresentDeleteInfoModel() };
 		abilities.Add(new UserAbilityDetailModel { abilityMstId = 1, userAbilityDataId = 501, area = 1, status = 1, abilityCostAp = 1, abilityName = "Flame claw I", abilityStatement = "Fire units attack +30", abilityImg = "btn_fire", positiony = 150, abilityConditionList = new[] { new AbilityConditionDetailModel { conditionType = 1, conditionValue = 1 } } });
 		abilities.Add(new UserAbilityDetailModel { abilityMstId = 41, userAbilityDataId = 502, area = 1, status = 0, abilityCostAp = 1, abilityName = "Flame gift I", abilityStatement = "Fire units HP +50", abilityImg = "btn_fire", positiony = 250, abilityConditionList = new[] { new AbilityConditionDetailModel { conditionType = 6, conditionValue = 1 } } });
-		provided["PentagramTopModel"] = () => new PentagramTopModel { userAbilityDetailList = abilities.ToArray(), userAttributeData = Enumerable.Range(1, 5).Select(a => new UserAttributeDetailModel { attribute = a, attributeLevel = AttributeLevel(a) }).ToArray(), userLimitRingList = new UserLimitRingModel[0] };
+		// Area 1's limit ability (its outer node, 8): taking it opens the area's limit ring 2.
+		abilities.Add(new UserAbilityDetailModel { abilityMstId = 8, userAbilityDataId = 503, area = 1, status = 0, abilityCostAp = 1, abilityName = "Ice-flame barrier I", abilityStatement = "Paralysis evasion +2%", abilityImg = "btn_red", positiony = 200, abilityConditionList = new[] { new AbilityConditionDetailModel { conditionType = 1, conditionValue = 1 }, new AbilityConditionDetailModel { conditionType = 6, conditionValue = 1 } } });
+		provided["PentagramTopModel"] = () => new PentagramTopModel { userAbilityDetailList = abilities.ToArray(), userAttributeData = Enumerable.Range(1, 5).Select(a => new UserAttributeDetailModel { attribute = a, attributeLevel = AttributeLevel(a) }).ToArray(),
+			userLimitRingList = Enumerable.Range(1, 5).SelectMany(area => Enumerable.Range(1, 3).Select(ring => new UserLimitRingModel { limitRingMstId = (area - 1) * 10 + ring, status = RingOpen(area, ring) ? 1 : 0 })).ToArray() };
 		provided["MissionListModel"] = () => { missions.isPresentBoxMaxLimit = presents.Count >= PRESENT_MAX; return missions; };
 		provided["MateriaMstListModel"] = () => new MateriaMstListModel { materiaMstList = materia.ToArray() };
 		provided["UserMateriaDataModel"] = () => new UserMateriaDataModel { userMateriaData = materia.ToArray(), restrictedLimitMateriaCount = LIMIT_MATERIA_USES };
@@ -137,7 +142,7 @@ public partial class GameServer
 		provided["BattleDataModel"] = () => battle;
 		provided["BoostItemInfoDataModel"] = () => new BoostItemInfoDataModel { boostItemInfoData = boostItems.ToArray() };
 		provided["UnitSimpleModel"] = Leader;
-		provided["LevelMstListModel"] = () => new LevelMstListModel { levelMstList = Enumerable.Range(1, 5).SelectMany(rank => Enumerable.Range(1, UNIT_MAX_LEVEL).Select(level => new LevelMstModel { unitLevelRank = rank, level = level, exp = UnitExp(level) })).ToArray() };
+		provided["LevelMstListModel"] = () => new LevelMstListModel { levelMstList = Enumerable.Range(1, 5).SelectMany(rank => Enumerable.Range(1, UNIT_TOP_LEVEL).Select(level => new LevelMstModel { unitLevelRank = rank, level = level, exp = UnitExp(level) })).ToArray() };
 		provided["loginBonusResult"] = LoginBonus;
 		provided["PartnerDataModel[]"] = () => players.Values.Select(p => new PartnerDataModel { userData = p.userData, leaderUnit = PartyUnit(p.leaderUnitData, 0), isFriend = friends.Contains(p.userData.uid), takeBattleGachaPoint = friends.Contains(p.userData.uid) ? 10 : 5 }).ToArray();
 	}
@@ -191,14 +196,25 @@ public partial class GameServer
 	// The exp a unit needs for a level, as the level table served says.
 	static int UnitExp(int level) => 100 * (level - 1) * (level - 1);
 
-	// Level from exp, stats and sale price from the master.
+	// A unit's max level, as the client counts it: the master's, raised by each limit break.
+	static int MaxLevel(UnitSimpleModel u) => u.unitMst.unitStatusMst.defaultMaxLevel + u.unitMst.unitStatusMst.addLevel * u.limitBreakLevel;
+
+	// A stat at the unit's level on the master's growth curve (as the enhancement page previews it), with what each limit break adds.
+	static int Grown(int min, int max, int add, UnitSimpleModel u)
+	{
+		UnitStatusMstModel s = u.unitMst.unitStatusMst;
+		return (int)(((max - min) * UnityEngine.Mathf.Pow((float)(u.unitLevel - 1) / (float)(s.growthLimitLevel - 1), (float)s.growthFactor)) + (float)min + add * u.limitBreakLevel);
+	}
+
+	// Level from exp up to the max level, stats (with the union's per extend level) and sale price from the master.
 	static void Stats(UnitSimpleModel u)
 	{
 		UnitStatusMstModel s = u.unitMst.unitStatusMst;
-		u.unitLevel = Enumerable.Range(1, UNIT_MAX_LEVEL).Last(level => UnitExp(level) <= u.unitExp);
-		u.hp = u.baseHp = u.originHp = s.defaultHp + s.addHp * (u.unitLevel - 1 + u.extendHpLv);
-		u.attack = u.baseAttack = u.originAttack = s.defaultAttack + s.addAttack * (u.unitLevel - 1 + u.extendAttackLv);
-		u.defense = u.baseDefense = u.originDefense = s.defaultDefense + s.addDefense * (u.unitLevel - 1 + u.extendDefenseLv);
+		GrowupValueModel extend = unionMst.growupValue;
+		u.unitLevel = Enumerable.Range(1, MaxLevel(u)).Last(level => UnitExp(level) <= u.unitExp);
+		u.hp = u.baseHp = u.originHp = Grown(s.defaultHp, s.maxHp, s.addHp, u) + extend.hp * u.extendHpLv;
+		u.attack = u.baseAttack = u.originAttack = Grown(s.defaultAttack, s.maxAttack, s.addAttack, u) + extend.attack * u.extendAttackLv;
+		u.defense = u.baseDefense = u.originDefense = Grown(s.defaultDefense, s.maxDefense, s.addDefense, u) + extend.defense * u.extendDefenseLv;
 		u.extendTotalLv = u.extendHpLv + u.extendAttackLv + u.extendDefenseLv;
 		u.sellInfo = new SellPriceModel { virtualMoney = 100 * u.unitMst.rarity * u.unitLevel, unitGrowthPoint = 10 * u.unitMst.rarity, medal = u.unitMst.rarity >= 4 ? 1 : 0 };
 	}
@@ -238,6 +254,18 @@ public partial class GameServer
 	}
 
 	int AttributeLevel(int attribute) => 1 + attributeExp[attribute] / ATTRIBUTE_LEVEL_EXP;
+
+	// An ability's ring, by its id as the pentagram page bands them: 1-40 ring 1, 41-125 ring 2, 126-240 ring 3.
+	static int Ring(int abilityMstId) => abilityMstId <= 40 ? 1 : abilityMstId <= 125 ? 2 : 3;
+
+	// An area's ring 1 is open from the start; its limit ring 2 opens once the area's limit ability (its outer node 8, 16, 24, 32 or 40) is taken.
+	bool RingOpen(int area, int ring) => ring == 1 || ring == 2 && abilities.Any(a => a.area == area && a.abilityMstId == area * 8 && a.status == 2);
+
+	// Closed abilities in an open ring whose derived abilities (conditions of type 6) are all taken can be taken.
+	void OpenAbilities()
+	{
+		foreach (UserAbilityDetailModel n in abilities.Where(x => x.status == 0 && RingOpen(x.area, Ring(x.abilityMstId)) && x.abilityConditionList.Where(k => k.conditionType == 6).All(k => abilities.Any(t => t.abilityMstId == k.conditionValue && t.status == 2)))) n.status = 1;
+	}
 
 	FriendDataModel[] Players(IEnumerable<int> uids) => uids.Select(uid => players[uid]).ToArray();
 
