@@ -340,6 +340,27 @@ public class SocialTests
 		page = open();
 		Assert.NotEmpty(page.MissionListNormal.Grid.GetComponentsInChildren<MissionBaseController>());
 		Assert.Null(rowOf());
+
+		// On the normal tab, receive all takes what else is cleared; with nothing cleared it is refused: the error dialog shows over the
+		// page, which takes taps again once the dialog is closed.
+		UICamera input = page.NGUICamera.GetComponent<UICamera>();
+		TestGame.Click(page.LeftButton.NormalButton);
+		if (TestGame.Model<MissionListModel>().normalMission[0].missionDataList.Any(m => m.condition.status == (int)MissionCondition.CLEAR)) {
+			TestGame.Click(page.AllReceiveButton);
+			Assert.True(TestGame.Run(() => page.PopupWindow.OkButton.activeSelf && page.PopupWindow.Contents.activeSelf));
+			TestGame.Click(page.PopupWindow.OkButton);
+			Assert.True(TestGame.Run(() => input.eventReceiverMask == 1 << Config.LAYER_DEFAULT && !Singleton<PageSwitchManager>.Instance.IsPageSwitching()));
+		}
+		GameObject dialog = Singleton<PageSwitchManager>.Instance.ErrorUI;
+		dialog.GetComponent<NetUIErrorController>().ResetReturn();	// what the pages destroyed before left for the dialog's closing
+		TestGame.Click(page.AllReceiveButton);
+		Assert.True(TestGame.Run(() => dialog.activeSelf));
+		Assert.Equal(NetUIErrorController.ERROR_API_STATUS, dialog.GetComponent<NetUIErrorController>().ErrorNo);
+		Assert.Equal(1 << Config.LAYER_2DPOPUP, (int)input.eventReceiverMask);
+		dialog.GetComponent<NetUIErrorController>().OnCenterReturnButtonClicked();
+		Assert.False(dialog.activeSelf);
+		Assert.Equal(1 << Config.LAYER_DEFAULT, (int)input.eventReceiverMask);
+		Assert.True(TestGame.Run(() => !Singleton<PageSwitchManager>.Instance.IsPageSwitching()));
 		UnityEngine.Object.Destroy(page.gameObject);
 	}
 
