@@ -130,23 +130,7 @@ public class SocialTests
 		MateriaData rise = owned.First(m => m.type == ItemListPageController.TYPE_RIZE && m.num > 0), limit = owned.First(m => m.type == ItemListPageController.TYPE_LIMIT && m.num > 0);
 
 		// The page lists the materia of each tab in its grid, a row per materia; a tapped row opens its confirm, OK arms it, and the selected unit becomes the server's.
-		ItemListPageController page = Prefab<ItemListPageController>(p => {
-			var r = p.Material.RiseMaterial;
-			foreach (GameObject label in new[] { r.Confirm1PopupLeftExplain, r.Confirm1PopupRightExplain, r.Confirm2Title, r.Confirm2Explain, r.Confirm3MaterialName, r.Confirm3MaterialDescription }) label.AddComponent<UILabel>();
-			foreach (GameObject popup in new[] { r.Confirm1Popup, r.Confirm2Popup, r.Confirm3Popup, p.Material.LimitMaterial.Confirm1Popup, p.Material.LimitMaterial.Confirm3Popup }) popup.SetActive(false);
-			foreach (GameObject b in new[] { p.Button1, p.Button2, p.Button3, p.Button4 }) b.AddComponent<UIToggle>();
-			foreach (GameObject grid in new[] { p.BoostItem.UIGrid, r.UIGrid, p.Material.LimitMaterial.UIGrid, p.Material.EvolutionMaterial.UIGrid }) grid.AddComponent<UIGrid>();
-			p.BoostItem.BoostItemBase.transform.parent = p.BoostItem.UIGrid.transform;
-			Fill(p.BoostItem.BoostItemBase.AddComponent<BoostItemBaseController>());
-			p.Material.EvolutionMaterial.MaterialBase.transform.parent = p.Material.EvolutionMaterial.UIGrid.transform;
-			Fill(p.Material.EvolutionMaterial.MaterialBase.AddComponent<EvolutionMaterialBaseController>());
-			foreach (var tab in new[] { new { Base = r.MaterialBase, Grid = r.UIGrid }, new { Base = p.Material.LimitMaterial.MaterialBase, Grid = p.Material.LimitMaterial.UIGrid } }) {
-				tab.Base.transform.parent = tab.Grid.transform;
-				MaterialBaseController template = Fill(tab.Base.AddComponent<MaterialBaseController>());
-				template.grayOut.SetActive(false);
-				template.Hint.SetActive(false);
-			}
-		});
+		ItemListPageController page = ItemListPage();
 		Func<GameObject, MateriaData, GameObject> row = (grid, m) => grid.GetComponentsInChildren<MaterialBaseController>().Single(b => b.materiaData != null && b.materiaData.materiaMstId == m.materiaMstId).gameObject;
 		Action<GameObject> tap = button => { Assert.True(TestGame.Run(() => button.GetComponent<UICustomButtonMessage>() != null)); button.SendMessage("OnClick"); };
 		tap(row(page.Material.RiseMaterial.UIGrid, rise));

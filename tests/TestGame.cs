@@ -303,6 +303,26 @@ public static class TestGame
 		new GameObject("Sprite_Line", typeof(UISprite)).transform.parent = p.LineBase.transform;
 	});
 
+	// The item list page as its prefab holds it: its tabs' toggles and grids, each with its row template (boost items, rise, limit and
+	// evolution materials), the materia confirm popups hidden.
+	public static ItemListPageController ItemListPage() => Prefab<ItemListPageController>(p => {
+		var r = p.Material.RiseMaterial;
+		foreach (GameObject label in new[] { r.Confirm1PopupLeftExplain, r.Confirm1PopupRightExplain, r.Confirm2Title, r.Confirm2Explain, r.Confirm3MaterialName, r.Confirm3MaterialDescription }) label.AddComponent<UILabel>();
+		foreach (GameObject popup in new[] { r.Confirm1Popup, r.Confirm2Popup, r.Confirm3Popup, p.Material.LimitMaterial.Confirm1Popup, p.Material.LimitMaterial.Confirm3Popup }) popup.SetActive(false);
+		foreach (GameObject b in new[] { p.Button1, p.Button2, p.Button3, p.Button4 }) b.AddComponent<UIToggle>();
+		foreach (GameObject grid in new[] { p.BoostItem.UIGrid, r.UIGrid, p.Material.LimitMaterial.UIGrid, p.Material.EvolutionMaterial.UIGrid }) grid.AddComponent<UIGrid>();
+		p.BoostItem.BoostItemBase.transform.parent = p.BoostItem.UIGrid.transform;
+		Fill(p.BoostItem.BoostItemBase.AddComponent<BoostItemBaseController>());
+		p.Material.EvolutionMaterial.MaterialBase.transform.parent = p.Material.EvolutionMaterial.UIGrid.transform;
+		Fill(p.Material.EvolutionMaterial.MaterialBase.AddComponent<EvolutionMaterialBaseController>());
+		foreach (var tab in new[] { new { Base = r.MaterialBase, Grid = r.UIGrid }, new { Base = p.Material.LimitMaterial.MaterialBase, Grid = p.Material.LimitMaterial.UIGrid } }) {
+			tab.Base.transform.parent = tab.Grid.transform;
+			MaterialBaseController template = Fill(tab.Base.AddComponent<MaterialBaseController>());
+			template.grayOut.SetActive(false);
+			template.Hint.SetActive(false);
+		}
+	});
+
 	// The node the pentagram page drew for an ability.
 	public static PentagramBaseController PentagramNode(PentagramPageController page, int abilityMstId) => page.AbilityRoots.SelectMany(r => r.GetComponentsInChildren<PentagramBaseController>()).Single(n => n.model.abilityMstId == abilityMstId);
 

@@ -218,7 +218,91 @@ public class UnitTests
 		UnityEngine.Object.Destroy(bases.gameObject);
 		UserDataModel user = TestGame.ReadUser();
 
-		// Its Plus button previews one level more: growth points to the level's exp in the table, and gold.
+		// Its Plus button previews one level more: growth points to the level's exp in the table, and gold, and the stats it gives.
+		EnhancementPageController page = EnhancementPage();
+		TestGame.Click(page.PlusButton);
+		int points = TestGame.Model<LevelMstListModel>().GetExpByRankLevel(unit.unitMst.unitLevelRank, unit.unitLevel + 1) - unit.unitExp;
+		Assert.Equal("消費強化 [feb00a]" + points + "[-]Pt", page.LabelConsumePoint.text);
+		int gold = int.Parse(page.LabelConsumeGold.text);
+		Assert.True(gold > 0);
+		string[] preview = { page.LabelAfterHp.text, page.LabelAfterAtk.text, page.LabelAfterDef.text };
+
+		// Its Enhance button spends them; the page shows the unit a level up.
+		TestGame.Click(page.EnhanceButton);
+		Assert.True(TestGame.Run(() => page.EnhanceEffect.activeSelf));
+		Assert.Equal(unit.unitLevel + 1 + "/", page.LabelLv.text.Substring(0, page.LabelLv.text.IndexOf('/') + 1));
+		Assert.Same(page.Num_M[1], page.NumM_Obj[2].renderer.material.mainTexture);
+		UnityEngine.Object.Destroy(page.gameObject);
+		UserDataModel later = TestGame.ReadUser();
+		Assert.Equal(user.unitGrowthPoint - points, later.unitGrowthPoint);
+		Assert.Equal(user.virtualMoney - gold, later.virtualMoney);
+		UnitSimpleModel enhanced = TestGame.Units().Single(u => u.unitDataId == unit.unitDataId);
+		Assert.Equal(unit.unitLevel + 1, enhanced.unitLevel);
+		// The stats previewed (each a gain) are the ones the server gives.
+		Assert.Equal(new[] { enhanced.hp, enhanced.attack, enhanced.defense }.Zip(new[] { unit.hp, unit.attack, unit.defense }, (now, was) => "[FEB00A]" + now + "[-] [4ac11a](+" + (now - was) + ")[-]"), preview);
+	}
+
+	[Fact]
+	public void LimitBreakRaisesTheMaxLevelByItsAddLevelAndTheUnitLevelsPastItsOldCap()
+	{
+		// Growth points and gold lent for the levels, given back at the end.
+		UserDataModel lender = TestGame.Server.User;
+		int growth = lender.unitGrowthPoint, money = lender.virtualMoney;
+		lender.unitGrowthPoint = lender.virtualMoney = 10000000;
+		try {
+			UnitSimpleModel unit = TestGame.Units().First(u => !u.includeParty && u.limitBreakLevel == 0 && u.limitMateriaCount == 0);
+			int cap = unit.unitStatusMst.defaultMaxLevel, add = unit.unitStatusMst.addLevel;
+			Func<UnitSimpleModel, EnhancementPageController> enhancement = u => {
+				UnitSelectedModel selected = ScriptableObject.CreateInstance<UnitSelectedModel>();
+				selected.unitModel = u;
+				Singleton<DataBase>.Instance.SetModel(selected);
+				Switch("enhancement_page", new EnhancementPagePretask());
+				return EnhancementPage();
+			};
+
+			// On the enhancement page, Plus goes up to the unit's max level and Enhance raises it there.
+			EnhancementPageController page = enhancement(unit);
+			while (page.PlusButton.collider.enabled) TestGame.Click(page.PlusButton);
+			Assert.StartsWith("[FEB00A]" + cap + "[-]/" + cap + " ", page.LabelAfterLv.text);
+			TestGame.Click(page.EnhanceButton);
+			Assert.True(TestGame.Run(() => page.EnhanceEffect.activeSelf));
+			UnityEngine.Object.Destroy(page.gameObject);
+			unit = TestGame.Units().Single(u => u.unitDataId == unit.unitDataId);
+			Assert.Equal(cap, unit.unitLevel);
+
+			// A limit materia on the item list page breaks its limit: its confirm tells the max level's rise, the master's addLevel.
+			UnitSelectedModel broken = ScriptableObject.CreateInstance<UnitSelectedModel>();
+			broken.unitModel = unit;
+			Singleton<DataBase>.Instance.SetModel(broken);
+			TestGame.Switch("item_list_page", new ItemListPagePretask(ItemListPageController.SETTINGS_RIZE_MATERIA, ItemListPageController.SEND_TYPE_USE_MATERIAL));
+			MateriaData limit = TestGame.Model<UserMateriaDataModel>().userMateriaData.First(m => m.type == ItemListPageController.TYPE_LIMIT && m.num > 0);
+			ItemListPageController items = TestGame.ItemListPage();
+			TestGame.Click(items.Material.LimitMaterial.UIGrid.GetComponentsInChildren<MaterialBaseController>().Single(b => b.materiaData != null && b.materiaData.materiaMstId == limit.materiaMstId).gameObject);
+			TestGame.Click(items.Material.LimitMaterial.Confirm1PopupOkButton);
+			Assert.True(TestGame.Run(() => items.Material.LimitMaterial.Confirm3Popup.activeSelf));
+			Assert.True(add > 0);
+			Assert.Equal("+" + add, items.Material.LimitMaterial.Confirm3MaxLevel.text);
+			UnityEngine.Object.Destroy(items.gameObject);
+
+			// Back on the enhancement page with the broken unit, Plus goes past the old cap and Enhance gives that level.
+			page = enhancement(TestGame.Model<UnitSelectedModel>().unitModel);
+			Assert.Equal(cap + "/" + (cap + add), page.LabelLv.text);
+			TestGame.Click(page.PlusButton);
+			Assert.StartsWith("[FEB00A]" + (cap + 1) + "[-]/" + (cap + add) + " ", page.LabelAfterLv.text);
+			TestGame.Click(page.EnhanceButton);
+			Assert.True(TestGame.Run(() => page.EnhanceEffect.activeSelf));
+			UnityEngine.Object.Destroy(page.gameObject);
+			Assert.Equal(cap + 1, TestGame.Units().Single(u => u.unitDataId == unit.unitDataId).unitLevel);
+		} finally {
+			lender.unitGrowthPoint = growth;
+			lender.virtualMoney = money;
+		}
+	}
+
+	// The enhancement page as its prefab holds it (its unit card, Plus button's long press, gauge, level-up digits, camera), for the unit
+	// selected; past the help a first visit opens.
+	static EnhancementPageController EnhancementPage()
+	{
 		EnhancementPageController page = TestGame.Prefab<EnhancementPageController>(p => {
 			p.UnitBase = Card().gameObject;
 			p.PlusButton.AddComponent<LongPressTrigger>();
@@ -230,23 +314,8 @@ public class UnitTests
 			p.HelpWindow.SetActive(false);
 			p.EnhanceEffect.SetActive(false);
 		});
-		if (page.HelpWindow.activeSelf) TestGame.Click(page.HelpCloseButton);	// the help a first visit opens
-		TestGame.Click(page.PlusButton);
-		int points = TestGame.Model<LevelMstListModel>().GetExpByRankLevel(unit.unitMst.unitLevelRank, unit.unitLevel + 1) - unit.unitExp;
-		Assert.Equal("消費強化 [feb00a]" + points + "[-]Pt", page.LabelConsumePoint.text);
-		int gold = int.Parse(page.LabelConsumeGold.text);
-		Assert.True(gold > 0);
-
-		// Its Enhance button spends them; the page shows the unit a level up.
-		TestGame.Click(page.EnhanceButton);
-		Assert.True(TestGame.Run(() => page.EnhanceEffect.activeSelf));
-		Assert.Equal(unit.unitLevel + 1 + "/", page.LabelLv.text.Substring(0, page.LabelLv.text.IndexOf('/') + 1));
-		Assert.Same(page.Num_M[1], page.NumM_Obj[2].renderer.material.mainTexture);
-		UnityEngine.Object.Destroy(page.gameObject);
-		UserDataModel later = TestGame.ReadUser();
-		Assert.Equal(user.unitGrowthPoint - points, later.unitGrowthPoint);
-		Assert.Equal(user.virtualMoney - gold, later.virtualMoney);
-		Assert.Equal(unit.unitLevel + 1, TestGame.Units().Single(u => u.unitDataId == unit.unitDataId).unitLevel);
+		if (page.HelpWindow.activeSelf) TestGame.Click(page.HelpCloseButton);
+		return page;
 	}
 
 	// The evolution page's prefab: the material slots' covers, the gauges' segments, the Evolve button's label, the card it shows.
