@@ -422,6 +422,15 @@ public class BattleTests
 		}
 	}
 
+	// The battle page kept by the page loader under its name, as the battle's switch leaves it: a later switch to it resumes it.
+	static void Loaded(GameObject page)
+	{
+		PageRoot root = page.GetComponent<BattleMainPage>();
+		var pages = (Dictionary<string, PageRoot>)typeof(PageLoader).GetField("pages", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Singleton<PageLoader>.Instance);
+		pages["battle_page"] = root;
+		typeof(PageRoot).GetField("opened", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(root, true);
+	}
+
 	[Fact]
 	public void PartyFelledBeforeAnyEnemyFallsReachesContinueAndComesBackWithTheServedRecovery()
 	{
@@ -430,25 +439,63 @@ public class BattleTests
 		Toughen(model.wave.SelectMany(w => w.enemy));
 		GameObject page;
 		var context = BattlePage(model, out page);
-		int enemies = context.enemies.Count;
+		Loaded(page);
+		int enemies = context.enemies.Count, party = context.startData.players.Count(u => u != null);
+		UserDataModel user = TestGame.Server.User;
+		int coin = user.coin;
+		string name = "battle_scene_pages/battle_result_continue_page";
 		Singleton<DataBase>.Instance.DeleteModel<BattleResultShowModel>();
-		Assert.True(EngineLoop.RunUntil(() => context.players.Count == 0, 20000));
-		Assert.Equal(enemies, context.enemies.Count);
+		try {
+			Assert.True(EngineLoop.RunUntil(() => context.players.Count == 0, 20000));
+			Assert.Equal(enemies, context.enemies.Count);
 
-		// The lose handler shows the enemy that felled the party and opens the continue page, whose pretask fetches the offer.
-		Assert.True(TestGame.Run(() => TestGame.Model<BattleResultShowModel>() != null && TestGame.Model<BattleContinueModel>() != null && !Singleton<PageSwitchManager>.Instance.IsPageSwitching()));
-		Assert.Contains(TestGame.Model<BattleResultShowModel>().lastAttackEnemyName, model.wave[0].enemy.Select(e => e.enemyname));
-		BattleContinueModel offer = TestGame.Model<BattleContinueModel>();
-		Assert.Equal(TestGame.Server.User.coin, offer.holdSummonStone);
-		Assert.NotEmpty(offer.productList);
+			// The lose handler shows the enemy that felled the party and opens the continue page, whose pretask fetches the offer.
+			Assert.True(TestGame.Run(() => TestGame.Model<BattleResultShowModel>() != null && TestGame.Model<BattleContinueModel>() != null && !Singleton<PageSwitchManager>.Instance.IsPageSwitching()));
+			Assert.Contains(TestGame.Model<BattleResultShowModel>().lastAttackEnemyName, model.wave[0].enemy.Select(e => e.enemyname));
+			BattleContinueModel offer = TestGame.Model<BattleContinueModel>();
+			Assert.Equal(user.coin, offer.holdSummonStone);
+			Assert.NotEmpty(offer.productList);
 
-		// Continuing returns to the battle page, which revives the party with the served recovery.
-		page.GetComponent<BattleMainPage>().Resume();
-		EngineLoop.RunFrame();
-		Assert.Equal(context.startData.players.Count(u => u != null), context.players.Count);
-		Assert.True(offer.recoveryVolume > 0);
-		Assert.All(context.players, p => Assert.Equal(p.unitContext.initialParameter.hp * offer.recoveryVolume / 100, p.unitContext.parameter.hp));
-		Object.Destroy(page);
+			// The continue page as its prefab holds it, loaded as that switch asks: it shows the offer.
+			var prefab = new GameObject(name);
+			prefab.transform.parent = Prefabs.transform;
+			TestGame.Fill(prefab.AddComponent<BattleResultContinuePageController>());
+			Singleton<PageLoader>.Instance.AddLoad(prefab);
+			var shown = Singleton<PageLoader>.Instance.GetPage(name).GetComponent<BattleResultContinuePageController>();
+			Assert.Equal(offer.message, shown.MessageLabel.text);
+
+			// Without a summon stone its Continue is refused and says so; the party stays felled.
+			user.coin = 0;
+			TestGame.Click(shown.ContinueButton);
+			Assert.True(TestGame.Run(() => shown.MessageLabel.text != offer.message && !Singleton<PageSwitchManager>.Instance.IsPageSwitching()));
+			Assert.Equal("Not enough summon stones.", shown.MessageLabel.text);
+			Assert.True(shown.gameObject.activeSelf);
+			Assert.Empty(context.players);
+
+			// With one, Continue spends it and returns to the battle page, which revives the party with the served recovery.
+			user.coin = 1;
+			TestGame.Click(shown.ContinueButton);
+			Assert.True(TestGame.Run(() => context.players.Count == party));
+			Assert.All(context.players, p => Assert.Equal(p.unitContext.initialParameter.hp * offer.recoveryVolume / 100, p.unitContext.parameter.hp));
+			Assert.True(offer.recoveryVolume > 0);
+			Assert.Equal(0, user.coin);
+			Assert.False(shown.gameObject.activeSelf);
+
+			// Felled again, the page shows once more; Give up sends the lost result, telling of the stone spent, with the result page's pretask.
+			Singleton<DataBase>.Instance.DeleteModel<BattleEffectModel>();
+			Assert.True(EngineLoop.RunUntil(() => context.players.Count == 0, 20000));
+			Assert.True(TestGame.Run(() => shown.gameObject.activeSelf));
+			TestGame.Click(shown.GiveUpButton);
+			Assert.True(TestGame.Run(() => TestGame.Model<BattleEffectModel>() != null && !Singleton<PageSwitchManager>.Instance.IsPageSwitching()));
+			Assert.False(TestGame.Model<BattleResultModel>().win);
+			Assert.True(TestGame.Model<BattleResultModel>().useSummonstoneContinued);
+			Assert.Equal(0, TestGame.Model<BattleEffectModel>().score);
+			Assert.False(shown.gameObject.activeSelf);
+		} finally {
+			user.coin = coin;
+			Singleton<PageLoader>.Instance.DestroyPage(name);
+			Singleton<PageLoader>.Instance.DestroyPage("battle_page");
+		}
 	}
 
 	[Fact]

@@ -364,6 +364,8 @@ public partial class GameServer
 			Pending(c.Int("battle_id"));
 			return One(new BattleContinueModel { recoveryType = 1, recoveryVolume = 100, recoveryResult = 1, holdSummonStone = user.coin, productList = Products(), shopEnable = true, message = "Continue for 1 summon stone?" });
 		});
+		// Continuing the battle under way costs one summon stone; short of it, the continue is refused with status 1 (not enough stones).
+		On<SummonstoneContinueRes>("/battle/summonstone_continue", c => { Pending(c.Int("battle_id")); Pay(1); return None; });
 		On<BattleNormalSubmitRes>("/battle/can_submit_normal_ss", null);
 		On<BattleNormalSubmitRes>("/battle/completed_normal_ss", null);
 		On<BaseMsgPackDataRes>("/battle/completed_achievement_ss", null);
