@@ -153,6 +153,17 @@ public class SummonShopTests
 		Assert.True(TestGame.Model<UnitListModel>().needGetApi);
 		Assert.Equal(before.medal - 20, TestGame.ReadUser().medal);
 		Assert.Equal(units + 2, owned());
+
+		// One more right after home, which drops the unit list: its result shows, with the medals left in the header.
+		TestGame.Switch("home_page", new HomePagePretask(true));
+		Assert.Null(TestGame.Model<UnitListModel>());
+		top.OnPopupCancelButtonClicked();
+		top.ExecuteMedalTradeStart(JSONObject.Parse("{\"medal_shop_mst_id\":1,\"medal_shop_trade_num\":1,\"use_medal_num\":10,\"tab\":\"card\",\"medal_shop_mst_name\":\"VW5pdA==\"}"));
+		Assert.True(TestGame.Run(() => top.Popup.activeSelf));
+		top.OnPopupOKButtonClicked();
+		Assert.True(TestGame.Run(() => top.PopupReturnButton.activeSelf && Idle()));
+		Assert.Equal("Traded.", top.PopupContent.text);
+		Assert.Equal("[ffd11b]" + (before.medal - 30) + "[-]枚", top.MedalLabel.text);
 	}
 
 	[Fact]

@@ -756,11 +756,11 @@ public class SummonTopPageController : UIControllerBase
         PopupCancelButton.SetActive(false);
         PopupReturnButton.SetActive(true);
         if(res.header.IsSuccess()) {
-            // A trade that adds a unit (unitDataId not 0) marks the unit list for a refetch. This
-            // expects a UnitListModel to exist.
+            // A trade that adds a unit (unitDataId not 0) marks the unit list, when one is kept,
+            // for a refetch.
             if(res.medalShopTradeResult.addUnitDetail.unitDataId != 0) {
                 var userModel = Singleton<DataBase>.Instance.GetModel<UnitListModel>();
-                userModel.needGetApi = true;
+                if (userModel != null) userModel.needGetApi = true;
             }
             Singleton<DataBase>.Instance.SetModel<MedalShopTradeResultModel>(res.medalShopTradeResult);
             Singleton<DataBase>.Instance.SetModel<UserDataModel>(res.medalShopTradeResult.userData);
