@@ -526,6 +526,8 @@ public class QuestTests
 		user.gateKey = 0;
 		user.coin = System.Math.Max(user.coin, 1);
 		int coin = user.coin;
+		BattleSelectedModel selected = BattleSelectedModel.Get();
+		selected.battleType = BattleType.Joint;	// as a joint quest left it
 
 		// The home page's web view asks for the page by its name.
 		GameObject homeObject = new GameObject("HomePageController");
@@ -550,6 +552,21 @@ public class QuestTests
 		Assert.Equal(Color.white, page.GateKey.Key04.color);
 		Assert.Equal(CompetitionTopPageController.GATE_KEY_MAX, user.gateKey);
 		Assert.Equal(coin - 1, user.coin);
+
+		// Its Start opens the partner page for the competition quest served, and the battle then started is that competition's.
+		TestGame.Click(page.Confirm.CenterReturnButton);
+		Singleton<DataBase>.Instance.DeleteModel<PartnerDataModel[]>();
+		TestGame.Click(page.Top.StartButton);
+		Assert.True(TestGame.Run(() => TestGame.Model<PartnerDataModel[]>() != null && !Pages.IsPageSwitching()));
+		int quest = TestGame.Call<CompetitionQuestListRes>(done => MsgPackDataAPI.CreateConnection("/competition/get_competition_quest", done)).competitionQuestList[0].competitionQuestId;
+		Assert.Equal(BattleType.Competition, selected.battleType);
+		Assert.Equal(quest, selected.questId);
+		selected.partyDataId = TestGame.PartyWithUnits();
+		selected.IsPendingBattle = false;
+		selected.UseBoostItemList = string.Empty;
+		BattleDataModel battle = TestGame.StartBattle();
+		Assert.Equal((int)BattleType.Competition, battle.battleType);
+		Assert.Equal(quest, battle.competitionQuestId);
 		Object.Destroy(page.gameObject);
 	}
 }

@@ -2,7 +2,8 @@ using System.Collections.Generic;
 
 /// <summary>
 /// Loads the competition top page: its music and the competition top (CompetitionTopModel) fresh
-/// from the server, with the icons of the leader units it shows and, in an event, the title logo.
+/// from the server, with the icons of the leader units it shows and, in an event, the title logo;
+/// the competition quest served is selected as the battle that the page's Start leads to.
 /// </summary>
 public class CompetitionTopPagePretask : ConnectionTask
 {
@@ -14,6 +15,16 @@ public class CompetitionTopPagePretask : ConnectionTask
 	{
 		AddAssetbundleList("bgm", new List<string> { "bgm_home" }, false, false);
 		GetDataFromServer<CompetitionTopRequest, CompetitionTopModel>(OnReceiveCompetitionTop);
+		AddApiRequest(MsgPackDataAPI.CreateConnection<CompetitionQuestListRes>("/competition/get_competition_quest", OnReceiveCompetitionQuestList));
+	}
+
+	private void OnReceiveCompetitionQuestList(CompetitionQuestListRes res)
+	{
+		if (res.header.IsSuccess()) {
+			BattleSelectedModel battleSelectedModel = BattleSelectedModel.Get();
+			battleSelectedModel.battleType = BattleType.COMPETITION;
+			battleSelectedModel.questId = res.competitionQuestList[0].competitionQuestId;
+		}
 	}
 
 	private void OnReceiveCompetitionTop(CompetitionTopModel model)
