@@ -303,6 +303,20 @@ public class StartAndHomeTests
 		hud.SendMessage("retry");
 		Assert.True(TestGame.Run(() => { GUI.Press("Retry"); return signedIn; }, 5));
 		Object.Destroy(hud);
+
+		// Made the plug-in's UIController, as in its sample, the HUD's button signs in and its text shows the result: the device's id.
+		var native = Object.FindObjectOfType<NativePlugin.NativeInterfacePlugin>();
+		GameObject receiver = native.UIController;
+		var sampleHud = new GameObject("HUD_LoginRegisterButton").AddComponent<LoginPlugin.HUD_LoginRegisterButton>();
+		var shown = typeof(LoginPlugin.HUD_LoginRegisterButton).GetField("labelTextLoginResult", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+		native.UIController = sampleHud.gameObject;
+		try {
+			GUI.Press("Native login/register");
+			Assert.True(TestGame.Run(() => (string)shown.GetValue(sampleHud) == PlayerPrefs.GetString("device_uuid"), 5));
+		} finally {
+			native.UIController = receiver;
+			Object.Destroy(sampleHud.gameObject);
+		}
 	}
 
 	[Fact]

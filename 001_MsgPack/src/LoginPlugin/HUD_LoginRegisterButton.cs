@@ -94,7 +94,7 @@ namespace LoginPlugin
 			{
 				this.labelTextLoginResult = labelTextAfterClick;
 				loginRegisterButtonPushed = true;
-				// Starts the dot animation; it runs until setLoginResult or retry cancels it.
+				// Starts the dot animation; it runs until getLoginResult or retry cancels it.
 				InvokeRepeating("displayWaitingLabel",1.0F,1.0F);
 				Debug.Log("UNITY this.name "+ this.name);
 				NativeInterfacePlugin.LoginAndRegister();
@@ -186,7 +186,10 @@ namespace LoginPlugin
 			this.showDialog = true;
 		}
 
-		public void setLoginResult(string loginStatus)
+		// NativeInterfacePlugin answers its UIController by these names: a sign-in error opens the retry dialog.
+		public void getLoginErrorResult(string status) { retry(); }
+
+		public void getLoginResult(string loginStatus)
 		{
 			// Throws on a null loginStatus.
 			Debug.Log("UNITY Login size  "+loginStatus.Length);
