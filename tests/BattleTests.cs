@@ -389,6 +389,60 @@ public class BattleTests
 		Object.Destroy(page);
 	}
 
+	// What a boss prefab's animator controller does with its entrance: the appear clip plays once, then the state goes on to idle.
+	class Entrance : MonoBehaviour
+	{
+		bool entered;
+
+		void LateUpdate()
+		{
+			var animator = GetComponent<Animator>();
+			AnimatorStateInfo info = animator.GetCurrentAnimatorStateInfo(0);
+			if (info.nameHash != Animator.StringToHash("Base Layer.appear") || !entered && info.normalizedTime < 1f) return;
+			entered = true;
+			animator.Play("idle");
+		}
+	}
+
+	[Fact]
+	public void StoryQuestsLastStepEndsOnItsBossAfterTheWarningToItsMusicAndIsWon()
+	{
+		// The last step of the event story (quest 6, which no battle page plays but this): its last wave is led by a boss, whose music the pretask loads.
+		BattleSelectedModel selected = SelectQuest();
+		selected.questId = 6; selected.questStepId = 2;
+		BattleDataModel model = TestGame.StartBattle();
+		Assert.Equal(EnemyType.Boss, (EnemyType)model.wave.Last().enemy[0].type);
+		var read = new BattleStartData();
+		read.SetFromOnlineData(model, true);
+		Assert.NotNull(read.bossBgm);
+
+		// The page's warning and music player (its onOpen reads the music from the bundle); the boss's prefab plays its entrance.
+		GameObject page;
+		var context = BattlePage(model, out page);
+		var loader = page.GetComponent<BattleObjectLoader>();
+		loader.bossAppearUIEffect = TestGame.Child(page, "boss warning");
+		loader.bgmLoader = page.AddComponent<AudioBGMLoader>();
+		context.startData.bossBgm = read.bossBgm;
+		context.startData.waves.Last().enemies[0].prefab.AddComponent<AppearAI>();
+		context.startData.waves.Last().enemies[0].prefab.AddComponent<Entrance>();
+		bool warned = false, won = false;
+		context.OnStartBossAppearUIEffect += () => warned = context.waveNumber == 1;
+		context.OnWinBattle += () => won = true;
+		Singleton<DataBase>.Instance.DeleteModel<BattleEffectModel>();
+		Assert.True(EngineLoop.RunUntil(() => context.enemies.Any(e => e.unitContext.initialParameter.type == EnemyType.Boss), 20000));
+		BattleUnitBase boss = context.enemies.Single(e => e.unitContext.initialParameter.type == EnemyType.Boss);
+		Assert.True(warned);
+		Assert.Same(read.bossBgm, loader.bgmLoader.clip);
+		// Its entrance over, the wave starts and the boss fights until it falls.
+		Assert.NotEqual(BattleUnitMode.Normal, boss.brain.mode);
+		Assert.True(EngineLoop.RunUntil(() => boss.brain.mode == BattleUnitMode.Normal, 300));
+		Assert.True(EngineLoop.RunUntil(() => won, 20000));
+		Assert.Equal(2, context.waveNumber);
+		Assert.True(TestGame.Run(() => TestGame.Model<BattleEffectModel>() != null && !Singleton<PageSwitchManager>.Instance.IsPageSwitching()));
+		Assert.True(TestGame.Model<BattleEffectModel>().playerGainExp > 0);
+		Object.Destroy(page);
+	}
+
 	[Fact]
 	public void PauseButtonStopsTheBattleAndItsPageResumesIt()
 	{

@@ -565,6 +565,7 @@ public partial class GameServer
 		battle.questName = quest.questName;
 		battle.stageName = "stage_" + quest.areaId;
 		battle.isLastStage = step.questStepId == quest.totalStep;
+		Boss(battle, quest);
 		return One(battle);
 	}
 
@@ -663,6 +664,23 @@ public partial class GameServer
 		};
 	}
 
+	// A story's (main or event) quest ends on a boss leading its last step's last wave, with the boss music; a free quest's last step is
+	// a giant boss battle instead: no waves, one boss of three parts (body, left, right) whose drops are the boss's.
+	void Boss(BattleDataModel b, QuestDataModel quest)
+	{
+		if (!b.isLastStage || quest.eQuestType == EquestType.UnitQuest || quest.eQuestType == 0) return;
+		EnemyModel boss = b.wave.Last().enemy[0];
+		boss.type = (int)EnemyType.Boss;
+		boss.hp *= 2;
+		b.bossBgmName = "battle_boss";
+		if (quest.eQuestType != EquestType.FreeQuest) return;
+		b.battleType = (int)BattleType.Boss;
+		b.giantBoss = new GiantBossModel { dropItem = boss.dropItem, giantBossPart = Enumerable.Range(0, 3).Select(p => new GiantBossPartModel {
+			partType = p, enemyMstId = 100 + p, category = "enemy", name = "giant_boss", enemyname = "Giant boss", tip = string.Empty, type = (int)EnemyType.GaintBoss, level = boss.level,
+			exp = boss.exp, attribute = boss.attribute, hp = boss.hp, attack = boss.attack, defense = boss.defense, speed = 1, dropItem = new DropItemModel[0] }).ToArray() };
+		b.wave = new WaveModel[0];
+	}
+
 	// Exp, gold and drops of a won battle; the rank follows the clear time and the damage taken.
 	object[] Result(BattleResultModel r)
 	{
@@ -684,7 +702,7 @@ public partial class GameServer
 		bool dayOpen = day != null && day.difficulties.Any(d => d.status != DayQuestDifficultyModel.STATUS_CLEARED);
 		RewardItemEffectModel clearReward = null;
 		// The leader's attribute gains the exp of the enemies beaten.
-		PentagramEffectModel pentagram = Pentagram(b.partyUnit.Where(p => p.isLeaderUnit).Select(p => p.attribute).FirstOrDefault(), r.win ? b.wave.SelectMany(w => w.enemy).Sum(e => e.exp) : 0);
+		PentagramEffectModel pentagram = Pentagram(b.partyUnit.Where(p => p.isLeaderUnit).Select(p => p.attribute).FirstOrDefault(), r.win ? b.wave.SelectMany(w => w.enemy).Concat(b.giantBoss?.giantBossPart ?? new GiantBossPartModel[0]).Sum(e => e.exp) : 0);
 		// A joint or competition battle's run ends when its party falls: its distance counts, won or lost.
 		foreach (JointQuestDataModel j in jointQuests.Where(j => b.jointQuestId != 0 && j.jointQuestId == b.jointQuestId)) j.userDistance += Math.Max(0, r.jointDistance);
 		foreach (CompetitionQuestDataModel j in competitionQuests.Where(j => b.competitionQuestId != 0 && j.competitionQuestId == b.competitionQuestId)) j.userDistance += Math.Max(0, r.competitionDistance);
@@ -702,7 +720,7 @@ public partial class GameServer
 				unitEffects.Last().unitLevel = u.unitLevel;
 			}
 			// Only the drops picked up in the battle are given: none when getItem is null.
-			foreach (DropItemModel d in b.wave.SelectMany(w => w.enemy).SelectMany(e => e.dropItem).Where(d => r.getItem != null && r.getItem.Any(g => g.dropItemMstId == d.dropItemMstId))) {
+			foreach (DropItemModel d in b.wave.SelectMany(w => w.enemy).SelectMany(e => e.dropItem).Concat(b.giantBoss?.dropItem ?? new DropItemModel[0]).Where(d => r.getItem != null && r.getItem.Any(g => g.dropItemMstId == d.dropItemMstId))) {
 				Give(d.itemType, d.itemId, 1);
 				drops.Add(new RewardItemEffectModel { dropItemMstId = d.dropItemMstId, itemType = d.itemType, itemId = d.itemId, unitImg = d.unitImg, name = "Materia" + d.itemId });
 			}
@@ -717,7 +735,7 @@ public partial class GameServer
 				clearReward = day.clearCompReward;
 				Give(clearReward.itemType, clearReward.itemId, 1);
 			}
-			QuestDataModel quest = quests.FirstOrDefault(q => b.battleType == (int)BattleType.Normal && q.questId == b.questId);
+			QuestDataModel quest = quests.FirstOrDefault(q => (b.battleType == (int)BattleType.Normal || b.battleType == (int)BattleType.Boss) && q.questId == b.questId);
 			if (quest != null) {
 				QuestStepDataModel step = quest.steps.First(s => s.questStepId == b.questStepId);
 				step.stepStatus = 3;
