@@ -227,6 +227,78 @@ public class BattleTests
 		return go;
 	}
 
+	// Stands in for what a giant boss prefab's animator controller and clips do, and for 2D trigger physics on its parts: an attack that
+	// the "State" parameter asks plays on the "Attack" layer (its range on mid-clip) and goes back to neutral at its end; each part's
+	// body and the triggers it overlaps are told.
+	class BossMotion : MonoBehaviour
+	{
+		static readonly FieldInfo Params = typeof(Animator).GetField("parameters", BindingFlags.NonPublic | BindingFlags.Instance);
+		static readonly Dictionary<int, string> Attacks = new[] { "left", "center", "right", "all" }.SelectMany((n, i) => Enumerable.Range(0, 3).Select(k => new { state = new[] { 10, 20, 30, 70 }[i] + k, name = n + "_attack" + k })).ToDictionary(a => a.state, a => "Attack." + a.name);
+		static readonly int Neutral = Animator.StringToHash("Attack.neutral");
+		public GameObject attackRange;
+		readonly HashSet<KeyValuePair<Collider2D, Collider2D>> inside = new HashSet<KeyValuePair<Collider2D, Collider2D>>();
+
+		void LateUpdate()
+		{
+			var animator = GetComponent<Animator>();
+			object value;
+			int state = ((Dictionary<int, object>)Params.GetValue(animator)).TryGetValue(Animator.StringToHash("State"), out value) ? (int)value : 0;
+			AnimatorStateInfo info = animator.GetCurrentAnimatorStateInfo(1);
+			string attack;
+			if (info.nameHash == Neutral || info.normalizedTime >= 1f) animator.Play(Attacks.TryGetValue(state, out attack) ? attack : "Attack.neutral", 1);
+			info = animator.GetCurrentAnimatorStateInfo(1);
+			attackRange.SetActive(info.nameHash != Neutral && info.normalizedTime > 0.4f && info.normalizedTime < 0.6f);
+
+			BoxCollider2D[] own = GetComponentsInChildren<BoxCollider2D>(true);
+			foreach (BoxCollider2D body in GetComponentsInChildren<BattleBossPart>().Select(p => p.GetComponent<BoxCollider2D>()))
+				foreach (BoxCollider2D trigger in FindObjectsOfType<BoxCollider2D>().Where(c => c.isTrigger && !own.Contains(c)).Union(inside.Where(p => p.Key == body).Select(p => (BoxCollider2D)p.Value)).ToArray())
+				{
+					var pair = new KeyValuePair<Collider2D, Collider2D>(body, trigger);
+					bool overlap = trigger && trigger.enabled && trigger.gameObject.activeInHierarchy && body.enabled
+						&& Mathf.Abs(trigger.transform.TransformPoint(trigger.center).x - body.transform.TransformPoint(body.center).x) <= (trigger.size.x + body.size.x) / 2f;
+					if (overlap == inside.Contains(pair)) continue;
+					if (overlap) inside.Add(pair); else inside.Remove(pair);
+					string message = overlap ? "OnTriggerEnter2D" : "OnTriggerExit2D";
+					body.gameObject.SendMessage(message, trigger, SendMessageOptions.DontRequireReceiver);
+					trigger.gameObject.SendMessage(message, body, SendMessageOptions.DontRequireReceiver);
+				}
+		}
+	}
+
+	// A giant boss prefab: its three parts (bodies and unit components), one centre attack whose range reaches the party, its motion.
+	static GameObject MakeGiantBoss()
+	{
+		var go = new GameObject("giant boss");
+		go.transform.parent = Prefabs.transform;
+		go.AddComponent<Animator>();
+		go.AddComponent<Rigidbody2D>();
+		var boss = go.AddComponent<BattleBoss>();
+		boss.spriteList = new SpriteRenderer[0];
+		BattleBossPart[] parts = new[] { BattleBossPart.PartType.LeftPart, BattleBossPart.PartType.Body, BattleBossPart.PartType.RightPart }.Select((type, i) => {
+			var part = TestGame.Child(go, type.ToString(), typeof(BoxCollider2D)).AddComponent<BattleBossPart>();
+			part.transform.localPosition = new Vector3(i - 1f, 0f, 0f);
+			part.partType = type;
+			part.spriteList = new SpriteRenderer[0];
+			TestGame.Child(part.gameObject, "component", typeof(UnitComponent));
+			return part;
+		}).ToArray();
+		boss.leftPart = parts[0]; boss.bodyPart = parts[1]; boss.rightPart = parts[2];
+		var ai = go.AddComponent<BossNormalAI>();
+		ai.leftAttacks = ai.rightAttacks = ai.allAttacks = new BossNormalAI.BossAttack[0];
+		ai.centerAttacks = new[] { new BossNormalAI.BossAttack { weight = 1 } };
+		var range = TestGame.Child(boss.bodyPart.gameObject, "attack range");
+		var box = range.AddComponent<BoxCollider2D>();
+		box.isTrigger = true; box.size = new Vector2(8f, 1f); box.center = new Vector2(-4f, 0f);
+		var attack = range.AddComponent<AttackRangeTrigger>();
+		attack.unit = boss.bodyPart;
+		attack.healBadStatus = new AttackRangeTrigger.HealBadStatus[0];
+		attack.targetType = AttackRangeTrigger.TargetType.WithinOthers;
+		attack.attackFactor = 1f;
+		range.SetActive(false);
+		go.AddComponent<BossMotion>().attackRange = range;
+		return go;
+	}
+
 	static BattleSelectedModel SelectQuest()
 	{
 		TestGame.Start();
@@ -298,6 +370,8 @@ public class BattleTests
 		foreach (var unit in startData.players.Where(u => u != null)) unit.prefab = MakeFighter(unit.parameter.name, 1f);
 		foreach (var unit in startData.waves.SelectMany(w => w.enemies)) unit.prefab = MakeFighter(unit.parameter.name);
 		foreach (var unit in startData.enemyLoop) unit.prefab = MakeFighter(unit.parameter.name);
+		battleStage.giantBossPosition = Slots(stage, 2.5f)[0];
+		if (startData.giantBoss != null) startData.giantBoss.prefab = MakeGiantBoss();
 
 		page = new GameObject("battle_page");
 		var loader = page.AddComponent<BattleObjectLoader>();
@@ -337,6 +411,7 @@ public class BattleTests
 		camera.stageFilterAnimation = TestGame.Child(page, "filter").AddComponent<Animation>();
 		var context = new BattleContext { setting = setting, startData = startData, useServerValues = false, rootObject = page, mainCamera = camera, ui = ui, surfaceEffectCamera = TestGame.Child(page, "surface") };
 		context.ApplyServerSetting();
+		context.isBossBattle = startData.battleType == BattleType.DungeonBoss;
 		context.runtimeSetting = new BattlePageRuntimeSetting();
 		context.ResetRuntimeSetting();
 		page.AddComponent<BattleResultRegister>().Init(context);
@@ -440,6 +515,41 @@ public class BattleTests
 		Assert.Equal(2, context.waveNumber);
 		Assert.True(TestGame.Run(() => TestGame.Model<BattleEffectModel>() != null && !Singleton<PageSwitchManager>.Instance.IsPageSwitching()));
 		Assert.True(TestGame.Model<BattleEffectModel>().playerGainExp > 0);
+		Object.Destroy(page);
+	}
+
+	[Fact]
+	public void FreeQuestsLastStepIsAGiantBossBattleRunToItsEnd()
+	{
+		// The last step of the free quest (quest 4): no waves but a giant boss of three parts, whose prefab the pretask loads.
+		BattleSelectedModel selected = SelectQuest();
+		selected.questId = 4; selected.questStepId = 2;
+		BattleDataModel model = TestGame.StartBattle();
+		Assert.Equal(BattleType.Boss, (BattleType)model.battleType);
+		Assert.Empty(model.wave);
+		var read = new BattleStartData();
+		read.SetFromOnlineData(model, true);
+		Assert.NotNull(read.giantBoss.prefab);
+		Assert.All(read.giantBoss.parameter, p => Assert.True(p.hp > 0 && p.dropItems.Length > 0));
+
+		// The boss's entrance holds the battle; then it strikes the party until its parts fall, and it leaves: the battle is won.
+		GameObject page;
+		var context = BattlePage(model, out page);
+		BattleBoss boss = context.giantBoss;
+		Assert.Equal(3, context.enemies.Count);
+		bool won = false;
+		context.OnWinBattle += () => won = true;
+		Singleton<DataBase>.Instance.DeleteModel<BattleEffectModel>();
+		Assert.NotEqual(BattleUnitMode.Normal, boss.brain.mode);
+		Assert.True(EngineLoop.RunUntil(() => boss.brain.mode == BattleUnitMode.Normal, 300));
+		Assert.True(EngineLoop.RunUntil(() => won, 20000));
+		Assert.Empty(boss.bossContext.aliveParts);
+		Assert.False(boss.gameObject.activeSelf);
+		Assert.Contains(context.players, p => p.unitContext.parameter.hp < p.unitContext.initialParameter.hp);
+		// The page's win handler sends the result: the boss's exp and its drop are won.
+		Assert.True(TestGame.Run(() => TestGame.Model<BattleEffectModel>() != null && !Singleton<PageSwitchManager>.Instance.IsPageSwitching()));
+		Assert.True(TestGame.Model<BattleEffectModel>().playerGainExp > 0);
+		Assert.Equal(model.giantBoss.dropItem.Select(d => d.dropItemMstId), TestGame.Model<BattleEffectModel>().obtainedItems.Select(d => d.dropItemMstId));
 		Object.Destroy(page);
 	}
 

@@ -241,12 +241,12 @@ namespace UnityEngine
 		public float normalizedTime { get; set; }
 		public float length { get; set; }
 	}
-	// keeps the state it is told to play and its parameters; time advances the state's normalizedTime
+	// keeps the state it is told to play on each layer (the first when none is named) and its parameters; time advances the state's normalizedTime
 	public class Animator : Behaviour
 	{
 		readonly Dictionary<int, object> parameters = new Dictionary<int, object>();
-		int state;
-		float startTime;
+		readonly Dictionary<int, int> state = new Dictionary<int, int>();
+		readonly Dictionary<int, float> startTime = new Dictionary<int, float>();
 		public float speed { get; set; } = 1f;
 		public static int StringToHash(string name)
 		{
@@ -259,9 +259,9 @@ namespace UnityEngine
 			return (int)~crc;
 		}
 		public bool IsInTransition(int layerIndex) => false;
-		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo { nameHash = state, normalizedTime = (Time.time - startTime) * speed, length = 1f };
+		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo { nameHash = state.TryGetValue(layerIndex, out int s) ? s : 0, normalizedTime = (Time.time - (startTime.TryGetValue(layerIndex, out float t) ? t : 0f)) * speed, length = 1f };
 		public void Play(string stateName, int layer = -1, float normalizedTime = 0f) => Play(StringToHash(stateName.Contains(".") ? stateName : "Base Layer." + stateName), layer, normalizedTime);
-		public void Play(int stateNameHash, int layer = -1, float normalizedTime = 0f) { state = stateNameHash; startTime = Time.time - normalizedTime; }
+		public void Play(int stateNameHash, int layer = -1, float normalizedTime = 0f) { state[Math.Max(layer, 0)] = stateNameHash; startTime[Math.Max(layer, 0)] = Time.time - normalizedTime; }
 		T Get<T>(int id) => parameters.TryGetValue(id, out object v) ? (T)v : default(T);
 		public void SetBool(string name, bool value) => parameters[StringToHash(name)] = value;
 		public void SetInteger(string name, int value) => parameters[StringToHash(name)] = value;
