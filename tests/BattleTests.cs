@@ -366,12 +366,12 @@ public class BattleTests
 		battleStage.panels = new BattleStage.StagePanel[0];
 		battleStage.walls = Slots(stage, -10f, 1000f).Select((t, i) => { t.gameObject.AddComponent<StageWall>().type = (StageWall.WallType)i; return t.gameObject; }).ToArray();
 		battleStage.offscreenPoints = new OffscreenPoint[0];
+		battleStage.giantBossPosition = Slots(stage, 2.5f)[0];
+		if (startData.giantBoss != null) startData.giantBoss.prefab = MakeGiantBoss();
 		startData.stage = stage;
 		foreach (var unit in startData.players.Where(u => u != null)) unit.prefab = MakeFighter(unit.parameter.name, 1f);
 		foreach (var unit in startData.waves.SelectMany(w => w.enemies)) unit.prefab = MakeFighter(unit.parameter.name);
 		foreach (var unit in startData.enemyLoop) unit.prefab = MakeFighter(unit.parameter.name);
-		battleStage.giantBossPosition = Slots(stage, 2.5f)[0];
-		if (startData.giantBoss != null) startData.giantBoss.prefab = MakeGiantBoss();
 
 		page = new GameObject("battle_page");
 		var loader = page.AddComponent<BattleObjectLoader>();
