@@ -668,7 +668,7 @@ public partial class GameServer
 	// a giant boss battle instead: no waves, one boss of three parts (body, left, right) whose drops are the boss's.
 	void Boss(BattleDataModel b, QuestDataModel quest)
 	{
-		if (!b.isLastStage || quest.eQuestType == EquestType.UnitQuest || quest.eQuestType == 0) return;
+		if (!b.isLastStage || !new[] { EquestType.MainStory, EquestType.FreeEventQuest, EquestType.FreeQuest }.Contains(quest.eQuestType)) return;
 		EnemyModel boss = b.wave.Last().enemy[0];
 		boss.type = (int)EnemyType.Boss;
 		boss.hp *= 2;
