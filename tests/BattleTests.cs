@@ -17,6 +17,7 @@ public class BattleTests
 		var unit = go.AddComponent<BattleUnit>();
 		unit.aiSetting = new UnitAISetting();
 		unit.animationSetting = new UnitAnimationSetting();
+		unit.uiParameter = new BattleUnitUIParameter();
 		unit.bodyEffects = new GameObject[0];
 		var sprite = new GameObject("Sprite");
 		sprite.transform.parent = go.transform;
@@ -121,9 +122,11 @@ public class BattleTests
 		static readonly FieldInfo Params = typeof(Animator).GetField("parameters", BindingFlags.NonPublic | BindingFlags.Instance);
 		static readonly Dictionary<int, string> Names = new Dictionary<int, string> {
 			{ 10, "forward" }, { 20, "back" }, { 30, "attack" }, { 31, "attack_air" }, { 32, "attack2" }, { 33, "attack3" }, { 40, "skill" },
-			{ 60, "damage" }, { 61, "damage" }, { 70, "die" }, { 80, "appear" }, { 90, "damage_end" } };
-		static readonly HashSet<string> Once = new HashSet<string> { "attack", "attack2", "attack3", "skill", "damage", "appear" };
+			{ 60, "damage" }, { 61, "damage" }, { 70, "die" }, { 80, "appear" }, { 90, "damage_end" }, { 50, "ultraskill_start" }, { 51, "ultraskill" } };
+		static readonly HashSet<string> Once = new HashSet<string> { "attack", "attack2", "attack3", "skill", "damage", "appear", "ultraskill_start", "ultraskill" };
 		public GameObject attackRange;
+		// The skill's and the ultra skill's ranges, which the middle of their clips switches on.
+		public GameObject skillRange, ultraRange;
 		readonly HashSet<Collider2D> inside = new HashSet<Collider2D>();
 
 		void LateUpdate()
@@ -139,6 +142,9 @@ public class BattleTests
 			if (current != name && (!playing || name == "damage" || name == "die")) animator.Play(name);
 			bool attacking = current != null && current.StartsWith("attack") && info.normalizedTime > 0.4f && info.normalizedTime < 0.6f;
 			if (attackRange != null && attackRange.activeSelf != attacking) attackRange.SetActive(attacking);
+			bool middle = info.normalizedTime > 0.4f && info.normalizedTime < 0.6f;
+			if (skillRange != null && skillRange.activeSelf != (current == "skill" && middle)) skillRange.SetActive(current == "skill" && middle);
+			if (ultraRange != null && ultraRange.activeSelf != (current == "ultraskill" && middle)) ultraRange.SetActive(current == "ultraskill" && middle);
 
 			var body = GetComponent<Rigidbody2D>();
 			transform.position += (Vector3)body.velocity * Time.deltaTime;
@@ -160,6 +166,12 @@ public class BattleTests
 		}
 	}
 
+	// An effect's animation that plays its clip once it is shown, as the effect prefabs' animations do.
+	class PlaysItsClip : MonoBehaviour
+	{
+		void Awake() { GetComponent<Animation>().Play(); }
+	}
+
 	// Prefabs are assets: kept under an inactive holder they do not run; their copies do.
 	static GameObject prefabs;
 	static GameObject Prefabs
@@ -170,8 +182,25 @@ public class BattleTests
 		}
 	}
 
-	// A fighter prefab: a melee AI, its target range, an attack range its clip switches on, effects.
-	static GameObject MakeFighter(string name, float superArmor = 0f)
+	// An attack range of this factor under a unit, off until a clip switches it on.
+	static GameObject AttackRange(BattleUnit unit, float factor)
+	{
+		var range = new GameObject("attack range");
+		range.SetActive(false);
+		range.transform.parent = unit.transform;
+		var box = range.AddComponent<BoxCollider2D>();
+		box.isTrigger = true; box.size = new Vector2(2f, 1f); box.center = new Vector2(1f, 0f);
+		var attack = range.AddComponent<AttackRangeTrigger>();
+		attack.unit = unit;
+		attack.healBadStatus = new AttackRangeTrigger.HealBadStatus[0];
+		attack.targetType = AttackRangeTrigger.TargetType.WithinOthers;
+		attack.attackFactor = factor;
+		return range;
+	}
+
+	// A fighter prefab: a melee AI, its target range, an attack range its clip switches on, effects; with `skills`, also the skill and
+	// ultra skill AIs (a light skill, a heavy ultra skill), their ranges, and the ultra skill's cut-in and camera effects.
+	static GameObject MakeFighter(string name, float superArmor = 0f, bool skills = false)
 	{
 		var unit = MakeUnit(name);
 		var go = unit.gameObject;
@@ -210,6 +239,22 @@ public class BattleTests
 		die.AddComponent<ParticleSystem>();
 		die.AddComponent<AutoDestoryParticle>();
 		go.AddComponent<UnitEffect>().dieEffectPrefab = die;
+		if (skills) {
+			var skill = go.AddComponent<ShortPhysicSkillAI>();
+			skill.attackTargetRange = skill.airTargetRange = ai.attackTargetRange;
+			go.AddComponent<ShortPhysicUltraSkillAI>().attackTargetRange = ai.attackTargetRange;
+			go.GetComponent<PrefabMotion>().skillRange = AttackRange(unit, 0.2f);
+			go.GetComponent<PrefabMotion>().ultraRange = AttackRange(unit, 20f);
+			var effects = component.GetComponent<UnitComponent>();
+			effects.cameraEffect = TestGame.Child(component, "camera effect", typeof(CameraEffect)).GetComponent<CameraEffect>();
+			effects.ultraSkillEffect = TestGame.Child(component, "ultra skill effect", typeof(UltraSkillEffect)).GetComponent<UltraSkillEffect>();
+			effects.cameraEffect.gameObject.SetActive(false);
+			effects.ultraSkillEffect.gameObject.SetActive(false);
+			effects.ultraSkillEffect.otherWorldlyEffects = new GameObject[0];
+			effects.ultraSkillEffect.cutinPrefab = new GameObject("cutin");
+			effects.ultraSkillEffect.cutinPrefab.transform.parent = Prefabs.transform;
+			TestGame.Fill(effects.ultraSkillEffect.cutinPrefab.AddComponent<CutinEffect>());
+		}
 		return go;
 	}
 
@@ -279,8 +324,9 @@ public class BattleTests
 	}
 
 	// The battle page as its onOpen builds it for the server's battle data, with the lose handler and fever component it gives the battle's
-	// type (the placeholder bundles hold no prefabs: the stage and units are built here); the battle starts.
-	static BattleContext BattlePage(BattleDataModel model, out GameObject page)
+	// type (the placeholder bundles hold no prefabs: the stage and units are built here); the battle starts. A tutorial battle's page is opened
+	// by its own onOpen, which hands the battle to the tutorial of the step: its bundles hold the prefabs built here, its units' skills too.
+	static BattleContext BattlePage(BattleDataModel model, out GameObject page, bool tutorial = false)
 	{
 		var startData = new BattleStartData();
 		startData.SetFromOnlineData(model, false);
@@ -298,6 +344,12 @@ public class BattleTests
 		foreach (var unit in startData.players.Where(u => u != null)) unit.prefab = MakeFighter(unit.parameter.name, 1f);
 		foreach (var unit in startData.waves.SelectMany(w => w.enemies)) unit.prefab = MakeFighter(unit.parameter.name);
 		foreach (var unit in startData.enemyLoop) unit.prefab = MakeFighter(unit.parameter.name);
+		if (tutorial) {
+			var holds = typeof(AssetBundle).GetField("main", BindingFlags.NonPublic | BindingFlags.Instance);
+			holds.SetValue(AssetbundleListModel.GetAssetbundleModel(model.stageCategory, model.stageName).Assetbundle, stage);
+			foreach (var u in model.partyUnit.Where(u => u.unitDataId > 0)) holds.SetValue(AssetbundleListModel.GetAssetbundleModel(u.category, u.name).Assetbundle, MakeFighter(u.name, 1f, true));
+			foreach (var e in model.wave.SelectMany(w => w.enemy)) holds.SetValue(AssetbundleListModel.GetAssetbundleModel(e.category, e.name).Assetbundle, MakeFighter(e.name));
+		}
 
 		page = new GameObject("battle_page");
 		var loader = page.AddComponent<BattleObjectLoader>();
@@ -335,6 +387,21 @@ public class BattleTests
 		ui.thumbnails = new BattleThumbnail[0];
 		camera.enabled = false;
 		camera.stageFilterAnimation = TestGame.Child(page, "filter").AddComponent<Animation>();
+		if (tutorial) {
+			// The player's unit cards with their parts, the boss filter, the pause button's collider, the win effect's clip, and the page's own onOpen.
+			ui.thumbnails = Enumerable.Range(0, 4).Select(i => TestGame.Fill(new GameObject("thumbnail" + i).AddComponent<BattleThumbnail>())).ToArray();
+			foreach (var t in ui.thumbnails) { t.transform.parent = ui.transform; t.gameObject.SetActive(false); t.gameObject.AddComponent<BoxCollider>(); t.touchEffect.AddComponent<InvisibleUIWidget>(); t.touchEffect.AddComponent<UISpriteAnimation>(); t.touchEffect.AddComponent<TweenAlpha>(); t.badStatusIcon.AddComponent<InvisibleUIWidget>(); t.badStatusIcon.AddComponent<TweenAlpha>(); t.skillCounterValues = new float[11]; t.hpNum.gameObject.AddComponent<TweenColor>(); t.DangerBar.gameObject.AddComponent<UISprite>(); t.DangerBar.gameObject.AddComponent<TweenAlpha>(); t.operationNavigate.AddComponent<OperationNavigate>(); }
+			camera.bossAppearFilterAnimation = TestGame.Child(page, "boss filter").AddComponent<Animation>();
+			ui.PauseButton.AddComponent<BoxCollider>();
+			loader.winEffect.GetComponent<Animation>().clip = new AnimationClip { name = "win", length = 2f };
+			loader.winEffect.AddComponent<PlaysItsClip>();
+			var open = page.AddComponent<BattleMainPage>();
+			open.mainCamera = camera; open.ui = ui; open.setting = setting; open.surfaceEffectArea = TestGame.Child(page, "surface");
+			open.Open();
+			camera.enabled = false;
+			EngineLoop.RunFrame();
+			return open.battleContext;
+		}
 		var context = new BattleContext { setting = setting, startData = startData, useServerValues = false, rootObject = page, mainCamera = camera, ui = ui, surfaceEffectCamera = TestGame.Child(page, "surface") };
 		context.ApplyServerSetting();
 		context.runtimeSetting = new BattlePageRuntimeSetting();
@@ -420,6 +487,59 @@ public class BattleTests
 			Singleton<TimeManager>.Instance.Resume();
 			Object.Destroy(page);
 		}
+	}
+
+	[Fact]
+	public void FirstTutorialBattleIsGuidedStepByStepToItsWinWhichSavesItsEndAndOpensItsConversation()
+	{
+		TestGame.Start();
+		TutorialDebugMode debug = Object.FindObjectOfType<TutorialDebugMode>();
+		var pages = Singleton<PageSwitchManager>.Instance;
+		GameObject page = null;
+		TutorialBattleBasicPageController guide = null;
+		try {
+			// The title resumes the first tutorial battle's step in the battle scene with its pretask; the page hands the battle to its tutorial.
+			Singleton<DataBase>.Instance.DeleteModel<BattleDataModel>();
+			TutorialManager.inTutorial = true;
+			debug.StartFrom = TutorialDebugMode.TutorialStep.Step3;
+			debug.StartTutorial();
+			Assert.True(TestGame.Run(() => GameObject.Find("battle_scene") != null && !pages.IsPageSwitching() && TestGame.Model<BattleDataModel>() != null));
+			var context = BattlePage(TestGame.Model<BattleDataModel>(), out page, true);
+			Assert.NotNull(page.GetComponent<BattleBasicTutorial>());
+			// The wave starts with everyone held and opens the guide's page over the battle.
+			Assert.True(EngineLoop.RunUntil(() => !context.keepInactiveOnStartWave && !pages.IsPageSwitching(), 1000));
+			Assert.All(context.players.Concat(context.enemies), u => Assert.Equal(BattleUnitMode.Inactive, u.brain.mode));
+			guide = TestGame.Prefab<TutorialBattleBasicPageController>(p => p.Steps = Enumerable.Range(0, 14).Select(i => TestGame.Child(p.gameObject, "Step" + i)).ToArray());
+
+			// The player taps the panels that take taps once they have stopped the battle, the one card the guide lets through, and swipes up
+			// the card it asks to.
+			Singleton<DataBase>.Instance.DeleteModel<SerifListModel>();
+			var steps = new List<int>();
+			bool won = false;
+			context.OnWinBattle += () => won = true;
+			Assert.True(EngineLoop.RunUntil(() => {
+				if (steps.LastOrDefault() != TutorialManager.ppt_id) steps.Add(TutorialManager.ppt_id);
+				BattleThumbnail card = context.ui.thumbnails.FirstOrDefault(t => t.collider.enabled && (t.OnClickHandler != null || t.OnSwipeUpHander != null));
+				if (card != null && card.OnClickHandler != null) card.SendMessage("OnClick");
+				else if (card != null) card.SendMessage("OnSwipe", new List<SwipeTrigger.SwipeType> { SwipeTrigger.SwipeType.UP });
+				else if (guide.uiCamera.GetComponent<UICamera>().eventReceiverMask != 1 << Config.LAYER_NONE && Time.timeScale == 0f) guide.TouchButton.SendMessage("OnClick");
+				return won;
+			}, 30000));
+			// The guide went through each of its steps to its end, then the win set the battle's end step (47).
+			Assert.Equal(new[] { 30, 31, 32, 33, 34, 35, 36, 37, 38, 39, 41, 42, 43, 45, -1, 47 }, steps);
+			// The enemy felled by the ultra skill has left the field; the win saves the battle's end and opens its conversation.
+			Assert.Empty(context.enemies);
+			Assert.True(TestGame.Run(() => GameObject.Find("main_scene") != null && !pages.IsPageSwitching() && TestGame.Model<SerifListModel>()?.GetSerifId() == 1));
+			Assert.Equal(4, TestGame.Server.User.tutorialStep);
+		} finally {
+			if (page != null) Object.Destroy(page);
+			if (guide != null) Object.Destroy(guide.gameObject);
+			Singleton<TimeManager>.Instance.Resume();
+			TutorialManager.SetTutorialStatus(TutorialManager.TutorialStatus.LastStepEnd);
+			pages.SwitchScene("main_scene", "home_page", PageSwitchManager.Effect.Loading, new HomePagePretask(true));
+			Assert.True(TestGame.Run(() => GameObject.Find("main_scene") != null && !pages.IsPageSwitching()));
+		}
+		Assert.False(TutorialManager.inTutorial);
 	}
 
 	[Fact]

@@ -549,6 +549,22 @@ public partial class GameServer
 		return One(new PresentReceiveListModel { receivedPresentList = got.ToArray() });
 	}
 
+	// A tutorial battle as its guide reads it: the party's first unit is the first battle's main unit, its second the prince, its third the
+	// fourth battle's healer, each with a skill to use while the guide holds them. One wave of one enemy that outlasts the first battle's
+	// two guided skills (five times the party's best attack) and falls to its ultra skill; the fourth battle's second wave is its boss alone.
+	BattleDataModel TutorialBattle(int questId, UnitSimpleModel[] members)
+	{
+		BattleDataModel b = NewBattle(1, members);
+		foreach (PartyUnitDetailModel p in b.partyUnit) p.skillCount = 1;
+		b.wave = b.wave.Take(questId == 90004 ? 2 : 1).ToArray();
+		foreach (WaveModel w in b.wave) {
+			w.enemy = w.enemy.Take(1).ToArray();
+			w.enemy[0].hp = 5 * members.Max(u => u.attack);
+		}
+		if (questId == 90004) b.wave[1].enemy[0].type = (int)EnemyType.Boss;
+		return b;
+	}
+
 	// A quest's step by its number within the quest (1 to totalStep).
 	object[] StartBattle(int questId, int questStepId, int partyDataId, bool run = true)
 	{
@@ -558,7 +574,7 @@ public partial class GameServer
 		UnitSimpleModel[] members = Fighters(partyDataId);
 		if (!run) return Stamina(step.useStamina, false);
 		Stamina(step.useStamina, true);
-		battle = NewBattle(step.difficulty, members);
+		battle = questId > 90000 ? TutorialBattle(questId, members) : NewBattle(step.difficulty, members);
 		battle.questId = quest.questId;
 		battle.questStepId = questStepId;
 		battle.partyDataId = partyDataId;
