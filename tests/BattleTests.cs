@@ -182,6 +182,18 @@ public class BattleTests
 		}
 	}
 
+	// A target range under a unit, as its AIs find their targets by.
+	static TargetRangeTrigger TargetRange(BattleUnit unit)
+	{
+		var target = new GameObject("target range");
+		target.transform.parent = unit.transform;
+		var box = target.AddComponent<BoxCollider2D>();
+		box.isTrigger = true; box.size = new Vector2(2f, 1f); box.center = new Vector2(1f, 0f);
+		var range = target.AddComponent<TargetRangeTrigger>();
+		range.unit = unit;
+		return range;
+	}
+
 	// An attack range of this factor under a unit, off until a clip switches it on.
 	static GameObject AttackRange(BattleUnit unit, float factor)
 	{
@@ -240,9 +252,10 @@ public class BattleTests
 		die.AddComponent<AutoDestoryParticle>();
 		go.AddComponent<UnitEffect>().dieEffectPrefab = die;
 		if (skills) {
+			// Each AI readies and suspends its own target range.
 			var skill = go.AddComponent<ShortPhysicSkillAI>();
-			skill.attackTargetRange = skill.airTargetRange = ai.attackTargetRange;
-			go.AddComponent<ShortPhysicUltraSkillAI>().attackTargetRange = ai.attackTargetRange;
+			skill.attackTargetRange = skill.airTargetRange = TargetRange(unit);
+			go.AddComponent<ShortPhysicUltraSkillAI>().attackTargetRange = TargetRange(unit);
 			go.GetComponent<PrefabMotion>().skillRange = AttackRange(unit, 0.2f);
 			go.GetComponent<PrefabMotion>().ultraRange = AttackRange(unit, 20f);
 			var effects = component.GetComponent<UnitComponent>();
@@ -490,7 +503,7 @@ public class BattleTests
 	}
 
 	[Fact]
-	public void FirstTutorialBattleIsGuidedStepByStepToItsWinWhichSavesItsEndAndOpensItsConversation()
+	public void TutorialBattlesAreFoughtToTheirWinsTheFirstGuidedStepByStepAndEachSavesItsEndAndOpensTheNextPage()
 	{
 		TestGame.Start();
 		TutorialDebugMode debug = Object.FindObjectOfType<TutorialDebugMode>();
@@ -531,6 +544,24 @@ public class BattleTests
 			Assert.Empty(context.enemies);
 			Assert.True(TestGame.Run(() => GameObject.Find("main_scene") != null && !pages.IsPageSwitching() && TestGame.Model<SerifListModel>()?.GetSerifId() == 1));
 			Assert.Equal(4, TestGame.Server.User.tutorialStep);
+			Object.Destroy(page);
+			Object.Destroy(guide.gameObject);
+			guide = null;
+
+			// The second tutorial battle has no guide: its page hands it to its tutorial, the party fights its enemy down, and the win saves
+			// the battle's end and opens the area.
+			Singleton<DataBase>.Instance.DeleteModel<BattleDataModel>();
+			debug.StartFrom = TutorialDebugMode.TutorialStep.Step6;
+			debug.StartTutorial();
+			Assert.True(TestGame.Run(() => GameObject.Find("battle_scene") != null && !pages.IsPageSwitching() && TestGame.Model<BattleDataModel>() != null));
+			context = BattlePage(TestGame.Model<BattleDataModel>(), out page, true);
+			Assert.NotNull(page.GetComponent<BattleSlimeTutorial>());
+			won = false;
+			context.OnWinBattle += () => won = true;
+			Assert.True(EngineLoop.RunUntil(() => won, 20000));
+			Assert.True(TestGame.Run(() => GameObject.Find("main_scene") != null && !pages.IsPageSwitching()));
+			Assert.Equal("area_page", FooterMenuRuntimeModel.Get().PageName);
+			Assert.Equal(7, TestGame.Server.User.tutorialStep);
 		} finally {
 			if (page != null) Object.Destroy(page);
 			if (guide != null) Object.Destroy(guide.gameObject);
