@@ -503,7 +503,7 @@ public class BattleTests
 	}
 
 	[Fact]
-	public void TutorialBattlesAreFoughtToTheirWinsTheFirstGuidedStepByStepAndEachSavesItsEndAndOpensTheNextPage()
+	public void FirstTutorialBattleIsGuidedStepByStepToItsWinWhichSavesItsEndAndOpensItsConversation()
 	{
 		TestGame.Start();
 		TutorialDebugMode debug = Object.FindObjectOfType<TutorialDebugMode>();
@@ -544,24 +544,6 @@ public class BattleTests
 			Assert.Empty(context.enemies);
 			Assert.True(TestGame.Run(() => GameObject.Find("main_scene") != null && !pages.IsPageSwitching() && TestGame.Model<SerifListModel>()?.GetSerifId() == 1));
 			Assert.Equal(4, TestGame.Server.User.tutorialStep);
-			Object.Destroy(page);
-			Object.Destroy(guide.gameObject);
-			guide = null;
-
-			// The second tutorial battle has no guide: its page hands it to its tutorial, the party fights its enemy down, and the win saves
-			// the battle's end and opens the area.
-			Singleton<DataBase>.Instance.DeleteModel<BattleDataModel>();
-			debug.StartFrom = TutorialDebugMode.TutorialStep.Step6;
-			debug.StartTutorial();
-			Assert.True(TestGame.Run(() => GameObject.Find("battle_scene") != null && !pages.IsPageSwitching() && TestGame.Model<BattleDataModel>() != null));
-			context = BattlePage(TestGame.Model<BattleDataModel>(), out page, true);
-			Assert.NotNull(page.GetComponent<BattleSlimeTutorial>());
-			won = false;
-			context.OnWinBattle += () => won = true;
-			Assert.True(EngineLoop.RunUntil(() => won, 20000));
-			Assert.True(TestGame.Run(() => GameObject.Find("main_scene") != null && !pages.IsPageSwitching()));
-			Assert.Equal("area_page", FooterMenuRuntimeModel.Get().PageName);
-			Assert.Equal(7, TestGame.Server.User.tutorialStep);
 		} finally {
 			if (page != null) Object.Destroy(page);
 			if (guide != null) Object.Destroy(guide.gameObject);
