@@ -85,6 +85,16 @@ public class QuestTests
 		Assert.True(TestGame.Run(() => page.UICOC.centeredObject?.GetComponent<MainStoryBaseController>().QuestData == asked && TestGame.QuestSteps(page).All(r => asked.steps.Contains(r.StepData))));
 		TestGame.Click(page.QuestUIGrid.transform.GetChild(0).gameObject);
 		Assert.True(TestGame.Run(() => TestGame.QuestSteps(page).FirstOrDefault()?.StepData == cards[0].steps[0]));
+		// The step's boss button shows its boss's attribute in the popup (hidden in the prefab), whose OK closes it.
+		SubQuestBaseController row = TestGame.QuestSteps(page)[0];
+		page.FrontCamera.AddComponent<UICamera>();
+		page.BossInfoPopup.SetActive(false);
+		Assert.True(TestGame.Run(() => row.BossButton.activeSelf));
+		TestGame.Click(row.BossButton);
+		Assert.True(page.BossInfoPopup.activeSelf);
+		Assert.Equal("Fire", page.BossInfoAttributeText.text);
+		TestGame.Click(page.BossInfoOkButton);
+		Assert.False(page.BossInfoPopup.activeSelf);
 		Object.Destroy(page.gameObject);
 
 		// Another area, tapped on the area map (the character walks there), shows its own: a unit quest's card and an event story's.

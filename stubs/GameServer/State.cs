@@ -106,7 +106,9 @@ public partial class GameServer
 		quests = seeded.Select(q => new QuestDataModel {
 			questId = q[0], areaId = q[1], areaName = "Area " + q[1], questName = "Quest " + q[0], eQuestType = (EquestType)q[2], eQuestState = EquestState.New, unitImg = "unit_101",
 			clearCompReward = new RewardItemEffectModel { unitImg = string.Empty }, canPlay = q[0] == 1 || q[2] != 1, totalStep = 2, ongoingStep = 0,
-			steps = new[] { 1, 2 }.Select(s => new QuestStepDataModel { questStepId = s, difficulty = s, stepStatus = 1, useStamina = 5 * s, stepRank = string.Empty, obtainableItem = new RewardDataModel[0], obtainedItem = new RewardDataModel[0] }).ToArray()
+			steps = new[] { 1, 2 }.Select(s => new QuestStepDataModel { questStepId = s, difficulty = s, stepStatus = 1, useStamina = 5 * s, stepRank = string.Empty, obtainableItem = new RewardDataModel[0], obtainedItem = new RewardDataModel[0],
+				// The step's boss, as the quest page's boss button shows it: the first enemy of its last wave (NewBattle's, fire), with no bad status.
+				bossInfo = new BossInfoModel { attributeLabel = "Fire", attributeIconLabel = "icon_fire", weakJobTypeLabel = "None", useBadConditionLabel = "None", useBadConditionIconLabel = string.Empty } }).ToArray()
 		}).ToArray();
 		// The item list shows a materia's name up to "マテリア"; type 2 arms a unit, type 1 breaks its limit.
 		materia.Add(new MateriaData { materiaMstId = 11, name = "Waterマテリア", img = "materia_11", num = 2, type = 2, capableRank = 1, description = string.Empty });
