@@ -729,6 +729,39 @@ public class BattleTests
 	}
 
 	[Fact]
+	public void SecondTutorialBattleIsFoughtToItsWinWhichSavesItsEndAndOpensTheArea()
+	{
+		TestGame.Start();
+		TutorialDebugMode debug = Object.FindObjectOfType<TutorialDebugMode>();
+		var pages = Singleton<PageSwitchManager>.Instance;
+		GameObject page = null;
+		try {
+			// The second tutorial battle has no guide: its page hands it to its tutorial, the party fights its enemy down, and the win saves
+			// the battle's end and opens the area.
+			Singleton<DataBase>.Instance.DeleteModel<BattleDataModel>();
+			TutorialManager.inTutorial = true;
+			debug.StartFrom = TutorialDebugMode.TutorialStep.Step6;
+			debug.StartTutorial();
+			Assert.True(TestGame.Run(() => GameObject.Find("battle_scene") != null && !pages.IsPageSwitching() && TestGame.Model<BattleDataModel>() != null));
+			var context = BattlePage(TestGame.Model<BattleDataModel>(), out page, true);
+			Assert.NotNull(page.GetComponent<BattleSlimeTutorial>());
+			bool won = false;
+			context.OnWinBattle += () => won = true;
+			Assert.True(EngineLoop.RunUntil(() => won, 5000));
+			Assert.True(TestGame.Run(() => GameObject.Find("main_scene") != null && !pages.IsPageSwitching()));
+			Assert.Equal("area_page", FooterMenuRuntimeModel.Get().PageName);
+			Assert.Equal(7, TestGame.Server.User.tutorialStep);
+		} finally {
+			if (page != null) Object.Destroy(page);
+			Singleton<TimeManager>.Instance.Resume();
+			TutorialManager.SetTutorialStatus(TutorialManager.TutorialStatus.LastStepEnd);
+			pages.SwitchScene("main_scene", "home_page", PageSwitchManager.Effect.Loading, new HomePagePretask(true));
+			Assert.True(TestGame.Run(() => GameObject.Find("main_scene") != null && !pages.IsPageSwitching()));
+		}
+		Assert.False(TutorialManager.inTutorial);
+	}
+
+	[Fact]
 	public void PartyFelledBeforeAnyEnemyFallsReachesContinueAndComesBackWithTheServedRecovery()
 	{
 		SelectQuest();

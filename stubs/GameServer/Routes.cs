@@ -658,10 +658,12 @@ public partial class GameServer
 		return One(battle);
 	}
 
-	// The client counts battle slots from 1 (BattleDataModel.GetClientUnitIndex): slot 0 stays empty.
+	// The client counts battle slots from 1 (BattleDataModel.GetClientUnitIndex): slot 0 stays empty. A unit's super armour (read over its
+	// prefab's) holds its stance and attacks against a hit of less than half its hp.
 	static PartyUnitDetailModel[] Details(IEnumerable<UnitSimpleModel> members) => new[] { new PartyUnitDetailModel { skillCommands = new SkillCommandsModel[0] } }.Concat(members.Select((u, i) => new PartyUnitDetailModel {
 		unitMstId = u.unitMstId, unitDataId = u.unitDataId, isLeaderUnit = i == 0, category = "unit", name = u.unitMst.assetName, unitLevel = u.unitLevel, unitExp = u.unitExp,
-		attribute = u.unitMst.attribute, rarity = u.unitMst.rarity, hp = u.hp, attack = u.attack, defense = u.defense, speed = 3, skillCommands = new SkillCommandsModel[0]
+		attribute = u.unitMst.attribute, rarity = u.unitMst.rarity, hp = u.hp, attack = u.attack, defense = u.defense, speed = 3, skillCommands = new SkillCommandsModel[0],
+		normalSuperArmorRate = 0.5, attacksSuperArmorRate = 0.5
 	})).ToArray();
 
 	// A battle of difficulty d for these units: two waves of two enemies; run in SP mode (competition, joint), the same enemies appear every 10 m.
