@@ -729,28 +729,46 @@ public class BattleTests
 	}
 
 	[Fact]
-	public void SecondTutorialBattleIsFoughtToItsWinWhichSavesItsEndAndOpensTheArea()
+	public void SecondAndThirdTutorialBattlesAreFoughtToTheirWinsWhichSaveTheirEndsAndOpenTheArea()
 	{
 		TestGame.Start();
 		TutorialDebugMode debug = Object.FindObjectOfType<TutorialDebugMode>();
 		var pages = Singleton<PageSwitchManager>.Instance;
 		GameObject page = null;
-		try {
-			// The second tutorial battle has no guide: its page hands it to its tutorial, the party fights its enemy down, and the win saves
-			// the battle's end and opens the area.
+		// The title resumes a tutorial battle's step in the battle scene with its pretask; the page's onOpen hands the battle to the step's
+		// tutorial and the party fights its enemy down.
+		System.Func<TutorialDebugMode.TutorialStep, BattleContext> fight = step => {
 			Singleton<DataBase>.Instance.DeleteModel<BattleDataModel>();
+			Singleton<DataBase>.Instance.DeleteModel<BattleEffectModel>();
 			TutorialManager.inTutorial = true;
-			debug.StartFrom = TutorialDebugMode.TutorialStep.Step6;
+			debug.StartFrom = step;
 			debug.StartTutorial();
 			Assert.True(TestGame.Run(() => GameObject.Find("battle_scene") != null && !pages.IsPageSwitching() && TestGame.Model<BattleDataModel>() != null));
-			var context = BattlePage(TestGame.Model<BattleDataModel>(), out page, true);
-			Assert.NotNull(page.GetComponent<BattleSlimeTutorial>());
+			BattleContext context = BattlePage(TestGame.Model<BattleDataModel>(), out page, true);
 			bool won = false;
 			context.OnWinBattle += () => won = true;
 			Assert.True(EngineLoop.RunUntil(() => won, 5000));
+			return context;
+		};
+		try {
+			// The second's win saves its end and opens the area.
+			fight(TutorialDebugMode.TutorialStep.Step6);
+			Assert.NotNull(page.GetComponent<BattleSlimeTutorial>());
 			Assert.True(TestGame.Run(() => GameObject.Find("main_scene") != null && !pages.IsPageSwitching()));
 			Assert.Equal("area_page", FooterMenuRuntimeModel.Get().PageName);
 			Assert.Equal(7, TestGame.Server.User.tutorialStep);
+			Object.Destroy(page);
+
+			// The third is a new player's first quest battle (no quest chosen before, so none cleared): its win is sent, and the result
+			// page, tapped through, saves its end and opens the area.
+			BattleSelectedModel.Get().battleType = BattleType.Normal;
+			BattleSelectedModel.Get().questStepStatus = 0;
+			fight(TutorialDebugMode.TutorialStep.Step9);
+			Assert.NotNull(page.GetComponent<BattleGoblinTutorial>());
+			Assert.True(TestGame.Run(() => TestGame.Model<BattleEffectModel>() != null && !pages.IsPageSwitching()));
+			TestGame.ResultPage();
+			Assert.Equal("area_page", FooterMenuRuntimeModel.Get().PageName);
+			Assert.Equal(10, TestGame.Server.User.tutorialStep);
 		} finally {
 			if (page != null) Object.Destroy(page);
 			Singleton<TimeManager>.Instance.Resume();
