@@ -435,7 +435,17 @@ public class BattleTests
 			var holds = typeof(AssetBundle).GetField("main", BindingFlags.NonPublic | BindingFlags.Instance);
 			holds.SetValue(AssetbundleListModel.GetAssetbundleModel(model.stageCategory, model.stageName).Assetbundle, stage);
 			foreach (var u in model.partyUnit.Where(u => u.unitDataId > 0)) holds.SetValue(AssetbundleListModel.GetAssetbundleModel(u.category, u.name).Assetbundle, MakeFighter(u.name, 1f, true));
-			foreach (var e in model.wave.SelectMany(w => w.enemy)) holds.SetValue(AssetbundleListModel.GetAssetbundleModel(e.category, e.name).Assetbundle, MakeFighter(e.name));
+			foreach (var e in model.wave.SelectMany(w => w.enemy)) {
+				GameObject f = MakeFighter(e.name, 0f, e.type == (int)EnemyType.Boss);
+				if (e.type == (int)EnemyType.Boss) {
+					// A boss enters with its appear clip; its skill reaches the whole party.
+					f.AddComponent<AppearAI>();
+					f.AddComponent<Entrance>();
+					var box = f.GetComponent<PrefabMotion>().skillRange.GetComponent<BoxCollider2D>();
+					box.size = new Vector2(10f, 1f); box.center = new Vector2(5f, 0f);
+				}
+				holds.SetValue(AssetbundleListModel.GetAssetbundleModel(e.category, e.name).Assetbundle, f);
+			}
 		}
 
 		page = new GameObject("battle_page");
@@ -475,13 +485,14 @@ public class BattleTests
 		camera.enabled = false;
 		camera.stageFilterAnimation = TestGame.Child(page, "filter").AddComponent<Animation>();
 		if (tutorial) {
-			// The player's unit cards with their parts, the boss filter, the pause button's collider, the win effect's clip, and the page's own onOpen.
+			// The player's unit cards with their parts, the boss filter and warning, the pause button's collider, the win effect's clip, and the page's own onOpen.
 			ui.thumbnails = Enumerable.Range(0, 4).Select(i => TestGame.Fill(new GameObject("thumbnail" + i).AddComponent<BattleThumbnail>())).ToArray();
 			foreach (var t in ui.thumbnails) { t.transform.parent = ui.transform; t.gameObject.SetActive(false); t.gameObject.AddComponent<BoxCollider>(); t.touchEffect.AddComponent<InvisibleUIWidget>(); t.touchEffect.AddComponent<UISpriteAnimation>(); t.touchEffect.AddComponent<TweenAlpha>(); t.badStatusIcon.AddComponent<InvisibleUIWidget>(); t.badStatusIcon.AddComponent<TweenAlpha>(); t.skillCounterValues = new float[11]; t.hpNum.gameObject.AddComponent<TweenColor>(); t.DangerBar.gameObject.AddComponent<UISprite>(); t.DangerBar.gameObject.AddComponent<TweenAlpha>(); t.operationNavigate.AddComponent<OperationNavigate>(); }
 			camera.bossAppearFilterAnimation = TestGame.Child(page, "boss filter").AddComponent<Animation>();
 			ui.PauseButton.AddComponent<BoxCollider>();
 			loader.winEffect.GetComponent<Animation>().clip = new AnimationClip { name = "win", length = 2f };
 			loader.winEffect.AddComponent<PlaysItsClip>();
+			loader.bossAppearUIEffect = TestGame.Child(page, "boss warning");
 			var open = page.AddComponent<BattleMainPage>();
 			open.mainCamera = camera; open.ui = ui; open.setting = setting; open.surfaceEffectArea = TestGame.Child(page, "surface");
 			open.Open();
@@ -771,6 +782,73 @@ public class BattleTests
 			Assert.Equal(10, TestGame.Server.User.tutorialStep);
 		} finally {
 			if (page != null) Object.Destroy(page);
+			Singleton<TimeManager>.Instance.Resume();
+			TutorialManager.SetTutorialStatus(TutorialManager.TutorialStatus.LastStepEnd);
+			pages.SwitchScene("main_scene", "home_page", PageSwitchManager.Effect.Loading, new HomePagePretask(true));
+			Assert.True(TestGame.Run(() => GameObject.Find("main_scene") != null && !pages.IsPageSwitching()));
+		}
+		Assert.False(TutorialManager.inTutorial);
+	}
+
+	[Fact]
+	public void FourthTutorialBattleRunsItsBossScriptThroughItsConversationsToItsWinWhichSavesItsEndAndOpensTheArea()
+	{
+		TestGame.Start();
+		TutorialDebugMode debug = Object.FindObjectOfType<TutorialDebugMode>();
+		var pages = Singleton<PageSwitchManager>.Instance;
+		GameObject page = null;
+		ConversationPageController talk = null;
+		Dictionary<string, PageRoot> loaded = null;
+		try {
+			Singleton<DataBase>.Instance.DeleteModel<BattleDataModel>();
+			Singleton<DataBase>.Instance.DeleteModel<BattleEffectModel>();
+			BattleSelectedModel.Get().battleType = BattleType.Normal;
+			BattleSelectedModel.Get().questStepStatus = 0;
+			TutorialManager.inTutorial = true;
+			debug.StartFrom = TutorialDebugMode.TutorialStep.Step12;
+			debug.StartTutorial();
+			Assert.True(TestGame.Run(() => GameObject.Find("battle_scene") != null && !pages.IsPageSwitching() && TestGame.Model<BattleDataModel>() != null));
+			var context = BattlePage(TestGame.Model<BattleDataModel>(), out page, true);
+			Assert.NotNull(page.GetComponent<BattleBossTutorial>());
+			// The page is the loader's battle_page, which the conversation switches back to (resuming the boss's script).
+			var loader = Singleton<PageLoader>.Instance;
+			loaded = (Dictionary<string, PageRoot>)typeof(PageLoader).GetField("pages", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(loader);
+			loaded["battle_page"] = page.GetComponent<BattleMainPage>();
+			FieldInfo current = typeof(PageLoader).GetField("currentPage", BindingFlags.NonPublic | BindingFlags.Instance);
+
+			// The boss's wave opens the conversation (its page prefab holds the controller two levels down), tapped a line at a time until it
+			// goes back to the battle; the barrier's card is tapped when the guide lets it through. The party then fells the boss.
+			var orders = new List<int>();
+			bool won = false;
+			context.OnWinBattle += () => won = true;
+			Assert.True(EngineLoop.RunUntil(() => {
+				string shown = (string)current.GetValue(loader);
+				if (talk == null && shown == "conversation_page" && !pages.IsPageSwitching()) {
+					Singleton<DataBase>.Instance.DeleteModel<StoryMstModel>();
+					talk = TestGame.Prefab<ConversationPageController>(p => { p.Icon.AddComponent<TweenScale>(); p.blackFadeEffect.AddComponent<TweenAlpha>(); });
+					talk.transform.parent = TestGame.Child(new GameObject("conversation_page"), "panel").transform;
+				} else if (talk != null && shown == "battle_page") {
+					Object.Destroy(talk.transform.root.gameObject);
+					talk = null;
+				} else if (talk != null && talk.gameObject.activeInHierarchy && talk.NGUICamera.eventReceiverMask != 1 << Config.LAYER_NONE) {
+					if (!orders.Contains(talk.currentOrder)) orders.Add(talk.currentOrder);
+					talk.OnFrameButtonClicked();
+				}
+				BattleThumbnail card = context.ui.thumbnails.FirstOrDefault(t => t.collider.enabled && t.OnClickHandler != null);
+				if (card != null && shown == "tutorial_overlay_page") card.SendMessage("OnClick");
+				return won;
+			}, 5000));
+			Assert.Equal(Enumerable.Range(148, 8), orders);
+			Assert.Empty(context.enemies);
+			// The win is sent; the result page, tapped through, saves the battle's end and opens the area.
+			Assert.True(TestGame.Run(() => TestGame.Model<BattleEffectModel>() != null && !pages.IsPageSwitching()));
+			TestGame.ResultPage();
+			Assert.Equal("area_page", FooterMenuRuntimeModel.Get().PageName);
+			Assert.Equal(13, TestGame.Server.User.tutorialStep);
+		} finally {
+			if (page != null) Object.Destroy(page);
+			if (talk != null) Object.Destroy(talk.transform.root.gameObject);
+			if (loaded != null) loaded.Remove("battle_page");
 			Singleton<TimeManager>.Instance.Resume();
 			TutorialManager.SetTutorialStatus(TutorialManager.TutorialStatus.LastStepEnd);
 			pages.SwitchScene("main_scene", "home_page", PageSwitchManager.Effect.Loading, new HomePagePretask(true));
