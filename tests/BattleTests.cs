@@ -686,22 +686,39 @@ public class BattleTests
 		typeof(PageRoot).GetField("opened", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(root, true);
 	}
 
+	// The title resumes a tutorial battle's step in the battle scene with its pretask; the battle page's own onOpen hands the battle to the
+	// step's tutorial.
+	static BattleContext TutorialBattle(TutorialDebugMode.TutorialStep step, out GameObject page)
+	{
+		Singleton<DataBase>.Instance.DeleteModel<BattleDataModel>();
+		Singleton<DataBase>.Instance.DeleteModel<BattleEffectModel>();
+		TutorialManager.inTutorial = true;
+		TutorialDebugMode debug = Object.FindObjectOfType<TutorialDebugMode>();
+		debug.StartFrom = step;
+		debug.StartTutorial();
+		Assert.True(TestGame.Run(() => GameObject.Find("battle_scene") != null && !Singleton<PageSwitchManager>.Instance.IsPageSwitching() && TestGame.Model<BattleDataModel>() != null));
+		return BattlePage(TestGame.Model<BattleDataModel>(), out page, true);
+	}
+
+	// The tutorial ended, as after its last step, and the home page opened again.
+	static void LeaveTutorial()
+	{
+		var pages = Singleton<PageSwitchManager>.Instance;
+		Singleton<TimeManager>.Instance.Resume();
+		TutorialManager.SetTutorialStatus(TutorialManager.TutorialStatus.LastStepEnd);
+		pages.SwitchScene("main_scene", "home_page", PageSwitchManager.Effect.Loading, new HomePagePretask(true));
+		Assert.True(TestGame.Run(() => GameObject.Find("main_scene") != null && !pages.IsPageSwitching()));
+	}
+
 	[Fact]
 	public void FirstTutorialBattleIsGuidedStepByStepToItsWinWhichSavesItsEndAndOpensItsConversation()
 	{
 		TestGame.Start();
-		TutorialDebugMode debug = Object.FindObjectOfType<TutorialDebugMode>();
 		var pages = Singleton<PageSwitchManager>.Instance;
 		GameObject page = null;
 		TutorialBattleBasicPageController guide = null;
 		try {
-			// The title resumes the first tutorial battle's step in the battle scene with its pretask; the page hands the battle to its tutorial.
-			Singleton<DataBase>.Instance.DeleteModel<BattleDataModel>();
-			TutorialManager.inTutorial = true;
-			debug.StartFrom = TutorialDebugMode.TutorialStep.Step3;
-			debug.StartTutorial();
-			Assert.True(TestGame.Run(() => GameObject.Find("battle_scene") != null && !pages.IsPageSwitching() && TestGame.Model<BattleDataModel>() != null));
-			var context = BattlePage(TestGame.Model<BattleDataModel>(), out page, true);
+			var context = TutorialBattle(TutorialDebugMode.TutorialStep.Step3, out page);
 			Assert.NotNull(page.GetComponent<BattleBasicTutorial>());
 			// The wave starts with everyone held and opens the guide's page over the battle.
 			Assert.True(EngineLoop.RunUntil(() => !context.keepInactiveOnStartWave && !pages.IsPageSwitching(), 1000));
@@ -731,10 +748,7 @@ public class BattleTests
 		} finally {
 			if (page != null) Object.Destroy(page);
 			if (guide != null) Object.Destroy(guide.gameObject);
-			Singleton<TimeManager>.Instance.Resume();
-			TutorialManager.SetTutorialStatus(TutorialManager.TutorialStatus.LastStepEnd);
-			pages.SwitchScene("main_scene", "home_page", PageSwitchManager.Effect.Loading, new HomePagePretask(true));
-			Assert.True(TestGame.Run(() => GameObject.Find("main_scene") != null && !pages.IsPageSwitching()));
+			LeaveTutorial();
 		}
 		Assert.False(TutorialManager.inTutorial);
 	}
@@ -743,19 +757,11 @@ public class BattleTests
 	public void SecondAndThirdTutorialBattlesAreFoughtToTheirWinsWhichSaveTheirEndsAndOpenTheArea()
 	{
 		TestGame.Start();
-		TutorialDebugMode debug = Object.FindObjectOfType<TutorialDebugMode>();
 		var pages = Singleton<PageSwitchManager>.Instance;
 		GameObject page = null;
-		// The title resumes a tutorial battle's step in the battle scene with its pretask; the page's onOpen hands the battle to the step's
-		// tutorial and the party fights its enemy down.
+		// The step's tutorial battle, whose party fights its enemy down.
 		System.Func<TutorialDebugMode.TutorialStep, BattleContext> fight = step => {
-			Singleton<DataBase>.Instance.DeleteModel<BattleDataModel>();
-			Singleton<DataBase>.Instance.DeleteModel<BattleEffectModel>();
-			TutorialManager.inTutorial = true;
-			debug.StartFrom = step;
-			debug.StartTutorial();
-			Assert.True(TestGame.Run(() => GameObject.Find("battle_scene") != null && !pages.IsPageSwitching() && TestGame.Model<BattleDataModel>() != null));
-			BattleContext context = BattlePage(TestGame.Model<BattleDataModel>(), out page, true);
+			BattleContext context = TutorialBattle(step, out page);
 			bool won = false;
 			context.OnWinBattle += () => won = true;
 			Assert.True(EngineLoop.RunUntil(() => won, 5000));
@@ -782,10 +788,7 @@ public class BattleTests
 			Assert.Equal(10, TestGame.Server.User.tutorialStep);
 		} finally {
 			if (page != null) Object.Destroy(page);
-			Singleton<TimeManager>.Instance.Resume();
-			TutorialManager.SetTutorialStatus(TutorialManager.TutorialStatus.LastStepEnd);
-			pages.SwitchScene("main_scene", "home_page", PageSwitchManager.Effect.Loading, new HomePagePretask(true));
-			Assert.True(TestGame.Run(() => GameObject.Find("main_scene") != null && !pages.IsPageSwitching()));
+			LeaveTutorial();
 		}
 		Assert.False(TutorialManager.inTutorial);
 	}
@@ -794,21 +797,14 @@ public class BattleTests
 	public void FourthTutorialBattleRunsItsBossScriptThroughItsConversationsToItsWinWhichSavesItsEndAndOpensTheArea()
 	{
 		TestGame.Start();
-		TutorialDebugMode debug = Object.FindObjectOfType<TutorialDebugMode>();
 		var pages = Singleton<PageSwitchManager>.Instance;
 		GameObject page = null;
 		ConversationPageController talk = null;
 		Dictionary<string, PageRoot> loaded = null;
 		try {
-			Singleton<DataBase>.Instance.DeleteModel<BattleDataModel>();
-			Singleton<DataBase>.Instance.DeleteModel<BattleEffectModel>();
 			BattleSelectedModel.Get().battleType = BattleType.Normal;
 			BattleSelectedModel.Get().questStepStatus = 0;
-			TutorialManager.inTutorial = true;
-			debug.StartFrom = TutorialDebugMode.TutorialStep.Step12;
-			debug.StartTutorial();
-			Assert.True(TestGame.Run(() => GameObject.Find("battle_scene") != null && !pages.IsPageSwitching() && TestGame.Model<BattleDataModel>() != null));
-			var context = BattlePage(TestGame.Model<BattleDataModel>(), out page, true);
+			var context = TutorialBattle(TutorialDebugMode.TutorialStep.Step12, out page);
 			Assert.NotNull(page.GetComponent<BattleBossTutorial>());
 			// The page is the loader's battle_page, which the conversation switches back to (resuming the boss's script).
 			var loader = Singleton<PageLoader>.Instance;
@@ -849,10 +845,7 @@ public class BattleTests
 			if (page != null) Object.Destroy(page);
 			if (talk != null) Object.Destroy(talk.transform.root.gameObject);
 			if (loaded != null) loaded.Remove("battle_page");
-			Singleton<TimeManager>.Instance.Resume();
-			TutorialManager.SetTutorialStatus(TutorialManager.TutorialStatus.LastStepEnd);
-			pages.SwitchScene("main_scene", "home_page", PageSwitchManager.Effect.Loading, new HomePagePretask(true));
-			Assert.True(TestGame.Run(() => GameObject.Find("main_scene") != null && !pages.IsPageSwitching()));
+			LeaveTutorial();
 		}
 		Assert.False(TutorialManager.inTutorial);
 	}
