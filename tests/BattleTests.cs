@@ -195,7 +195,7 @@ public class BattleTests
 	}
 
 	// An attack range of this factor under a unit, off until a clip switches it on.
-	static GameObject AttackRange(BattleUnit unit, float factor)
+	static GameObject AttackRange(BattleUnitBase unit, float factor)
 	{
 		var range = new GameObject("attack range");
 		range.SetActive(false);
@@ -223,23 +223,8 @@ public class BattleTests
 		ai.backStepCountWeight = new[] { 1 };
 		ai.playerNormalSuperArmorRate = superArmor;
 		ai.playerAttacksSuperArmorRate = new[] { superArmor };
-		var target = new GameObject("target range");
-		target.transform.parent = go.transform;
-		var targetBox = target.AddComponent<BoxCollider2D>();
-		targetBox.isTrigger = true; targetBox.size = new Vector2(2f, 1f); targetBox.center = new Vector2(1f, 0f);
-		ai.attackTargetRange = target.AddComponent<TargetRangeTrigger>();
-		ai.attackTargetRange.unit = unit;
-		var range = new GameObject("attack range");
-		range.SetActive(false);
-		range.transform.parent = go.transform;
-		var rangeBox = range.AddComponent<BoxCollider2D>();
-		rangeBox.isTrigger = true; rangeBox.size = new Vector2(2f, 1f); rangeBox.center = new Vector2(1f, 0f);
-		var attack = range.AddComponent<AttackRangeTrigger>();
-		attack.unit = unit;
-		attack.healBadStatus = new AttackRangeTrigger.HealBadStatus[0];
-		attack.targetType = AttackRangeTrigger.TargetType.WithinOthers;
-		attack.attackFactor = 1f;
-		go.AddComponent<PrefabMotion>().attackRange = range;
+		ai.attackTargetRange = TargetRange(unit);
+		go.AddComponent<PrefabMotion>().attackRange = AttackRange(unit, 1f);
 		var component = new GameObject("component");
 		component.transform.parent = go.transform;
 		var self = new GameObject("self effect");
@@ -344,15 +329,9 @@ public class BattleTests
 		var ai = go.AddComponent<BossNormalAI>();
 		ai.leftAttacks = ai.rightAttacks = ai.allAttacks = new BossNormalAI.BossAttack[0];
 		ai.centerAttacks = new[] { new BossNormalAI.BossAttack { weight = 1 } };
-		var range = TestGame.Child(boss.bodyPart.gameObject, "attack range");
-		var box = range.AddComponent<BoxCollider2D>();
-		box.isTrigger = true; box.size = new Vector2(8f, 1f); box.center = new Vector2(-4f, 0f);
-		var attack = range.AddComponent<AttackRangeTrigger>();
-		attack.unit = boss.bodyPart;
-		attack.healBadStatus = new AttackRangeTrigger.HealBadStatus[0];
-		attack.targetType = AttackRangeTrigger.TargetType.WithinOthers;
-		attack.attackFactor = 1f;
-		range.SetActive(false);
+		var range = AttackRange(boss.bodyPart, 1f);
+		var box = range.GetComponent<BoxCollider2D>();
+		box.size = new Vector2(8f, 1f); box.center = new Vector2(-4f, 0f);
 		go.AddComponent<BossMotion>().attackRange = range;
 		return go;
 	}
