@@ -38,6 +38,7 @@ public class SocialTests
 		page.OnPopupYesButtonClicked();
 		Assert.True(TestGame.Run(() => TestGame.Model<UserDataModel>().ap == ap - open.abilityCostAp && TestGame.Model<PentagramTopModel>().userAbilityDetailList.Single(a => a.abilityMstId == open.abilityMstId).status == 2));
 		Assert.Equal(2, nodeOf(open.abilityMstId).model.status);
+		Assert.Equal(" AP:" + (ap - open.abilityCostAp), page.UserAP.text);
 		// Those derived from it open where the page draws them in an open ring (lit).
 		Assert.All(TestGame.Model<PentagramTopModel>().userAbilityDetailList.Where(a => a.abilityConditionList.Any(k => k.conditionType == 6 && k.conditionValue == open.abilityMstId) && !Dark(nodeOf(a.abilityMstId))), a => Assert.Equal(1, a.status));
 

@@ -486,9 +486,9 @@ public class PentagramPageController : UIControllerBase {
 
             ErrorMsg.text = "このアビリティを獲得しました。";
 			
-			// Both requests are started without waiting; the user reply only updates the cache,
-			// while the pentagram reply calls Init, which reads the user model, so the AP shown
-			// depends on which reply arrives first.
+			// Both requests are started without waiting; the pentagram reply calls Init, which reads
+			// the user model, and the user reply redraws the status, so the AP shown is the new one
+			// whichever reply arrives first.
 			MsgPackDataAPI api1 = MsgPackDataAPI.CreateConnection<UserDataRes>("/user", OnReceiveUserInfo);
 			MsgPackDataAPI api2 = MsgPackDataAPI.CreateConnection<PentagramTopRes>("/pentagram/top", OnReceivePentagramTop);
 			Singleton<APIManager>.Instance.StartConnection(api1);
@@ -544,7 +544,8 @@ public class PentagramPageController : UIControllerBase {
 	private void OnReceiveUserInfo(UserDataRes res){
 		if(res.header.IsSuccess()){
 			Singleton<DataBase>.Instance.SetModel<UserDataModel>(res.user);
-
+			this.userdata = res.user;
+			showStatus();
 		}else{
 			Debug.LogWarning("server error: [" + res.header.status + "]" + res.header.errorMessage);
 		}
