@@ -390,7 +390,7 @@ public class BattleTests
 	// The battle page as its onOpen builds it for the server's battle data, with the lose handler and fever component it gives the battle's
 	// type (the placeholder bundles hold no prefabs: the stage and units are built here); the battle starts. A tutorial battle's page is opened
 	// by its own onOpen, which hands the battle to the tutorial of the step: its bundles hold the prefabs built here, its units' skills too.
-	static BattleContext BattlePage(BattleDataModel model, out GameObject page, bool tutorial = false)
+	internal static BattleContext BattlePage(BattleDataModel model, out GameObject page, bool tutorial = false)
 	{
 		var startData = new BattleStartData();
 		startData.SetFromOnlineData(model, false);

@@ -61,7 +61,7 @@ public class QuestTests
 		Assert.Equal(new[] { nodes["City_3"], nodes["City_2"] }, route);
 		// The uncleared event mass itself can be walked to.
 		route = graph.Execute(nodes["City_1"], nodes["Mass_12"]);
-		Assert.Equal(new[] { nodes["Mass_11"], nodes["Mass_12"] }, route);
+		Assert.Equal(new[] { nodes["Mass_13"], nodes["Mass_12"] }, route);
 		Assert.Equal(200, route.Sum(n => n.fromEdgeCost));
 	}
 
@@ -252,9 +252,9 @@ public class QuestTests
 		page = AreaPage();
 		popup = page.transform.parent.GetComponentInChildren<MassPopupController>();
 		Singleton<DataBase>.Instance.DeleteModel<MassBattlePopupModel>();
-		Tap(page, "Mass_11");
+		Tap(page, "Mass_13");
 		Assert.True(TestGame.Run(() => TestGame.Model<MassBattlePopupModel>() != null));
-		Assert.Equal("Battle point 11", popup.questNameLabel.text);
+		Assert.Equal("Battle point 13", popup.questNameLabel.text);
 		typeof(AreaPageController).GetMethod("OnBattleMassYesClicked", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(page, null);
 		Assert.True(TestGame.Run(() => !Pages.IsPageSwitching() && TestGame.Model<PartnerDataModel[]>() != null));
 		BattleSelectedModel bsm = BattleSelectedModel.Get();
@@ -264,12 +264,12 @@ public class QuestTests
 		TestGame.Switch("battle_page", new BattlePreTask());
 		BattleDataModel battle = TestGame.Model<BattleDataModel>();
 		Assert.Equal((int)BattleType.Mass, battle.battleType);
-		Assert.Equal(11, battle.massId);
+		Assert.Equal(13, battle.massId);
 		Assert.Equal(user.staminaMax - TestGame.Model<MassBattlePopupModel>().useStamina, user.stamina);
 		user.stamina = lent;
 		BattleResultModel result = ScriptableObject.CreateInstance<BattleResultModel>();
 		result.battleId = battle.battleId;
-		result.massId = 11;
+		result.massId = 13;
 		TestGame.Switch("battle_scene_pages/quest_result_page", new BattleEndPreTask(result));
 		Object.Destroy(page.transform.parent.gameObject);
 	}

@@ -245,11 +245,13 @@ public static class TestGame
 
 	// The party page as its prefab holds it (five parties of five slots, each a frame with its status, on a selector panel; the party buttons;
 	// the boost items' row template in its grid). Once its start button is registered, an empty party's button hides it, and the button of
-	// the party holding units shows it again and chooses that party.
-	public static PartySelectPageController PartySelectPage()
+	// the party holding units shows it again and chooses that party; in the tutorial's quests, whose page keeps its first party, the start
+	// button is only waited for.
+	public static PartySelectPageController PartySelectPage(bool choose = true)
 	{
 		PartySelectPageController page = Prefab<PartySelectPageController>(p => {
 			p.Panel.AddComponent<SelectorPanel>();
+			p.Panel.AddComponent<UIDraggablePanel>();
 			GameObject grid = Child(p.Panel, "Grid", typeof(UIGrid));
 			for (int i = 0; i < 5; i++) {
 				p.PartyButton[i].name = "Button_Party_" + (i + 1);
@@ -268,6 +270,10 @@ public static class TestGame
 			Fill(p.PartySelectBoostItemBase.AddComponent<PartySelectBoostItemBaseController>());
 		});
 		Assert.True(Run(() => page.StartButton.GetComponent<UICustomButtonMessage>() != null));
+		if (!choose) {
+			Assert.True(Run(() => page.StartButton.GetComponent<BoxCollider>().enabled));
+			return page;
+		}
 		Func<PartyModel, bool> units = p => p.partyUnit.Any(u => u.unitDataId != 0 && u.isPartnerUnit == 0);
 		Click(page.PartyButton[Array.FindIndex(Model<PartyModel[]>(), p => !units(p))]);
 		Assert.False(page.StartButton.activeSelf);
@@ -353,11 +359,12 @@ public static class TestGame
 		return page;
 	}
 
-	// A card or row prefab, kept under the hidden holder: its controller's parts, its reward icon's.
+	// A card or row prefab, kept under the hidden holder: its collider, its controller's parts, its reward icon's.
 	static GameObject CardPrefab<T>(GameObject prefabs, string name) where T : MonoBehaviour => Prefab<T>(c => {
 		c.name = name;
 		c.transform.parent = prefabs.transform;
 		c.gameObject.AddComponent<UISprite>();
+		if (c.GetComponent<BoxCollider>() == null) c.gameObject.AddComponent<BoxCollider>();
 		FieldInfo icon = typeof(T).GetField("ItemIcon");
 		if (icon != null) Fill(((GameObject)icon.GetValue(c)).AddComponent<ItemIconController>());
 	}).gameObject;
@@ -378,6 +385,9 @@ public static class TestGame
 			foreach (GameObject card in new[] { page.MainStoryBase, page.FreeEventQuestBase }) card.GetComponent<MainStoryBaseController>().ProgressSprite = new[] { Child(card, "Pip1").AddComponent<UISprite>(), Child(card, "Pip2").AddComponent<UISprite>() };
 			page.FreeQuestBase = CardPrefab<FreeQuestBaseController>(prefabs, "FreeQuestBase");
 			page.SubQuestBase = CardPrefab<SubQuestBaseController>(prefabs, "SubQuestBase");
+			// The clear reward's icon prefab, which the reward window shows.
+			page.itemIconPrefab.transform.parent = prefabs.transform;
+			Fill(page.itemIconPrefab.AddComponent<ItemIconController>());
 			page.NGUICamera.AddComponent<Camera>();
 			page.NGUICamera.AddComponent<UICamera>();
 			page.AllClearTextureObj.AddComponent<UITexture>();

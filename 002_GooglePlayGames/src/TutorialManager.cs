@@ -320,7 +320,7 @@ public class TutorialManager : Singleton<TutorialManager> {
 			SetTutorialStatus( 24, 1, 331, 10004);
                 break;
 			case TutorialStatus.Step24_26BattleStart:
-			SetTutorialStatus(25, 1, 333, 10005); 
+			SetTutorialStatus( 24, 1, 333, 10005);
                 break;
             case TutorialStatus.ReleaseFirstMapEndAfterTutorial:
             SetTutorialStatus(25, 1, 352, 10006);
@@ -839,9 +839,7 @@ public class TutorialManager : Singleton<TutorialManager> {
 
 	public static bool IsStep33_34BattleStart()
     {
-		// Tests step 34, while the matching status sets step 33 and the other StepX_Y checks test
-		// their first step.
-		return inTutorial && step == 34;
+		return inTutorial && step == 33;
 	}
 
 	public static bool IsStep35_37BattleStart()

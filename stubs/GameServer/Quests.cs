@@ -16,11 +16,14 @@ public partial class GameServer
 	void SeedQuests()
 	{
 		// Field 1, world 1: the road from area 1 to area 2 passes a cleared battle mass and an unopened event mass; area 3 is the way round.
-		// The road from area 2 to area 3 passes another event mass.
+		// The road from area 2 to area 3 passes another event mass; area 2's second road (to area 4) is not open. Area 3's first road leads
+		// to area 4 past the two battle masses of the tutorial's third and fourth battles (10 and 11), cleared. The tutorial's maps rewrite
+		// these slots in place (AreaPageController.MakeStep5Data to MakeStep20Data): area 2's second road, area 3's first road and area 4.
 		areaMaps = new[] {
-			Area(1, 0, 0, Road(2, Mass(11, 1, 1, 100, 0), Mass(12, 2, 0, 200, 0)), Road(3)),
-			Area(2, 300, 0, Road(3, Mass(21, 2, 0, 300, 300, 2, 3))),
-			Area(3, 0, 300, Road(2))
+			Area(1, 0, 0, Road(2, Mass(13, 1, 1, 100, 0, 1, 2, 1), Mass(12, 2, 0, 200, 0)), Road(3)),
+			Area(2, 300, 0, Road(3, Mass(21, 2, 0, 300, 300, 2, 3)), Shut(Road(4))),
+			Area(3, 0, 300, Road(4, Mass(10, 1, 1, 0, 400, 3, 4, 1), Mass(11, 1, 1, 0, 500, 3, 4, 2)), Road(2)),
+			Area(4, 0, 600)
 		};
 		areaMaps[1].nextIconOnFlag = 1;
 		string end = DateTime.Today.AddDays(7).ToString("yyyy-MM-dd HH:mm:ss");
@@ -35,7 +38,7 @@ public partial class GameServer
 
 		// The footer's story shortcut: the field and world of the first story quest not cleared; off once all are.
 		provided["NextStoryDataModel"] = () => {
-			QuestDataModel next = quests.FirstOrDefault(q => q.eQuestType == EquestType.MainStory && q.eQuestState != EquestState.Cleared);
+			QuestDataModel next = quests.FirstOrDefault(q => q.eQuestType == EquestType.MainStory && q.eQuestState != EquestState.Cleared && areaMaps.Any(a => a.areaId == q.areaId));
 			AreaMapDataModel area = next == null ? null : areaMaps.FirstOrDefault(a => a.areaId == next.areaId);
 			return new NextStoryDataModel { enableShortcut = area != null, nextStoryFieldId = area?.fieldId ?? 0, nextStoryWorldId = area?.worldId ?? 0 };
 		};
@@ -44,6 +47,16 @@ public partial class GameServer
 		provided["CompetitionQuestDataModel[]"] = () => { foreach (var q in competitionQuests) { q.userGateKey = user.gateKey; q.userRanking = UserRank(q.userDistance); } return competitionQuests; };
 		provided["JointQuestDataModel[]"] = () => { foreach (var q in jointQuests) { q.userGateKey = user.gateKey; q.userRanking = UserRank(q.userDistance); } return jointQuests; };
 		provided["CompetitionHomeRankingModel"] = CompetitionInformation;
+
+		// The tutorial's story (its stages 24 to 61, as TutorialManager numbers them): a quest a stage in area 5, each opened by clearing the
+		// one before; stage 38-40's has two steps, whose last ends it. Then the material quest (stage 62-64) in area 18 of field 2, world 0,
+		// whose map leads on to area 19. The tutorial's steps take no stamina.
+		quests = quests.Concat(Enumerable.Range(0, 14).Select(i => StoryQuest(101 + i, i < 13 ? 5 : 18, i == 5 ? 2 : 1, i == 0))).ToArray();
+		areaMaps = areaMaps.Concat(new[] { Area(18, 0, 0, Road(19)), Area(19, 300, 0) }).ToArray();
+		foreach (AreaMapDataModel a in areaMaps.Where(a => a.areaId >= 18)) { a.fieldId = 2; a.worldId = 0; }
+		areaMaps.First(a => a.areaId == 18).nextAreas[0].roadOpenFlag = 0;
+		// Stage 38-40's quest gives the water materia that the materia guide (step 41) after it shows.
+		quests.First(q => q.questId == 106).clearCompReward = new RewardItemEffectModel { itemType = ItemIconUtility.CATEGORY_MATERIA, itemId = 11, unitImg = "materia_11", name = "Water materia" };
 	}
 
 	// The user's best score on each story step (by quest and step) and daily difficulty, which their rankings show.
@@ -95,6 +108,28 @@ public partial class GameServer
 		new CompetitionQuestTargetDistanceModel { distance = 500, distanceItem = new[] { new CompetitionQuestDistanceItemModel { itemType = ItemIconUtility.CATEGORY_UNIT, itemId = 201, unitImg = "unit_201" } } }
 	};
 
+	// The tutorial's story (area 4's quest 7, the sixth battle's, then 101 on) as a player has it who cleared it up to this quest of it (a
+	// test's switch): the quests before it cleared, it open and new, the ones after it new and not yet open.
+	public void StoryAt(int questId)
+	{
+		lock (gate) {
+			foreach (QuestDataModel q in quests.Where(q => q.questId > 100 || q.questId == 7)) {
+				foreach (QuestStepDataModel s in q.steps) s.stepStatus = q.questId < questId ? 3 : 1;
+				q.ongoingStep = q.questId < questId ? q.totalStep : 0;
+				q.eQuestState = q.questId < questId ? EquestState.Cleared : EquestState.New;
+				q.canPlay = q.questId <= questId;
+			}
+		}
+	}
+
+	// A story quest of this many new steps, open or opened by clearing the one before.
+	static QuestDataModel StoryQuest(int id, int area, int steps, bool open) => new QuestDataModel {
+		questId = id, areaId = area, areaName = "Area " + area, questName = "Quest " + id, eQuestType = EquestType.MainStory, eQuestState = EquestState.New, unitImg = "unit_101",
+		clearCompReward = new RewardItemEffectModel { unitImg = string.Empty }, canPlay = open, totalStep = steps, ongoingStep = 0,
+		steps = Enumerable.Range(1, steps).Select(s => new QuestStepDataModel { questStepId = s, difficulty = 1, stepStatus = 1, stepRank = string.Empty, obtainableItem = new RewardDataModel[0], obtainedItem = new RewardDataModel[0],
+			bossInfo = new BossInfoModel { attributeLabel = "Fire", attributeIconLabel = "icon_fire", weakJobTypeLabel = "None", useBadConditionLabel = "None", useBadConditionIconLabel = string.Empty } }).ToArray()
+	};
+
 	AreaMapDataModel Area(int id, int x, int y, params NextAreaDataModel[] roads) => new AreaMapDataModel {
 		areaId = id, areaName = "Area " + id, areaText = string.Empty, cityIcon = "city_" + id, iconName = "city_" + id, fieldId = 1, worldId = 1,
 		mapX = x, mapY = y, mapWidth = 100, mapHeight = 100, questNum = quests.Count(q => q.areaId == id), nextAreas = roads
@@ -102,7 +137,11 @@ public partial class GameServer
 
 	static NextAreaDataModel Road(int to, params AreaMassDataModel[] masses) => new NextAreaDataModel { areaId = to, showRoadImg = 1, roadOpenFlag = 1, areaMass = masses };
 
-	static AreaMassDataModel Mass(int id, int type, int status, int x, int y, int from = 1, int next = 2) => new AreaMassDataModel { massId = id, massType = type, massStatus = status, massX = x, massY = y, fromAreaId = from, nextAreaId = next, massOrderId = id % 10 };
+	// A road not open yet: not drawn, its far area not reached by it.
+	static NextAreaDataModel Shut(NextAreaDataModel road) { road.showRoadImg = 0; road.roadOpenFlag = 0; return road; }
+
+	// A map point; its order on its road is its id's last digit unless given.
+	static AreaMassDataModel Mass(int id, int type, int status, int x, int y, int from = 1, int next = 2, int order = 0) => new AreaMassDataModel { massId = id, massType = type, massStatus = status, massX = x, massY = y, fromAreaId = from, nextAreaId = next, massOrderId = order != 0 ? order : id % 10 };
 
 	AreaMassDataModel[] Masses() => areaMaps.SelectMany(a => a.nextAreas).SelectMany(r => r.areaMass).ToArray();
 
@@ -144,7 +183,8 @@ public partial class GameServer
 	object[] AreaMap(Call c)
 	{
 		int field = c.Int("field_id"), world = c.Int("world_id");
-		return new object[] { areaMaps.Where(a => a.fieldId == field && a.worldId == world).ToArray(), new LatestPositionModel { latestType = 0, latestAreaId = 1 } };
+		AreaMapDataModel[] areas = areaMaps.Where(a => a.fieldId == field && a.worldId == world).ToArray();
+		return new object[] { areas, new LatestPositionModel { latestType = 0, latestAreaId = areas.Select(a => a.areaId).DefaultIfEmpty(1).First() } };
 	}
 
 	// The lines told before a story quest's step (a conversation numbered after the tutorial's 1 and 10002..10032, which the
@@ -153,6 +193,8 @@ public partial class GameServer
 	{
 		int questId = c.Int("quest_id"), stepId = c.Int("quest_step_id");
 		bool known = quests.Any(q => q.questId == questId && q.steps.Any(s => s.questStepId == stepId));
+		SerifListModel tutorial = known && quests.Any(q => q.questId == questId && q.eQuestType == EquestType.MainStory) ? TutorialStory(c) : null;
+		if (tutorial != null) return One(tutorial);
 		return One(new SerifListModel { serifList = Enumerable.Range(1, known ? 3 : 0).Select(i => Deep(new SerifDetailModel {
 			serifId = 20000 + questId * 100 + stepId, serifOrder = i, serifGoto = i == 3 ? -1 : i + 1, speaker = "Unit101", serif = "Quest " + questId + ", line " + i, fontSize = 24,
 			backgroundImg = "bg_" + questId, bgm = "bgm_story", charaLeftImg = "unit_101", charaLeftFaceImg = "unit_101_face", charaLeftStatus = 1

@@ -24,13 +24,7 @@ public partial class GameServer
 		});
 		On<UserDataRes>("/tutorial/save_step", c => { user.tutorialStep = c.Int("step"); return None; });
 		On<TutorialMateriaRes>("/tutorial/enableMateria", null);
-		// A tutorial conversation: each line goes on to the next, -1 ends a block (TutorialSerifEnds); one not listed there has 50 lines.
-		On<TutorialSerifListRes>("/tutorial/getOtherSerif", c => {
-			int id = c.Int("serif_id");
-			int[] ends;
-			if (!TutorialSerifEnds.TryGetValue(id, out ends)) ends = new[] { 50 };
-			return One(new SerifListModel { serifList = Enumerable.Range(1, ends.Max()).Select(o => new SerifDetailModel { serifId = id, serifOrder = o, serifGoto = ends.Contains(o) ? -1 : o + 1, speaker = "Luu", serif = "Line " + o }).ToArray() });
-		});
+		On<TutorialSerifListRes>("/tutorial/getOtherSerif", c => One(TutorialSerifs(c.Int("serif_id"))));
 		On<EmptyRes>("/UserAgeCertification/execInputAgeRange", c => { c.Int("id"); return None; });
 		On<CreditDataRes>("/menu/getCredits", null);
 		On<InviteDataRes>("/menu/invite", null);
@@ -766,6 +760,8 @@ public partial class GameServer
 				quest.ongoingStep = quest.steps.Count(s => s.stepStatus == 3);
 				quest.eQuestState = quest.ongoingStep == quest.totalStep ? EquestState.Cleared : EquestState.Trying;
 				if (step.questStepId == quest.totalStep) foreach (QuestDataModel q in quests.Where(q => q.questId == quest.questId + 1)) q.canPlay = true;
+				// A story quest with a clear reward gives it with the win that clears its last step.
+				if (step.questStepId == quest.totalStep && quest.clearCompReward.itemType != 0) Give((clearReward = quest.clearCompReward).itemType, clearReward.itemId, 1);
 			}
 			Achieve(2);
 		}
@@ -776,7 +772,7 @@ public partial class GameServer
 			playerGainExp = playerExp, playerGainExpBoost = playerBoost, strengthenPoint = r.win ? b.strengthenPoint : 0, gold = r.win ? b.gainGold : 0, scoreRankBonus = bonus, nextExp = user.playerParameterMst.nextExp,
 			playerBefore = before, playerAfter = PlayerEffect(), playerMaxLevel = user.playerParameterMst.maxLevel, unitEffect = unitEffects.ToArray(), obtainedItems = drops.ToArray(),
 			compAchievementEffect = new CompAchievementEffectModel[0], unitStoryMst = new UnitStoryMstModel[0], rankingData = new CompetitionRankModel[0], isFinishedByEsoteric = r.isFinishedByEsoteric,
-			pentagramEffect = pentagram, rewardKind = clearReward == null ? RewardKind.None : day.rewardKind, clearCompReward = clearReward, distance = b.jointQuestId != 0 ? r.jointDistance : r.competitionDistance
+			pentagramEffect = pentagram, rewardKind = clearReward == null ? RewardKind.None : day?.rewardKind ?? RewardKind.Quest, clearCompReward = clearReward, distance = b.jointQuestId != 0 ? r.jointDistance : r.competitionDistance
 		});
 	}
 

@@ -1,0 +1,310 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+// The tutorial's story stages (steps 20 to 67): a returning player resumed from the title plays each stage through the pages it opens.
+public class TutorialStoryTests
+{
+	static PageSwitchManager Pages => Singleton<PageSwitchManager>.Instance;
+
+	static bool Shown(string page) => FooterMenuRuntimeModel.Get().PageName == page && !Pages.IsPageSwitching();
+
+	// A returning player whose saved step is this: the title signs them in, and its login button resumes the tutorial there (through the
+	// scene's TutorialDebugMode) on the page that step opens. A battle an earlier test left unfinished was dropped before.
+	static void Resume(int step, string page)
+	{
+		TestGame.Start();
+		TestGame.Call<BaseMsgPackDataRes>(done => MsgPackDataAPI.CreateConnection("/battle/deny_pending_battle", done));
+		TestGame.Server.User.tutorialStep = step;
+		Singleton<DataBase>.Instance.DeleteModel<PendingBattleModel>();
+		TestGame.Switch("login_page", new LoginPagePretask());
+		LoginPageController title = TestGame.Prefab<LoginPageController>(p => p.OpeningCI.AddComponent<Animation>());
+		TestGame.Click(title.LoginButton);
+		Assert.True(TestGame.Run(() => Shown(page)));
+		Object.Destroy(title.gameObject);
+		Assert.True(TutorialManager.inTutorial);
+	}
+
+	// The tutorial ended, as after its last step, and the home page opened again; field 1's map is the one chosen again (the material
+	// quest's map chose field 2).
+	static void Leave()
+	{
+		BattleSelectedModel.Get().fieldId = 1;
+		BattleSelectedModel.Get().worldId = 1;
+		Singleton<TimeManager>.Instance.Resume();
+		TutorialManager.SetTutorialStatus(TutorialManager.TutorialStatus.LastStepEnd);
+		Pages.SwitchScene("main_scene", "home_page", PageSwitchManager.Effect.Loading, new HomePagePretask(true));
+		Assert.True(TestGame.Run(() => GameObject.Find("main_scene") != null && !Pages.IsPageSwitching()));
+		Assert.False(TutorialManager.inTutorial);
+	}
+
+	// The conversation page as its prefab holds it, its frame button tapped (as fast as it takes taps) until the page is left, then left be
+	// until `over`; the conversation's id.
+	static int Talk(Func<bool> over)
+	{
+		Singleton<DataBase>.Instance.DeleteModel<StoryMstModel>();
+		ConversationPageController talk = TestGame.Prefab<ConversationPageController>(p => {
+			p.Icon.AddComponent<TweenScale>();
+			p.blackFadeEffect.AddComponent<TweenAlpha>().onFinished.Add(new EventDelegate(p.OnFadeFinished));
+		});
+		int id = talk.SerifId;
+		bool left = false;
+		try {
+			Assert.True(TestGame.Run(() => {
+				if (over()) return true;
+				left |= Pages.IsPageSwitching();
+				if (!left && talk.gameObject.activeInHierarchy && talk.NGUICamera.eventReceiverMask != 1 << Config.LAYER_NONE) talk.FrameButton.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+				return false;
+			}, 60));
+		} finally {
+			Object.Destroy(talk.gameObject);
+		}
+		return id;
+	}
+
+	// A new step of this story quest played as the tutorial leads: its area's quest page (as its area's tap on the map chooses it and the
+	// conversations' ends open it, unless already opened) with the quest centred,
+	// the step's row, the partner and party pages and the start button; the stage's conversation before the battle, tapped to its end, starts
+	// the battle, which is won; the result page, tapped through, tells the conversation after it, whose end opens the next page. The
+	// conversations told, the step the stage's start saved and the one its win saved.
+	static int[] Stage(int questId, int questStepId = 1, bool opened = false)
+	{
+		BattleSelectedModel bsm = BattleSelectedModel.Get();
+		bsm.IsPendingBattle = false;
+		if (!opened) {
+			bsm.areaId = questId < 114 ? 5 : 18;
+			TestGame.Switch("quest_selection_page", new QuestSelectionPagePretask(bsm.areaId, false, questId));
+		}
+		QuestSelectionPageController quests = TestGame.QuestPage();
+		QuestDataModel quest = TestGame.Model<QuestDataModel[]>().Single(q => q.questId == questId);
+		Assert.True(TestGame.Run(() => quests.UICOC.centeredObject?.GetComponent<MainStoryBaseController>().QuestData == quest && TestGame.QuestSteps(quests).Any(r => r.StepData.questStepId == questStepId) && TestGame.QuestSteps(quests).All(r => quest.steps.Contains(r.StepData))));
+		TestGame.Click(TestGame.QuestSteps(quests).Single(s => s.StepData.questStepId == questStepId).gameObject);
+		Assert.True(TestGame.Run(() => !Pages.IsPageSwitching()));
+		Object.Destroy(quests.gameObject);
+		Assert.Equal(new[] { questId, questStepId, 1 }, new[] { bsm.questId, bsm.questStepId, bsm.questStepStatus });
+		TestGame.ChoosePartner(p => true);
+		PartySelectPageController party = TestGame.PartySelectPage();
+		TestGame.Click(party.StartButton);
+		Assert.True(TestGame.Run(() => Shown("conversation_page")));
+		Object.Destroy(party.gameObject);
+		TestGame.DropPartner();
+
+		Singleton<DataBase>.Instance.DeleteModel<BattleDataModel>();
+		int before = Talk(() => GameObject.Find("battle_scene") != null && !Pages.IsPageSwitching() && TestGame.Model<BattleDataModel>() != null);
+		int started = TestGame.Server.User.tutorialStep;
+		BattleDataModel battle = TestGame.Model<BattleDataModel>();
+		Assert.Equal(new[] { questId, questStepId }, new[] { battle.questId, battle.questStepId });
+
+		// The battle's win, as the battle page sends it.
+		BattleResultModel result = ScriptableObject.CreateInstance<BattleResultModel>();
+		result.battleId = battle.battleId;
+		result.questId = questId;
+		result.questStepId = questStepId;
+		result.partyDataId = battle.partyDataId;
+		result.win = true;
+		TestGame.ShowResult(result);
+		int won = TestGame.Server.User.tutorialStep;
+		TestGame.ResultPage();
+		int after = 0;
+		if (Shown("conversation_page")) after = Talk(() => !Pages.IsPageSwitching() && FooterMenuRuntimeModel.Get().PageName != "conversation_page");
+		Assert.Equal(won, TestGame.Server.User.tutorialStep);
+		return new[] { before, started, won, after };
+	}
+
+	[Fact]
+	public void StoryStageAtStep25IsWonThroughItsConversationsAndGoesOnToStep27()
+	{
+		// A player who left after the map guide (saved step 25) resumes on the home page; the first story quest's stage (24-26).
+		TestGame.Server.StoryAt(101);
+		try {
+			Resume(25, "home_page");
+			Assert.Equal(25, TutorialManager.step);
+			// Conversation 10005's end saves the stage's start (24), its win saves 27 and conversation 10006 follows.
+			Assert.Equal(new[] { 10005, 24, 27, 10006 }, Stage(101));
+			Assert.True(Shown("quest_selection_page"));
+			Assert.Equal(27, TutorialManager.step);
+		} finally {
+			Leave();
+		}
+	}
+
+	[Fact]
+	public void StoryStageAtStep33IsWonThroughItsConversationsAndGoesOnToStep35()
+	{
+		// A player who left at saved step 33 resumes on the home page; the fourth story quest's stage (33-34).
+		TestGame.Server.StoryAt(104);
+		try {
+			Resume(33, "home_page");
+			Assert.Equal(33, TutorialManager.step);
+			Assert.Equal(new[] { 10011, 33, 35, 10012 }, Stage(104));
+			Assert.True(Shown("quest_selection_page"));
+			Assert.Equal(35, TutorialManager.step);
+		} finally {
+			Leave();
+		}
+	}
+
+	// The area page as its field's prefab holds it (a city per area at its map place, its enabled colour, the road template), not woken (its Awake builds the
+	// field's page bundle, a blank placeholder here); its map drawn and the character on the latest area as its OnEnable does.
+	static AreaPageController AreaPage()
+	{
+		GameObject root = new GameObject("area_page");
+		AreaPageController page = TestGame.Prefab<AreaPageController>(wake: false);
+		page.transform.parent = root.transform;
+		page.CityEnableColor = Color.white;
+		page.charaIcon.AddComponent<Animator>();
+		page.NextArrow.AddComponent<TweenPosition>();
+		TestGame.Child(page.RoadPrefab, "Sprite_Road").AddComponent<UISprite>();
+		AreaMapDataModel[] areas = TestGame.Model<AreaMapDataModel[]>();
+		foreach (AreaMapDataModel a in areas) {
+			GameObject city = TestGame.Child(page.AreaRoot, "City_" + a.areaId);
+			city.transform.localPosition = new Vector3(a.mapX, a.mapY, 0);
+			city.AddComponent<AreaMapBtnId>();
+			TestGame.Child(city, "Sprite_Img_On").AddComponent<UITexture>();
+			TestGame.Child(TestGame.Child(city, "Sprite_Name"), "Sprite_Quest_Num");
+		}
+		((AreaMapGraph)typeof(AreaPageController).GetField("mapGraph", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(page)).initList();
+		typeof(AreaPageController).GetField("areas", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(page, areas);
+		page.ShowUserStatus();
+		page.ActiveAreas(areas);
+		page.ActiveMasses(areas);
+		page.crntCharaStandObj = page.AreaRoot.transform.Find("City_" + TestGame.Model<LatestPositionModel>().latestAreaId).gameObject;
+		return page;
+	}
+
+	[Fact]
+	public void MaterialQuestsMapOpensOnField2AndItsStoryStageGoesOnToThePentagramGuide()
+	{
+		// A player at the last story stage of field 1 (59-61): its win saves 62, and conversation 10030's end opens the material quest's map.
+		TestGame.Server.StoryAt(113);
+		try {
+			Resume(59, "home_page");
+			Assert.Equal(new[] { 10029, 59, 62, 10030 }, Stage(113));
+			Assert.True(Shown("area_page"));
+			Assert.Equal(new[] { 2, 0 }, new[] { BattleSelectedModel.Get().fieldId, BattleSelectedModel.Get().worldId });
+
+			// Field 2's map: the gate (area 18), where the character stands, with the road on to area 19 not open yet.
+			AreaMapDataModel[] areas = TestGame.Model<AreaMapDataModel[]>();
+			Assert.Equal(new[] { 18, 19 }, areas.Select(a => a.areaId));
+			Assert.All(areas, a => Assert.Equal(new[] { 2, 0 }, new[] { a.fieldId, a.worldId }));
+			Assert.Equal(new[] { 19 }, areas[0].nextAreas.Select(r => r.areaId));
+			Assert.Equal(0, areas[0].nextAreas[0].roadOpenFlag);
+			Assert.Equal(18, TestGame.Model<LatestPositionModel>().latestAreaId);
+			AreaPageController map = AreaPage();
+			Assert.True(map.IsAreaEnable(map.AreaRoot.transform.Find("City_18").gameObject));
+
+			// The gate tapped where the character stands opens its quests: the material quest's stage (62-64), won, goes on to 65.
+			map.OnAreaButtonClicked(map.AreaRoot.transform.Find("City_18").gameObject);
+			Assert.True(TestGame.Run(() => Shown("quest_selection_page")));
+			Object.Destroy(map.transform.parent.gameObject);
+			Assert.Equal(18, BattleSelectedModel.Get().areaId);
+			Assert.Equal(new[] { 10031, 62, 65, 10032 }, Stage(114, opened: true));
+			Assert.True(Shown("tutorial_pentagram_page"));
+			Assert.True(TutorialManager.IsFirstPentagram());
+		} finally {
+			Leave();
+		}
+	}
+
+	// The tutorial overlay page as its prefab holds it (its info's label and next mark, its anchors' arrow, hand and frames).
+	static TutorialOverlayPageController Overlay() => TestGame.Prefab<TutorialOverlayPageController>(p => {
+		p.Label.transform.parent = p.Info.transform;
+		TestGame.Child(p.Info.gameObject, "Sprite_Next", typeof(UISprite));
+		foreach (Transform anchor in new[] { p.AnchorCenter, p.AnchorTopRight }) {
+			foreach (string part in new[] { "Arrow", "Hand" }) TestGame.Child(anchor.gameObject, "Panel/" + part, typeof(UISprite));
+			foreach (string part in new[] { "Circle", "Square" }) TestGame.Child(anchor.gameObject, "Panel/" + part, typeof(UITexture));
+		}
+	});
+
+	// A guide's overlay, opened as its page opens it, its info tapped (as fast as it takes taps) until `over`; where it hides its info for the
+	// page it goes to, that page opens the overlay again. The guide's steps shown.
+	static List<int> Guide(Func<bool> over)
+	{
+		Pages.SwitchPage("tutorial_overlay_page", PageSwitchManager.Effect.None, PageSwitchManager.LoadType.Additional);
+		Assert.True(TestGame.Run(() => !Pages.IsPageSwitching()));
+		TutorialOverlayPageController overlay = Overlay();
+		var shown = new List<int>();
+		try {
+			Assert.True(TestGame.Run(() => {
+				if (shown.LastOrDefault() != TutorialManager.ppt_id) shown.Add(TutorialManager.ppt_id);
+				if (over()) return true;
+				if (Pages.IsPageSwitching()) return false;
+				if (!overlay.Info.gameObject.activeSelf) {
+					overlay.gameObject.SetActive(false);
+					overlay.Info.gameObject.SetActive(true);
+					overlay.gameObject.SetActive(true);
+				}
+				overlay.Info.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+				return false;
+			}, 60));
+		} finally {
+			Object.Destroy(overlay.gameObject);
+		}
+		return shown;
+	}
+
+	[Fact]
+	public void StoryStagesFromStep20GoOnStageByStageToTheMateriaGuideAtStep41()
+	{
+		TestGame.Server.StoryAt(101);
+		try {
+			// A player who left at step 20 resumes at the map guide (step 24), which leads through area 3's quests and back to the map, and saves 25.
+			Resume(20, "area_page");
+			Assert.Equal(new[] { 24, 331 }, new[] { TutorialManager.step, TutorialManager.ppt_id });
+			List<int> guide = Guide(() => TestGame.Server.User.tutorialStep == 25 && Shown("area_page"));
+			Assert.Equal(Enumerable.Range(331, 6).Concat(new[] { 352 }), guide);
+
+			// Each story stage: its start saves its first step, its win the next stage's (stage 38-40's only on its quest's last step; its first
+			// step's story lines follow as the quest's own).
+			int[][] stages = {
+				new[] { 101, 1, 10005, 24, 27, 10006 }, new[] { 102, 1, 10007, 27, 30, 10008 }, new[] { 103, 1, 10009, 30, 33, 10010 }, new[] { 104, 1, 10011, 33, 35, 10012 },
+				new[] { 105, 1, 10013, 35, 38, 10014 }, new[] { 106, 1, 10015, 38, 38, 20000 + 106 * 100 + 1 }, new[] { 106, 2, 10015, 38, 41, 10016 }
+			};
+			foreach (int[] stage in stages) Assert.Equal(stage.Skip(2), Stage(stage[0], stage[1]));
+
+			// The materia guide (step 41): the quest page shows the quest's clear reward, whose OK opens the map, where the guide starts (as the
+			// map's prefab, not held here, starts it) with its overlay.
+			QuestSelectionPageController quests = TestGame.QuestPage();
+			Assert.True(TestGame.Run(() => quests.treasureGetAnim.activeSelf));
+			TestGame.Click(quests.treasureGetAnimBg);
+			Assert.True(quests.RewardWindow.activeSelf);
+			TestGame.Click(quests.RewardOKButton);
+			Assert.True(TestGame.Run(() => Shown("area_page")));
+			Object.Destroy(quests.gameObject);
+			Assert.True(TutorialManager.IsFirstMaterial());
+			TutorialManager.SetTutorialStatus(TutorialManager.TutorialStatus.FirstMaterialStart);
+			Assert.True(TestGame.Run(() => TutorialManager.ppt_id == 414 && TestGame.Server.User.tutorialStep == 41));
+		} finally {
+			Leave();
+		}
+	}
+
+	[Fact]
+	public void StoryStagesFromStep42GoOnStageByStageThroughTheMaterialQuestToThePentagramGuideAtStep65()
+	{
+		TestGame.Server.StoryAt(107);
+		try {
+			// A player who left after the materia guide (step 42) resumes on the home page.
+			Resume(42, "home_page");
+			int[][] stages = new[] {
+				new[] { 107, 1, 10017, 42, 45, 10018 }, new[] { 108, 1, 10019, 45, 48, 10020 }, new[] { 109, 1, 10021, 48, 51, 10022 }, new[] { 110, 1, 10023, 51, 53, 10024 },
+				new[] { 111, 1, 10025, 53, 56, 10026 }, new[] { 112, 1, 10027, 56, 59, 10028 }, new[] { 113, 1, 10029, 59, 62, 10030 }
+			};
+			foreach (int[] stage in stages) Assert.Equal(stage.Skip(2), Stage(stage[0], stage[1]));
+
+			// The material quest's map (field 2): its gate's quests, whose stage's win leads to the pentagram guide.
+			Assert.True(Shown("area_page"));
+			AreaPageController map = AreaPage();
+			map.OnAreaButtonClicked(map.AreaRoot.transform.Find("City_18").gameObject);
+			Assert.True(TestGame.Run(() => Shown("quest_selection_page")));
+			Object.Destroy(map.transform.parent.gameObject);
+			Assert.Equal(new[] { 10031, 62, 65, 10032 }, Stage(114, opened: true));
+			Assert.True(Shown("tutorial_pentagram_page"));
+		} finally {
+			Leave();
+		}
+	}
+}
