@@ -666,13 +666,11 @@ public class BattleTests
 	}
 
 	// The title resumes a tutorial battle's step in the battle scene with its pretask; the battle page's own onOpen hands the battle to the
-	// step's tutorial. An error an earlier test's page kept (a refused summon's, shown and kept by the summon page) is not this battle's:
-	// its result page would show it instead of going on.
+	// step's tutorial.
 	static BattleContext TutorialBattle(TutorialDebugMode.TutorialStep step, out GameObject page)
 	{
 		Singleton<DataBase>.Instance.DeleteModel<BattleDataModel>();
 		Singleton<DataBase>.Instance.DeleteModel<BattleEffectModel>();
-		Singleton<DataBase>.Instance.DeleteModel<OnErrorModel>();
 		TutorialManager.inTutorial = true;
 		TutorialDebugMode debug = Object.FindObjectOfType<TutorialDebugMode>();
 		debug.StartFrom = step;

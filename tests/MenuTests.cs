@@ -208,7 +208,7 @@ public class MenuTests
 			TestGame.Click(overlay.Info.gameObject);
 			Assert.Contains("ユニット固有のストーリー", overlay.Label.text);
 			Assert.Equal(new Vector3(10f, -70f), arrow.localPosition);
-			TestGame.Run(() => false, 0.5); // the button takes a second tap only after its wait
+			TestGame.Run(() => false, 0.6); // the button takes a second tap only after its wait
 			overlay.Info.SendMessage("OnClick");
 			Assert.True(TestGame.Run(() => FooterMenuRuntimeModel.Get().PageName == "quest_selection_page" && !pages.IsPageSwitching()));
 			Assert.Equal(3, BattleSelectedModel.Get().areaId);

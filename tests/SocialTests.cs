@@ -335,7 +335,7 @@ public class SocialTests
 			Assert.True(TestGame.Run(() => page.PopupWindow.OkButton.activeSelf && page.PopupWindow.Contents.activeSelf));
 			TestGame.Click(page.PopupWindow.OkButton);
 			Assert.True(TestGame.Run(() => input.eventReceiverMask == 1 << Config.LAYER_DEFAULT && !Singleton<PageSwitchManager>.Instance.IsPageSwitching()));
-			TestGame.Run(() => false, 1);	// the button takes its next tap once its wait time (real seconds) is over
+			TestGame.Run(() => false, 1);	// the button takes its next tap once its wait time is over
 		}
 		GameObject dialog = Singleton<PageSwitchManager>.Instance.ErrorUI;
 		dialog.GetComponent<NetUIErrorController>().ResetReturn();	// what the pages destroyed before left for the dialog's closing

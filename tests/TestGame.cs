@@ -30,7 +30,8 @@ public static class TestGame
 	}
 
 	// Signs in and opens the title page once; later calls find it done. A game that an earlier
-	// test left stuck (a dialog waiting, a switch not over) is dropped and started again.
+	// test left stuck (a dialog waiting, a switch not over) is dropped and started again. An error an earlier test's page kept (a refused
+	// summon's, shown and kept by the summon page) is not this test's: the next page would take its error path instead of going on.
 	public static void Start()
 	{
 		GameServer s = Server;
@@ -43,6 +44,7 @@ public static class TestGame
 			new GameObject("GameStart").AddComponent<GameStart>();
 		}
 		Assert.True(Run(Ready));
+		Singleton<DataBase>.Instance.DeleteModel<OnErrorModel>();
 	}
 
 	static bool Ready()
@@ -55,9 +57,10 @@ public static class TestGame
 		return Singleton<DataBase>.Instance.GetModel<T>();
 	}
 
+	// frames for that many seconds of game time (30 a second), each after the server has answered what was sent
 	public static bool Run(Func<bool> done, double seconds = 30)
 	{
-		return EngineLoop.RunRealtime(done, seconds);
+		return EngineLoop.RunUntil(done, (int)(seconds * 30));
 	}
 
 	// A page switch with its pretask, as the controllers ask for it; returns when the switch is over.

@@ -260,9 +260,9 @@ public class UnitTests
 				return EnhancementPage();
 			};
 
-			// On the enhancement page, Plus goes up to the unit's max level and Enhance raises it there.
+			// On the enhancement page, Plus (a tap once its wait is over) goes up to the unit's max level and Enhance raises it there.
 			EnhancementPageController page = enhancement(unit);
-			while (page.PlusButton.collider.enabled) TestGame.Click(page.PlusButton);
+			while (page.PlusButton.collider.enabled) { TestGame.Click(page.PlusButton); TestGame.Run(() => false, 0.2); }
 			Assert.StartsWith("[FEB00A]" + cap + "[-]/" + cap + " ", page.LabelAfterLv.text);
 			TestGame.Click(page.EnhanceButton);
 			Assert.True(TestGame.Run(() => page.EnhanceEffect.activeSelf));

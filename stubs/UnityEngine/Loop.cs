@@ -18,7 +18,8 @@ namespace UnityEngine
 		public static float fixedDeltaTime { get; set; } = EngineLoop.FrameStep;
 		public static float maximumDeltaTime { get; set; } = 0.333333343f;
 		public static int frameCount { get; internal set; }
-		public static float realtimeSinceStartup => (float)EngineLoop.clock.Elapsed.TotalSeconds;
+		// unscaled: a frame's step whatever timeScale is
+		public static float realtimeSinceStartup { get; internal set; }
 	}
 
 	public class YieldInstruction { }
@@ -39,7 +40,6 @@ namespace UnityEngine
 	public static class EngineLoop
 	{
 		internal const float FrameStep = 1f / 30f;
-		internal static readonly Stopwatch clock = Stopwatch.StartNew();
 		internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
 		internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
 		internal static readonly List<InvokeTimer> invokes = new List<InvokeTimer>();
@@ -57,6 +57,7 @@ namespace UnityEngine
 		{
 			Time.frameCount++;
 			Time.time += Time.deltaTime;
+			Time.realtimeSinceStartup += FrameStep;
 			while (posted.TryDequeue(out Action a)) Guard(a);
 			MonoBehaviour[] live = behaviours.ToArray();
 			foreach (MonoBehaviour mb in live)
@@ -82,7 +83,8 @@ namespace UnityEngine
 
 		public static bool RunUntil(Func<bool> done, int maxFrames)
 		{
-			for (int i = 0; i < maxFrames && !done(); i++) RunFrame();
+			// the server's answers come between frames
+			for (int i = 0; i < maxFrames && !done(); i++) { WWW.Settle(); RunFrame(); }
 			return done();
 		}
 

@@ -11,6 +11,8 @@ namespace UnityEngine
 {
 	public sealed class WWW
 	{
+		// calls not answered yet: a frame-driven run waits for them before each frame
+		static int pending;
 		volatile bool done;
 		byte[] body = new byte[0];
 		float downloaded;
@@ -24,6 +26,7 @@ namespace UnityEngine
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers)
 		{
 			this.url = url;
+			Interlocked.Increment(ref pending);
 			ThreadPool.QueueUserWorkItem(_ => Fetch(postData, headers));
 		}
 
@@ -32,7 +35,7 @@ namespace UnityEngine
 			try
 			{
 				// file:// reads a local copy, as Unity's WWW does
-				if (url.StartsWith("file://")) { body = File.ReadAllBytes(new Uri(url).LocalPath); downloaded = 1f; done = true; return; }
+				if (url.StartsWith("file://")) { body = File.ReadAllBytes(new Uri(url).LocalPath); downloaded = 1f; done = true; Interlocked.Decrement(ref pending); return; }
 				var req = (HttpWebRequest)WebRequest.Create(url);
 				req.Method = postData != null ? "POST" : "GET";
 				if (headers != null)
@@ -75,7 +78,10 @@ namespace UnityEngine
 			catch (Exception e) { error = e.Message; }
 			downloaded = 1f;
 			done = true;
+			Interlocked.Decrement(ref pending);
 		}
+
+		internal static void Settle() { while (Volatile.Read(ref pending) > 0) Thread.Sleep(1); }
 
 		public bool isDone => done;
 		public float progress => done ? 1f : downloaded;
