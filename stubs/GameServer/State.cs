@@ -43,7 +43,7 @@ public partial class GameServer
 	};
 
 	// Gate keys: four, as the competition top shows them (CompetitionTopPageController.GATE_KEY_MAX).
-	const int ATTRIBUTE_LEVEL_EXP = 100, GATE_KEY_MAX = 4, SUMMON_COST = 5, PRESENT_MAX = 100, UNIT_MAX_LEVEL = 50, NORMAL_SUMMON_ID = 2, NORMAL_SUMMON_POINTS = 10;
+	const int ATTRIBUTE_LEVEL_EXP = 100, ATTRIBUTE_LEVEL_MAX = 15, GATE_KEY_MAX = 4, SUMMON_COST = 5, PRESENT_MAX = 100, UNIT_MAX_LEVEL = 50, NORMAL_SUMMON_ID = 2, NORMAL_SUMMON_POINTS = 10;
 	// Each of a unit's 4 limit breaks raises its max level by UNIT_ADD_LEVEL; its stats grow along their curve up to the top level.
 	const int UNIT_ADD_LEVEL = 5, UNIT_TOP_LEVEL = UNIT_MAX_LEVEL + UNIT_ADD_LEVEL * 4;
 	// The medal summon and its price in medals a summon; the limit materia a unit may take.
@@ -255,7 +255,8 @@ public partial class GameServer
 		return p == null ? units.FirstOrDefault() : units.FirstOrDefault(u => u.unitDataId == p.unitDataId);
 	}
 
-	int AttributeLevel(int attribute) => 1 + attributeExp[attribute] / ATTRIBUTE_LEVEL_EXP;
+	// The pentagram page's slider holds ATTRIBUTE_LEVEL_MAX levels, the last full.
+	int AttributeLevel(int attribute) => Math.Min(ATTRIBUTE_LEVEL_MAX, 1 + attributeExp[attribute] / ATTRIBUTE_LEVEL_EXP);
 
 	// An ability's ring, by its id as the pentagram page bands them: 1-40 ring 1, 41-125 ring 2, 126-240 ring 3.
 	static int Ring(int abilityMstId) => abilityMstId <= 40 ? 1 : abilityMstId <= 125 ? 2 : 3;

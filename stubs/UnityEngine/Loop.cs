@@ -83,8 +83,9 @@ namespace UnityEngine
 
 		public static bool RunUntil(Func<bool> done, int maxFrames)
 		{
-			// the server's answers come between frames
-			for (int i = 0; i < maxFrames && !done(); i++) { WWW.Settle(); RunFrame(); }
+			// the server's answers come between frames (and before the first: a call sent at the end of a run is answered)
+			WWW.Settle();
+			for (int i = 0; i < maxFrames && !done(); i++) { RunFrame(); WWW.Settle(); }
 			return done();
 		}
 
