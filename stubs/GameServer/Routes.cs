@@ -584,13 +584,13 @@ public partial class GameServer
 		return One(battle);
 	}
 
-	// The units of a party with the partner chosen for the battle, who takes a free slot (as WithPartner shows it): a full party fights without.
+	// The units of a party with the partner chosen for the battle; a battle holds four (the client's battle party, server slots 1 to 4), so
+	// the partner fights with a party of fewer.
 	UnitSimpleModel[] Fighters(int partyDataId)
 	{
 		PartyModel party = parties.FirstOrDefault(p => p.partyDataId == partyDataId) ?? throw new Fail(STATUS_BAD, "no party " + partyDataId);
 		if (party.partyUnit.All(m => m.unitDataId == 0)) throw new Fail(STATUS_BAD, "this quest cannot be played");
-		bool free = party.partyUnit.Any(m => m.unitDataId == 0);
-		return party.partyUnit.Where(m => m.unitDataId != 0).Select(m => Unit(m.unitDataId)).Concat(partner == null || !free ? new UnitSimpleModel[0] : new[] { partner.leaderUnitData }).ToArray();
+		return party.partyUnit.Where(m => m.unitDataId != 0).Select(m => Unit(m.unitDataId)).Concat(partner == null ? new UnitSimpleModel[0] : new[] { partner.leaderUnitData }).Take(4).ToArray();
 	}
 
 	object[] Stamina(int use, bool take)
