@@ -134,12 +134,13 @@ public class ConnectionTaskManager : Singleton<ConnectionTaskManager>
 		startReadyAssetBundles();
 	}
 
-	// A bundle starts once the bundles it depends on are loaded.
+	// A bundle starts once the bundles it depends on are loaded. A load that ends at once starts the
+	// ready ones itself, so one it has started is not started again here.
 	private void startReadyAssetBundles()
 	{
 		foreach (AssetbundleModel model in waitingBundles.FindAll(m => !m.IsShouldResolveDependency())) {
 			AssetbundleModel target = model;
-			waitingBundles.Remove(target);
+			if (!waitingBundles.Remove(target)) continue;
 			Singleton<APIManager>.Instance.StartConnection(AssetBundleAPI.CreateConnection(target.GetServerPath(), (bundle, data) => {
 				target.SetAssetbundle(bundle);
 				assetBundleDoneNum++;
