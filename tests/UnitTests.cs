@@ -191,6 +191,9 @@ public class UnitTests
 		UnityEngine.Object.Destroy(page.gameObject);
 		UnityEngine.Object.Destroy(list);
 		UnityEngine.Object.Destroy(card.gameObject);
+		// The party saved back as it was, with its free slot (a battle holds four: the partner would not join a full party in later tests).
+		party.partyChanged = 1;
+		TestGame.Call<PartyRes>(done => MsgPackDataAPI.CreatePostConnection<SavePartiesReq, PartyRes>("/party/saveParties", new SavePartiesReq(new[] { party }), done));
 	}
 
 	// A card list page's grid as its prefab holds it: pooled cards, four a row, in its scroll panel.
