@@ -410,6 +410,99 @@ public class TutorialTests
 		Assert.False(TutorialManager.inTutorial);
 	}
 
+	[Fact]
+	public void GuidedSummonGoesFromTheMapsFooterThroughTheSummonTopPageItsEffectAndTheUnitDetailsLinesToThePartyGuidesMap()
+	{
+		TestGame.Start();
+		FooterMenuPageController footer = null;
+		// A new player has none of the unit the tutorial's summon gives (the server's 501) until it.
+		List<UnitSimpleModel> owned = TestGame.Server.TakeUnits(501);
+		try {
+			// The fourth battle's map, its conversation to its end: the summon's step (14), the guide's overlay over the map and the footer
+			// (as its prefab holds it: its cameras, its rows' animations) with its summon button.
+			ResumeAt(13);
+			AreaPage();
+			footer = TestGame.FooterPage();
+			footer.NGUICamera.gameObject.AddComponent<Camera>();
+			footer.EffectCamera.gameObject.AddComponent<UISprite>();
+			footer.FooterButtonGroup.AddComponent<Animation>().AddClip(new AnimationClip(), "Footermenuappearsanim");
+			footer.UnitButtonGroup.AddComponent<Animation>().AddClip(new AnimationClip(), "Footermenu_Unit");
+			Tap(Talking(), () => TestGame.Server.User.tutorialStep == 14 && Shown == "tutorial_overlay_page" && !Pages.IsPageSwitching());
+
+			// The footer's summon button opens the summon top page (its tabs, its field selector, the tutorial's panel with its summon button,
+			// hidden); a second later its conversation, tapped to its end, gives the page back under the guide's overlay.
+			TestGame.Click(footer.FooterButtonArray[(int)FooterMenuUtility.FooterType.TypeSummon]);
+			SummonTopPageController top = Open<SummonTopPageController>("summon_top_page", p => {
+				foreach (Transform part in p.transform) part.gameObject.SetActive(false);
+				p.TutorialNormalButton.transform.parent = p.Panel3.transform;
+				p.TutorialNormalButton.SetActive(true);
+				foreach (GameObject tab in new[] { p.Button1, p.Button2, p.Button3, p.Button4 }) tab.AddComponent<UIToggle>();
+				p.FieldSelectorController = TestGame.Prefab<SummonFieldSelectorController>(s => {
+					TestGame.Fill(s.FieldIconBase.AddComponent<FieldIconBaseController>());
+					s.FieldIconBase.transform.parent = s.UiCircle.transform;
+				});
+				p.FieldSelectorController.transform.parent = p.transform;
+			});
+			Assert.Equal(new[] { 170, 171 }, Tap(Talking(), () => Shown == "tutorial_overlay_page" && !Pages.IsPageSwitching()));
+			Assert.True(top.Panel3.activeSelf);
+			Assert.Equal(1 << Config.LAYER_DEFAULT, (int)top.NGUICamera.eventReceiverMask);
+			Assert.Equal(new[] { 14, 208 }, new[] { TestGame.Server.User.tutorialStep, TutorialManager.ppt_id });
+
+			// Its summon button opens the effect page on the tutorial's summon, one new unit; the effect, without its skip button, plays to the
+			// unit's reveal and its end (its animations' calls), which open the unit's detail page.
+			TestGame.Click(top.TutorialNormalButton);
+			SummonEffectController effect = Open<SummonEffectController>("summon_effect_page", e => {
+				foreach (Transform part in e.transform) part.gameObject.SetActive(false);
+				e.PointPositionList = new List<Vector3> { Vector3.zero };
+				TestGame.Child(e.ReraSterUnitAnimationBase, "smn_unit_point/UnitBox");
+				foreach (string claw in new[] { "resoult_R", "resoult_SR", "resoult_UR", "resoult_LR", "resoult_GR" }) TestGame.Child(e.ResoultRoot, claw);
+				e.RareStarBase.AddComponent<SummonStarSprite>();
+				e.RareStarBase.SetActive(true);
+				e.StarGroup.SetActive(true);
+			});
+			UnitMstModel got = TestGame.Model<SummonResultModel>().summonResultUnitList.Single();
+			Assert.True(got.isNew);
+			Assert.Equal(SummonTopPageController.SummonType.Normal, TestGame.Model<SummonSelectedModel>().type);
+			Assert.False(effect.Button.activeSelf);
+			effect.OnFinishRootAnimation();
+			effect.OnFinishUnitAnimation();
+
+			// The detail page (as its prefab holds it, its popups hidden) reveals the new unit; taps on the reveal close it, and a moment later
+			// the tutorial's line (172) ends on the map, at the party select guide's step (15), whose overlay opens.
+			UnitDetailPageController detail = Open<UnitDetailPageController>("unit_detail_page", p => {
+				p.NGUICamera.AddComponent<UICamera>();
+				p.SpriteEvolution.gameObject.AddComponent<BoxCollider>();
+				TestGame.Child(p.gameObject, "Sprite_4_Profile", typeof(UISprite));
+				p.ExpProgressBar.AddComponent<UISlider>();
+				foreach (GameObject story in new[] { p.StoryButton1, p.StoryButton2 }) TestGame.Child(story, "Label", typeof(UILabel));
+				foreach (GameObject gauge in new[] { p.Skill1, p.Skill2, p.Skill3, p.Skill4, p.Skill5, p.Skill6 }) {
+					for (int i = 0; i < 4; i++) TestGame.Child(gauge, i.ToString(), typeof(UISprite));
+				}
+				p.SaleWindow.Window.SetActive(false);
+				p.SaleWindow.ConfirmationWindow.SetActive(false);
+				p.EvolutionStatusPopup.SetActive(false);
+			});
+			Assert.Equal(got.unitMstId, TestGame.Model<UnitSelectedModel>().unitMstModel.unitMstId);
+			Assert.True(detail.RichAnimRoot.activeSelf);
+			Assert.True(TestGame.Run(() => {
+				if (detail.RichAnimRoot.activeSelf && detail.RichAnimBackgd.GetComponent<UICustomButtonMessage>() != null) detail.RichAnimBackgd.SendMessage("OnClick");
+				return !detail.RichAnimRoot.activeSelf;
+			}));
+			Assert.Equal(new[] { 172 }, Tap(Talking(), () => Page == "area_page" && !Pages.IsPageSwitching()));
+			AreaPage();
+			Assert.True(Landed("tutorial_overlay_page"));
+			Assert.Equal(new[] { 15, 212 }, new[] { TestGame.Server.User.tutorialStep, TutorialManager.ppt_id });
+			Assert.True(FooterMenuRuntimeModel.Get().UnitSubMenuCompositionButton);
+			Assert.Contains(TestGame.Units(), u => u.unitDataId == got.sellInfo.unitDataId);
+		} finally {
+			if (footer != null) UnityEngine.Object.Destroy(footer.transform.root.gameObject);
+			LeaveTutorial();
+			TestGame.Server.TakeUnits(501);
+			TestGame.Server.GiveUnits(owned);
+		}
+		Assert.False(TutorialManager.inTutorial);
+	}
+
 	// The quest page the program opened, as its prefab holds it, with this quest centred: its first step's row, tapped.
 	static void StartQuest(int questId)
 	{

@@ -157,6 +157,21 @@ public partial class GameServer
 		lock (gate) applied.Add(uid);
 	}
 
+	// The user's units of a master, taken away as a new player has none yet (a test's switch), and given back.
+	public List<UnitSimpleModel> TakeUnits(int mstId)
+	{
+		lock (gate) {
+			List<UnitSimpleModel> taken = units.Where(u => u.unitMstId == mstId).ToList();
+			units.RemoveAll(taken.Contains);
+			return taken;
+		}
+	}
+
+	public void GiveUnits(List<UnitSimpleModel> back)
+	{
+		lock (gate) units.AddRange(back);
+	}
+
 	// Days the server's calendar is moved on (a test's switch); the login bonus follows it.
 	public int DaysLater;
 	DateTime loginBonusDay;
