@@ -353,23 +353,14 @@ public class TutorialTests
 	}
 
 	[Fact]
-	public void LaterMapsGoOnAsTheirStepsBranchesSayTheSummonGuideThePartyGuideTheFifthBattlesMapAndTheSixthBattlesArea()
+	public void LaterMapsGoOnAsTheirStepsBranchesSayThePartyGuideTheFifthBattlesMapAndTheSixthBattlesArea()
 	{
 		TestGame.Start();
 		try {
-			// After the fourth battle: the map's conversation to its end saves the summon's step (14), and a second later the guide's overlay
-			// opens over the map with the footer's summon button.
-			ResumeAt(13);
-			AreaPageController map = AreaPage();
-			List<int> orders = Tap(Talking(), () => TestGame.Server.User.tutorialStep == 14 && Shown == "tutorial_overlay_page" && !Pages.IsPageSwitching());
-			Assert.Equal(Enumerable.Range(156, 14), orders);
-			Assert.True(FooterMenuRuntimeModel.Get().SummonButton);
-			Singleton<PageLoader>.Instance.DestroyPageAll();
-
 			// The party select guide's map (a fresh start: no guide line shown yet) saves its start (15) and opens its overlay.
 			TutorialManager.ppt_id = 0;
 			ResumeAt(15);
-			map = AreaPage();
+			AreaPageController map = AreaPage();
 			Assert.True(Landed("tutorial_overlay_page"));
 			Assert.Equal(15, TestGame.Server.User.tutorialStep);
 			Assert.Equal(212, TutorialManager.ppt_id);
@@ -386,24 +377,12 @@ public class TutorialTests
 			Assert.Equal(1 << Config.LAYER_DEFAULT, (int)map.MainCamera.eventReceiverMask);
 			Singleton<PageLoader>.Instance.DestroyPageAll();
 
-			// After the fifth battle (17) the map keeps the step for the enhancement guide, whose end saves the next.
+			// After the fifth battle (17) nothing starts the enhancement guide: a second after the map shows it saves the guide's end (18), as the
+			// sixth battle's map does, and takes taps (the sixth battle's area is FifthAndSixthBattles').
 			ResumeAt(17);
-			map = AreaPage();
-			TestGame.Run(() => false, 1.5);
-			Assert.Equal(17, TestGame.Server.User.tutorialStep);
-			Singleton<PageLoader>.Instance.DestroyPageAll();
-			TestGame.DropPartner();
-
-			// After the guide (18) the map saves its end and takes taps: area 4 opens its quests.
-			ResumeAt(18);
 			map = AreaPage();
 			Assert.True(TestGame.Run(() => map.MainCamera.eventReceiverMask == 1 << Config.LAYER_DEFAULT));
 			Assert.Equal(18, TestGame.Server.User.tutorialStep);
-			Singleton<DataBase>.Instance.DeleteModel<QuestDataModel[]>();
-			TapMap(map, City(map, 4));
-			Assert.True(Landed("quest_selection_page"));
-			Assert.Equal(4, BattleSelectedModel.Get().areaId);
-			Assert.Equal(new[] { 4 }, TestGame.Model<QuestDataModel[]>().Select(q => q.areaId).Distinct());
 		} finally {
 			LeaveTutorial();
 		}
@@ -427,7 +406,9 @@ public class TutorialTests
 			footer.EffectCamera.gameObject.AddComponent<UISprite>();
 			footer.FooterButtonGroup.AddComponent<Animation>().AddClip(new AnimationClip(), "Footermenuappearsanim");
 			footer.UnitButtonGroup.AddComponent<Animation>().AddClip(new AnimationClip(), "Footermenu_Unit");
-			Tap(Talking(), () => TestGame.Server.User.tutorialStep == 14 && Shown == "tutorial_overlay_page" && !Pages.IsPageSwitching());
+			List<int> orders = Tap(Talking(), () => TestGame.Server.User.tutorialStep == 14 && Shown == "tutorial_overlay_page" && !Pages.IsPageSwitching());
+			Assert.Equal(Enumerable.Range(156, 14), orders);
+			Assert.True(FooterMenuRuntimeModel.Get().SummonButton);
 
 			// The footer's summon button opens the summon top page (its tabs, its field selector, the tutorial's panel with its summon button,
 			// hidden); a second later its conversation, tapped to its end, gives the page back under the guide's overlay.
