@@ -209,7 +209,7 @@ public partial class GameServer
 			UnitSimpleModel u = Unit(c.Int("unit_data_id"));
 			u.materiaMst = Use(c.Int("materia_mst_id"));
 			u.materia = u.materiaMst.materiaMstId;
-			return new object[] { u, N("status", "ok") };
+			return new object[] { u, N("status", "OK") };
 		});
 
 		// Items, pentagram.
@@ -267,7 +267,9 @@ public partial class GameServer
 			else if (c.Int("id") != NORMAL_SUMMON_ID) Pay(SUMMON_COST * num);
 			else if (user.gachaPoint < NORMAL_SUMMON_POINTS * num) throw new Fail(STATUS_NOT_ENOUGH_STONE, "Not enough summon points.");
 			else user.gachaPoint -= NORMAL_SUMMON_POINTS * num;
-			return Summon(Enumerable.Range(0, num).Select(i => masters.Keys.ElementAt((nextId + i) % masters.Count)).ToArray());
+			// The hero is the player's own from the start, never summoned.
+			int[] pool = masters.Keys.Where(id => masters[id].majorCharacter == 0).ToArray();
+			return Summon(Enumerable.Range(0, num).Select(i => pool[(nextId + i) % pool.Length]).ToArray());
 		});
 		On<SummonResultRes>("/summon/execTutorialSummon", c => Summon(501));
 

@@ -27,7 +27,8 @@ public partial class GameServer
 	// The exp boost (percent) taken with the battle under way, from the boost items used at its start.
 	int battleExpBoost;
 	FriendDataModel partner;
-	// Attribute (pentagram) exp of attributes 1 to 5, won by battles led by a unit of that attribute: a level each ATTRIBUTE_LEVEL_EXP.
+	// Attribute (pentagram) exp of attributes 1 to 5, won by battles led by a unit of that attribute: a level each ATTRIBUTE_LEVEL_EXP, up to
+	// ATTRIBUTE_LEVEL_MAX (the pentagram page's attribute gauge has 15 marks).
 	readonly int[] attributeExp = new int[6];
 	readonly List<BoostItemInfoData> boostItems = new List<BoostItemInfoData> { new BoostItemInfoData { boostItemMstId = 1, name = "Exp boost", note = string.Empty, img = "boost_1", num = 3, possessionLimit = 99, effectTarget = 1 } };
 	int nextId = 1000;
@@ -43,7 +44,7 @@ public partial class GameServer
 	};
 
 	// Gate keys: four, as the competition top shows them (CompetitionTopPageController.GATE_KEY_MAX).
-	const int ATTRIBUTE_LEVEL_EXP = 100, GATE_KEY_MAX = 4, SUMMON_COST = 5, PRESENT_MAX = 100, UNIT_MAX_LEVEL = 50, NORMAL_SUMMON_ID = 2, NORMAL_SUMMON_POINTS = 10;
+	const int ATTRIBUTE_LEVEL_EXP = 100, ATTRIBUTE_LEVEL_MAX = 15, GATE_KEY_MAX = 4, SUMMON_COST = 5, PRESENT_MAX = 100, UNIT_MAX_LEVEL = 50, NORMAL_SUMMON_ID = 2, NORMAL_SUMMON_POINTS = 10;
 	// Each of a unit's 4 limit breaks raises its max level by UNIT_ADD_LEVEL; its stats grow along their curve up to the top level.
 	const int UNIT_ADD_LEVEL = 5, UNIT_TOP_LEVEL = UNIT_MAX_LEVEL + UNIT_ADD_LEVEL * 4;
 	// The medal summon and its price in medals a summon; the limit materia a unit may take.
@@ -63,20 +64,22 @@ public partial class GameServer
 			playerParameterMst = new PlayerParameterMstModel(), updateDate = Now()
 		};
 		Level();
-		int[][] mst = { new[] { 101, 3, 1, 102 }, new[] { 102, 4, 1, 0 }, new[] { 201, 3, 2, 0 }, new[] { 301, 3, 3, 0 }, new[] { 401, 4, 4, 0 }, new[] { 501, 5, 5, 0 } };
+		// 50001 is the hero (the major character), whom the tutorial's guides pick out of the player's units.
+		int[][] mst = { new[] { 101, 3, 1, 102 }, new[] { 102, 4, 1, 0 }, new[] { 201, 3, 2, 0 }, new[] { 301, 3, 3, 0 }, new[] { 401, 4, 4, 0 }, new[] { 501, 5, 5, 0 }, new[] { 50001, 3, 1, 0 } };
 		foreach (int[] m in mst) {
 			UnitMstModel u = Deep(new UnitMstModel {
 				unitMstId = m[0], name = "Unit" + m[0], shortName = "U" + m[0], rarity = m[1], attribute = m[2], evolutionUnitId = m[3], unitUniqueId = m[0] / 100, battleType = (m[0] / 100 - 1) % 4 + 1,
 				evolutionLevel = m[0] % 100 - 1, evolutionableLevel = 3, unitLevelRank = m[1], deckCost = m[1] * 3, img = "unit_" + m[0], assetName = "unit_" + m[0],
 				unitStatusMst = new UnitStatusMstModel { defaultHp = 300 * m[1], defaultAttack = 100 * m[1], defaultDefense = 50 * m[1], addHp = 30, addAttack = 10, addDefense = 5, defaultMaxLevel = UNIT_MAX_LEVEL, addLevel = UNIT_ADD_LEVEL, limitBreakLimit = 4, maxHp = 9999, maxAttack = 9999, maxDefense = 9999, growthFactor = 1.2, growthLimitLevel = UNIT_TOP_LEVEL }
 			}, 2);
+			u.majorCharacter = m[0] == 50001 ? 1 : 0;
 			masters[u.unitMstId] = u;
 		}
 		// Evolving uses up two crests of 500 gold each.
 		foreach (UnitMstModel m in masters.Values.Where(m => m.evolutionUnitId != 0)) {
 			m.unitLostEvolutionMaterial = new[] { new UnitEvolutionMaterialDataModel { evolutionMaterialMstId = 1, num = 2, evolutionMaterialMst = new EvolutionMaterialMstModel { name = "Fire crest", attribute = 1, rarity = 1, gold = 500 } } };
 		}
-		foreach (int id in new[] { 101, 201, 301, 101, 401, 201, 201, 301, 301 }) units.Add(NewUnit(id));
+		foreach (int id in new[] { 101, 201, 301, 101, 401, 201, 201, 301, 301, 50001 }) units.Add(NewUnit(id));
 		// Five parties of five slots, as the party pages read them; an empty slot has unitDataId 0.
 		parties = Enumerable.Range(1, 5).Select(p => new PartyModel {
 			partyDataId = p, partyName = "Party " + p,
@@ -255,7 +258,7 @@ public partial class GameServer
 		return p == null ? units.FirstOrDefault() : units.FirstOrDefault(u => u.unitDataId == p.unitDataId);
 	}
 
-	int AttributeLevel(int attribute) => 1 + attributeExp[attribute] / ATTRIBUTE_LEVEL_EXP;
+	int AttributeLevel(int attribute) => Math.Min(1 + attributeExp[attribute] / ATTRIBUTE_LEVEL_EXP, ATTRIBUTE_LEVEL_MAX);
 
 	// An ability's ring, by its id as the pentagram page bands them: 1-40 ring 1, 41-125 ring 2, 126-240 ring 3.
 	static int Ring(int abilityMstId) => abilityMstId <= 40 ? 1 : abilityMstId <= 125 ? 2 : 3;
