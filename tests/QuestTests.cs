@@ -99,7 +99,7 @@ public class QuestTests
 
 		// Another area, tapped on the area map (the character walks there), shows its own: a unit quest's card and an event story's.
 		TestGame.Switch("area_page", new AreaPagePretask(1, 1));
-		AreaPageController area = AreaPage();
+		AreaPageController area = TestGame.AreaPage();
 		Tap(area, "City_3");
 		Assert.True(TestGame.Run(() => !Pages.IsPageSwitching()));
 		Object.Destroy(area.transform.parent.gameObject);
@@ -161,47 +161,6 @@ public class QuestTests
 		}
 	}
 
-	// The area page as its field's prefab held it: a city per area and a point per map point at their map places, the road template;
-	// the map graph and point popup (beside the page) its Awake makes; the map drawn and the character on the latest area as its OnEnable does.
-	static AreaPageController AreaPage()
-	{
-		GameObject root = new GameObject("area_page");
-		AreaPageController page = TestGame.Prefab<AreaPageController>(wake: false);
-		page.transform.parent = root.transform;
-		page.CityEnableColor = Color.white;
-		page.charaIcon.AddComponent<Animator>();
-		page.NextArrow.AddComponent<TweenPosition>();
-		TestGame.Child(page.RoadPrefab, "Sprite_Road").AddComponent<UISprite>();
-		AreaMapDataModel[] areas = TestGame.Model<AreaMapDataModel[]>();
-		foreach (AreaMapDataModel a in areas) {
-			GameObject city = TestGame.Child(page.AreaRoot, "City_" + a.areaId);
-			city.transform.localPosition = new Vector3(a.mapX, a.mapY, 0);
-			city.AddComponent<AreaMapBtnId>();
-			TestGame.Child(city, "Sprite_Img_On").AddComponent<UITexture>();
-			TestGame.Child(TestGame.Child(city, "Sprite_Name"), "Sprite_Quest_Num");
-			foreach (AreaMassDataModel m in a.nextAreas.SelectMany(r => r.areaMass)) {
-				GameObject mass = TestGame.Child(page.MassRoot, "Mass_" + m.massId);
-				mass.transform.localPosition = new Vector3(m.massX, m.massY, 0);
-				mass.AddComponent<AreaMapBtnId>();
-				mass.AddComponent<BoxCollider>();
-				foreach (string sprite in new[] { "Sprite_Point_Clear", "Sprite_Point_Off", "Sprite_Point_On" }) TestGame.Child(mass, sprite).AddComponent<UISprite>();
-			}
-		}
-		((AreaMapGraph)typeof(AreaPageController).GetField("mapGraph", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(page)).initList();
-		typeof(AreaPageController).GetField("areas", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(page, areas);
-		MassPopupController popup = TestGame.Fill(TestGame.Child(root, "MassPopup").AddComponent<MassPopupController>());
-		TestGame.Fill(popup.itemIcon.AddComponent<ItemIconController>());
-		popup.AreaCamera = page.MainCamera;
-		popup.FooterCamera = page.FooterCamera;
-		popup.areaPageController = page;
-		typeof(AreaPageController).GetField("battleMassPopupController", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(page, popup);
-		page.ShowUserStatus();
-		page.ActiveAreas(areas);
-		page.ActiveMasses(areas);
-		page.crntCharaStandObj = page.AreaRoot.transform.Find("City_" + TestGame.Model<LatestPositionModel>().latestAreaId).gameObject;
-		return page;
-	}
-
 	// A tap on a city or a map point: the character walks there (iTween calls back at each leg's end) and the city's quests or the point's popup open.
 	static GameObject Tap(AreaPageController page, string name)
 	{
@@ -224,7 +183,7 @@ public class QuestTests
 		BattleSelectedModel.Get().fieldId = 1;
 		TestGame.Switch("area_page", new AreaPagePretask(1, 1));
 		int presents = TestGame.PresentCount();
-		AreaPageController page = AreaPage();
+		AreaPageController page = TestGame.AreaPage();
 		MassPopupController popup = page.transform.parent.GetComponentInChildren<MassPopupController>();
 		Singleton<DataBase>.Instance.DeleteModel<AreaMapDataModel[]>();
 
@@ -240,7 +199,7 @@ public class QuestTests
 		Object.Destroy(page.transform.parent.gameObject);
 
 		// Tapped again on the map opened afresh, it gives nothing.
-		page = AreaPage();
+		page = TestGame.AreaPage();
 		Singleton<DataBase>.Instance.DeleteModel<MassRewardModel>();
 		Tap(page, "Mass_21");
 		Assert.True(TestGame.Run(() => !Pages.IsPageSwitching()));
@@ -249,7 +208,7 @@ public class QuestTests
 		Object.Destroy(page.transform.parent.gameObject);
 
 		// The battle point on the road from area 1 to 2: its popup, then Yes goes to the partner choice, and the battle starts for its stamina.
-		page = AreaPage();
+		page = TestGame.AreaPage();
 		popup = page.transform.parent.GetComponentInChildren<MassPopupController>();
 		Singleton<DataBase>.Instance.DeleteModel<MassBattlePopupModel>();
 		Tap(page, "Mass_13");

@@ -203,13 +203,19 @@ public static class TestGame
 		}, 60));
 	}
 
-	// The footer menu as its page prefab holds it, two levels down: its rows of buttons and the summon button's event badge.
+	// The footer menu as its page prefab holds it, two levels down: its rows of buttons and the summon button's event badge, its button
+	// groups' show animations, its camera.
 	public static FooterMenuPageController FooterPage() => Prefab<FooterMenuPageController>(f => {
 		f.transform.parent = Child(new GameObject("footer_menu_page"), "Anchor").transform;
 		f.FooterButtonArray = Parts<UISprite>(f, "Footer", 6).Select(b => b.gameObject).ToArray();
 		f.UnitButtonArray = Parts<UISprite>(f, "Unit", 6).Select(b => b.gameObject).ToArray();
 		f.QuestButtonArray = Parts<UISprite>(f, "Quest", 3).Select(b => b.gameObject).ToArray();
+		f.OtherButtonArray = Parts<UISprite>(f, "Other", Enum.GetValues(typeof(FooterMenuUtility.OtherButtonType)).Length).Select(b => b.gameObject).ToArray();
 		Child(f.SummonButtonBubble, "Sprite_Event");
+		f.NGUICamera.gameObject.AddComponent<Camera>();
+		string[] clips = { "Footermenuappearsanim", "Footermenu_Quest", "Footermenu_Unit", "Footermenu_Other" };
+		GameObject[] groups = { f.FooterButtonGroup, f.QuestButtonGroup, f.UnitButtonGroup, f.OtherButtonGroup };
+		for (int i = 0; i < groups.Length; i++) groups[i].AddComponent<Animation>().AddClip(new AnimationClip(), clips[i]);
 	});
 
 	// Reads from the server, as the pages' pretasks read them: the user, the present box and its count, the units, a party holding units.
@@ -284,6 +290,36 @@ public static class TestGame
 		Assert.True(page.StartButton.activeSelf);
 		Assert.True(Run(() => page.StartButton.GetComponent<BoxCollider>().enabled));
 		return page;
+	}
+
+	// The unit card prefab (UnitBaseController), kept hidden: a unit card (UnitCard) taking taps in a list.
+	public static UnitBaseController Card()
+	{
+		GameObject go = new GameObject(typeof(UnitBaseController).Name);
+		go.SetActive(false);
+		go.AddComponent<BoxCollider>();
+		go.AddComponent<UIButtonColorCurve>();
+		return UnitCard(go);
+	}
+
+	// The unit list page (unit_top_page) as its prefab holds it under this scene root, opened as its root opens it after the pretask (Init): its
+	// titles, its detail window hidden, its grid of pooled cards (a card for each unit listed) in a clipped draggable panel.
+	public static UnitTopPageController UnitTopPage(GameObject scene)
+	{
+		UnitTopPageController top = Prefab<UnitTopPageController>(p => {
+			p.transform.parent = scene.transform;
+			p.UnitBase = Card().gameObject;
+			Child(p.UnitTopTitle, "Label_title", typeof(UIGradientLabel));
+			Child(p.UnitTopTitle, "Label_Hint", typeof(UILabel));
+			p.DetailGroupWindow.SetActive(false);
+			p.UIGrid.transform.parent = Child(p.gameObject, "Panel", typeof(UIPanel), typeof(UIDraggablePanel)).transform;
+			p.UIGrid.transform.parent.GetComponent<UIPanel>().clipRange = new Vector4(0, 0, 600, 600);
+			p.UIGrid.AddComponent<UIGrid>().cellHeight = 10;
+			p.UIGrid.AddComponent<UIWrapContent>();
+			foreach (UnitSimpleModel u in Model<UnitListModel>().unitList) NGUITools.AddChild(p.UIGrid, p.UnitBase).SetActive(true);
+		});
+		top.Init();
+		return top;
 	}
 
 	// A unit card as its prefab holds it (its phases' animations, its stars' atlas), on this object.
@@ -398,6 +434,47 @@ public static class TestGame
 			EventDelegate.Add(page.BlackTexture.AddComponent<TweenAlpha>().onFinished, page.CreateQuestGrid);
 			page.BlackTexture.GetComponent<TweenAlpha>().duration = 0.1f;
 		});
+	}
+
+	// The area page as its field's prefab held it: a city per area and a point per map point at their map places, the road template;
+	// the map graph and point popup (beside the page) its Awake makes; the map drawn and the character on the latest area as its OnEnable does.
+	public static AreaPageController AreaPage()
+	{
+		GameObject root = new GameObject("area_page");
+		AreaPageController page = Prefab<AreaPageController>(wake: false);
+		page.transform.parent = root.transform;
+		page.CityEnableColor = Color.white;
+		page.charaIcon.AddComponent<Animator>();
+		page.NextArrow.AddComponent<TweenPosition>();
+		Child(page.RoadPrefab, "Sprite_Road").AddComponent<UISprite>();
+		AreaMapDataModel[] areas = Model<AreaMapDataModel[]>();
+		foreach (AreaMapDataModel a in areas) {
+			GameObject city = Child(page.AreaRoot, "City_" + a.areaId);
+			city.transform.localPosition = new Vector3(a.mapX, a.mapY, 0);
+			city.AddComponent<AreaMapBtnId>();
+			Child(city, "Sprite_Img_On").AddComponent<UITexture>();
+			Child(Child(city, "Sprite_Name"), "Sprite_Quest_Num");
+			foreach (AreaMassDataModel m in a.nextAreas.SelectMany(r => r.areaMass)) {
+				GameObject mass = Child(page.MassRoot, "Mass_" + m.massId);
+				mass.transform.localPosition = new Vector3(m.massX, m.massY, 0);
+				mass.AddComponent<AreaMapBtnId>();
+				mass.AddComponent<BoxCollider>();
+				foreach (string sprite in new[] { "Sprite_Point_Clear", "Sprite_Point_Off", "Sprite_Point_On" }) Child(mass, sprite).AddComponent<UISprite>();
+			}
+		}
+		((AreaMapGraph)typeof(AreaPageController).GetField("mapGraph", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(page)).initList();
+		typeof(AreaPageController).GetField("areas", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(page, areas);
+		MassPopupController popup = Fill(Child(root, "MassPopup").AddComponent<MassPopupController>());
+		Fill(popup.itemIcon.AddComponent<ItemIconController>());
+		popup.AreaCamera = page.MainCamera;
+		popup.FooterCamera = page.FooterCamera;
+		popup.areaPageController = page;
+		typeof(AreaPageController).GetField("battleMassPopupController", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(page, popup);
+		page.ShowUserStatus();
+		page.ActiveAreas(areas);
+		page.ActiveMasses(areas);
+		page.crntCharaStandObj = page.AreaRoot.transform.Find("City_" + Model<LatestPositionModel>().latestAreaId).gameObject;
+		return page;
 	}
 
 	// The step rows the quest selection page lists for the quest it centres.

@@ -147,68 +147,6 @@ public class TutorialStoryTests
 		}
 	}
 
-	// The area page as its field's prefab holds it (a city per area at its map place, its enabled colour, the road template), not woken (its Awake builds the
-	// field's page bundle, a blank placeholder here); its map drawn and the character on the latest area as its OnEnable does.
-	static AreaPageController AreaPage()
-	{
-		GameObject root = new GameObject("area_page");
-		AreaPageController page = TestGame.Prefab<AreaPageController>(wake: false);
-		page.transform.parent = root.transform;
-		page.CityEnableColor = Color.white;
-		page.charaIcon.AddComponent<Animator>();
-		page.NextArrow.AddComponent<TweenPosition>();
-		TestGame.Child(page.RoadPrefab, "Sprite_Road").AddComponent<UISprite>();
-		AreaMapDataModel[] areas = TestGame.Model<AreaMapDataModel[]>();
-		foreach (AreaMapDataModel a in areas) {
-			GameObject city = TestGame.Child(page.AreaRoot, "City_" + a.areaId);
-			city.transform.localPosition = new Vector3(a.mapX, a.mapY, 0);
-			city.AddComponent<AreaMapBtnId>();
-			TestGame.Child(city, "Sprite_Img_On").AddComponent<UITexture>();
-			TestGame.Child(TestGame.Child(city, "Sprite_Name"), "Sprite_Quest_Num");
-		}
-		((AreaMapGraph)typeof(AreaPageController).GetField("mapGraph", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(page)).initList();
-		typeof(AreaPageController).GetField("areas", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(page, areas);
-		page.ShowUserStatus();
-		page.ActiveAreas(areas);
-		page.ActiveMasses(areas);
-		page.crntCharaStandObj = page.AreaRoot.transform.Find("City_" + TestGame.Model<LatestPositionModel>().latestAreaId).gameObject;
-		return page;
-	}
-
-	[Fact]
-	public void MaterialQuestsMapOpensOnField2AndItsStoryStageGoesOnToThePentagramGuide()
-	{
-		// A player at the last story stage of field 1 (59-61): its win saves 62, and conversation 10030's end opens the material quest's map.
-		TestGame.Server.StoryAt(113);
-		try {
-			Resume(59, "home_page");
-			Assert.Equal(new[] { 10029, 59, 62, 10030 }, Stage(113));
-			Assert.True(Shown("area_page"));
-			Assert.Equal(new[] { 2, 0 }, new[] { BattleSelectedModel.Get().fieldId, BattleSelectedModel.Get().worldId });
-
-			// Field 2's map: the gate (area 18), where the character stands, with the road on to area 19 not open yet.
-			AreaMapDataModel[] areas = TestGame.Model<AreaMapDataModel[]>();
-			Assert.Equal(new[] { 18, 19 }, areas.Select(a => a.areaId));
-			Assert.All(areas, a => Assert.Equal(new[] { 2, 0 }, new[] { a.fieldId, a.worldId }));
-			Assert.Equal(new[] { 19 }, areas[0].nextAreas.Select(r => r.areaId));
-			Assert.Equal(0, areas[0].nextAreas[0].roadOpenFlag);
-			Assert.Equal(18, TestGame.Model<LatestPositionModel>().latestAreaId);
-			AreaPageController map = AreaPage();
-			Assert.True(map.IsAreaEnable(map.AreaRoot.transform.Find("City_18").gameObject));
-
-			// The gate tapped where the character stands opens its quests: the material quest's stage (62-64), won, goes on to 65.
-			map.OnAreaButtonClicked(map.AreaRoot.transform.Find("City_18").gameObject);
-			Assert.True(TestGame.Run(() => Shown("quest_selection_page")));
-			Object.Destroy(map.transform.parent.gameObject);
-			Assert.Equal(18, BattleSelectedModel.Get().areaId);
-			Assert.Equal(new[] { 10031, 62, 65, 10032 }, Stage(114, opened: true));
-			Assert.True(Shown("tutorial_pentagram_page"));
-			Assert.True(TutorialManager.IsFirstPentagram());
-		} finally {
-			Leave();
-		}
-	}
-
 	// The tutorial overlay page as its prefab holds it (its info's label and next mark, its anchors' arrow, hand and frames).
 	static TutorialOverlayPageController Overlay() => TestGame.Prefab<TutorialOverlayPageController>(p => {
 		p.Label.transform.parent = p.Info.transform;
@@ -247,7 +185,7 @@ public class TutorialStoryTests
 	}
 
 	[Fact]
-	public void StoryStagesFromStep20GoOnStageByStageToTheMateriaGuideAtStep41()
+	public void StoryStagesFromStep20GoOnStageByStageThroughTheMateriaGuideToStep42()
 	{
 		TestGame.Server.StoryAt(101);
 		try {
@@ -277,13 +215,80 @@ public class TutorialStoryTests
 			Assert.True(TutorialManager.IsFirstMaterial());
 			TutorialManager.SetTutorialStatus(TutorialManager.TutorialStatus.FirstMaterialStart);
 			Assert.True(TestGame.Run(() => TutorialManager.ppt_id == 414 && TestGame.Server.User.tutorialStep == 41));
+			Pages.SwitchPage("tutorial_overlay_page", PageSwitchManager.Effect.None, PageSwitchManager.LoadType.Additional);
+			Assert.True(TestGame.Run(() => !Pages.IsPageSwitching()));
+
+			// Its first line (414), tapped, opens the footer's other menu with only the item button on and points at it (415).
+			FooterMenuPageController footer = TestGame.FooterPage();
+			TutorialOverlayPageController overlay = Overlay();
+			Assert.StartsWith("マテリアシステム", overlay.Label.text);
+			TestGame.Click(overlay.Info.gameObject);
+			Assert.Equal(415, TutorialManager.ppt_id);
+			Assert.False(overlay.Info.gameObject.activeSelf);
+			Assert.True(overlay.AnchorCenter.Find("Panel/Hand").gameObject.activeSelf);
+			Assert.True(footer.OtherButtonGroup.activeSelf);
+			Assert.Equal(new[] { (int)FooterMenuUtility.OtherButtonType.Item }, Enumerable.Range(0, footer.OtherButtonArray.Length).Where(i => footer.OtherButtonArray[i].GetComponent<UISprite>().color == Color.white));
+
+			// The item button opens the item list on its rise materia, whose overlay tells of the list (418); tapped, it points at the first
+			// materia, the only one taking a tap (419).
+			TestGame.Click(footer.OtherButtonArray[(int)FooterMenuUtility.OtherButtonType.Item]);
+			Assert.True(TestGame.Run(() => Shown("item_list_page")));
+			Assert.False(overlay.AnchorCenter.gameObject.activeSelf);
+			Object.Destroy(overlay.gameObject);
+			Object.Destroy(footer.transform.root.gameObject);
+			ItemListPageController items = TestGame.ItemListPage();
+			Assert.True(items.Material.RiseMaterial.Contents.activeSelf);
+			Assert.True(TestGame.Run(() => TutorialManager.ppt_id == 418 && !Pages.IsPageSwitching()));
+			overlay = Overlay();
+			Assert.StartsWith("マテリアの一覧画面", overlay.Label.text);
+			TestGame.Click(overlay.Info.gameObject);
+			Assert.Equal(419, TutorialManager.ppt_id);
+			MaterialBaseController[] rows = items.Material.RiseMaterial.UIGrid.GetComponentsInChildren<MaterialBaseController>().Where(r => r.materiaData != null).ToArray();
+			Assert.True(TestGame.Run(() => rows[0].GetComponent<UICustomButtonMessage>() != null));
+			Assert.All(rows.Skip(1), r => Assert.Null(r.GetComponent<UICustomButtonMessage>()));
+			MateriaData materia = rows[0].materiaData;
+
+			// The materia opens the unit list to choose whom it arms, with the hero first, the only unit taking a tap, pointed at (420).
+			TestGame.Click(rows[0].gameObject);
+			Assert.True(TestGame.Run(() => Shown("unit_top_page")));
+			Object.Destroy(items.gameObject);
+			Object.Destroy(overlay.gameObject);
+			GameObject scene = new GameObject("scene");
+			UnitTopPageController top = TestGame.UnitTopPage(scene);
+			Assert.True(TestGame.Run(() => TutorialManager.ppt_id == 420 && !Pages.IsPageSwitching()));
+			overlay = Overlay();
+			UnitBaseController[] cards = top.UIGrid.GetComponentsInChildren<UnitBaseController>().Where(c => c.UnitModel != null).ToArray();
+			Assert.Equal(50001, cards[0].UnitModel.unitMstId);
+			Assert.True(TestGame.Run(() => cards[0].GetComponent<UICustomButtonMessage>() != null));
+			Assert.All(cards.Skip(1), c => Assert.Null(c.GetComponent<UICustomButtonMessage>()));
+
+			// The hero opens the confirm, whose OK (pointed at, 421) arms the materia; armed, the step is done (42) and the guide points at
+			// the result's back button (422), which shows the guide's last line (423); tapped, the next story stage's start (42) is saved
+			// and the map opens.
+			TestGame.Click(cards[0].gameObject);
+			Assert.Equal(421, TutorialManager.ppt_id);
+			Assert.True(top.Confirm2Popup.activeSelf);
+			TestGame.Click(top.Confirm2OkButton);
+			Assert.True(TestGame.Run(() => top.InfoPopup.activeSelf && TestGame.Server.User.tutorialStep == 42 && !Pages.IsPageSwitching()));
+			Assert.Equal(materia.materiaMstId, TestGame.Units().Single(u => u.unitDataId == cards[0].UnitModel.unitDataId).materia);
+			Assert.Equal(new[] { 42, 423 }, new[] { TutorialManager.step, TutorialManager.ppt_id });
+			Assert.Equal(new Vector3(0f, -230f), overlay.AnchorCenter.Find("Panel/Hand").GetComponent<TweenPosition>().from);
+			TestGame.Click(top.InfoPopupBackButton);
+			Assert.True(TestGame.Run(() => overlay.Info.gameObject.activeSelf));
+			Assert.False(top.InfoPopup.activeSelf);
+			Assert.StartsWith("マテリアを使用することで", overlay.Label.text);
+			TestGame.Click(overlay.Info.gameObject);
+			Assert.True(TestGame.Run(() => Shown("area_page")));
+			Assert.Equal(new[] { 42, 450, 42 }, new[] { TutorialManager.step, TutorialManager.ppt_id, TestGame.Server.User.tutorialStep });
+			Object.Destroy(overlay.gameObject);
+			Object.Destroy(scene);
 		} finally {
 			Leave();
 		}
 	}
 
 	[Fact]
-	public void StoryStagesFromStep42GoOnStageByStageThroughTheMaterialQuestToThePentagramGuideAtStep65()
+	public void StoryStagesFromStep42GoOnStageByStageThroughTheMaterialQuestAndThePentagramGuideToTheHomePageAtStep67()
 	{
 		TestGame.Server.StoryAt(107);
 		try {
@@ -295,14 +300,42 @@ public class TutorialStoryTests
 			};
 			foreach (int[] stage in stages) Assert.Equal(stage.Skip(2), Stage(stage[0], stage[1]));
 
-			// The material quest's map (field 2): its gate's quests, whose stage's win leads to the pentagram guide.
+			// The last story stage of field 1 (59-61) saves 62, and conversation 10030's end opens the material quest's map (field 2): the
+			// gate (area 18), where the character stands, with the road on to area 19 not open yet.
 			Assert.True(Shown("area_page"));
-			AreaPageController map = AreaPage();
+			Assert.Equal(new[] { 2, 0 }, new[] { BattleSelectedModel.Get().fieldId, BattleSelectedModel.Get().worldId });
+			AreaMapDataModel[] areas = TestGame.Model<AreaMapDataModel[]>();
+			Assert.Equal(new[] { 18, 19 }, areas.Select(a => a.areaId));
+			Assert.All(areas, a => Assert.Equal(new[] { 2, 0 }, new[] { a.fieldId, a.worldId }));
+			Assert.Equal(new[] { 19 }, areas[0].nextAreas.Select(r => r.areaId));
+			Assert.Equal(0, areas[0].nextAreas[0].roadOpenFlag);
+			Assert.Equal(18, TestGame.Model<LatestPositionModel>().latestAreaId);
+			AreaPageController map = TestGame.AreaPage();
+			Assert.True(map.IsAreaEnable(map.AreaRoot.transform.Find("City_18").gameObject));
+
+			// The gate tapped where the character stands opens its quests: the material quest's stage (62-64), won, goes on to the pentagram
+			// guide (65).
 			map.OnAreaButtonClicked(map.AreaRoot.transform.Find("City_18").gameObject);
 			Assert.True(TestGame.Run(() => Shown("quest_selection_page")));
 			Object.Destroy(map.transform.parent.gameObject);
+			Assert.Equal(18, BattleSelectedModel.Get().areaId);
 			Assert.Equal(new[] { 10031, 62, 65, 10032 }, Stage(114, opened: true));
 			Assert.True(Shown("tutorial_pentagram_page"));
+			Assert.True(TutorialManager.IsFirstPentagram());
+
+			// The pentagram guide's conversation (SocialTests' TutorialPentagramPlaysItsConversationThroughToThePentagramPage plays it) ends
+			// on the pentagram page, whose return button saves its end (66) and tells the last conversation, from its line 46; its end saves
+			// 67, which ends the tutorial, and opens the home page.
+			Pages.SwitchPage("pentagram_page", PageSwitchManager.Effect.Loading, PageSwitchManager.LoadType.Clean, new PentagramPagePretask(), null);
+			Assert.True(TestGame.Run(() => Shown("pentagram_page")));
+			PentagramPageController pentagram = TestGame.PentagramPage();
+			TestGame.Click(pentagram.ReturnButton);
+			Assert.True(TestGame.Run(() => Shown("conversation_page")));
+			Object.Destroy(pentagram.gameObject);
+			Assert.Equal(new[] { 66, 66 }, new[] { TutorialManager.step, TestGame.Server.User.tutorialStep });
+			Assert.Equal(10032, Talk(() => Shown("home_page")));
+			Assert.Equal(67, TestGame.Server.User.tutorialStep);
+			Assert.False(TutorialManager.inTutorial);
 		} finally {
 			Leave();
 		}

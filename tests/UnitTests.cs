@@ -13,16 +13,6 @@ public class UnitTests
 		TestGame.Switch(page, pretask);
 	}
 
-	// The unit card prefab (UnitBaseController), kept hidden: its stars drawn from the card atlas (a sprite for each count), its
-	// phase frames holding their card animation, a list card taking taps.
-	static UnitBaseController Card() => TestGame.Prefab<UnitBaseController>(c => {
-		c.StarSprite.atlas = new GameObject("card_atlas").AddComponent<UIAtlas>();
-		c.StarSprite.atlas.spriteList = Enumerable.Range(1, 7).SelectMany(n => new[] { "s", "g" }.Select(kind => new UISpriteData { name = "card_star_" + kind + "_0" + n, width = 20 * n })).ToList();
-		foreach (GameObject phase in new[] { c.PhaseSprite, c.PhaseSprite2, c.PhaseSprite3, c.PhaseSprite4 }) TestGame.Child(phase, "Card_Animation");
-		c.gameObject.AddComponent<BoxCollider>();
-		c.gameObject.AddComponent<UIButtonColorCurve>();
-	}, wake: false);
-
 	[Fact]
 	public void UnitListsLoadAndTheGamesSortFiltersAndOrdersThem()
 	{
@@ -32,19 +22,7 @@ public class UnitTests
 
 		// The page as its root opens it after the pretask (Init): a card for each unit shown, from the grid's pooled cards, and the count.
 		GameObject scene = new GameObject("scene");
-		UnitTopPageController top = TestGame.Prefab<UnitTopPageController>(p => {
-			p.transform.parent = scene.transform;
-			p.UnitBase = Card().gameObject;
-			TestGame.Child(p.UnitTopTitle, "Label_title", typeof(UIGradientLabel));
-			TestGame.Child(p.UnitTopTitle, "Label_Hint", typeof(UILabel));
-			p.DetailGroupWindow.SetActive(false);
-			p.UIGrid.transform.parent = TestGame.Child(p.gameObject, "Panel", typeof(UIPanel), typeof(UIDraggablePanel)).transform;
-			p.UIGrid.transform.parent.GetComponent<UIPanel>().clipRange = new Vector4(0, 0, 600, 600);
-			p.UIGrid.AddComponent<UIGrid>().cellHeight = 10;
-			p.UIGrid.AddComponent<UIWrapContent>();
-			foreach (UnitSimpleModel u in served) NGUITools.AddChild(p.UIGrid, p.UnitBase).SetActive(true);
-		});
-		top.Init();
+		UnitTopPageController top = TestGame.UnitTopPage(scene);
 		Func<UnitSimpleModel[]> visible = () => TestGame.Model<UnitListModel>().unitList.Where(u => u.isVisible).ToArray();
 		Action shown = () => Assert.Equal(visible().Select(u => u.unitDataId), top.UIGrid.GetComponentsInChildren<UnitBaseController>().Select(c => c.UnitModel.unitDataId));
 		shown();
@@ -170,7 +148,7 @@ public class UnitTests
 		page.OnChangeUnitButtonClicked(frame.GetComponent<PartySelectBaseController>().ChangeUnit.transform.GetChild(0).gameObject);
 		Assert.True(TestGame.Run(() => FooterMenuRuntimeModel.Get().PageName == "unit_top_page" && !Singleton<PageSwitchManager>.Instance.IsPageSwitching()));
 		page.gameObject.SetActive(false);	// suspended by the switch
-		UnitBaseController card = Card();
+		UnitBaseController card = TestGame.Card();
 		card.UnitModel = pick;
 		GameObject list = new GameObject("unit_top_page");
 		list.SetActive(false);
@@ -208,7 +186,7 @@ public class UnitTests
 		// The unit tapped on the base card list opens the enhancement page with it.
 		Switch("enhancement_base_card_selection_page", new EnhancementPagePretask());
 		EnhancementBaseCardSelectionPageController bases = TestGame.Prefab<EnhancementBaseCardSelectionPageController>(p => {
-			p.UnitBase = Card().gameObject;
+			p.UnitBase = TestGame.Card().gameObject;
 			CardGrid(p.UIGrid);
 		});
 		UnitBaseController card = bases.UIGrid.GetComponentsInChildren<UnitBaseController>().First(c => c.UnitModel.unitLevel < 10);
@@ -304,7 +282,7 @@ public class UnitTests
 	static EnhancementPageController EnhancementPage()
 	{
 		EnhancementPageController page = TestGame.Prefab<EnhancementPageController>(p => {
-			p.UnitBase = Card().gameObject;
+			p.UnitBase = TestGame.Card().gameObject;
 			p.PlusButton.AddComponent<LongPressTrigger>();
 			TestGame.Child(p.PtBar, "Foreground", typeof(UISprite));
 			p.PtBar.AddComponent<UISlider>();
@@ -322,7 +300,7 @@ public class UnitTests
 	static void EvolutionPrefab(EvolutionMaterialCardSelectionPageController page)
 	{
 		page.NGUICamera.AddComponent<UICamera>();
-		page.UnitBase = Card().gameObject;
+		page.UnitBase = TestGame.Card().gameObject;
 		new GameObject("Background").transform.parent = page.EvolutionButton.transform;
 		new GameObject("Label", typeof(UIGradientLabel)).transform.parent = page.EvolutionButton.transform.GetChild(0);
 		foreach (UISprite material in page.SpriteMaterial) new GameObject("Transparent_Black").transform.parent = material.transform;
@@ -345,7 +323,7 @@ public class UnitTests
 		Func<UnitSimpleModel, EvolutionMaterialCardSelectionPageController> choose = u => {
 			Switch("evolution_base_card_selection_page", new EvolutionPagePretask());
 			EvolutionBaseCardSelectionPageController list = TestGame.Prefab<EvolutionBaseCardSelectionPageController>(p => {
-				p.UnitBase = Card().gameObject;
+				p.UnitBase = TestGame.Card().gameObject;
 				CardGrid(p.UIGrid);
 			});
 			TestGame.Click(list.UIGrid.GetComponentsInChildren<UnitBaseController>().Single(c => c.UnitModel.unitDataId == u.unitDataId).gameObject);
@@ -402,7 +380,7 @@ public class UnitTests
 		UnitSimpleModel[] free = TestGame.Model<UnitListModel>().unitList.Where(u => !u.includeParty && u.unitMst.evolutionUnitId == 0).ToArray();
 		UnitSimpleModel unit = free.First(u => free.Count(x => x.unitMstId == u.unitMstId) > 1), material = free.First(u => u != unit && u.unitMstId == unit.unitMstId);
 		UnitListPageController list = TestGame.Prefab<UnitListPageController>(l => {
-			l.UnitBase = Card().gameObject;
+			l.UnitBase = TestGame.Card().gameObject;
 			foreach (Component part in new Component[] { l.UnitCounter, l.UnitListConfirmPopup, l.UnitDetail }) TestGame.Fill(part);
 			l.UnitCounter.LblTitle = TestGame.Parts<UILabel>(l.UnitCounter, "LblTitle", UnitListProperties.UnitCounterTitles.Length);
 			for (int i = 0; i < 5; i++) TestGame.Child(l.UnitListConfirmPopup.PopupGrid, "Slot" + i);
@@ -420,7 +398,7 @@ public class UnitTests
 			Assert.True(TestGame.Run(() => FooterMenuRuntimeModel.Get().PageName == "unit_union_page" && !Singleton<PageSwitchManager>.Instance.IsPageSwitching()));
 			list.gameObject.SetActive(false);	// suspended by the switch
 			page = TestGame.Prefab<UnitUnionPageController>(p => {
-				p.UnitBase = Card().gameObject;
+				p.UnitBase = TestGame.Card().gameObject;
 				p.PlusButtons = TestGame.Parts<UISprite>(p, "Plus", 3).Select(b => b.gameObject).ToArray();
 				p.MinusButtons = TestGame.Parts<UISprite>(p, "Minus", 3).Select(b => b.gameObject).ToArray();
 				p.LabelHp = TestGame.Parts<UILabel>(p, "Hp", 7);
@@ -494,7 +472,7 @@ public class UnitTests
 		// The list page as its root opens it after the pretask (Init): a card for each unit, from the grid's pooled cards.
 		UnitListModel units = TestGame.Model<UnitListModel>();
 		UnitListPageController list = TestGame.Prefab<UnitListPageController>(l => {
-			l.UnitBase = Card().gameObject;
+			l.UnitBase = TestGame.Card().gameObject;
 			foreach (Component part in new Component[] { l.UnitCounter, l.UnitListConfirmPopup, l.UnitDetail }) TestGame.Fill(part);
 			l.UnitCounter.LblTitle = TestGame.Parts<UILabel>(l.UnitCounter, "LblTitle", UnitListProperties.UnitCounterTitles.Length);
 			l.UIGrid.transform.parent = TestGame.Child(l.gameObject, "Panel", typeof(UIPanel), typeof(UIDraggablePanel)).transform;
@@ -517,7 +495,7 @@ public class UnitTests
 		int gold = TestGame.ReadUser().virtualMoney;
 		// The sale page as its prefab holds it: the card grid, a slot in the confirm popup for each unit chosen, the popups hidden.
 		UnitSalePageController page = TestGame.Prefab<UnitSalePageController>(p => {
-			p.UnitBase = Card().gameObject;
+			p.UnitBase = TestGame.Card().gameObject;
 			CardGrid(p.UIGrid);
 			for (int i = 0; i < 10; i++) TestGame.Child(p.PopupGrid, "Slot" + i);
 			foreach (GameObject window in new[] { p.ConfirmWindow, p.AlertWindow, p.AttentionWindow, p.CommitWindow }) window.SetActive(false);
@@ -551,7 +529,7 @@ public class UnitTests
 		// A unit tapped on the unit list opens its detail page as its prefab holds it.
 		System.Func<System.Func<UnitSimpleModel, bool>, UnitDetailPageController> detailOf = pick => {
 			Switch("unit_top_page", new UnitTopPretask(false));
-			UnitBaseController unitCard = Card();
+			UnitBaseController unitCard = TestGame.Card();
 			unitCard.UnitModel = TestGame.Model<UnitListModel>().unitList.First(pick);
 			GameObject list = new GameObject("unit_top_page");
 			list.SetActive(false);
