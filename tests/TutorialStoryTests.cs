@@ -148,7 +148,7 @@ public class TutorialStoryTests
 	}
 
 	// The tutorial overlay page as its prefab holds it (its info's label and next mark, its anchors' arrow, hand and frames).
-	static TutorialOverlayPageController Overlay() => TestGame.Prefab<TutorialOverlayPageController>(p => {
+	internal static TutorialOverlayPageController Overlay() => TestGame.Prefab<TutorialOverlayPageController>(p => {
 		p.Label.transform.parent = p.Info.transform;
 		TestGame.Child(p.Info.gameObject, "Sprite_Next", typeof(UISprite));
 		foreach (Transform anchor in new[] { p.AnchorCenter, p.AnchorTopRight }) {

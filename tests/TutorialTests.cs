@@ -353,23 +353,13 @@ public class TutorialTests
 	}
 
 	[Fact]
-	public void LaterMapsGoOnAsTheirStepsBranchesSayThePartyGuideTheFifthBattlesMapAndTheSixthBattlesArea()
+	public void LaterMapsGoOnAsTheirStepsBranchesSayTheFifthBattlesMapAndTheSixthBattlesArea()
 	{
 		TestGame.Start();
 		try {
-			// The party select guide's map (a fresh start: no guide line shown yet) saves its start (15) and opens its overlay.
-			TutorialManager.ppt_id = 0;
-			ResumeAt(15);
-			AreaPageController map = AreaPage();
-			Assert.True(Landed("tutorial_overlay_page"));
-			Assert.Equal(15, TestGame.Server.User.tutorialStep);
-			Assert.Equal(212, TutorialManager.ppt_id);
-			Assert.True(FooterMenuRuntimeModel.Get().UnitSubMenuCompositionButton);
-			Singleton<PageLoader>.Instance.DestroyPageAll();
-
 			// The fifth battle's map: the party select guide's end (16) and its line, then the map takes taps.
 			ResumeAt(16);
-			map = AreaPage();
+			AreaPageController map = AreaPage();
 			ConversationPageController talk = Talking();
 			Assert.Equal(new[] { 173 }, Tap(talk, () => !talk.gameObject.activeInHierarchy));
 			Assert.Equal(16, TestGame.Server.User.tutorialStep);
@@ -394,8 +384,8 @@ public class TutorialTests
 	{
 		TestGame.Start();
 		FooterMenuPageController footer = null;
-		// A new player has none of the unit the tutorial's summon gives (the server's 501) until it.
-		List<UnitSimpleModel> owned = TestGame.Server.TakeUnits(501);
+		// A new player has none of the unit the tutorial's summon gives (the server's 791) until it.
+		List<UnitSimpleModel> owned = TestGame.Server.TakeUnits(791);
 		try {
 			// The fourth battle's map, its conversation to its end: the summon's step (14), the guide's overlay over the map and the footer
 			// (as its prefab holds it: its cameras, its rows' animations) with its summon button.
@@ -478,8 +468,94 @@ public class TutorialTests
 		} finally {
 			if (footer != null) UnityEngine.Object.Destroy(footer.transform.root.gameObject);
 			LeaveTutorial();
-			TestGame.Server.TakeUnits(501);
+			TestGame.Server.TakeUnits(791);
 			TestGame.Server.GiveUnits(owned);
+		}
+		Assert.False(TutorialManager.inTutorial);
+	}
+
+	[Fact]
+	public void PartyGuideGoesFromTheMapsOverlayThroughTheFootersPartyButtonThePartyEditPageAndTheUnitListBackToTheMapWhichSavesItsEnd()
+	{
+		TestGame.Start();
+		FooterMenuPageController footer = null;
+		GameObject scene = new GameObject("scene");
+		// A player back at the guide owns the unit of the tutorial's summon (791), which the guide puts in party 1 (saved back as it was at the end).
+		List<UnitSimpleModel> owned = TestGame.Server.TakeUnits(791);
+		PartyModel party = TestGame.Call<PartyRes>(done => MsgPackDataAPI.CreateConnection("/battle/get_parties", done)).partyList[0];
+		try {
+			TestGame.Call<SummonResultRes>(done => MsgPackDataAPI.CreateConnection("/summon/execTutorialSummon", done));
+			// The pages' pretasks read the units and parties afresh.
+			Singleton<DataBase>.Instance.DeleteModel<UnitListModel>();
+			Singleton<DataBase>.Instance.DeleteModel<PartyModel[]>();
+
+			// The party select guide's map (a fresh start: no guide line shown yet) saves its start (15) and opens its overlay over the footer,
+			// whose unit menu shows with its party button.
+			TutorialManager.ppt_id = 0;
+			ResumeAt(15);
+			AreaPage();
+			footer = TestGame.FooterPage();
+			footer.EffectCamera.gameObject.AddComponent<UISprite>();
+			Assert.True(Landed("tutorial_overlay_page"));
+			Assert.Equal(15, TestGame.Server.User.tutorialStep);
+			Assert.Equal(212, TutorialManager.ppt_id);
+			Assert.True(FooterMenuRuntimeModel.Get().UnitSubMenuCompositionButton);
+
+			// The party button opens the party edit page (its tutorial buttons: the change buttons of party 1's leader and next three slots),
+			// where only the guide's slot takes a tap.
+			TestGame.Click(footer.UnitButtonArray[(int)FooterMenuUtility.UnitButtonType.Composition]);
+			Assert.Equal(215, TutorialManager.ppt_id);
+			PartyEditPageController edit = Open<PartyEditPageController>("party_edit_page", p => {
+				UnitTests.PartyEditPrefab(p);
+				foreach (GameObject b in new[] { p.ClearButton, p.LeaderChangeButton }) TestGame.Child(b, "Label", typeof(UIGradientLabel));
+				GameObject[] buttons = Enumerable.Range(0, 4).Select(k => p.Parties[0].transform.GetChild(0).GetChild(k).GetChild(0).GetComponent<PartySelectBaseController>().ChangeUnit.transform.GetChild(0).gameObject).ToArray();
+				foreach (GameObject b in buttons) b.AddComponent<UISprite>();
+				p.TutorialButtonLeader = buttons[0];
+				p.TutorialButton = buttons.Skip(1).ToArray();
+			});
+			Assert.True(TestGame.Run(() => TutorialManager.ppt_id == 9217 && Shown == "tutorial_overlay_page" && !Pages.IsPageSwitching()));
+			TestGame.Click(edit.TutorialButton[1]);
+			Assert.Equal(9218, TutorialManager.ppt_id);
+
+			// The unit list (in its select mode) shows the player's units; the summon's unit, tapped, goes back to the party edit page with it.
+			Assert.True(Landed("unit_top_page"));
+			edit.gameObject.SetActive(false);	// suspended by the switch
+			UnitTopPageController top = TestGame.UnitTopPage(scene);
+			UnitBaseController card = top.UIGrid.GetComponentsInChildren<UnitBaseController>().First(c => c.UnitModel?.unitMstId == 791);
+			TestGame.Click(card.gameObject);
+			Assert.Equal(9221, TutorialManager.ppt_id);
+			Assert.True(Landed("party_edit_page"));
+			UnityEngine.Object.Destroy(top.gameObject);
+			edit.gameObject.SetActive(true);
+			PartySelectBaseController slot = edit.Parties[0].transform.GetChild(0).GetChild(2).GetChild(0).GetComponent<PartySelectBaseController>();
+			Assert.Equal(card.UnitModel.unitDataId, slot.model.unitDataId);
+
+			// The guide's line on the party (9221), tapped, points at the footer's story button (9222), which goes back to the map.
+			TutorialOverlayPageController overlay = TutorialStoryTests.Overlay();
+			Assert.True(TestGame.Run(() => overlay.Info.gameObject.activeSelf && overlay.Info.GetComponent<UICustomButtonMessage>() != null && !Pages.IsPageSwitching()));
+			overlay.Info.SendMessage("OnClick");
+			Assert.Equal(9222, TutorialManager.ppt_id);
+			TestGame.Click(footer.QuestButtonArray[(int)FooterMenuUtility.QuestButtonType.Story]);
+			Assert.True(TestGame.Run(() => Page == "area_page" && !Pages.IsPageSwitching()));
+			UnityEngine.Object.Destroy(overlay.gameObject);
+
+			// The map at the guide's end (16, the fifth battle's): a second after it shows it saves the end and tells its line, then takes taps.
+			// The party saved on the way holds the unit.
+			AreaPageController map = AreaPage();
+			ConversationPageController talk = Talking();
+			Assert.Equal(new[] { 173 }, Tap(talk, () => !talk.gameObject.activeInHierarchy));
+			Assert.Equal(16, TestGame.Server.User.tutorialStep);
+			Assert.Equal(174, TutorialManager.order);
+			Assert.Equal(1 << Config.LAYER_DEFAULT, (int)map.MainCamera.eventReceiverMask);
+			Assert.Contains(TestGame.Call<PartyRes>(done => MsgPackDataAPI.CreateConnection("/battle/get_parties", done)).partyList[0].partyUnit, u => u.unitDataId == card.UnitModel.unitDataId);
+		} finally {
+			if (footer != null) UnityEngine.Object.Destroy(footer.transform.root.gameObject);
+			UnityEngine.Object.Destroy(scene);
+			LeaveTutorial();
+			TestGame.Server.TakeUnits(791);
+			TestGame.Server.GiveUnits(owned);
+			party.partyChanged = 1;
+			TestGame.Call<PartyRes>(done => MsgPackDataAPI.CreatePostConnection<SavePartiesReq, PartyRes>("/party/saveParties", new SavePartiesReq(new[] { party }), done));
 		}
 		Assert.False(TutorialManager.inTutorial);
 	}

@@ -111,7 +111,7 @@ public class UnitTests
 	}
 
 	// The party edit page's prefab: five parties on a selector panel, each of five slots (a frame controller with its status and a change button).
-	static void PartyEditPrefab(PartyEditPageController page)
+	internal static void PartyEditPrefab(PartyEditPageController page)
 	{
 		page.Panel.AddComponent<SelectorPanel>();
 		Transform grid = new GameObject("Grid", typeof(UIGrid)).transform;

@@ -47,6 +47,8 @@ public class UnitTopPretask : ConnectionTask
 
 	public override void OnStartConnection()
 	{
+		// A unit picked for a party slot: the page lists the units in its unit select settings.
+		if (ListMode == Mode.Select) UnitTopPageController.PageSettings = UnitTopPageController.UNIT_SELECT_SETTINGS;
 		AddTextureList("atlas", new List<string> { "unit_base.png", "Unit_Page.png", "unit_sort.png", "Item_Img.png", "Unit_Detail_Page.png" }, false);
 		AddTextureList("party_edit_page", new List<string> { "bg_party.jpg" }, false);
 

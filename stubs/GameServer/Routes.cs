@@ -109,6 +109,8 @@ public partial class GameServer
 			players.TryGetValue(c.Int("partner_uid", 0), out partner);
 			return partner == null ? None : new object[] { N("partyList", parties.Select(p => new PartyModel { partyDataId = p.partyDataId, partyName = p.partyName, partyUnit = WithPartner(p.partyUnit) }).ToArray()) };
 		});
+		// The party guide edits the player's own parties.
+		On<PartyRes>("/tutorial/getParties", null);
 		On<PartyRes>("/party/saveParties", c => {
 			// Unchanged parties come with empty slots and partyChanged 0: they stay as they are.
 			foreach (PartyModel p in Saved(c).Where(p => p != null && p.partyChanged == 1)) {
@@ -271,7 +273,7 @@ public partial class GameServer
 			int[] pool = masters.Keys.Where(id => masters[id].majorCharacter == 0).ToArray();
 			return Summon(Enumerable.Range(0, num).Select(i => pool[(nextId + i) % pool.Length]).ToArray());
 		});
-		On<SummonResultRes>("/summon/execTutorialSummon", c => Summon(501));
+		On<SummonResultRes>("/summon/execTutorialSummon", c => Summon(791));
 
 		// Present box.
 		On<PresentBoxTopRes>("/present", null);

@@ -64,8 +64,9 @@ public partial class GameServer
 			playerParameterMst = new PlayerParameterMstModel(), updateDate = Now()
 		};
 		Level();
-		// 50001 is the hero (the major character), whom the tutorial's guides pick out of the player's units.
-		int[][] mst = { new[] { 101, 3, 1, 102 }, new[] { 102, 4, 1, 0 }, new[] { 201, 3, 2, 0 }, new[] { 301, 3, 3, 0 }, new[] { 401, 4, 4, 0 }, new[] { 501, 5, 5, 0 }, new[] { 50001, 3, 1, 0 } };
+		// 50001 is the hero (the major character), whom the tutorial's guides pick out of the player's units; 791 the tutorial summon's unit, whom
+		// the party guide has put in the party.
+		int[][] mst = { new[] { 101, 3, 1, 102 }, new[] { 102, 4, 1, 0 }, new[] { 201, 3, 2, 0 }, new[] { 301, 3, 3, 0 }, new[] { 401, 4, 4, 0 }, new[] { 501, 5, 5, 0 }, new[] { 791, 4, 3, 0 }, new[] { 50001, 3, 1, 0 } };
 		foreach (int[] m in mst) {
 			UnitMstModel u = Deep(new UnitMstModel {
 				unitMstId = m[0], name = "Unit" + m[0], shortName = "U" + m[0], rarity = m[1], attribute = m[2], evolutionUnitId = m[3], unitUniqueId = m[0] / 100, battleType = (m[0] / 100 - 1) % 4 + 1,
