@@ -203,20 +203,16 @@ public class TutorialStoryTests
 			};
 			foreach (int[] stage in stages) Assert.Equal(stage.Skip(2), Stage(stage[0], stage[1]));
 
-			// The materia guide (step 41): the quest page shows the quest's clear reward, whose OK opens the map, where the guide starts (as the
-			// map's prefab, not held here, starts it) with its overlay.
+			// The materia guide (step 41): the quest page shows the quest's clear reward, whose OK opens the map; a second after it shows, the
+			// map's branch saves the guide's start and opens its overlay.
 			QuestSelectionPageController quests = TestGame.QuestPage();
 			Assert.True(TestGame.Run(() => quests.treasureGetAnim.activeSelf));
 			TestGame.Click(quests.treasureGetAnimBg);
 			Assert.True(quests.RewardWindow.activeSelf);
 			TestGame.Click(quests.RewardOKButton);
-			Assert.True(TestGame.Run(() => Shown("area_page")));
 			Object.Destroy(quests.gameObject);
-			Assert.True(TutorialManager.IsFirstMaterial());
-			TutorialManager.SetTutorialStatus(TutorialManager.TutorialStatus.FirstMaterialStart);
-			Assert.True(TestGame.Run(() => TutorialManager.ppt_id == 414 && TestGame.Server.User.tutorialStep == 41));
-			Pages.SwitchPage("tutorial_overlay_page", PageSwitchManager.Effect.None, PageSwitchManager.LoadType.Additional);
-			Assert.True(TestGame.Run(() => !Pages.IsPageSwitching()));
+			TutorialTests.AreaPage();
+			Assert.True(TestGame.Run(() => TutorialManager.ppt_id == 414 && TestGame.Server.User.tutorialStep == 41 && TutorialTests.Shown == "tutorial_overlay_page" && !Pages.IsPageSwitching()));
 
 			// Its first line (414), tapped, opens the footer's other menu with only the item button on and points at it (415).
 			FooterMenuPageController footer = TestGame.FooterPage();

@@ -12,7 +12,7 @@ public class TutorialTests
 	static PageSwitchManager Pages => Singleton<PageSwitchManager>.Instance;
 	static string Page => FooterMenuRuntimeModel.Get().PageName;
 	// The page the loader shows last (an additional page too, which the footer's page name does not follow).
-	static string Shown => (string)typeof(PageLoader).GetField("currentPage", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Singleton<PageLoader>.Instance);
+	internal static string Shown => (string)typeof(PageLoader).GetField("currentPage", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Singleton<PageLoader>.Instance);
 	static bool Landed(string page) => TestGame.Run(() => Shown == page && !Pages.IsPageSwitching());
 
 	// The exceptions the game logs (the engine loop logs what a script throws and goes on) while `run` runs.
@@ -163,7 +163,7 @@ public class TutorialTests
 
 	// The area page the program opened, as its prefab holds it (its field's map from the bundle, the next arrow and hand, the road and point
 	// popup templates), woken: its Awake builds the map from the stored areas (a tutorial step rewriting them first), its OnEnable draws it.
-	static AreaPageController AreaPage()
+	internal static AreaPageController AreaPage()
 	{
 		Assert.True(Landed("area_page"));
 		FieldPrefab();
