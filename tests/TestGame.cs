@@ -204,7 +204,7 @@ public static class TestGame
 	}
 
 	// The footer menu as its page prefab holds it, two levels down: its rows of buttons and the summon button's event badge, its button
-	// groups' show animations, its camera.
+	// groups' show animations, its cameras.
 	public static FooterMenuPageController FooterPage() => Prefab<FooterMenuPageController>(f => {
 		f.transform.parent = Child(new GameObject("footer_menu_page"), "Anchor").transform;
 		f.FooterButtonArray = Parts<UISprite>(f, "Footer", 6).Select(b => b.gameObject).ToArray();
@@ -213,6 +213,7 @@ public static class TestGame
 		f.OtherButtonArray = Parts<UISprite>(f, "Other", Enum.GetValues(typeof(FooterMenuUtility.OtherButtonType)).Length).Select(b => b.gameObject).ToArray();
 		Child(f.SummonButtonBubble, "Sprite_Event");
 		f.NGUICamera.gameObject.AddComponent<Camera>();
+		f.EffectCamera.gameObject.AddComponent<UISprite>();
 		string[] clips = { "Footermenuappearsanim", "Footermenu_Quest", "Footermenu_Unit", "Footermenu_Other" };
 		GameObject[] groups = { f.FooterButtonGroup, f.QuestButtonGroup, f.UnitButtonGroup, f.OtherButtonGroup };
 		for (int i = 0; i < groups.Length; i++) groups[i].AddComponent<Animation>().AddClip(new AnimationClip(), clips[i]);
@@ -320,6 +321,21 @@ public static class TestGame
 		});
 		top.Init();
 		return top;
+	}
+
+	// The unit detail page's parts that its code looks up, as its prefab holds them, its sale windows hidden.
+	public static void UnitDetailPrefab(UnitDetailPageController p)
+	{
+		p.NGUICamera.AddComponent<UICamera>();
+		p.SpriteEvolution.gameObject.AddComponent<BoxCollider>();
+		Child(p.gameObject, "Sprite_4_Profile", typeof(UISprite));
+		p.ExpProgressBar.AddComponent<UISlider>();
+		foreach (GameObject story in new[] { p.StoryButton1, p.StoryButton2 }) Child(story, "Label", typeof(UILabel));
+		foreach (GameObject gauge in new[] { p.Skill1, p.Skill2, p.Skill3, p.Skill4, p.Skill5, p.Skill6 }) {
+			for (int i = 0; i < 4; i++) Child(gauge, i.ToString(), typeof(UISprite));
+		}
+		p.SaleWindow.Window.SetActive(false);
+		p.SaleWindow.ConfirmationWindow.SetActive(false);
 	}
 
 	// A unit card as its prefab holds it (its phases' animations, its stars' atlas), on this object.

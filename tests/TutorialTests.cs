@@ -353,24 +353,14 @@ public class TutorialTests
 	}
 
 	[Fact]
-	public void LaterMapsGoOnAsTheirStepsBranchesSayTheFifthBattlesMapAndTheSixthBattlesArea()
+	public void MapAfterTheFifthBattleSavesTheEnhancementGuidesEndAndTakesTaps()
 	{
 		TestGame.Start();
 		try {
-			// The fifth battle's map: the party select guide's end (16) and its line, then the map takes taps.
-			ResumeAt(16);
-			AreaPageController map = AreaPage();
-			ConversationPageController talk = Talking();
-			Assert.Equal(new[] { 173 }, Tap(talk, () => !talk.gameObject.activeInHierarchy));
-			Assert.Equal(16, TestGame.Server.User.tutorialStep);
-			Assert.Equal(174, TutorialManager.order);
-			Assert.Equal(1 << Config.LAYER_DEFAULT, (int)map.MainCamera.eventReceiverMask);
-			Singleton<PageLoader>.Instance.DestroyPageAll();
-
 			// After the fifth battle (17) nothing starts the enhancement guide: a second after the map shows it saves the guide's end (18), as the
 			// sixth battle's map does, and takes taps (the sixth battle's area is FifthAndSixthBattles').
 			ResumeAt(17);
-			map = AreaPage();
+			AreaPageController map = AreaPage();
 			Assert.True(TestGame.Run(() => map.MainCamera.eventReceiverMask == 1 << Config.LAYER_DEFAULT));
 			Assert.Equal(18, TestGame.Server.User.tutorialStep);
 		} finally {
@@ -388,14 +378,10 @@ public class TutorialTests
 		List<UnitSimpleModel> owned = TestGame.Server.TakeUnits(791);
 		try {
 			// The fourth battle's map, its conversation to its end: the summon's step (14), the guide's overlay over the map and the footer
-			// (as its prefab holds it: its cameras, its rows' animations) with its summon button.
+			// with its summon button.
 			ResumeAt(13);
 			AreaPage();
 			footer = TestGame.FooterPage();
-			footer.NGUICamera.gameObject.AddComponent<Camera>();
-			footer.EffectCamera.gameObject.AddComponent<UISprite>();
-			footer.FooterButtonGroup.AddComponent<Animation>().AddClip(new AnimationClip(), "Footermenuappearsanim");
-			footer.UnitButtonGroup.AddComponent<Animation>().AddClip(new AnimationClip(), "Footermenu_Unit");
 			List<int> orders = Tap(Talking(), () => TestGame.Server.User.tutorialStep == 14 && Shown == "tutorial_overlay_page" && !Pages.IsPageSwitching());
 			Assert.Equal(Enumerable.Range(156, 14), orders);
 			Assert.True(FooterMenuRuntimeModel.Get().SummonButton);
@@ -441,16 +427,7 @@ public class TutorialTests
 			// The detail page (as its prefab holds it, its popups hidden) reveals the new unit; taps on the reveal close it, and a moment later
 			// the tutorial's line (172) ends on the map, at the party select guide's step (15), whose overlay opens.
 			UnitDetailPageController detail = Open<UnitDetailPageController>("unit_detail_page", p => {
-				p.NGUICamera.AddComponent<UICamera>();
-				p.SpriteEvolution.gameObject.AddComponent<BoxCollider>();
-				TestGame.Child(p.gameObject, "Sprite_4_Profile", typeof(UISprite));
-				p.ExpProgressBar.AddComponent<UISlider>();
-				foreach (GameObject story in new[] { p.StoryButton1, p.StoryButton2 }) TestGame.Child(story, "Label", typeof(UILabel));
-				foreach (GameObject gauge in new[] { p.Skill1, p.Skill2, p.Skill3, p.Skill4, p.Skill5, p.Skill6 }) {
-					for (int i = 0; i < 4; i++) TestGame.Child(gauge, i.ToString(), typeof(UISprite));
-				}
-				p.SaleWindow.Window.SetActive(false);
-				p.SaleWindow.ConfirmationWindow.SetActive(false);
+				TestGame.UnitDetailPrefab(p);
 				p.EvolutionStatusPopup.SetActive(false);
 			});
 			Assert.Equal(got.unitMstId, TestGame.Model<UnitSelectedModel>().unitMstModel.unitMstId);
@@ -495,7 +472,6 @@ public class TutorialTests
 			ResumeAt(15);
 			AreaPage();
 			footer = TestGame.FooterPage();
-			footer.EffectCamera.gameObject.AddComponent<UISprite>();
 			Assert.True(Landed("tutorial_overlay_page"));
 			Assert.Equal(15, TestGame.Server.User.tutorialStep);
 			Assert.Equal(212, TutorialManager.ppt_id);

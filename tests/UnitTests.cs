@@ -540,18 +540,7 @@ public class UnitTests
 			Assert.True(TestGame.Run(() => FooterMenuRuntimeModel.Get().PageName == "unit_detail_page" && !Singleton<PageSwitchManager>.Instance.IsPageSwitching()));
 			UnityEngine.Object.Destroy(list);
 			UnityEngine.Object.Destroy(unitCard.gameObject);
-			return TestGame.Prefab<UnitDetailPageController>(p => {
-				p.NGUICamera.AddComponent<UICamera>();
-				p.SpriteEvolution.gameObject.AddComponent<BoxCollider>();
-				TestGame.Child(p.gameObject, "Sprite_4_Profile", typeof(UISprite));
-				p.ExpProgressBar.AddComponent<UISlider>();
-				foreach (GameObject story in new[] { p.StoryButton1, p.StoryButton2 }) TestGame.Child(story, "Label", typeof(UILabel));
-				foreach (GameObject gauge in new[] { p.Skill1, p.Skill2, p.Skill3, p.Skill4, p.Skill5, p.Skill6 }) {
-					for (int i = 0; i < 4; i++) TestGame.Child(gauge, i.ToString(), typeof(UISprite));
-				}
-				p.SaleWindow.Window.SetActive(false);
-				p.SaleWindow.ConfirmationWindow.SetActive(false);
-			});
+			return TestGame.Prefab<UnitDetailPageController>(TestGame.UnitDetailPrefab);
 		};
 
 		// A party member's detail page turns its Sale button off; a sale sent from its sale window anyway is refused: the
