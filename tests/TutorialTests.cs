@@ -452,7 +452,7 @@ public class TutorialTests
 	}
 
 	[Fact]
-	public void PartyGuideGoesFromTheMapsOverlayThroughTheFootersPartyButtonThePartyEditPageAndTheUnitListBackToTheMapWhichSavesItsEnd()
+	public void PartyGuideGoesFromTheMapsOverlayThroughTheFootersPartyButtonThePartyEditPageAndTheUnitListBackToTheSixthBattlesMap()
 	{
 		TestGame.Start();
 		FooterMenuPageController footer = null;
@@ -515,14 +515,12 @@ public class TutorialTests
 			Assert.True(TestGame.Run(() => Page == "area_page" && !Pages.IsPageSwitching()));
 			UnityEngine.Object.Destroy(overlay.gameObject);
 
-			// The map at the guide's end (16, the fifth battle's): a second after it shows it saves the end and tells its line, then takes taps.
-			// The party saved on the way holds the unit.
+			// The guide's end (FirstQuestStart) saves the sixth battle's map step (18), as the enhancement guide's end does: the fifth battle and
+			// the enhancement guide are passed over. A second after the map shows, it takes taps. The party saved on the way holds the unit.
+			Assert.Equal(18, TestGame.Server.User.tutorialStep);
 			AreaPageController map = AreaPage();
-			ConversationPageController talk = Talking();
-			Assert.Equal(new[] { 173 }, Tap(talk, () => !talk.gameObject.activeInHierarchy));
-			Assert.Equal(16, TestGame.Server.User.tutorialStep);
-			Assert.Equal(174, TutorialManager.order);
-			Assert.Equal(1 << Config.LAYER_DEFAULT, (int)map.MainCamera.eventReceiverMask);
+			Assert.True(TestGame.Run(() => map.MainCamera.eventReceiverMask == 1 << Config.LAYER_DEFAULT));
+			Assert.Equal(18, TestGame.Server.User.tutorialStep);
 			Assert.Contains(TestGame.Call<PartyRes>(done => MsgPackDataAPI.CreateConnection("/battle/get_parties", done)).partyList[0].partyUnit, u => u.unitDataId == card.UnitModel.unitDataId);
 		} finally {
 			if (footer != null) UnityEngine.Object.Destroy(footer.transform.root.gameObject);

@@ -405,7 +405,7 @@ public class AreaPageController : UIControllerBase
 					}
 				);
 			}
-			else if(TutorialManager.IsSixthMap() || TutorialManager.IsFirstEnhancement())
+			else if(TutorialManager.IsSixthMap() || TutorialManager.IsFirstQuest() || TutorialManager.IsFirstEnhancement())
 			{
 				TutorialManager.SetTutorialStatus(TutorialManager.TutorialStatus.FirstEnhancementEnd,
 					(api) => {

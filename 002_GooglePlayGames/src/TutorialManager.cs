@@ -206,8 +206,8 @@ public class TutorialManager : Singleton<TutorialManager> {
 
     /// <summary>
     /// Maps each status to (step, order, ppt_id, serif_id) and saves it. Several statuses share the
-    /// same tuple, and step does not always increase in enum order. For example, FirstQuestEnd
-    /// sets step 17 and FirstQuestFriendSelectStart, after it, sets step 16.
+    /// same tuple, and step does not always increase in enum order. For example, FirstQuestStart
+    /// sets step 18 and FirstQuestFriendSelectStart sets step 16.
     /// </summary>
     public static void SetTutorialStatus(TutorialStatus status)
     {
@@ -270,7 +270,7 @@ public class TutorialManager : Singleton<TutorialManager> {
 			SetTutorialStatus( 16, 173, 217);
                 break;
             case TutorialStatus.FirstQuestStart:
-			SetTutorialStatus( 16, 183, 233);
+			SetTutorialStatus( 18, 183, 233);
                 break;
             case TutorialStatus.FirstQuestFriendSelectStart:
 			SetTutorialStatus( 16, 175, 222);
