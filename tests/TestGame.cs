@@ -23,6 +23,8 @@ public static class TestGame
 				int port = ((IPEndPoint)probe.LocalEndpoint).Port;
 				probe.Stop();
 				server = GameServer.Start(port);
+				// its listener closed as the tests' domain unloads, so that its thread is not left waiting in a native call as the runtime shuts down
+				AppDomain.CurrentDomain.DomainUnload += (sender, e) => server.Stop();
 				Environment.SetEnvironmentVariable("GAME_SERVER_URL", "http://127.0.0.1:" + port);
 			}
 			return server;
