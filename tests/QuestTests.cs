@@ -188,12 +188,12 @@ public class QuestTests
 		Singleton<DataBase>.Instance.DeleteModel<AreaMapDataModel[]>();
 
 		// The event point on the road from area 2 to 3: its three summon stones go to the present box, and the map read again shows it cleared.
-		GameObject mass = Tap(page, "Mass_21");
+		GameObject mass = Tap(page, "Mass_31");
 		Assert.True(TestGame.Run(() => TestGame.Model<AreaMapDataModel[]>() != null));
 		Assert.True(popup.treasureGetAnim.activeSelf);
 		Assert.Equal("×3", popup.itemCountLabel.text);
 		Assert.Equal(presents + 1, TestGame.PresentCount());
-		Assert.Equal(1, TestGame.Model<AreaMapDataModel[]>().SelectMany(a => a.nextAreas).SelectMany(r => r.areaMass).First(m => m.massId == 21).massStatus);
+		Assert.Equal(1, TestGame.Model<AreaMapDataModel[]>().SelectMany(a => a.nextAreas).SelectMany(r => r.areaMass).First(m => m.massId == 31).massStatus);
 		Assert.True(mass.transform.Find("Sprite_Point_Clear").GetComponent<UISprite>().enabled);
 		Assert.False(mass.GetComponent<BoxCollider>().enabled);
 		Object.Destroy(page.transform.parent.gameObject);
@@ -201,7 +201,7 @@ public class QuestTests
 		// Tapped again on the map opened afresh, it gives nothing.
 		page = TestGame.AreaPage();
 		Singleton<DataBase>.Instance.DeleteModel<MassRewardModel>();
-		Tap(page, "Mass_21");
+		Tap(page, "Mass_31");
 		Assert.True(TestGame.Run(() => !Pages.IsPageSwitching()));
 		Assert.Null(TestGame.Model<MassRewardModel>());
 		Assert.Equal(presents + 1, TestGame.PresentCount());

@@ -455,13 +455,15 @@ public static class TestGame
 	}
 
 	// The area page as its field's prefab held it: a city per area and a point per map point at their map places, the road template;
-	// the map graph and point popup (beside the page) its Awake makes; the map drawn and the character on the latest area as its OnEnable does.
+	// the map graph and point popup (beside the page) its Awake makes, each city greyed by it; the map drawn (the cities the data reaches
+	// lit) and the character on the latest area as its OnEnable does.
 	public static AreaPageController AreaPage()
 	{
 		GameObject root = new GameObject("area_page");
 		AreaPageController page = Prefab<AreaPageController>(wake: false);
 		page.transform.parent = root.transform;
 		page.CityEnableColor = Color.white;
+		page.CityDisableColor = Color.gray;
 		page.charaIcon.AddComponent<Animator>();
 		page.NextArrow.AddComponent<TweenPosition>();
 		Child(page.RoadPrefab, "Sprite_Road").AddComponent<UISprite>();
@@ -471,6 +473,7 @@ public static class TestGame
 			city.transform.localPosition = new Vector3(a.mapX, a.mapY, 0);
 			city.AddComponent<AreaMapBtnId>();
 			Child(city, "Sprite_Img_On").AddComponent<UITexture>();
+			page.SetAreaEnable(city, false);
 			Child(Child(city, "Sprite_Name"), "Sprite_Quest_Num");
 			foreach (AreaMassDataModel m in a.nextAreas.SelectMany(r => r.areaMass)) {
 				GameObject mass = Child(page.MassRoot, "Mass_" + m.massId);

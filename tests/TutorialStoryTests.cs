@@ -65,26 +65,27 @@ public class TutorialStoryTests
 		return id;
 	}
 
-	// A new step of this story quest played as the tutorial leads: its area's quest page (as its area's tap on the map chooses it and the
-	// conversations' ends open it, unless already opened) with the quest centred,
-	// the step's row, the partner and party pages and the start button; the stage's conversation before the battle, tapped to its end, starts
-	// the battle, which is won; the result page, tapped through, tells the conversation after it, whose end opens the next page. The
-	// conversations told, the step the stage's start saved and the one its win saved.
-	static int[] Stage(int questId, int questStepId = 1, bool opened = false)
+	// A new step of this story quest played as the tutorial leads: the quest page the program opened (by the map's tap on the quest's area
+	// or the conversation's end), its card tapped (once the page takes taps) unless the page centred it, the step's row, the partner and party pages and the start
+	// button; the stage's conversation before the battle, tapped to its end, starts the battle, which is won; the result page, tapped through,
+	// tells the conversation after it, whose end opens the next page. The conversations told, the step the stage's start saved and the one
+	// its win saved.
+	static int[] Stage(int questId, int questStepId = 1)
 	{
 		BattleSelectedModel bsm = BattleSelectedModel.Get();
 		bsm.IsPendingBattle = false;
-		if (!opened) {
-			bsm.areaId = questId < 114 ? 5 : 18;
-			TestGame.Switch("quest_selection_page", new QuestSelectionPagePretask(bsm.areaId, false, questId));
-		}
+		Assert.True(TestGame.Run(() => Shown("quest_selection_page")));
 		QuestSelectionPageController quests = TestGame.QuestPage();
 		QuestDataModel quest = TestGame.Model<QuestDataModel[]>().Single(q => q.questId == questId);
-		Assert.True(TestGame.Run(() => quests.UICOC.centeredObject?.GetComponent<MainStoryBaseController>().QuestData == quest && TestGame.QuestSteps(quests).Any(r => r.StepData.questStepId == questStepId) && TestGame.QuestSteps(quests).All(r => quest.steps.Contains(r.StepData))));
+		MainStoryBaseController[] cards = quests.QuestUIGrid.GetComponentsInChildren<MainStoryBaseController>();
+		GameObject card = cards.Single(c => c.QuestData == quest).gameObject;
+		Assert.True(TestGame.Run(() => quests.NGUICamera.GetComponent<UICamera>().eventReceiverMask != 1 << Config.LAYER_NONE && quests.UICOC.centeredObject != null && TestGame.QuestSteps(quests).Any()));
+		if (quests.UICOC.centeredObject != card) TestGame.Click(card);
+		Assert.True(TestGame.Run(() => quests.UICOC.centeredObject == card && TestGame.QuestSteps(quests).Any(r => r.StepData.questStepId == questStepId) && TestGame.QuestSteps(quests).All(r => quest.steps.Contains(r.StepData))));
 		TestGame.Click(TestGame.QuestSteps(quests).Single(s => s.StepData.questStepId == questStepId).gameObject);
 		Assert.True(TestGame.Run(() => !Pages.IsPageSwitching()));
 		Object.Destroy(quests.gameObject);
-		Assert.Equal(new[] { questId, questStepId, 1 }, new[] { bsm.questId, bsm.questStepId, bsm.questStepStatus });
+		Assert.Equal(new[] { questId, questStepId, 1, Array.IndexOf(cards, card.GetComponent<MainStoryBaseController>()) }, new[] { bsm.questId, bsm.questStepId, bsm.questStepStatus, bsm.selectedIndex });
 		TestGame.ChoosePartner(p => true);
 		PartySelectPageController party = TestGame.PartySelectPage();
 		TestGame.Click(party.StartButton);
@@ -112,39 +113,6 @@ public class TutorialStoryTests
 		if (Shown("conversation_page")) after = Talk(() => !Pages.IsPageSwitching() && FooterMenuRuntimeModel.Get().PageName != "conversation_page");
 		Assert.Equal(won, TestGame.Server.User.tutorialStep);
 		return new[] { before, started, won, after };
-	}
-
-	[Fact]
-	public void StoryStageAtStep25IsWonThroughItsConversationsAndGoesOnToStep27()
-	{
-		// A player who left after the map guide (saved step 25) resumes on the home page; the first story quest's stage (24-26).
-		TestGame.Server.StoryAt(101);
-		try {
-			Resume(25, "home_page");
-			Assert.Equal(25, TutorialManager.step);
-			// Conversation 10005's end saves the stage's start (24), its win saves 27 and conversation 10006 follows.
-			Assert.Equal(new[] { 10005, 24, 27, 10006 }, Stage(101));
-			Assert.True(Shown("quest_selection_page"));
-			Assert.Equal(27, TutorialManager.step);
-		} finally {
-			Leave();
-		}
-	}
-
-	[Fact]
-	public void StoryStageAtStep33IsWonThroughItsConversationsAndGoesOnToStep35()
-	{
-		// A player who left at saved step 33 resumes on the home page; the fourth story quest's stage (33-34).
-		TestGame.Server.StoryAt(104);
-		try {
-			Resume(33, "home_page");
-			Assert.Equal(33, TutorialManager.step);
-			Assert.Equal(new[] { 10011, 33, 35, 10012 }, Stage(104));
-			Assert.True(Shown("quest_selection_page"));
-			Assert.Equal(35, TutorialManager.step);
-		} finally {
-			Leave();
-		}
 	}
 
 	// The tutorial overlay page as its prefab holds it (its info's label and next mark, its anchors' arrow, hand and frames).
@@ -184,8 +152,27 @@ public class TutorialStoryTests
 		return shown;
 	}
 
+	// The map the program opened, as its prefab holds it, with its next arrow over the city of the next story's area; the cities the data
+	// does not reach are greyed and refuse their taps, and that city tapped (the character walks there) opens its quests.
+	static void ToNextStory(int areaId, params int[] unlit)
+	{
+		AreaPageController map = TutorialTests.AreaPage();
+		Transform city = TutorialTests.City(map, areaId);
+		Assert.True(TestGame.Run(() => map.MainCamera.eventReceiverMask != 1 << Config.LAYER_NONE));
+		TutorialTests.Over(map, city);
+		Assert.True(map.IsAreaEnable(city.gameObject));
+		foreach (int id in unlit) {
+			Assert.False(map.IsAreaEnable(TutorialTests.City(map, id).gameObject));
+			TutorialTests.TapMap(map, TutorialTests.City(map, id));
+			Assert.True(Shown("area_page"));
+		}
+		TutorialTests.TapMap(map, city);
+		Assert.True(TestGame.Run(() => Shown("quest_selection_page")));
+		Assert.Equal(areaId, BattleSelectedModel.Get().areaId);
+	}
+
 	[Fact]
-	public void StoryStagesFromStep20GoOnStageByStageThroughTheMateriaGuideToStep42()
+	public void StoryStagesFromTheMapGuidesEndGoOnStageByStageFromTheMapsTapsThroughTheMateriaGuideToTheMapAtStep42()
 	{
 		TestGame.Server.StoryAt(101);
 		try {
@@ -194,6 +181,24 @@ public class TutorialStoryTests
 			Assert.Equal(new[] { 24, 331 }, new[] { TutorialManager.step, TutorialManager.ppt_id });
 			List<int> guide = Guide(() => TestGame.Server.User.tutorialStep == 25 && Shown("area_page"));
 			Assert.Equal(Enumerable.Range(331, 6).Concat(new[] { 352 }), guide);
+
+			// The map at 25: the guide's hand goes along the unopened treasure boxes on the road to area 11, the story's; each tapped (the
+			// character walks there) gives its reward, and the popup's OK gives the map back.
+			AreaPageController map = TutorialTests.AreaPage();
+			MassPopupController popup = map.transform.parent.GetComponentInChildren<MassPopupController>();
+			foreach (int box in new[] { 19, 20, 21 }) {
+				Transform mass = TutorialTests.Mass(map, box);
+				Assert.True(TestGame.Run(() => map.MainCamera.eventReceiverMask != 1 << Config.LAYER_NONE && map.NextHighlightingHand.activeSelf));
+				if (!mass.Find("Sprite_Box").gameObject.activeSelf) continue;
+				Assert.InRange(map.NextHighlightingHand.transform.localPosition.x - mass.localPosition.x, -1f, 1f);
+				TutorialTests.TapMap(map, mass);
+				Assert.True(TestGame.Run(() => popup.treasureGetAnim.activeSelf));
+				TestGame.Click(popup.treasureGetAnimBg);
+				TestGame.Click(popup.okButton);
+				Assert.False(mass.Find("Sprite_Box").gameObject.activeSelf);
+			}
+			// Then the story's first stage, from area 11's quests (its first card centred).
+			ToNextStory(11);
 
 			// Each story stage: its start saves its first step, its win the next stage's (stage 38-40's only on its quest's last step; its first
 			// step's story lines follow as the quest's own).
@@ -278,44 +283,45 @@ public class TutorialStoryTests
 			Assert.Equal(new[] { 42, 450, 42 }, new[] { TutorialManager.step, TutorialManager.ppt_id, TestGame.Server.User.tutorialStep });
 			Object.Destroy(overlay.gameObject);
 			Object.Destroy(scene);
+
+			// The map at 42 leads to the next stage's area, whose page is tapped on to its quest.
+			ToNextStory(11);
+			Assert.Equal(new[] { 10017, 42, 45, 10018 }, Stage(107));
 		} finally {
 			Leave();
 		}
 	}
 
 	[Fact]
-	public void StoryStagesFromStep42GoOnStageByStageThroughTheMaterialQuestAndThePentagramGuideToTheHomePageAtStep67()
+	public void StoryStagesFromStep45GoOnStageByStageThroughTheMaterialQuestsGateAndThePentagramGuideToTheHomePageAtStep67()
 	{
-		TestGame.Server.StoryAt(107);
+		TestGame.Server.StoryAt(108);
 		try {
-			// A player who left after the materia guide (step 42) resumes on the home page.
-			Resume(42, "home_page");
+			// A player who left at step 45 resumes on the home page; the footer's quest button and its story button open the next story's map.
+			Resume(45, "home_page");
+			FooterMenuPageController footer = TestGame.FooterPage();
+			TestGame.Click(footer.FooterButtonArray[(int)FooterMenuUtility.FooterType.TypeQuest]);
+			TestGame.Click(footer.QuestButtonArray[(int)FooterMenuUtility.QuestButtonType.Story]);
+			Assert.True(TestGame.Run(() => Shown("area_page")));
+			Object.Destroy(footer.transform.root.gameObject);
+			ToNextStory(11);
 			int[][] stages = new[] {
-				new[] { 107, 1, 10017, 42, 45, 10018 }, new[] { 108, 1, 10019, 45, 48, 10020 }, new[] { 109, 1, 10021, 48, 51, 10022 }, new[] { 110, 1, 10023, 51, 53, 10024 },
+				new[] { 108, 1, 10019, 45, 48, 10020 }, new[] { 109, 1, 10021, 48, 51, 10022 }, new[] { 110, 1, 10023, 51, 53, 10024 },
 				new[] { 111, 1, 10025, 53, 56, 10026 }, new[] { 112, 1, 10027, 56, 59, 10028 }, new[] { 113, 1, 10029, 59, 62, 10030 }
 			};
 			foreach (int[] stage in stages) Assert.Equal(stage.Skip(2), Stage(stage[0], stage[1]));
 
 			// The last story stage of field 1 (59-61) saves 62, and conversation 10030's end opens the material quest's map (field 2): the
-			// gate (area 18), where the character stands, with the road on to area 19 not open yet.
+			// gate (area 18), where the character stands, with the road on to area 19 shown and not open yet; the gate, next, is the one city
+			// lit, and tapped it opens its quests: the material quest's stage (62-64), won, goes on to the pentagram guide (65).
 			Assert.True(Shown("area_page"));
 			Assert.Equal(new[] { 2, 0 }, new[] { BattleSelectedModel.Get().fieldId, BattleSelectedModel.Get().worldId });
 			AreaMapDataModel[] areas = TestGame.Model<AreaMapDataModel[]>();
 			Assert.Equal(new[] { 18, 19 }, areas.Select(a => a.areaId));
-			Assert.All(areas, a => Assert.Equal(new[] { 2, 0 }, new[] { a.fieldId, a.worldId }));
-			Assert.Equal(new[] { 19 }, areas[0].nextAreas.Select(r => r.areaId));
-			Assert.Equal(0, areas[0].nextAreas[0].roadOpenFlag);
+			Assert.Equal(new[] { 1, 0 }, new[] { areas[0].nextAreas.Single(r => r.areaId == 19).showRoadImg, areas[0].nextAreas[0].roadOpenFlag });
 			Assert.Equal(18, TestGame.Model<LatestPositionModel>().latestAreaId);
-			AreaPageController map = TestGame.AreaPage();
-			Assert.True(map.IsAreaEnable(map.AreaRoot.transform.Find("City_18").gameObject));
-
-			// The gate tapped where the character stands opens its quests: the material quest's stage (62-64), won, goes on to the pentagram
-			// guide (65).
-			map.OnAreaButtonClicked(map.AreaRoot.transform.Find("City_18").gameObject);
-			Assert.True(TestGame.Run(() => Shown("quest_selection_page")));
-			Object.Destroy(map.transform.parent.gameObject);
-			Assert.Equal(18, BattleSelectedModel.Get().areaId);
-			Assert.Equal(new[] { 10031, 62, 65, 10032 }, Stage(114, opened: true));
+			ToNextStory(18, 19);
+			Assert.Equal(new[] { 10031, 62, 65, 10032 }, Stage(114));
 			Assert.True(Shown("tutorial_pentagram_page"));
 			Assert.True(TutorialManager.IsFirstPentagram());
 

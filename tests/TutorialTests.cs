@@ -35,11 +35,12 @@ public class TutorialTests
 		public override void WriteLine(string value) { a.WriteLine(value); b.WriteLine(value); }
 	}
 
-	// The title (its pending battle check finding none) with the user's saved step; its login button resumes the tutorial at that step
-	// through the scene's TutorialDebugMode.
+	// The title (its pending battle check finding none) with the user's saved step and a new player's story (open at the sixth battle's
+	// quest 7); its login button resumes the tutorial at that step through the scene's TutorialDebugMode.
 	static void ResumeAt(int step)
 	{
 		TestGame.Start();
+		TestGame.Server.StoryAt(7);
 		TestGame.Server.User.tutorialStep = step;
 		TestGame.Switch("login_page", new LoginPagePretask());
 		Singleton<DataBase>.Instance.DeleteModel<PendingBattleModel>();
@@ -94,10 +95,10 @@ public class TutorialTests
 		return Talk();
 	}
 
-	// A tap on a city or a point of the map: the character walks there (iTween calls back at each leg's end) and what it leads to opens.
-	static void TapMap(AreaPageController page, Transform target)
+	// A tap on a city or a point of the map, which takes taps: the character walks there (iTween calls back at each leg's end) and what it leads to opens.
+	internal static void TapMap(AreaPageController page, Transform target)
 	{
-		Assert.Equal(1 << Config.LAYER_DEFAULT, (int)page.MainCamera.eventReceiverMask);
+		Assert.NotEqual(1 << Config.LAYER_NONE, (int)page.MainCamera.eventReceiverMask);
 		if (target.name.StartsWith("City_")) page.OnAreaButtonClicked(target.gameObject); else page.OnMassButtonClicked(target.gameObject);
 		MethodInfo legEnd = typeof(AreaPageController).GetMethod("OnCompleteCharaMoveTween", BindingFlags.NonPublic | BindingFlags.Instance);
 		FieldInfo moving = typeof(AreaPageController).GetField("isCharaMoving", BindingFlags.NonPublic | BindingFlags.Instance);
@@ -130,13 +131,13 @@ public class TutorialTests
 		return orders;
 	}
 
-	// Field 1's page prefab, as the area page loads it from its bundle: its panel, the map holding a city per area and a point per map
-	// point (each with its parts) at their places, the area template's name sprite.
+	// The chosen field's page prefab, as the area page loads it from its bundle: its panel, the map holding a city per area and a point
+	// per map point (each with its parts) at their places, the area template's name sprite.
 	static void FieldPrefab()
 	{
 		GameObject holder = new GameObject("prefabs");
 		holder.SetActive(false);
-		GameObject field = TestGame.Child(holder, "1");
+		GameObject field = TestGame.Child(holder, BattleSelectedModel.Get().fieldId.ToString());
 		GameObject panel = TestGame.Child(field, "Panel", typeof(UIPanel), typeof(UIDraggablePanel));
 		GameObject map = TestGame.Child(panel, "Map");
 		foreach (string part in new[] { "Area", "Mass", "Road" }) TestGame.Child(map, part);
@@ -158,10 +159,10 @@ public class TutorialTests
 				TestGame.Child(mass, "Sprite_Box");
 			}
 		}
-		typeof(AssetBundle).GetField("main", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(AssetbundleListModel.GetAssetbundleModel("page", "1").Assetbundle, field);
+		typeof(AssetBundle).GetField("main", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(AssetbundleListModel.GetAssetbundleModel("page", field.name).Assetbundle, field);
 	}
 
-	// The area page the program opened, as its prefab holds it (its field's map from the bundle, the next arrow and hand, the road and point
+	// The area page the program opened, as its prefab holds it (its field's map from the bundle, the next arrow and the hidden hand, the road and point
 	// popup templates), woken: its Awake builds the map from the stored areas (a tutorial step rewriting them first), its OnEnable draws it.
 	internal static AreaPageController AreaPage()
 	{
@@ -177,6 +178,7 @@ public class TutorialTests
 			p.NextArrow.GetComponent<UISprite>().atlas = new GameObject("arrow atlas").AddComponent<UIAtlas>();
 			p.NextArrow.GetComponent<UISprite>().atlas.spriteMaterial = new Material();
 			TestGame.Child(p.NextHighlightingHand, "Hand");
+			p.NextHighlightingHand.SetActive(false);
 			TestGame.Child(p.RoadPrefab, "Sprite_Road", typeof(UISprite));
 			p.battleMassPopup = TestGame.Child(templates, "MassPopup");
 			MassPopupController popup = TestGame.Fill(p.battleMassPopup.AddComponent<MassPopupController>());
@@ -185,12 +187,12 @@ public class TutorialTests
 		});
 	}
 
-	static Transform City(AreaPageController page, int id) => page.AreaRoot.transform.Find("City_" + id);
-	static Transform Mass(AreaPageController page, int id) => page.MassRoot.transform.Find("Mass_" + id);
+	internal static Transform City(AreaPageController page, int id) => page.AreaRoot.transform.Find("City_" + id);
+	internal static Transform Mass(AreaPageController page, int id) => page.MassRoot.transform.Find("Mass_" + id);
 	static bool On(Transform mass, string sprite) => mass.gameObject.activeSelf && mass.Find(sprite).GetComponent<UISprite>().enabled;
 	static Vector3 At(Transform t) => new Vector3(t.localPosition.x, t.localPosition.y, 0);
 	// The next arrow bobs just above what it points at.
-	static void Over(AreaPageController page, Transform target)
+	internal static void Over(AreaPageController page, Transform target)
 	{
 		Vector3 arrow = At(page.NextArrow.transform);
 		Assert.True(page.NextArrow.activeSelf);
@@ -562,7 +564,6 @@ public class TutorialTests
 		TestGame.Start();
 		GameObject battle = null;
 		BattleSelectedModel bsm = BattleSelectedModel.Get();
-		TestGame.Server.StoryAt(7);
 		try {
 			// The fifth battle (step 16): the partner page (as the map opens it), then the party page's start, opens quest 90005's battle; its win,
 			// through the result page, saves its end (17) and opens the map.
@@ -584,7 +585,8 @@ public class TutorialTests
 			TestGame.DropPartner();
 
 			// The sixth battle (step 18): area 4's quest page, the story quest's step, the partner and party pages; conversation 10001, tapped to its
-			// end, saves the quest's start and starts the battle, whose win saves its end (20) and tells conversation 10002.
+			// end, saves the quest's start and starts the battle, whose win saves its end (20), opens the story's first stage (quest 101, area 11)
+			// and tells conversation 10002.
 			ResumeAt(18);
 			AreaPageController map = AreaPage();
 			Assert.True(TestGame.Run(() => map.MainCamera.eventReceiverMask == 1 << Config.LAYER_DEFAULT));
@@ -602,11 +604,11 @@ public class TutorialTests
 			Assert.True(TestGame.Run(() => TestGame.Model<BattleEffectModel>() != null && !Pages.IsPageSwitching()));
 			TestGame.ResultPage();
 			Assert.Equal(20, TestGame.Server.User.tutorialStep);
+			Assert.True(TestGame.Call<QuestListRes>(done => MsgPackDataAPI.CreateConnection("/quest/quest?area_id=11", done)).questList.Single(q => q.questId == 101).canPlay);
 			Assert.Equal(10002, Talking().SerifId);
 			TestGame.DropPartner();
 		} finally {
 			if (battle != null) UnityEngine.Object.Destroy(battle);
-			TestGame.Server.StoryAt(101);
 			LeaveTutorial();
 		}
 		Assert.False(TutorialManager.inTutorial);

@@ -594,8 +594,9 @@ public class QuestSelectionPageController : UIControllerBase
 		battleSelectedModel.questStepStatus = stepData.stepStatus;
 		int result = 0;
 		// CreateQuest prefixes every quest object's name with its grid index and an underscore;
-		// the first character is read back as that index, and it stays 0 if it does not parse.
-		int.TryParse(currentCenter.name.Substring(0, 1), out result);
+		// what stands before the underscore is read back as that index, and it stays 0 if it does
+		// not parse.
+		int.TryParse(currentCenter.name.Split('_')[0], out result);
 		battleSelectedModel.selectedIndex = result;
 		Singleton<DataBase>.Instance.SetModel(battleSelectedModel);
 		if (stepData.useStamina > userData.staminaMax)
@@ -656,7 +657,7 @@ public class QuestSelectionPageController : UIControllerBase
 				NGUICamera.GetComponent<UICamera>().eventReceiverMask = 1 << Config.LAYER_NONE;
 			}
 			int result = 0;
-			int.TryParse(sender.name.Substring(0, 1), out result);
+			int.TryParse(sender.name.Split('_')[0], out result);
 			UICOC.Recenter(result);
 			StartCoroutine(EnableCamera());
 		}

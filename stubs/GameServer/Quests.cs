@@ -15,17 +15,26 @@ public partial class GameServer
 
 	void SeedQuests()
 	{
+		// The tutorial's story: the sixth battle's quest 7 in area 4, then its stages 24 to 61 (as TutorialManager numbers them), a quest a
+		// stage in area 11, each opened by clearing the one before; stage 38-40's has two steps, whose last ends it. Then the material quest
+		// (stage 62-64) in area 18 of field 2, world 0, the gate, whose road on to area 19 is shown and not open. The tutorial's steps take no stamina.
+		quests = quests.Concat(new[] { StoryQuest(7, 4, 1) }).Concat(Enumerable.Range(0, 14).Select(i => StoryQuest(101 + i, i < 13 ? 11 : 18, i == 5 ? 2 : 1))).ToArray();
 		// Field 1, world 1: the road from area 1 to area 2 passes a cleared battle mass and an unopened event mass; area 3 is the way round.
 		// The road from area 2 to area 3 passes another event mass; area 2's second road (to area 4) is not open. Area 3's first road leads
 		// to area 4 past the two battle masses of the tutorial's third and fourth battles (10 and 11), cleared. The tutorial's maps rewrite
 		// these slots in place (AreaPageController.MakeStep5Data to MakeStep20Data): area 2's second road, area 3's first road and area 4.
+		// Area 4's road on to area 11, the story's (where the map guide's next arrow points), passes three unopened treasure boxes, 19 to 21,
+		// along which the guide's hand goes.
 		areaMaps = new[] {
 			Area(1, 0, 0, Road(2, Mass(13, 1, 1, 100, 0, 1, 2, 1), Mass(12, 2, 0, 200, 0)), Road(3)),
-			Area(2, 300, 0, Road(3, Mass(21, 2, 0, 300, 300, 2, 3)), Shut(Road(4))),
+			Area(2, 300, 0, Road(3, Mass(31, 2, 0, 300, 300, 2, 3)), Shut(Road(4))),
 			Area(3, 0, 300, Road(4, Mass(10, 1, 1, 0, 400, 3, 4, 1), Mass(11, 1, 1, 0, 500, 3, 4, 2)), Road(2)),
-			Area(4, 0, 600)
+			Area(4, 0, 600, Road(11, Mass(19, 2, 0, 230, 465, 4, 11), Mass(20, 2, 0, 300, 365, 4, 11), Mass(21, 2, 0, 400, 365, 4, 11))),
+			Area(11, 600, 600),
+			Area(18, 0, 0, Road(19)), Area(19, 300, 0)
 		};
-		areaMaps[1].nextIconOnFlag = 1;
+		foreach (AreaMapDataModel a in areaMaps.Where(a => a.areaId >= 18)) { a.fieldId = 2; a.worldId = 0; }
+		areaMaps.First(a => a.areaId == 18).nextAreas[0].roadOpenFlag = 0;
 		string end = DateTime.Today.AddDays(7).ToString("yyyy-MM-dd HH:mm:ss");
 		dayQuests = new[] { Deep(new DayQuestDataModel {
 			dayQuestId = 1, dayQuestName = "Materia trial", dayQuestType = 8, rewardKind = 1, endDate = end,
@@ -36,10 +45,9 @@ public partial class GameServer
 		competitionQuests = new[] { new CompetitionQuestDataModel { competitionQuestId = 1, competitionQuestName = "Distance trial", endDate = end, gateKeyMax = GATE_KEY_MAX, gateKeyRemainingTime = "00:30:00", useGateKey = 1, mainDisplayItem = Distances()[0].distanceItem[0], targetDistance = Distances() } };
 		jointQuests = new[] { new JointQuestDataModel { jointQuestId = 1, jointQuestName = "Joint raid", endDate = end, gateKeyMax = GATE_KEY_MAX, gateKeyRemainingTime = "00:30:00", useGateKey = 1, mainDisplayItem = Distances()[0].distanceItem[0], targetDistance = Distances() } };
 
-		// The footer's story shortcut: the field and world of the first story quest not cleared; off once all are.
+		// The footer's story shortcut: the field and world of the next story quest; off once all are cleared.
 		provided["NextStoryDataModel"] = () => {
-			QuestDataModel next = quests.FirstOrDefault(q => q.eQuestType == EquestType.MainStory && q.eQuestState != EquestState.Cleared && areaMaps.Any(a => a.areaId == q.areaId));
-			AreaMapDataModel area = next == null ? null : areaMaps.FirstOrDefault(a => a.areaId == next.areaId);
+			AreaMapDataModel area = NextStoryArea();
 			return new NextStoryDataModel { enableShortcut = area != null, nextStoryFieldId = area?.fieldId ?? 0, nextStoryWorldId = area?.worldId ?? 0 };
 		};
 		// Gate keys are the user's, shared by both kinds; the user's ranking is by the quest's distance.
@@ -48,13 +56,6 @@ public partial class GameServer
 		provided["JointQuestDataModel[]"] = () => { foreach (var q in jointQuests) { q.userGateKey = user.gateKey; q.userRanking = UserRank(q.userDistance); } return jointQuests; };
 		provided["CompetitionHomeRankingModel"] = CompetitionInformation;
 
-		// The tutorial's story (its stages 24 to 61, as TutorialManager numbers them): a quest a stage in area 5, each opened by clearing the
-		// one before; stage 38-40's has two steps, whose last ends it. Then the material quest (stage 62-64) in area 18 of field 2, world 0,
-		// whose map leads on to area 19. The tutorial's steps take no stamina.
-		quests = quests.Concat(Enumerable.Range(0, 14).Select(i => StoryQuest(101 + i, i < 13 ? 5 : 18, i == 5 ? 2 : 1, i == 0))).ToArray();
-		areaMaps = areaMaps.Concat(new[] { Area(18, 0, 0, Road(19)), Area(19, 300, 0) }).ToArray();
-		foreach (AreaMapDataModel a in areaMaps.Where(a => a.areaId >= 18)) { a.fieldId = 2; a.worldId = 0; }
-		areaMaps.First(a => a.areaId == 18).nextAreas[0].roadOpenFlag = 0;
 		// Stage 38-40's quest gives the water materia that the materia guide (step 41) after it shows.
 		quests.First(q => q.questId == 106).clearCompReward = new RewardItemEffectModel { itemType = ItemIconUtility.CATEGORY_MATERIA, itemId = 11, unitImg = "materia_11", name = "Water materia" };
 	}
@@ -122,10 +123,10 @@ public partial class GameServer
 		}
 	}
 
-	// A story quest of this many new steps, open or opened by clearing the one before.
-	static QuestDataModel StoryQuest(int id, int area, int steps, bool open) => new QuestDataModel {
+	// A story quest of this many new steps, opened by clearing the one before.
+	static QuestDataModel StoryQuest(int id, int area, int steps) => new QuestDataModel {
 		questId = id, areaId = area, areaName = "Area " + area, questName = "Quest " + id, eQuestType = EquestType.MainStory, eQuestState = EquestState.New, unitImg = "unit_101",
-		clearCompReward = new RewardItemEffectModel { unitImg = string.Empty }, canPlay = open, totalStep = steps, ongoingStep = 0,
+		clearCompReward = new RewardItemEffectModel { unitImg = string.Empty }, canPlay = false, totalStep = steps, ongoingStep = 0,
 		steps = Enumerable.Range(1, steps).Select(s => new QuestStepDataModel { questStepId = s, difficulty = 1, stepStatus = 1, stepRank = string.Empty, obtainableItem = new RewardDataModel[0], obtainedItem = new RewardDataModel[0],
 			bossInfo = new BossInfoModel { attributeLabel = "Fire", attributeIconLabel = "icon_fire", weakJobTypeLabel = "None", useBadConditionLabel = "None", useBadConditionIconLabel = string.Empty } }).ToArray()
 	};
@@ -180,10 +181,19 @@ public partial class GameServer
 		return One(new MassRewardModel { massId = m.massId, rewardType = ItemIconUtility.CATEGORY_PURCASE_MONEY, rewardId = 3, unitImg = "item_summonblock" });
 	}
 
+	// The area of the next story quest: the last one open and not cleared, on a map.
+	AreaMapDataModel NextStoryArea()
+	{
+		QuestDataModel next = quests.LastOrDefault(q => q.eQuestType == EquestType.MainStory && q.canPlay && q.eQuestState != EquestState.Cleared && areaMaps.Any(a => a.areaId == q.areaId));
+		return next == null ? null : areaMaps.First(a => a.areaId == next.areaId);
+	}
+
+	// A field's areas, the next story's flagged by the map's NEXT arrow.
 	object[] AreaMap(Call c)
 	{
 		int field = c.Int("field_id"), world = c.Int("world_id");
 		AreaMapDataModel[] areas = areaMaps.Where(a => a.fieldId == field && a.worldId == world).ToArray();
+		foreach (AreaMapDataModel a in areas) a.nextIconOnFlag = a == NextStoryArea() ? 1 : 0;
 		return new object[] { areas, new LatestPositionModel { latestType = 0, latestAreaId = areas.Select(a => a.areaId).DefaultIfEmpty(1).First() } };
 	}
 

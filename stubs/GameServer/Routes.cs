@@ -764,7 +764,8 @@ public partial class GameServer
 				step.stepRank = string.CompareOrdinal(scoreRank, step.stepRank) > 0 || string.IsNullOrEmpty(step.stepRank) ? scoreRank : step.stepRank;
 				quest.ongoingStep = quest.steps.Count(s => s.stepStatus == 3);
 				quest.eQuestState = quest.ongoingStep == quest.totalStep ? EquestState.Cleared : EquestState.Trying;
-				if (step.questStepId == quest.totalStep) foreach (QuestDataModel q in quests.Where(q => q.questId == quest.questId + 1)) q.canPlay = true;
+				// Its last step opens the next quest of its kind (the story goes on from the sixth battle's quest 7 to 101).
+				if (step.questStepId == quest.totalStep) foreach (QuestDataModel q in quests.SkipWhile(q => q != quest).Skip(1).Where(q => q.eQuestType == quest.eQuestType).Take(1)) q.canPlay = true;
 				// A story quest with a clear reward gives it with the win that clears its last step.
 				if (step.questStepId == quest.totalStep && quest.clearCompReward.itemType != 0) Give((clearReward = quest.clearCompReward).itemType, clearReward.itemId, 1);
 			}

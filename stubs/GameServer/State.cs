@@ -106,7 +106,7 @@ public partial class GameServer
 		};
 		// Quest id, area, type: the story runs 1, 2 (area 1), 3 (area 2), each opened by clearing the last; a free quest in area 1,
 		// a unit quest and an event story in area 3. Steps are numbered 1, 2 within their quest and start new (1); ongoingStep counts the cleared ones.
-		int[][] seeded = { new[] { 1, 1, 1 }, new[] { 2, 1, 1 }, new[] { 3, 2, 1 }, new[] { 4, 1, 3 }, new[] { 5, 3, 2 }, new[] { 6, 3, 4 }, new[] { 7, 4, 1 } };
+		int[][] seeded = { new[] { 1, 1, 1 }, new[] { 2, 1, 1 }, new[] { 3, 2, 1 }, new[] { 4, 1, 3 }, new[] { 5, 3, 2 }, new[] { 6, 3, 4 } };
 		quests = seeded.Select(q => new QuestDataModel {
 			questId = q[0], areaId = q[1], areaName = "Area " + q[1], questName = "Quest " + q[0], eQuestType = (EquestType)q[2], eQuestState = EquestState.New, unitImg = "unit_101",
 			clearCompReward = new RewardItemEffectModel { unitImg = string.Empty }, canPlay = q[0] == 1 || q[2] != 1, totalStep = 2, ongoingStep = 0,
