@@ -84,39 +84,6 @@ public class SocialTests
 	}
 
 	[Fact]
-	public void TutorialPentagramPlaysItsConversationThroughToThePentagramPage()
-	{
-		TestGame.Switch("tutorial_pentagram_page", new TutorialPentagramPagePretask());
-		Assert.Equal(10032, TestGame.Model<SerifListModel>().GetSerifId());
-		PentagramTopModel top = TestGame.Model<PentagramTopModel>();
-		Assert.NotNull(top);
-
-		// Its prefab: the parts the steps show, colliders on the speech frame and step buttons, the finger's tween.
-		TutorialPentagramController page = Prefab<TutorialPentagramController>(p => {
-			foreach (string part in "BG1,BG2,BG3,BG4,BG5,Luu1,Luu3,step5,step7,step9,step12,step18,step19,step21".Split(',')) new GameObject(part).transform.parent = p.partsContainer.transform;
-			foreach (GameObject b in new[] { p.serihuFrame, p.Step7button, p.Step9button, p.Step12button, p.Step21button }) b.AddComponent<BoxCollider>();
-			p.PopupFinger.AddComponent<TweenPosition>();
-		});
-		int popupOnly = 1 << LayerMask.NameToLayer("2dPOPUP");
-		// A tap a frame as the player makes it: the popup while it holds the input, else the speech frame, else the step's button, else the popup.
-		Assert.True(TestGame.Run(() => {
-			if (TestGame.Model<PentagramTopModel>() != top) return !Singleton<PageSwitchManager>.Instance.IsPageSwitching();
-			string step = new[] { "Step7button", "Step9button", "Step12button", "Step21button" }.FirstOrDefault(n => ((GameObject)typeof(TutorialPentagramController).GetField(n).GetValue(page)).GetComponent<BoxCollider>().enabled);
-			bool frame = page.serihuFrame.GetComponent<BoxCollider>().enabled;
-			if (page.PopupWindow.activeSelf && (page.NGUICamera.eventReceiverMask == popupOnly || !frame && step == null)) {
-				if (page.PopupButtonYes.activeSelf) page.OnPopupButtonYesClicked(); else page.OnPopupButtonOKClicked();
-			} else if (frame) {
-				page.OnSerihuBtnClicked();
-			} else {
-				typeof(TutorialPentagramController).GetMethod("On" + step + "Clicked").Invoke(page, null);
-			}
-			return false;
-		}, 60));
-		// Three abilities taken on the way.
-		Assert.Equal("AP:2", page.APLabel.text);
-	}
-
-	[Fact]
 	public void ItemListLandsAndItsMateriaArmAUnitAndBreakItsLimit()
 	{
 		// From a unit's detail page: the item list to use a materia on the selected unit.

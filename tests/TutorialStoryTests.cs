@@ -325,11 +325,36 @@ public class TutorialStoryTests
 			Assert.True(Shown("tutorial_pentagram_page"));
 			Assert.True(TutorialManager.IsFirstPentagram());
 
-			// The pentagram guide's conversation (SocialTests' TutorialPentagramPlaysItsConversationThroughToThePentagramPage plays it) ends
-			// on the pentagram page, whose return button saves its end (66) and tells the last conversation, from its line 46; its end saves
+			// The pentagram guide (its prefab: the parts its steps show, colliders on the speech frame and step buttons, the finger's tween)
+			// plays conversation 10032, tapped a frame at a time as the player taps: the popup while it holds the input, else the speech
+			// frame, else the step's button, else the popup; three abilities are taken on the way (of the guide's own 5 AP), and it ends on
+			// the pentagram page.
+			Assert.Equal(10032, TestGame.Model<SerifListModel>().GetSerifId());
+			TutorialPentagramController guide = TestGame.Prefab<TutorialPentagramController>(p => {
+				foreach (string part in "BG1,BG2,BG3,BG4,BG5,Luu1,Luu3,step5,step7,step9,step12,step18,step19,step21".Split(',')) new GameObject(part).transform.parent = p.partsContainer.transform;
+				foreach (GameObject b in new[] { p.serihuFrame, p.Step7button, p.Step9button, p.Step12button, p.Step21button }) b.AddComponent<BoxCollider>();
+				p.PopupFinger.AddComponent<TweenPosition>();
+			});
+			int popupOnly = 1 << LayerMask.NameToLayer("2dPOPUP");
+			Assert.True(TestGame.Run(() => {
+				if (Shown("pentagram_page")) return true;
+				if (Pages.IsPageSwitching()) return false;
+				string button = new[] { "Step7button", "Step9button", "Step12button", "Step21button" }.FirstOrDefault(n => ((GameObject)typeof(TutorialPentagramController).GetField(n).GetValue(guide)).GetComponent<BoxCollider>().enabled);
+				bool frame = guide.serihuFrame.GetComponent<BoxCollider>().enabled;
+				if (guide.PopupWindow.activeSelf && (guide.NGUICamera.eventReceiverMask == popupOnly || !frame && button == null)) {
+					if (guide.PopupButtonYes.activeSelf) guide.OnPopupButtonYesClicked(); else guide.OnPopupButtonOKClicked();
+				} else if (frame) {
+					guide.OnSerihuBtnClicked();
+				} else {
+					typeof(TutorialPentagramController).GetMethod("On" + button + "Clicked").Invoke(guide, null);
+				}
+				return false;
+			}, 60));
+			Assert.Equal("AP:2", guide.APLabel.text);
+			Object.Destroy(guide.gameObject);
+
+			// The pentagram page's return button saves the guide's end (66) and tells the last conversation, from its line 46; its end saves
 			// 67, which ends the tutorial, and opens the home page.
-			Pages.SwitchPage("pentagram_page", PageSwitchManager.Effect.Loading, PageSwitchManager.LoadType.Clean, new PentagramPagePretask(), null);
-			Assert.True(TestGame.Run(() => Shown("pentagram_page")));
 			PentagramPageController pentagram = TestGame.PentagramPage();
 			TestGame.Click(pentagram.ReturnButton);
 			Assert.True(TestGame.Run(() => Shown("conversation_page")));
