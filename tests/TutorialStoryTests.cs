@@ -66,10 +66,10 @@ public class TutorialStoryTests
 	}
 
 	// A new step of this story quest played as the tutorial leads: the quest page the program opened (by the map's tap on the quest's area
-	// or the conversation's end), its card tapped (once the page takes taps) unless the page centred it, the step's row, the partner and party pages and the start
-	// button; the stage's conversation before the battle, tapped to its end, starts the battle, which is won; the result page, tapped through,
-	// tells the conversation after it, whose end opens the next page. The conversations told, the step the stage's start saved and the one
-	// its win saved.
+	// or the conversation's end), its card tapped (once the page takes taps) unless the page centred it, the step's row, the partner and
+	// party pages and the start button; the stage's conversation before the battle, tapped to its end, starts the battle, which is won; the
+	// result page, tapped through, tells the conversation after it, whose end opens the next page. The conversations told, the step the
+	// stage's start saved and the one its win saved.
 	static int[] Stage(int questId, int questStepId = 1)
 	{
 		BattleSelectedModel bsm = BattleSelectedModel.Get();
@@ -318,7 +318,8 @@ public class TutorialStoryTests
 			Assert.Equal(new[] { 2, 0 }, new[] { BattleSelectedModel.Get().fieldId, BattleSelectedModel.Get().worldId });
 			AreaMapDataModel[] areas = TestGame.Model<AreaMapDataModel[]>();
 			Assert.Equal(new[] { 18, 19 }, areas.Select(a => a.areaId));
-			Assert.Equal(new[] { 1, 0 }, new[] { areas[0].nextAreas.Single(r => r.areaId == 19).showRoadImg, areas[0].nextAreas[0].roadOpenFlag });
+			NextAreaDataModel road = areas[0].nextAreas.Single();
+			Assert.Equal(new[] { 19, 1, 0 }, new[] { road.areaId, road.showRoadImg, road.roadOpenFlag });
 			Assert.Equal(18, TestGame.Model<LatestPositionModel>().latestAreaId);
 			ToNextStory(18, 19);
 			Assert.Equal(new[] { 10031, 62, 65, 10032 }, Stage(114));

@@ -95,7 +95,8 @@ public class TutorialTests
 		return Talk();
 	}
 
-	// A tap on a city or a point of the map, which takes taps: the character walks there (iTween calls back at each leg's end) and what it leads to opens.
+	// A tap on a city or a point of the map, which takes taps: the character walks there (iTween calls back at each leg's end) and what it
+	// leads to opens.
 	internal static void TapMap(AreaPageController page, Transform target)
 	{
 		Assert.NotEqual(1 << Config.LAYER_NONE, (int)page.MainCamera.eventReceiverMask);
@@ -162,8 +163,9 @@ public class TutorialTests
 		typeof(AssetBundle).GetField("main", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(AssetbundleListModel.GetAssetbundleModel("page", field.name).Assetbundle, field);
 	}
 
-	// The area page the program opened, as its prefab holds it (its field's map from the bundle, the next arrow and the hidden hand, the road and point
-	// popup templates), woken: its Awake builds the map from the stored areas (a tutorial step rewriting them first), its OnEnable draws it.
+	// The area page the program opened, as its prefab holds it (its field's map from the bundle, the next arrow and the hidden hand, the
+	// road and point popup templates), woken: its Awake builds the map from the stored areas (a tutorial step rewriting them first), its
+	// OnEnable draws it.
 	internal static AreaPageController AreaPage()
 	{
 		Assert.True(Landed("area_page"));

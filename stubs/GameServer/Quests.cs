@@ -193,7 +193,8 @@ public partial class GameServer
 	{
 		int field = c.Int("field_id"), world = c.Int("world_id");
 		AreaMapDataModel[] areas = areaMaps.Where(a => a.fieldId == field && a.worldId == world).ToArray();
-		foreach (AreaMapDataModel a in areas) a.nextIconOnFlag = a == NextStoryArea() ? 1 : 0;
+		AreaMapDataModel next = NextStoryArea();
+		foreach (AreaMapDataModel a in areas) a.nextIconOnFlag = a == next ? 1 : 0;
 		return new object[] { areas, new LatestPositionModel { latestType = 0, latestAreaId = areas.Select(a => a.areaId).DefaultIfEmpty(1).First() } };
 	}
 
