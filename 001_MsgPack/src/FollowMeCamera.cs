@@ -59,10 +59,11 @@ public class FollowMeCamera : MonoBehaviour
         {
             ApplyNow();
 
-            // finish is never reset here, so a re-enable that reaches Running again starts
-            // finishing at once.
+            // finish is cleared once finishing begins, so a re-enable follows until Finish is
+            // called again.
             if(finish)
             {
+                finish = false;
                 transitionStartTime = Time.time;
                 transitionFromPosition = transform.position;
                 transitionFromRotation = transform.rotation;
