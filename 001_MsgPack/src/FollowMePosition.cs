@@ -31,6 +31,7 @@ public class FollowMePosition : MonoBehaviour
         originalPosition = targetTransform.position;
         transitionStartTime = Time.time;
         transitionFrom = originalPosition;
+        finish = false;
 
         state = State.Starting;
     }
@@ -41,8 +42,7 @@ public class FollowMePosition : MonoBehaviour
         {
             targetTransform.position = transform.position;
 
-            // finish stays true after the object is disabled, so it must be cleared before reuse
-            // or the next cycle finishes right after blending in.
+            // finish is cleared in OnEnable, so each cycle follows until Finish is called again.
             if(finish)
             {
                 transitionStartTime = Time.time;
