@@ -137,11 +137,6 @@ namespace UnityEngine
 		public static void StopActivityIndicator() { }
 	}
 
-	public static class iPhoneSettings
-	{
-		public static string systemVersion => "4.4.2";
-	}
-
 	public struct LayerMask
 	{
 		// the project's own layers that its Config numbers (2dPOPUP 9, Unit 16) stand at those numbers, up to its last (17)

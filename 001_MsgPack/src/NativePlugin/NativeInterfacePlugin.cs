@@ -525,7 +525,7 @@ namespace NativePlugin
 		// ---------------- utils -----------------------
 
 		public static int GetVersion(){
-			String finalVersion = iPhoneSettings.systemVersion;
+			String finalVersion = new AndroidJavaClass ("android.os.Build$VERSION").GetStatic<string> ("RELEASE");
 			int topVersionNum = int.Parse (finalVersion.Split (new char[]{'.'})[0]);
 			return topVersionNum;
 		}

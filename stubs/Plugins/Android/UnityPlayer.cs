@@ -128,6 +128,13 @@ namespace AndroidStandIn
 		public void setPrimaryClip(ClipData clip) { GUIUtility.systemCopyBuffer = clip.Text; }
 	}
 
+	// android.os.Build.VERSION: the device's Android release.
+	[JavaStandIn("android.os.Build$VERSION")]
+	public class BuildVersion
+	{
+		public static readonly string RELEASE = "4.4.2";
+	}
+
 	[JavaStandIn("android.content.ClipData")]
 	public class ClipData
 	{
