@@ -48,9 +48,9 @@ public class OffscreenPoint
         // Half-width of the view at the point's depth: z × tan(fov/2) × aspect; at z 10, fov 60,
         // aspect 1.5 that is about 8.66.
         float limit = localPoint.z * Mathf.Tan(zoom * 0.5f * Mathf.Deg2Rad) * aspect;
-        // Only when |delta| is within the half-width is center shifted by delta - limit, which is
-        // zero or negative.
-        if (limit < Mathf.Abs(delta)) {
+        // Only when delta exceeds the half-width is center shifted by delta - limit, which is
+        // positive.
+        if (delta <= limit) {
             return center;
         }
         center.x += sign * (delta - limit);
@@ -62,7 +62,7 @@ public class OffscreenPoint
         float delta = sign * (localPoint.y - center.y);
         // Vertical half-extent: no aspect factor, since the field of view is vertical.
         float limit = localPoint.z * Mathf.Tan(zoom * 0.5f * Mathf.Deg2Rad);
-        if (limit < Mathf.Abs(delta)) {
+        if (delta <= limit) {
             return center;
         }
         center.y += sign * (delta - limit);
