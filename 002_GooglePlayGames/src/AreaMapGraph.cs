@@ -92,6 +92,7 @@ public class AreaMapGraph
 		foreach (AreaMapNode n in _nodes)
 		{
 			n.cost = -1;
+			n.from = null;
 		}
 
 		if (sNode != null)
