@@ -365,8 +365,8 @@ public class TutorialTests
 			// sixth battle's map does, and takes taps (the sixth battle's area is FifthAndSixthBattles').
 			ResumeAt(17);
 			AreaPageController map = AreaPage();
-			Assert.True(TestGame.Run(() => map.MainCamera.eventReceiverMask == 1 << Config.LAYER_DEFAULT));
-			Assert.Equal(18, TestGame.Server.User.tutorialStep);
+			Assert.True(TestGame.Run(() => TestGame.Server.User.tutorialStep == 18));
+			Assert.Equal(1 << Config.LAYER_DEFAULT, (int)map.MainCamera.eventReceiverMask);
 		} finally {
 			LeaveTutorial();
 		}

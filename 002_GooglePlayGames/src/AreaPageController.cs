@@ -340,7 +340,7 @@ public class AreaPageController : UIControllerBase
 			MassPopupController encounterPopup = UnityEngine.Object.FindObjectOfType (typeof(MassPopupController)) as MassPopupController;
 			if (encounterPopup != null)
 				encounterPopup.gameObject.transform.FindChild ("Popup Camera").GetComponent<UICamera> ().eventReceiverMask = 1 << Config.LAYER_2DPOPUP;
-			EnableCamera ();
+			StartCoroutine(EnableCamera ());
 			SetCharacterVisible ();
 			SummonStoneLabel.transform.parent.gameObject.SetActive (true);
 			NextArrow.SetActive(true);
@@ -1935,6 +1935,11 @@ public class AreaPageController : UIControllerBase
 		else
 		{
 			Debug.LogWarning ("server error: [" + res.header.status + "]" + res.header.errorMessage);
+			if (MainCamera != null)
+			{
+				MainCamera.eventReceiverMask = 1 << Config.LAYER_DEFAULT;
+			}
+			FooterMenuUtility.SetFooterMenuLayer (Config.LAYER_FOOTERMENU);
 		}
 	}
 
@@ -2036,6 +2041,11 @@ public class AreaPageController : UIControllerBase
 		else
 		{
 			Debug.LogWarning ("server error: [" + res.header.status + "]" + res.header.errorMessage);
+			if (MainCamera != null)
+			{
+				MainCamera.eventReceiverMask = 1 << Config.LAYER_DEFAULT;
+			}
+			FooterMenuUtility.SetFooterMenuLayer (Config.LAYER_FOOTERMENU);
 		}
 	}
 
