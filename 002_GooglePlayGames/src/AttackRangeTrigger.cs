@@ -76,6 +76,7 @@ public class AttackRangeTrigger : UnitRange {
 	private GameObject _clone;
 	private Animator   _animator;
 	private AISetting  _setting;
+	private bool       _hitStopping;
 	
 	HashSet<BattleUnitBase> _hitSet = new HashSet<BattleUnitBase>();
 
@@ -123,6 +124,7 @@ public class AttackRangeTrigger : UnitRange {
 		}
 
 		this._animator.speed = this._setting.hitStopTimeScale;
+		this._hitStopping = true;
 		this.StartCoroutine(this.WaitFinishHitStop());
 	}
 
@@ -130,6 +132,7 @@ public class AttackRangeTrigger : UnitRange {
 		yield return new WaitForSeconds(this.hitStopTime);
 		
 		this._animator.speed = 1.0f;
+		this._hitStopping = false;
 	}
 
 	/// <summary>
@@ -163,6 +166,11 @@ public class AttackRangeTrigger : UnitRange {
 	/// Destroying the clone restores this collider for the next activation.
 	/// </summary>
 	void OnDisable() {
+		if (this._hitStopping) {
+			this._hitStopping = false;
+			this._animator.speed = 1.0f;
+		}
+
 		if (this._clone == null) {
 			return;
 		}
