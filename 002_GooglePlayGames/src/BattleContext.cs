@@ -269,7 +269,7 @@ public class BattleContext
 		// The wave ends only when no unit of the removed unit's side remains in all.
 		foreach (BattleUnitBase u in all)
 		{
-			if (u.unitContext.parameter.type == typeOfRemovedUnit)
+			if ((u.unitContext.parameter.type == UnitType.Player) == (typeOfRemovedUnit == UnitType.Player))
 			{
 				return;
 			}
