@@ -924,9 +924,9 @@ public class BattleObjectLoader : MonoBehaviour
                 continue;
             }
 
-            // Friends are placed on the player slot with the same index, not on the friend slots.
-            var position = positions[i];
-            position.position = new Vector3(distance - 5, positions[i].position.y, positions[i].position.z);
+            // Friends are placed on the friend slot with the same index.
+            var position = friendPosition1[i];
+            position.position = new Vector3(distance - 5, friendPosition1[i].position.y, friendPosition1[i].position.z);
 
             // guiObject
             var player = GameObjectUtility.AddChild(playArea, _startData.friendParty1[i].prefab, position);
@@ -949,8 +949,8 @@ public class BattleObjectLoader : MonoBehaviour
                 continue;
             }
 
-            var position = positions[i];
-            position.position = new Vector3(distance - 5, positions[i].position.y, positions[i].position.z);
+            var position = friendPosition2[i];
+            position.position = new Vector3(distance - 5, friendPosition2[i].position.y, friendPosition2[i].position.z);
 
             // guiObject
             var player = GameObjectUtility.AddChild(playArea, _startData.friendParty2[i].prefab, position);
