@@ -42,11 +42,11 @@ public class BattleStage : BattleBehaviour {
 			}
 
 			/// <summary>
-			/// Uses the right neighbour's offset, not this tile's, so the gap stored on a tile
-			/// applies on its right side.
+			/// Uses the right neighbour's offset, not this tile's, so the overlap stored on a tile
+			/// applies on its left side, as in CalcCenterRightOf.
 			/// </summary>
 			public void CalcCenterLeftOf(PanelObject right) {
-				this.center = (right.center - panel.width) - right.offset;
+				this.center = (right.center - panel.width) + right.offset;
 			}
 
 			/// <summary>
