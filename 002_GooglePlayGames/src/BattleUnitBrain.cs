@@ -79,8 +79,8 @@ public class BattleUnitBrain : BattleUnitBrainBase
             spModeNormalAI.Init();
         }
 
-        // Modes a unit lacks are stored as null. ExistsAI relies on this, but switching to such a
-        // mode would fail when the AI is enabled.
+        // Modes a unit lacks are stored as null. ExistsAI relies on this, and a switch to such a
+        // mode is refused.
         unitAIs = new Dictionary<BattleUnitMode, UnitAIBase>
         {
             { BattleUnitMode.IDLE,                normalAI      },

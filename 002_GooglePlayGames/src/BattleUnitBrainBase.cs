@@ -120,6 +120,8 @@ public abstract class BattleUnitBrainBase : BattleBehaviour
     {
         // Asking for the current mode does nothing, so repeated requests are harmless.
         if (_mode == mode) return;
+        // 次のAIが存在しなければ切り替えない
+        if (!ExistsAI(mode)) return;
 
         _nextMode = mode;
         // 強制的に切り替える場合
@@ -272,6 +274,12 @@ public abstract class BattleUnitBrainBase : BattleBehaviour
         // 現在のモードと次のモードが同じであれば何もしない
         if (_mode == _nextMode)
         {
+            return;
+        }
+        // 次のAIが存在しなければ切り替えない
+        if (unitAIs[_nextMode] == null)
+        {
+            _nextMode = _mode;
             return;
         }
         // Parts are told before the AI swap, so they see the old mode and the new mode while the
