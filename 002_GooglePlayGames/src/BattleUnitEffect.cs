@@ -55,7 +55,10 @@ public class BattleUnitEffect : BattleBehaviour
             {
                 // The base is chosen so the unit stays where it is at the effect's current offset.
                 _basePosition = targetTransform.position - this.transform.localPosition;
-                _baseScale = Vector3.Scale(targetTransform.localScale, transform.localScale / 1.0f);
+                _baseScale = new Vector3(
+                    targetTransform.localScale.x / transform.localScale.x,
+                    targetTransform.localScale.y / transform.localScale.y,
+                    targetTransform.localScale.z / transform.localScale.z);
             }
 
             targetTransform.position = CalculatePosition();
