@@ -1050,7 +1050,7 @@ public class CompetitionTopPageController : UIControllerBase {
             competitionTop.userData.gateKey = GATE_KEY_MAX;
             competitionTop.userData.coin--;
             Singleton<DataBase>.Instance.SetModel<CompetitionTopModel> (competitionTop);
-            InitBattleStartButton();
+            if (competitionTop.isCompetitionOpen && competitionTop.isEntry) { InitBattleStartButton(); }
             CreateUserStatus();
         }
         else {
