@@ -61,6 +61,7 @@ public class ContinuePowerupComponent : UnitBehaviour
     private int CalculateAttackEffect(int attack, UnitBattleAttribute attribute)
     {
         // Truncates toward zero, e.g. attack 105 times 1.5 gives 157.
+        if (setting == null) return attack;
         return (int)(attack * setting.continuePowerupAttackMultiple);
     }
 
