@@ -96,7 +96,7 @@ public class ConversationBlankPageController : UIControllerBase
 				return 126;
 			case 127:
 				return 141;
-			case 141:
+			case 142:
 				return 147;
 			case 148:
 				return 169;
