@@ -309,7 +309,7 @@ public class ConversationPageController : UIControllerBase
 
 	void StartFade() {
 		this.effectObject = blackFadeEffect;
-		FadeEffect(true);
+		FadeEffect(currentFadeIsFadeIn = true);
 		FadePanel(storyPanel, 1, 0, 0.3f, 0.5f);
 		Invoke("StartConversation", 1);
 	}
