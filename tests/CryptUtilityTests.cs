@@ -9,6 +9,6 @@ public class CryptUtilityTests
 		string enc = CryptUtility.GetEncryptString("12345");
 		Assert.NotEqual("12345", enc);
 		Assert.Equal(0, System.Convert.FromBase64String(enc).Length % 32);
-		Assert.Equal("12345", CryptUtility.GetDecryptString(enc).TrimEnd('\0'));
+		Assert.Equal("12345", CryptUtility.GetDecryptString(enc));
 	}
 }

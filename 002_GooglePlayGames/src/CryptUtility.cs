@@ -118,7 +118,7 @@ public static class CryptUtility
 					// ストリームリーダ
 					using (StreamReader streamObject = new StreamReader(cryptStreamObject)) {
 						// 復号実行
-						Result = streamObject.ReadToEnd ();
+						Result = streamObject.ReadToEnd ().TrimEnd ('\0');
 						streamObject.Close ();
 					}
 					cryptStreamObject.Close ();

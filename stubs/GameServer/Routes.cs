@@ -709,7 +709,7 @@ public partial class GameServer
 		if (r == null || battle == null || r.battleId != battle.battleId) throw new Fail(STATUS_BAD, "no such battle");
 		// Each encrypted value must decrypt to its plain one, as the client's CryptUtility wrote it.
 		string[][] sent = { new[] { r.competitionQuestIdEnc, r.competitionQuestId.ToString() }, new[] { r.competitionDistanceEnc, r.competitionDistance.ToString() }, new[] { r.feverEnc, r.fever.ToString() }, new[] { r.enemySubjugationEnc, r.enemySubjugation.ToString() } };
-		if (sent.Any(v => string.IsNullOrEmpty(v[0]) || CryptUtility.GetDecryptString(v[0]).TrimEnd('\0') != v[1])) throw new Fail(STATUS_BAD, "the battle result does not match");
+		if (sent.Any(v => string.IsNullOrEmpty(v[0]) || CryptUtility.GetDecryptString(v[0]) != v[1])) throw new Fail(STATUS_BAD, "the battle result does not match");
 		BattleDataModel b = battle;
 		battle = null;
 		PlayerEffectModel before = PlayerEffect();
