@@ -5,12 +5,11 @@ public class CustomDieAction : DieActions {
 	 bool _useDieAnimation;
 
 	 /// <summary>
-	 /// Registered as "destroy", while animeNames lists "destory", so InitActions gives "destory"
-	 /// its own empty action.
+	 /// Registered as "destory", matching the spelling that animeNames lists.
 	 /// </summary>
 	 protected override void OnInit() {
 		  AddAction("die", new UnitActionHandler(OnStartDie, UnitActionHandler.DoNothing, UnitActionHandler.DoNothing));
-		  AddAction("destroy", new UnitActionHandler(OnFrameDestory));
+		  AddAction("destory", new UnitActionHandler(OnFrameDestory));
 		  _useDieAnimation = unit.animationSetting.useDieAnimation;
 	 }
 
