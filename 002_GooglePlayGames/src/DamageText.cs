@@ -78,6 +78,7 @@ public class DamageText : BattleBehaviour {
 		entry.owner = this;
 		// 色と座標を設定し、アニメーションを初期化
 		entry.position = pos;
+		entry.time = time;
 		entry.stay = stayDuration;
 		entry.label.color = c;
 		entry.textScale = textScale;
