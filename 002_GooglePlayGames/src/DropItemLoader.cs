@@ -175,6 +175,7 @@ public class DropItemLoader : UnitBaseBehaviour {
 		//Awaakeの場合はドロップアイテムを担当するコンポネネントが持つ
 		//セ記定情報の(DropItemSetting)がnullなので仕方なくスタートで呼ぶ
 		if (_setting == null) Start();
+		if (_setting == null) return;
 		
 		_candidates = new List<BattleUnit>();
 		_candidates.Add(target);
