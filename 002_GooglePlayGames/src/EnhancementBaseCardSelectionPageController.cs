@@ -234,8 +234,8 @@ public class EnhancementBaseCardSelectionPageController : UIControllerBase {
 
         if (TutorialManager.IsFirstEnhancement())
         {
-            // In the tutorial only the card with this master id moves on. Any other card leaves
-            // input disabled on this page.
+            // In the tutorial only the card with this master id moves on. Any other card gives
+            // input back to this page.
             if (selected.unitModel.unitMstId == 50001)
             {
                 Singleton<PageSwitchManager>.Instance.SwitchPage(
@@ -244,6 +244,10 @@ public class EnhancementBaseCardSelectionPageController : UIControllerBase {
                     PageSwitchManager.LoadType.Clean,
                     new EnhancementPagePretask(),
                     null );
+            }
+            else if (this.NGUICamera != null)
+            {
+                this.NGUICamera.GetComponent<UICamera>().eventReceiverMask = (LayerMask)( 1 << Config.LAYER_DEFAULT );
             }
         } else {
 			Singleton<PageSwitchManager>.Instance.SwitchPage( 
