@@ -667,6 +667,7 @@ public class EnhancementPageController : UIControllerBase {
 		//強化ボタンの可否 
 		CheckEnhancement(_level);
 		CheckNextLevel(_level);
+		CheckPreviousLevel(_level);
 		TutorialManager.SetTutorialStatus(TutorialManager.TutorialStatus.FirstEnhancementHelpEnd);
 		
 		HelpButton.SetActive(true);
@@ -1021,6 +1022,7 @@ public class EnhancementPageController : UIControllerBase {
 		} else {
 			
 			Debug.LogWarning("server error: [" + res.header.status + "]" + res.header.errorMessage);
+			NGUICamera.GetComponent<UICamera>().eventReceiverMask = 1 << Config.LAYER_DEFAULT;
 		}
 		
 		// Runs on failure too, so labels, level and buttons return to the stored unit's state.
