@@ -103,6 +103,7 @@ public class EventQuestJointDetailPageController : EventQuestDetailPageControlle
 			gateKeyMax = _jointDataList[0].gateKeyMax;
 			_jointDataList[0].userGateKey = gateKeyMax;
 			GateKeyRemainTime.text = "00:00:00";
+			timerReady = false;
 			DispGateKey(gateKeyMax);
 		}
 		else
