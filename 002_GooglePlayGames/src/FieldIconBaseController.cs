@@ -124,6 +124,7 @@ public class FieldIconBaseController : UIControllerBase {
 				}
 			}
             _model = value;
+            _init = false;
         }
         get{
 			return _model;
@@ -151,6 +152,7 @@ public class FieldIconBaseController : UIControllerBase {
                 }
             }
 			_summon_model = value;
+			_init = false;
         }
         get{
 			return _summon_model;
