@@ -218,13 +218,17 @@ public class FriendListPageController : UIControllerBase {
 					unit_uid = controller.FriendData.userData.uid;
 				}
 				// The request is sent only when the row resolves to a positive uid; otherwise the
-				// dialog just closes.
+				// dialog closes and the rows are rebuilt.
 				if (unit_uid > 0) {
 					NGUICamera.GetComponent<UICamera>().eventReceiverMask = 1 << Config.LAYER_NONE;
 					
 					MsgPackDataAPI connection = MsgPackDataAPI.CreateConnection<FriendListRes>(string.Format("/friend/remove_friend?friend_uid={0}", unit_uid), OnReceiveFriendActionResult);
 					Singleton<BasicConnectionUtility>.Instance.StartConnection(connection);
+				} else {
+					refreshList();
 				}
+			} else {
+				refreshList();
 			}
 		}
 		// This runs straight after the request is sent and sets the mask back to Default,
@@ -249,6 +253,7 @@ public class FriendListPageController : UIControllerBase {
 			OnEnable();
 		} else {
 			Debug.LogWarning ("server error: [" + res.header.status + "]" + res.header.errorMessage);
+			refreshList();
 			ShowInfoPopupWindow(res.header.errorMessage);
 		}
 	}
