@@ -258,11 +258,9 @@ public class FriendSearchPopupPageController : UIControllerBase
         if(CurrentCategoryItem != CategoryUICOC.centeredObject) {
 
             //それまでの条件子Itemを削除する。
-            foreach(Transform child in UIGridValue.transform) {
-                // Destroy takes effect at the end of the frame, so the old value items are still
-                // children while the new ones are added below.
-                Destroy(child.gameObject);
-            }
+            // Destroy takes effect at the end of the frame, so the old value items are detached as
+            // well; Recenter(0) below then sees only the new ones.
+            GameObjectUtility.ClearChildren(UIGridValue.gameObject);
             
             //初期化しているかどうか
             if(!CategoryUICOC.centeredObject.activeSelf) {
@@ -301,9 +299,7 @@ public class FriendSearchPopupPageController : UIControllerBase
                         UIGridValue.repositionNow = true;
                         if(ValueUICOC != null) {
                             ValueUICOC.Recenter(0);
-                            // Reads centeredObject right after Recenter(0) while the old children
-                            // may still exist. An empty valueList can leave this null and throw on
-                            // the next line.
+                            // An empty valueList can leave this null and throw on the next line.
                             CurrentValueItem = ValueUICOC.centeredObject;
                         	CurrentValueItem.SetActive(true);
                         	CurrentValueLabel = CurrentValueItem.gameObject.GetComponentInChildren<UILabel>().text;
