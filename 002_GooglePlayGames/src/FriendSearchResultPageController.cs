@@ -199,6 +199,10 @@ public class FriendSearchResultPageController : UIControllerBase
 		// because Destroy only takes effect at the end of the frame.
 		foreach (Transform child in FriendInfoBase.transform.parent) {
 			if (child.gameObject != FriendInfoBase) {
+				FriendSearchResultBaseController oldLine = child.GetComponent<FriendSearchResultBaseController>();
+				if (oldLine != null) {
+					goSwitchContainer -= new Action<string>(oldLine.SwitchContainer);
+				}
 				child.gameObject.SetActive (false);
 				Destroy (child.gameObject);
 			}
@@ -220,6 +224,11 @@ public class FriendSearchResultPageController : UIControllerBase
 		// the same array keeps a sorted or filtered result.
 		if (tmpModel != friendList) {
 			friendList = filteredList = tmpModel;
+		}
+		// Entries with uid 0 or marked disabled get no row; they are dropped here so that row k and
+		// the wrap content's Restart both show filteredList[k].
+		if (filteredList != null) {
+			filteredList = Array.FindAll(filteredList, d => d.userData.uid != 0 && !d.isDisable);
 		}
 
 		// An empty result shows the not-found label and stops before any rows are built.
