@@ -281,7 +281,6 @@ public class HomePageController : UIControllerBase
 
     void OnEventBannerClicked(GameObject sender)
     {
-        NGUICamera.eventReceiverMask = (1 << Config.LAYER_NONE);
         BannerInfoModel bannerModel = this.GetBannerModelFromButton(sender);
         if (bannerModel == null)
         {
@@ -292,6 +291,7 @@ public class HomePageController : UIControllerBase
         {
             return;
         }
+        NGUICamera.eventReceiverMask = (1 << Config.LAYER_NONE);
         StartCoroutine(ToBanner(sender));
         return;
     }
@@ -836,7 +836,7 @@ public class HomePageController : UIControllerBase
 														  "報酬がプレゼントボックス内に\n" +
 														  "追加されました。";
 
-                Singleton<DataBase>.Instance.SetModel<EventQuestGetRankingRewardModel>(null);
+                Singleton<DataBase>.Instance.SetModel<EventQuestGetRankingRewardModel[]>(null);
             }
 
 
