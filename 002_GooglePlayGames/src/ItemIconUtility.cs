@@ -223,13 +223,12 @@ public static class ItemIconUtility
         CATEGORY_MATERIA_NAME.Add(12, "ディフェンスマテリアLv２");
         CATEGORY_MATERIA_NAME.Add(13, "ディフェンスマテリアLv３");
         CATEGORY_MATERIA_NAME.Add(14, "ディフェンスマテリアLv４");
-        // Id 15 is a name entry with no matching picture, and the HP names sit at 15, 21, 22, 23
-        // while the pictures use 21 to 24.
-        CATEGORY_MATERIA_NAME.Add(15, "HPマテリアLv１");
+        // The HP names sit at 21 to 24, matching the pictures.
+        CATEGORY_MATERIA_NAME.Add(21, "HPマテリアLv１");
 
-        CATEGORY_MATERIA_NAME.Add(21, "HPマテリアLv２");
-        CATEGORY_MATERIA_NAME.Add(22, "HPマテリアLv３");
-        CATEGORY_MATERIA_NAME.Add(23, "HPマテリアLv４");
+        CATEGORY_MATERIA_NAME.Add(22, "HPマテリアLv２");
+        CATEGORY_MATERIA_NAME.Add(23, "HPマテリアLv３");
+        CATEGORY_MATERIA_NAME.Add(24, "HPマテリアLv４");
 
         CATEGORY_MATERIA_NAME.Add(31, "ポイズンマテリア");
         CATEGORY_MATERIA_NAME.Add(32, "パラライズマテリア");
