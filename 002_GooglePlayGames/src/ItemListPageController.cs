@@ -262,8 +262,8 @@ public class ItemListPageController : UIControllerBase
 	{
 		SetAtlasTexture();
 
-		// Without these templates or the data models, the page is not built here. Update may still
-		// call Init later.
+		// Without these templates or the data models, the page is not built here. Update only
+		// calls Init once they are present.
 		if (Material.RiseMaterial.MaterialBase == null) {
 			return;
 		}
@@ -319,7 +319,7 @@ public class ItemListPageController : UIControllerBase
 	
 	void Update ()
 	{
-		if(!_init)
+		if(!_init && Material.RiseMaterial.MaterialBase != null && Material.EvolutionMaterial.MaterialBase != null && MaterialList != null && EvoMaterialList != null)
 		{
 			Init();
 		}
@@ -370,6 +370,9 @@ public class ItemListPageController : UIControllerBase
 
 		Material.RiseMaterial.UIGrid.GetComponent<UIGrid>().repositionNow = true;
 		Material.RiseMaterial.MaterialBase.SetActive(false);
+
+		Material.LimitMaterial.UIGrid.GetComponent<UIGrid>().repositionNow = true;
+		Material.LimitMaterial.MaterialBase.SetActive(false);
 
 
 
