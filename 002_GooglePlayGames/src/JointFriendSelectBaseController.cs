@@ -65,6 +65,8 @@ public class JointFriendSelectBaseController : UIControllerBase {
 	//===============================================================
 	PartyUnitModel _learderUnitModel;
 
+	GameObject _unitBaseObj;
+
 	GameObject friendSelectPageController;
 
 	//===============================================================
@@ -214,9 +216,12 @@ public class JointFriendSelectBaseController : UIControllerBase {
 			}
 
 			if (UnitBase != null) {
-				// A new unit view is added each time Init runs, and nothing here removes the
-				// earlier one.
+				// A new unit view is added each time Init runs, and the earlier one is removed first.
+				if (_unitBaseObj != null) {
+					Destroy (_unitBaseObj);
+				}
 				var unitBaseObj = NGUITools.AddChild (this.transform.FindChild ("Unit").gameObject, UnitBase);
+				_unitBaseObj = unitBaseObj;
 				LayerManager.ChangeLayerRecursively (unitBaseObj.transform, Config.LAYER_2DPOPUP);
 				UnitBaseController unitCtrl = unitBaseObj.GetComponent<UnitBaseController> ();
 				if (unitCtrl != null) {
