@@ -534,12 +534,12 @@ public class JointPartyEditPageController : UIControllerBase
 	/// </summary>
 	private void GetCurrentLeaderAndFriend ()
 	{
-		// The leader is found by its frame sprite name; currentLeader keeps its last value when no
+		// The leader is found by its model's leader flag; currentLeader keeps its last value when no
 		// slot matches.
 		for (int i = 0; i < Grid.transform.childCount; i++) {
 			Transform Unit = Grid.transform.FindChild ("Unit_" + (i + 1));
-			string Temp = Unit.FindChild ("Unit_Sprite_BG").gameObject.GetComponent<UISprite> ().spriteName;
-			if ("frame_leader".Equals (Temp)) {
+			PartyUnitModel Temp = Unit.FindChild ("Unit_Sprite_BG").gameObject.GetComponent<PartySelectBaseController> ().model;
+			if (Temp.isLeaderUnit == 1) {
 				currentLeaderIndex = i;
 				currentLeader = Unit.gameObject;
 			}
@@ -568,6 +568,7 @@ public class JointPartyEditPageController : UIControllerBase
 					LeaderSkillStatement.text = UILabelUtility.ReplaceNewLine (unit.leaderSkillStatement, "nl");
 				}
 				leaderLevel = unit.unitLevel;
+				leader = unit;
 			}
 		}
 		// The partner correction runs only when both a leader level and a leader model were found;
@@ -793,7 +794,7 @@ public class JointPartyEditPageController : UIControllerBase
 		CheckIndex ();
 
 		// rewrite the party from the partyModel
-		PartyModel[] partyModel = new PartyModel[1];
+		PartyModel[] partyModel = new PartyModel[Parties.Length];
 		int partyCount = 0;
 		int unitCount = 0;
 		foreach (GameObject Party in Parties) {
