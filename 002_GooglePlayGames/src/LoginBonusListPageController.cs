@@ -187,27 +187,25 @@ public class LoginBonusListPageController : UIControllerBase
 
         //次に貰えるログインボーナスを表示
         LoginBonusMstModel loginBonusNext = resultModel.loginBonusNext;
-        if (loginBonusNext == null)
+        if (loginBonusNext != null)
         {
-            return;
+            //獲得物を表示
+            GameObject nextNameObj = GameObject.Find("Sprite_Next_Bonus/Label_Reward_Name");
+            nextNameObj.GetComponentInChildren<UILabel>().text = string.Format("{0}{1}×{2}", loginBonusNext.rewardName, System.Environment.NewLine, loginBonusNext.rewardNum.ToString());
+
+            //獲得個数を表示
+            this.showLoginBonusItemNum("Sprite_Next_Bonus", loginBonusNext.rewardNum);
+
+            //種類(ストーン・ゴールド等)を表示
+            GameObject nextTypeObj = GameObject.Find("Sprite_Next_Bonus/Sprite_Bonus_Bg");
+            nextTypeObj.GetComponentInChildren<UISprite>().atlas.name = "login_bonus_parts";
+            nextTypeObj.GetComponentInChildren<UISprite>().spriteName = this.getSpriteNameByRewardType(loginBonusNext.rewardType);
+
+            //日目を表示
+            GameObject nextStepObj = GameObject.Find("Sprite_Next_Bonus/Sprite_Bonus_Step");
+            nextStepObj.GetComponentInChildren<UISprite>().atlas.name = "login_bonus_parts";
+            nextStepObj.GetComponentInChildren<UISprite>().spriteName = loginBonusNext.step.ToString();
         }
-
-        //獲得物を表示
-        GameObject nextNameObj = GameObject.Find("Sprite_Next_Bonus/Label_Reward_Name");
-        nextNameObj.GetComponentInChildren<UILabel>().text = string.Format("{0}{1}×{2}", loginBonusNext.rewardName, System.Environment.NewLine, loginBonusNext.rewardNum.ToString());
-
-        //獲得個数を表示
-        this.showLoginBonusItemNum("Sprite_Next_Bonus", loginBonusNext.rewardNum);
-
-        //種類(ストーン・ゴールド等)を表示
-        GameObject nextTypeObj = GameObject.Find("Sprite_Next_Bonus/Sprite_Bonus_Bg");
-        nextTypeObj.GetComponentInChildren<UISprite>().atlas.name = "login_bonus_parts";
-        nextTypeObj.GetComponentInChildren<UISprite>().spriteName = this.getSpriteNameByRewardType(loginBonusNext.rewardType);
-
-        //日目を表示
-        GameObject nextStepObj = GameObject.Find("Sprite_Next_Bonus/Sprite_Bonus_Step");
-        nextStepObj.GetComponentInChildren<UISprite>().atlas.name = "login_bonus_parts";
-        nextStepObj.GetComponentInChildren<UISprite>().spriteName = loginBonusNext.step.ToString();
 
 		// ボーナス演出開始
 		if (this.BonusAnimParent != null)
