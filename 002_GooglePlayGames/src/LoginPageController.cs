@@ -113,7 +113,7 @@ public class LoginPageController : UIControllerBase
 			}
 		}
 
-		if (Input.GetKey(KeyCode.Escape))
+		if (Input.GetKeyDown(KeyCode.Escape))
 		{
 			// Escape first skips a running opening; only once the opening is gone does it quit the
 			// application.
