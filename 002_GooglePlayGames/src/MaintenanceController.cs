@@ -230,14 +230,18 @@ public class MaintenanceController : UIControllerBase
 		UnityEngine.Object[] objs = Resources.LoadAll("Font");
 		if(objs.Length > 0)
 		{
-			// Every loaded object is added, including those without a UIFont, and the model stores
+			// Every loaded GameObject is added, including those without a UIFont, and the model stores
 			// the whole list.
 			List<GameObject> fontObjList = new List<GameObject>();
 			foreach(var obj in objs)
 			{
 				var fontObj = obj as GameObject;
+				if(fontObj == null)
+				{
+					continue;
+				}
 				fontObjList.Add(fontObj);
-				var uiFont = (obj as GameObject).GetComponent<UIFont>();
+				var uiFont = fontObj.GetComponent<UIFont>();
 				if(uiFont == null)
 				{
 					continue;
