@@ -19,6 +19,7 @@ public class MenuStoryPageController : UIControllerBase
 	public GameObject StoryBase;
 	public UIScrollBar scrollBar;
 	private ChapterListModel StoryList;
+	private int genStoryCount = 0;
 
 	public int index = 0;
 	public int min = 0;
@@ -121,8 +122,11 @@ public class MenuStoryPageController : UIControllerBase
 		StoryBase.SetActive(false);
 
 		//ストーリーリスト生成
+		int genStoryId = ++genStoryCount;
         Singleton<CoroutineUtility>.Instance.WaitAndExecute(0.2f, () =>
 		{
+			if (genStoryId != genStoryCount)
+				return;
 			if (StoryList.chapterHierarchyList.Length >= index + 1)
 			{
 				for (var j = 0; j < StoryList.chapterHierarchyList[index].stories.Length; j++)
