@@ -301,12 +301,6 @@ public class MenuTopPageController : UIControllerBase
     /// webviewから指定されたページへ移動
     /// </summary>
     public void RedirectPage(JSONObject data) {
-        // click操作防止(できてない時)
-        if( NGUICamera != null &&
-            NGUICamera.eventReceiverMask == 1 << Config.LAYER_NONE ){
-            return;
-        }
-        
         // click操作が防止ね状態に変更
         if( NGUICamera!=null ){
             NGUICamera.eventReceiverMask = 1 << Config.LAYER_NONE;
@@ -702,11 +696,26 @@ public class MenuTopPageController : UIControllerBase
     {
 		var model = Singleton<DataBase>.Instance.GetModel<MenuDataModel>();
 		// A null model returns false. Otherwise the Android validVersion must compare at or after
-		// "1.7.2". For example, "1.8.0" gives a negative CompareTo and enables the invite, while
+		// "1.7.2". For example, "1.8.0" gives a negative CompareVersion and enables the invite, while
 		// "1.7.1" gives a positive result and disables it.
-		if (model != null && model.inviteEnabled && "1.7.2".CompareTo(model.inviteConfig.validVersion.android) <= 0) {
+		if (model != null && model.inviteEnabled && CompareVersion("1.7.2", model.inviteConfig.validVersion.android) <= 0) {
 			return true;
 		}
 		return false;
+    }
+
+    internal static int CompareVersion(string a, string b)
+    {
+        if (b == null) return 1;
+        string[] pa = a.Split('.');
+        string[] pb = b.Split('.');
+        for (int i = 0; i < Math.Max(pa.Length, pb.Length); i++)
+        {
+            int x = 0, y = 0;
+            if (i < pa.Length) int.TryParse(pa[i], out x);
+            if (i < pb.Length) int.TryParse(pb[i], out y);
+            if (x != y) return x.CompareTo(y);
+        }
+        return 0;
     }
 }
