@@ -18,6 +18,7 @@ public class MenuUnitlistPageController : UIControllerBase
     CollectionListModel collectionListModel = null;
 	List<int> collectionSort = new List<int>();
 	Dictionary<int, CollectionDetailModel> modelMap = new Dictionary<int, CollectionDetailModel>();
+	List<GameObject> bookRows = new List<GameObject>();
     
     void Awake ()
     {
@@ -64,6 +65,8 @@ public class MenuUnitlistPageController : UIControllerBase
     {
 		// Owned entries are keyed by collectionSort. If two entries share a key, the later one
 		// wins.
+		modelMap.Clear();
+		collectionSort.Clear();
 		foreach (CollectionDetailModel model in collectionListModel.collectionList) {
 			modelMap [model.unitDetail.collectionSort] = model;
 		}
@@ -92,8 +95,17 @@ public class MenuUnitlistPageController : UIControllerBase
 		scrollView.maxCount = collectionListModel.unitMstSortList.Length;
 		scrollView.onInitializeItem = onInitializeScrollItem;
 
+		foreach (GameObject row in bookRows) {
+			if (row != null) {
+				row.transform.parent = null;
+				Destroy(row);
+			}
+		}
+		bookRows.Clear();
+
 		for (int i = 0; i < numInScrollView; i++) {
             GameObject dumBook = NGUITools.AddChild(UnitGrid, BookBase);
+			bookRows.Add(dumBook);
 
 			GameObject dumUnitBase = NGUITools.AddChild(dumBook, UnitBase);
 
