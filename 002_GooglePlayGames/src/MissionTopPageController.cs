@@ -273,6 +273,7 @@ public class MissionTopPageController : UIControllerBase
         else
         {
             // サブヘッダ イベントmissionデータがないとき or イベントセクションが空のとき
+            isEventTabSelected = false;
             LeftButton.EventButton.GetComponentInChildren<UISprite>().color = Color.white;
             LeftButton.EventButtonLabel.GetComponent<UIGradientLabel>().color = Color.white;
             // 通常タブ選択中
@@ -285,11 +286,19 @@ public class MissionTopPageController : UIControllerBase
             TitleLabel.text = string.Format("定常ミッション");
         }
 
-        // Both lists are always built, whichever tab is visible. The event list is built last, so
-        // when an event entry exists, its level and complete reward are what the header and reward
-        // panel show after Init.
-        MissionListNormalCreate();
-        MissionEventListCreate();
+        // Both lists are always built, whichever tab is visible. The list of the visible tab is
+        // built last, so its level and complete reward are what the header and reward panel show
+        // after Init.
+        if (isEventTabSelected)
+        {
+            MissionListNormalCreate();
+            MissionEventListCreate();
+        }
+        else
+        {
+            MissionEventListCreate();
+            MissionListNormalCreate();
+        }
         // Registers the return callback for network errors, so that closing an error dialog
         // restores input to this screen and the footer.
         setCallBackWhenNetUIErrorClosed();
