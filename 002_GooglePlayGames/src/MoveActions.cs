@@ -158,6 +158,8 @@ public class MoveActions : UnitActionsComponent
 		{
 			// Falls back to a ground-preferring search when no target is held.
 			targetUnit = unit.helper.SearchTargetUnitPreferOnGround();
+			// No target at all counts as too near, so no walk starts or continues.
+			if (targetUnit == null) { return true; }
 		}
 		// Positive when the target is ahead of the facing. A target 3 behind gives -3, which
 		// counts as too near.
