@@ -21,11 +21,11 @@ public class MyAnimationUtility
             GameObject.Destroy( go.GetComponent<TweenAlpha>() );
         }
 
-        go.AddComponent<TweenAlpha>();
-        go.GetComponent<TweenAlpha>().enabled = false;
-        go.GetComponent<TweenAlpha>().from = 0.0f;
-        go.GetComponent<TweenAlpha>().to = 1.0f;
-        go.GetComponent<TweenAlpha>().style = UITweener.Style.Once;
+        TweenAlpha tween = go.AddComponent<TweenAlpha>();
+        tween.enabled = false;
+        tween.from = 0.0f;
+        tween.to = 1.0f;
+        tween.style = UITweener.Style.Once;
 
         // A sprite takes precedence; if the object has neither a sprite nor a label, nothing is
         // hidden.
