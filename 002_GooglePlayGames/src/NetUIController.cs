@@ -130,8 +130,10 @@ public class NetUIController : UIControllerBase {
 									LoadingUI.SetActive(false);
 								});
 							}
+							return LoadingUI;
 						}
 					}
+					LoadingUI.SetActive(false);
 					return LoadingUI;
 				}
 			case NetUIType.InPageLoading_Type:
@@ -167,8 +169,10 @@ public class NetUIController : UIControllerBase {
 									FadeUI.SetActive(false);
 								});
 							}
+							return FadeUI;
 						}
 					}
+					FadeUI.SetActive(false);
 					return FadeUI;
 				}
 			case NetUIType.Webview_Type:
@@ -287,7 +291,9 @@ public class NetUIController : UIControllerBase {
 					return;
 				}
 			}
-			// With no fade_in state, the overlay stays active and onFinish is never called.
+			// With no fade_in state, the overlay is hidden at once and onFinish is called right away.
+			this.LoadingUI.SetActive( false);
+			finish();
 			Debug.LogWarning( "no animation for fade in");
 			break;
 		case NetUIType.InPageLoading_Type:
@@ -309,6 +315,8 @@ public class NetUIController : UIControllerBase {
 					return;
 				}
 			}
+			this.FadeUI.SetActive( false);
+			finish();
 			Debug.LogWarning( "no animation for fade in");
 			break;
 		default:
