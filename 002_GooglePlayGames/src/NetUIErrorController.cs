@@ -146,7 +146,7 @@ public class NetUIErrorController : UIControllerBase
     //キャンセルボタン
     public void OnCancelButtonClicked()
     {
-        IsCancel = false;
+        IsCancel = true;
     }
 
     //「回復を試行」ボタン
