@@ -736,7 +736,7 @@ public class PageSwitchManager : Singleton<PageSwitchManager>
                 state = State.WaitingLoad;
                 if (!string.IsNullOrEmpty(currentItem.page) || !string.IsNullOrEmpty(currentItem.scene))
                 {
-                    if (loadPage())
+                    if (loadPage() && state == State.WaitingLoad)
                     {
                         state = State.WaitingScene;
                     }
