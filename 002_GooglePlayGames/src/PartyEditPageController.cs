@@ -536,6 +536,7 @@ public class PartyEditPageController : UIControllerBase
 			// input blocked, the tap is ignored.
 			if (MainCamera != null && MainCamera.GetComponent<UICamera>().eventReceiverMask == 1 << Config.LAYER_NONE)
 			{
+				lockType = LockType.None;
 				return;
 			}
 
@@ -548,6 +549,7 @@ public class PartyEditPageController : UIControllerBase
 	        if (currentLeaderIndex == -1 || inLeaderChange == true)
 			{
 				StartCoroutine(EnableCamera(1.0f));
+				lockType = LockType.None;
 	            return;
 	        }
 	        inLeaderChange = true;
@@ -929,6 +931,7 @@ public class PartyEditPageController : UIControllerBase
 			lockType = LockType.UnitChange;
 			if (MainCamera.eventReceiverMask == 1 << Config.LAYER_NONE)
 			{
+				lockType = LockType.None;
 				return;
 			}
 
