@@ -217,6 +217,7 @@ public class PartySelectBaseController : UIControllerBase
 				{
 					this.StarSprite.spriteName = "card_star_s_0" + this.RarityNum;
 				}
+				this.StarSprite.gameObject.SetActive(true);
 				this.StarSprite.MakePixelPerfect();
 				this.StarSprite.transform.localScale = new Vector3(0.8f, 0.8f, 0.8f);
 
@@ -264,7 +265,10 @@ public class PartySelectBaseController : UIControllerBase
 						NoPartner.SetActive(false);
 
 						//キャラクターアイコン出す
-						Status.SetActive(true);
+						if (Status != null)
+						{
+							Status.SetActive(true);
+						}
 					}
 					else
 					{
@@ -272,7 +276,10 @@ public class PartySelectBaseController : UIControllerBase
 						NoPartner.SetActive(true);
 
 						//キャラクターアイコン消す
-						Status.SetActive(false);
+						if (Status != null)
+						{
+							Status.SetActive(false);
+						}
 
 						// These are hidden again because the Status branch above turned them on
 						// before the friend state was known.
@@ -321,6 +328,9 @@ public class PartySelectBaseController : UIControllerBase
 
 				// リーダーアイコンを非表示
 				LeaderIcon.SetActive(false);
+				LeaderBg.gameObject.SetActive(false);
+				PartnerBg.gameObject.SetActive(false);
+				PartnerIcon.SetActive(false);
 
 				// 通常背景表示
 				NormalBg.gameObject.SetActive(true);
