@@ -138,8 +138,8 @@ public class PartySelectBoostItemBaseController : MonoBehaviour
 			StartCoroutine( this.CountDown() );
 		}
 
-		// This check runs after the countdown starts, but the countdown's end still sets isEnable
-		// back to true.
+		// This check runs after the countdown starts; the countdown's end keeps isEnable false
+		// while a similar effect is in use.
 		if (this.boostItemInfoData.useSimilarEffect)
 		{
 			// 効果発動可能なくなるため選択不可にする
@@ -161,7 +161,7 @@ public class PartySelectBoostItemBaseController : MonoBehaviour
 			if (this.limitTime == 0)
 			{
 				this.limitTime = 0;
-				this.isEnable = true;
+				this.isEnable = !this.boostItemInfoData.useSimilarEffect;
 			}
 
 			this.UpdateLimitTime();
