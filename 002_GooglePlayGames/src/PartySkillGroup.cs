@@ -109,13 +109,14 @@ public class PartySkillGroup
 		{
 			return _leaderState;
 		}
-		// Changing the side refreshes only the two button labels; the shared labels keep their
-		// text until the next setter call.
+		// Changing the side refreshes the two button labels and the shared labels.
 		set
 		{
 			_leaderState = value;
 			LeaderSkillLabel.text = LeaderSkillTitleString;
 			FriendSkillLabel.text = FriendSkillTitleString;
+			SkillTitleLabel.text = value ? LeaderSkillTitleString : FriendSkillTitleString;
+			SkillStatementLabel.text = value ? LeaderSkillStatementString : FriendSkillStatementString;
 		}
 	}
 	#endregion
