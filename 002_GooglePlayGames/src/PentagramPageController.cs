@@ -378,6 +378,7 @@ public class PentagramPageController : UIControllerBase {
         tempId = model.userAbilityDataId;
 
 		//如果建立过条件，显示它的名字
+        if (model.abilityConditionList != null)
         foreach (AbilityConditionDetailModel condition in model.abilityConditionList)
         {
             //如果关联的是职业节点
