@@ -37,6 +37,7 @@ public class PresentBaseController : UIControllerBase
 	public GameObject ItemIconBase;									//アイテムのアイコンプレハブ
 
 	private bool _init = false;
+	private GameObject _icon = null;								//現在表示中のアイコン
 
 	#region override
 
@@ -90,9 +91,14 @@ public class PresentBaseController : UIControllerBase
 				this.Name.text = ItemIconUtility.GetItemName( this.model.categoryId, this.model.objectId );
 			}
 
-			// Each Init adds a new icon child, and Refresh and re-enabling clear _init, so an
-			// older icon stays under Item unless it is removed elsewhere.
+			// Each Init adds a new icon child, and Refresh and re-enabling clear _init, so the
+			// icon added by the previous Init is removed first.
+			if( null != this._icon )
+			{
+				Destroy( this._icon );
+			}
 			var ic = NGUITools.AddChild( Item, ItemIconBase );
+			this._icon = ic;
 			var icon = ic.GetComponent<ItemIconController>();
 			icon.CategoryId = this.model.categoryId;
 			icon.ObjectId = this.model.objectId;
