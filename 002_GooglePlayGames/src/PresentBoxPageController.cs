@@ -631,6 +631,7 @@ public class PresentBoxPageController : UIControllerBase
 	private void OnWarningReturnButtonClicked()
 	{
 		WarningWindow.SetActive(false);
+		_triggeredClick = false;
 		if(NGUICamera != null) {
 			NGUICamera.GetComponent<UICamera>().eventReceiverMask = 1 << LayerMask.NameToLayer("Default");
 		}
