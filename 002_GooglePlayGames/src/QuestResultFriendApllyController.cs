@@ -26,6 +26,7 @@ public class QuestResultFriendApllyController : QuestResultStepController
 	private BattlePartnerModel partnerUserData;
 	private NetUIController NetUICon;
 	private bool textureDownloadFinished = false;
+	private bool errorPopupBlocking = false;
 
 
 	/// <summary>
@@ -87,10 +88,12 @@ public class QuestResultFriendApllyController : QuestResultStepController
 		if(NetUICon.ErrorPopUpState())
 		{
 			resultPageController.NGUICamera.GetComponent<UICamera>().eventReceiverMask = 1 << Config.LAYER_NONE;
+			errorPopupBlocking = true;
 		}
-		else
+		else if(errorPopupBlocking)
 		{
 			resultPageController.NGUICamera.GetComponent<UICamera>().eventReceiverMask = 1 << Config.LAYER_2DPOPUP | 1 << Config.LAYER_DEFAULT;
+			errorPopupBlocking = false;
 		}
 	}
 
