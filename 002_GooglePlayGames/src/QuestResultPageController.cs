@@ -265,10 +265,16 @@ public class QuestResultPageController : UIControllerBase {
 			Step7_Capture.gameObject.SetActive(false);
 			Step7_Capture_Frame.SetActive(false);
 
-			// Auto captures are matched to compAchievementEffect by position. The Nth capture in
-			// the list, counting manual ones too, reads entry N-1, so both lists must share the
-			// same order and length.
-			CompAchievementEffectModel achievement = battleEffectModel.compAchievementEffect[captureIndex -1];
+			// Auto captures are matched to compAchievementEffect by position. The Nth auto capture
+			// in the list, skipping manual ones, reads entry N-1, so both lists must share the
+			// same order.
+			int autoIndex = 0;
+			for (int i = 0; i < captureIndex - 1; i++) {
+				if (!captureDataList[i].isManual) {
+					autoIndex++;
+				}
+			}
+			CompAchievementEffectModel achievement = battleEffectModel.compAchievementEffect[autoIndex];
 
 			string achievementType = string.Empty;
 			// Unknown type codes leave the text empty, so the label still renders, just without
