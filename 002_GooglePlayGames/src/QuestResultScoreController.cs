@@ -597,6 +597,12 @@ public class QuestResultScoreController : QuestResultStepController
         rankYetSprite.SetActive(false);
         rankSprite.gameObject.SetActive(true);
 
+        if (_effectModel.scoreRankBonus > 1)
+        {
+            expMultipleSprite.spriteName = "txt_x" + (_effectModel.scoreRankBonus * 10);
+            expMultipleSprite.gameObject.SetActive(true);
+        }
+
         // The shake is left off on a forced finish.
         shakePanelAnimation.enabled = false;
 
