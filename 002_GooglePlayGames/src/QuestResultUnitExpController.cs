@@ -26,7 +26,7 @@ public class QuestResultUnitExpController : QuestResultStepController {
 	public float incrementDuration = 0.5f;
 
 	private BattleEffectModel _effectModel;
-	private List<QuestResultUnitController> _unitControllers;
+	private List<QuestResultUnitController> _unitControllers = new List<QuestResultUnitController> ();
 
 	private int _unitGainExp;
 	private int _boostBonusExp;
@@ -115,9 +115,11 @@ public class QuestResultUnitExpController : QuestResultStepController {
 		_boostBonusExp = 0;
 		// Each label shows the largest gain among all units, not a sum. Gains of 120 and 80
 		// display as 120.
-		foreach (var unit in _effectModel.unitEffect) {
-			_unitGainExp = Mathf.Max (_unitGainExp, unit.unitGainExp);
-			_boostBonusExp = Mathf.Max (_boostBonusExp, unit.unitGainExpBoost);
+		if (_effectModel.unitEffect != null) {
+			foreach (var unit in _effectModel.unitEffect) {
+				_unitGainExp = Mathf.Max (_unitGainExp, unit.unitGainExp);
+				_boostBonusExp = Mathf.Max (_boostBonusExp, unit.unitGainExpBoost);
+			}
 		}
 
 		initRandomVoiceList ();
