@@ -157,7 +157,7 @@ public class ShortPhysicSkillAI : SkillAI {
 
 	private void OnFinishSkill(AnimatorStateInfo next)
 	{
-		base.FinishSkill();
+		this.FinishSkill();
 	}
 
 	private void Jump()
@@ -275,7 +275,7 @@ public class ShortPhysicSkillAI : SkillAI {
 
 	private void OnFinishSkillAir(AnimatorStateInfo next)
 	{
-		base.FinishSkill();
+		this.FinishSkill();
 	}
 
 	private void OnFrameFall()
