@@ -36,6 +36,10 @@ public class SummonFieldSelectorController : UIControllerBase
 		{
 			if(child.gameObject != FieldIconBase)
 			{
+				if(child.gameObject == FirstItem)
+				{
+					FirstItem = null;
+				}
 				Destroy(child.gameObject);
 			}
 		}
