@@ -226,8 +226,8 @@ public abstract class UIControllerBase : MonoBehaviour
 	protected void SetFont(GameObject parent)
 	{
 		FontModel model = Singleton<DataBase>.Instance.GetModel<FontModel>();
-		// The shiftJis font is loaded only when no FontModel exists.
-		if(shiftJisFont == null && model == null)
+		// The shiftJis font is loaded once and serves as the fallback font.
+		if(shiftJisFont == null)
 		{
 			shiftJisFont = Resources.Load<UIFont>("BMFont/shiftJis");
 		}
