@@ -447,6 +447,7 @@ public class UnitBaseController : UIControllerBase
         #region Attr
             // Attributes 1 to 5 use the plain icons with the shine animation hidden, and 6 to 10
             // use the "hi_" icons with the shine shown.
+            AttrSprite.enabled = true;
             switch (attr)
             {
                 case UnitAttribute.Fire://Lửa
@@ -524,11 +525,11 @@ public class UnitBaseController : UIControllerBase
                             ShineAnime.SetActive(true);
                         break;
                     }
-                // An attribute value outside 1 to 10 destroys the attribute sprite component. Any
-                // later Init that reaches a valid attribute then touches a destroyed component.
+                // An attribute value outside 1 to 10 hides the attribute sprite. Any later Init
+                // that reaches a valid attribute shows it again.
                 default:
                     {
-                        Destroy(AttrSprite);
+                        AttrSprite.enabled = false;
                         break;
                     }
             }
