@@ -171,8 +171,7 @@ public class UnitEffect : UnitBaseBehaviour
             textTransform.localPosition = CalcDamageTextPosition();
         }
 
-        // Subscribed even without damage text, so DeleteDamageText runs with _damageText possibly
-        // null.
+        // Subscribed even without damage text; DeleteDamageText then does nothing.
         unitContext.OnDestroy += DeleteDamageText;
 
         OnStart();
@@ -365,7 +364,8 @@ public class UnitEffect : UnitBaseBehaviour
 
     void DeleteDamageText()
     {
-        _damageText.DeleteAllEntry();
+        if (_damageText != null)
+            _damageText.DeleteAllEntry();
     }
     /// <summary>適用に備えて演出を準備する</summary>
     public void PrepareApply()
