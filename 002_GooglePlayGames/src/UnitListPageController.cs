@@ -51,8 +51,8 @@ public class UnitListPageController : UIControllerBase
 		cachedUnitController = new List<UnitBaseController>();
 		cachedUnitObject = new Dictionary<GameObject, UnitBaseController>();
 
-		// Only the items already under the grid at Awake are cached. Lookups in cachedUnitObject
-		// depend on this set.
+		// The items already under the grid at Awake are cached here. Items cloned later by
+		// CreateScrollItem are added when they are made.
 		foreach(UnitBaseController unitBaseCont in UIGrid.GetComponentsInChildren<UnitBaseController>())
 		{
 			cachedUnitController.Add(unitBaseCont);
@@ -379,10 +379,15 @@ public class UnitListPageController : UIControllerBase
 		// つくる
 		if (newObject == null)
 		{
-			// New items are cloned from UnitBase under UIGrid, so they are not in
-			// cachedUnitObject. The filling and enable/disable steps only act on objects that were
-			// cached in Awake.
+			// New items are cloned from UnitBase under UIGrid and added to the caches, because the
+			// filling and enable/disable steps only act on cached objects.
 			newObject = NGUITools.AddChild(UIGrid.gameObject, UnitBase);
+			UnitBaseController newController = newObject.GetComponent<UnitBaseController>();
+			if (newController != null && !cachedUnitObject.ContainsKey(newObject))
+			{
+				cachedUnitController.Add(newController);
+				cachedUnitObject.Add(newObject, newController);
+			}
 		}
 
 		return newObject;
