@@ -87,6 +87,7 @@ public class UnitSkillGenerator : MonoBehaviour
 			return;
 		}
 
+		_context.OnAddUnit -= OnSpawnCompetitionUnit;
 		_context.OnAddUnit += OnSpawnCompetitionUnit;
 	}
 
