@@ -310,8 +310,8 @@ public class UnitTopPageController : UIControllerBase
 		defaultTitleHint = UnitTopTitle.transform.Find("Label_Hint").GetComponent<UILabel>().text;
 		cachedUnitController = new List<UnitBaseController> ();
 		cachedUnitObject = new Dictionary<GameObject, UnitBaseController>();
-		// Only items present under the grid at this point are cached; onInitializeScrollItem fills
-		// only objects found in this cache.
+		// The items under the grid at this point are cached here; CreateScrollItem caches the ones
+		// it adds later.
 		foreach (UnitBaseController controller in UIGrid.GetComponentsInChildren<UnitBaseController>()) {
 			this.cachedUnitController.Add (controller);
 			this.cachedUnitObject.Add (controller.gameObject, controller);
@@ -804,7 +804,7 @@ public class UnitTopPageController : UIControllerBase
 				int idx = 1;
 				for (int i = 0, max = unitListModel.unitList.Length; i < max; ++i)
 				{
-					if (unitListModel.unitList[i].unitMstId != 50001 && unitListModel.unitList[i].unitMstId != 50002) {
+					if (i != tamilIndex) {
 						units[idx] = unitListModel.unitList[i];
 						idx ++;
 					}
@@ -927,8 +927,12 @@ public class UnitTopPageController : UIControllerBase
 		
 		if (tmpObject == null)
 		{
-			// Nothing free, so a new copy of the template is added under the same parent.
+			// Nothing free, so a new copy of the template is added under the same parent and cached,
+			// because onInitializeScrollItem fills only cached objects.
 			tmpObject = NGUITools.AddChild(UnitBase.transform.parent.gameObject, UnitBase);
+			UnitBaseController tmpController = tmpObject.GetComponent<UnitBaseController>();
+			cachedUnitController.Add(tmpController);
+			cachedUnitObject.Add(tmpObject, tmpController);
 		}
 
 		return tmpObject;
@@ -1222,8 +1226,8 @@ public class UnitTopPageController : UIControllerBase
 	/// </summary>
 	private void OnReceiveEntireUnitInfo(EntireUnitRes res)
 	{
-		// On failure the detail window stays closed and input stays blocked by the mask set in
-		// OnLongPressWithSender.
+		// On failure the detail window stays closed and input blocked in
+		// OnLongPressWithSender is restored.
 		if (res.header.IsSuccess())
 		{
 			// 値をセット
@@ -1251,6 +1255,7 @@ public class UnitTopPageController : UIControllerBase
 		else
 		{
 			Debug.LogWarning("server error: [" + res.header.status + "]" + res.header.errorMessage);
+			OnUnitDetailReturnButtonClicked();
 		}
 	}
 	
@@ -1558,6 +1563,8 @@ public class UnitTopPageController : UIControllerBase
 		else
 		{
 			Debug.LogWarning("server error: [" + res.header.status + "]" + res.header.errorMessage);
+			NGUICamera.GetComponent<UICamera>().eventReceiverMask = (1 << Config.LAYER_DEFAULT);
+			FooterMenuUtility.SetFooterMenuLayer(Config.LAYER_FOOTERMENU);
 		}
 	}
 	
