@@ -233,6 +233,7 @@ public class EventQuestCompetitionDetailPageController : EventQuestDetailPageCon
 
             // 体力回復がmax値になっているので0にしておく
             this.GateKeyRemainTime.text = "00:00:00";
+            this.timerReady = false;
             int num = 0;
             num = _competitionDataList[0].gateKeyMax;
             _competitionDataList[0].userGateKey = num;
