@@ -1876,10 +1876,8 @@ public class FooterMenuPageController : UIControllerBase
     public bool IsInviteEnabled()
     {
         MenuDataModel menuDataModel = Singleton<DataBase>.Instance.GetModel<MenuDataModel>();
-        // The gate is an ordinal string comparison against the Android valid version: it passes
-        // when that version sorts at or after "1.7.2". This is text order, not numeric order, so
-        // for example "1.10.0" sorts before "1.7.2" and fails.
-        if (menuDataModel != null && menuDataModel.inviteEnabled && "1.7.2".CompareTo(menuDataModel.inviteConfig.validVersion.android) <= 0)
+        // The gate passes when the Android valid version is numerically at or after "1.7.2".
+        if (menuDataModel != null && menuDataModel.inviteEnabled && MenuTopPageController.CompareVersion("1.7.2", menuDataModel.inviteConfig.validVersion.android) <= 0)
         {
             return true;
         }
