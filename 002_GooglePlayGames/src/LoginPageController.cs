@@ -484,7 +484,7 @@ public class LoginPageController : UIControllerBase
 
 		UnityEngine.Object[] assetList = Resources.LoadAll("Font");
 
-		// Every loaded object is added to the list, including those without a UIFont.
+		// Every loaded GameObject is added to the list, including those without a UIFont.
 		if (assetList.Length > 0)
 		{
 			List<GameObject> fontObjList = new List<GameObject>();
@@ -492,10 +492,13 @@ public class LoginPageController : UIControllerBase
 			foreach (UnityEngine.Object asset in assetList)
 			{
 				GameObject obj = asset as GameObject;
-				
+				if (obj == null)
+				{
+					continue;
+				}
 				fontObjList.Add(obj);
 
-				UIFont targetUIFont = (asset as GameObject).GetComponent<UIFont>();
+				UIFont targetUIFont = obj.GetComponent<UIFont>();
 				if (targetUIFont == null)
 				{
 					continue;
