@@ -464,8 +464,13 @@ public class MenuTests
 	public void InvitationFromTheMenuGivesStonesOnceThroughThePresentBox()
 	{
 		TestGame.Switch("menu_top_page", new MenuPagePretask());
+		// A valid version of 1.10.0 is after 1.7.2 in number order (before it in text order): the menu and the footer both offer the invite.
+		TestGame.Model<MenuDataModel>().inviteConfig.validVersion.android = "1.10.0";
 		MenuTopPageController top = TestGame.Prefab<MenuTopPageController>();
 		Assert.True(top.IsInviteEnabled());
+		FooterMenuPageController footer = TestGame.Prefab<FooterMenuPageController>(wake: false);
+		Assert.True(footer.IsInviteEnabled());
+		UnityEngine.Object.Destroy(footer.gameObject);
 		Assert.Equal("招待", top.PresentButtonLabel.text);
 		TestGame.Click(top.PresentButton);
 		Assert.True(TestGame.Run(() => FooterMenuRuntimeModel.Get().PageName == "menu_invitation_page" && !Singleton<PageSwitchManager>.Instance.IsPageSwitching()));
@@ -474,6 +479,8 @@ public class MenuTests
 		MenuInvitationPageController page = TestGame.Prefab<MenuInvitationPageController>();
 		string own = TestGame.Model<InviteDataModel>().inviteId;
 		Assert.Contains(own, page.IDLabel.text);
+		TestGame.Click(page.InviteIdCopyButton);
+		Assert.Equal(own, GUIUtility.systemCopyBuffer);
 		int before = TestGame.PresentBox().presentList.Length;
 		// One's own id is refused; a friend's is taken once.
 		string[] entered = { own, "2", "2" }, titles = { "認証エラー", "認証成功", "認証エラー" };

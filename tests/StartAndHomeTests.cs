@@ -118,12 +118,25 @@ public class StartAndHomeTests
 		Assert.False(footer.PrefabRoot.activeSelf);
 		UnityEngine.Object.Destroy(footer.gameObject);
 
+		// A ranking reward read with the home data (as the server's event sends it).
+		EventQuestGetRankingRewardModel reward = ScriptableObject.CreateInstance<EventQuestGetRankingRewardModel>();
+		reward.questName = "Ranking event";
+		Singleton<DataBase>.Instance.SetModel(new[] { reward });
+
 		// The home page as its prefab holds it shows the served banners of its kinds, each with its image, in the banner row.
 		HomePageController home = HomePage();
 		UITexture[] banners = home.BannerGrid.GetComponentsInChildren<UITexture>();
 		Assert.NotEmpty(banners);
 		Assert.All(banners, b => Assert.NotNull(b.mainTexture));
 		Assert.True(home.BannerContainer.activeSelf);
+
+		// The reward's popup shows once: closed, it does not come back when the page is shown again.
+		Assert.Contains("Ranking event", home.GetRankingRewardLabel.text);
+		TestGame.Click(home.GetRankingRewardOkBtn);
+		home.gameObject.SetActive(false);
+		home.gameObject.SetActive(true);
+		Assert.True(TestGame.Run(() => !Pages.IsPageSwitching()));
+		Assert.False(home.GetRankingRewardPopup.activeSelf);
 		UnityEngine.Object.Destroy(home.gameObject);
 	}
 
@@ -221,6 +234,13 @@ public class StartAndHomeTests
 
 			user.banUserData = new BanUserDataModel { uid = user.uid, banType = BanUserDataModel.BAN_TYPE_TEMPORARY_FREEZE, customMessage = string.Empty };
 			Pages.SwitchPage("home_page", PageSwitchManager.Effect.Loading, PageSwitchManager.LoadType.Clean, new HomePagePretask(true));
+			Assert.True(TestGame.Run(() => Pages.ErrorUI.activeSelf));
+			Assert.Equal(NetUIErrorController.ERROR_TEMPORARY_FREEZE, ErrorDialog.ErrorNo);
+			Assert.False(Pages.IsPageSwitching());
+
+			// A scene switch home (as the battle pages return) stops the same way.
+			Pages.ErrorUI.SetActive(false);
+			Pages.SwitchScene("main_scene", "home_page", PageSwitchManager.Effect.Loading, new HomePagePretask(true));
 			Assert.True(TestGame.Run(() => Pages.ErrorUI.activeSelf));
 			Assert.Equal(NetUIErrorController.ERROR_TEMPORARY_FREEZE, ErrorDialog.ErrorNo);
 			Assert.False(Pages.IsPageSwitching());
