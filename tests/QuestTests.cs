@@ -198,14 +198,19 @@ public class QuestTests
 		Assert.False(mass.GetComponent<BoxCollider>().enabled);
 		Object.Destroy(page.transform.parent.gameObject);
 
-		// Tapped again on the map opened afresh, it gives nothing.
-		page = TestGame.AreaPage();
+		// Tapped again on the map opened afresh (woken once the last map and its popup are gone), it gives nothing: the server refuses it,
+		// and the map takes taps again, a city's walking there and opening its quests.
+		Assert.True(TestGame.Run(() => popup == null));
+		page = TutorialTests.AreaPage();
+		Assert.True(TestGame.Run(() => page.MainCamera.eventReceiverMask == 1 << Config.LAYER_DEFAULT));
 		Singleton<DataBase>.Instance.DeleteModel<MassRewardModel>();
 		Tap(page, "Mass_31");
 		Assert.True(TestGame.Run(() => !Pages.IsPageSwitching()));
 		Assert.Null(TestGame.Model<MassRewardModel>());
 		Assert.Equal(presents + 1, TestGame.PresentCount());
-		Object.Destroy(page.transform.parent.gameObject);
+		Assert.True(TestGame.Run(() => page.MainCamera.eventReceiverMask == 1 << Config.LAYER_DEFAULT));
+		Tap(page, "City_3");
+		Assert.True(TestGame.Run(() => TutorialTests.Shown == "quest_selection_page" && !Pages.IsPageSwitching()));
 
 		// The battle point on the road from area 1 to 2: its popup, then Yes goes to the partner choice, and the battle starts for its stamina.
 		page = TestGame.AreaPage();
