@@ -306,8 +306,9 @@ public static class TestGame
 	}
 
 	// The unit list page (unit_top_page) as its prefab holds it under this scene root, opened as its root opens it after the pretask (Init): its
-	// titles, its detail window hidden, its grid of pooled cards (a card for each unit listed) in a clipped draggable panel.
-	public static UnitTopPageController UnitTopPage(GameObject scene)
+	// titles, its detail window hidden, its grid of pooled cards (a card for each unit listed; if not pooled, none: the page makes
+	// its own) in a clipped draggable panel.
+	public static UnitTopPageController UnitTopPage(GameObject scene, bool pooled = true)
 	{
 		UnitTopPageController top = Prefab<UnitTopPageController>(p => {
 			p.transform.parent = scene.transform;
@@ -319,7 +320,7 @@ public static class TestGame
 			p.UIGrid.transform.parent.GetComponent<UIPanel>().clipRange = new Vector4(0, 0, 600, 600);
 			p.UIGrid.AddComponent<UIGrid>().cellHeight = 10;
 			p.UIGrid.AddComponent<UIWrapContent>();
-			foreach (UnitSimpleModel u in Model<UnitListModel>().unitList) NGUITools.AddChild(p.UIGrid, p.UnitBase).SetActive(true);
+			if (pooled) foreach (UnitSimpleModel u in Model<UnitListModel>().unitList) NGUITools.AddChild(p.UIGrid, p.UnitBase).SetActive(true);
 		});
 		top.Init();
 		return top;

@@ -26,6 +26,10 @@ public class UnitTests
 		Func<UnitSimpleModel[]> visible = () => TestGame.Model<UnitListModel>().unitList.Where(u => u.isVisible).ToArray();
 		Action shown = () => Assert.Equal(visible().Select(u => u.unitDataId), top.UIGrid.GetComponentsInChildren<UnitBaseController>().Select(c => c.UnitModel.unitDataId));
 		shown();
+		// Opened with no pooled cards, the page makes its own, each showing its unit.
+		GameObject bare = new GameObject("scene");
+		Assert.Equal(visible().Select(u => (int?)u.unitDataId), TestGame.UnitTopPage(bare, false).UIGrid.GetComponentsInChildren<UnitBaseController>().Select(c => c.UnitModel?.unitDataId));
+		UnityEngine.Object.Destroy(bare);
 		Assert.Equal("[ffd11b]" + served.Length + "[-]/" + TestGame.ReadUser().maxUnit, top.LabelUnit.text);
 
 		// The sort button opens the sort page over the list; its wheels turned to a filter and an order, its search button sorts the list
@@ -78,6 +82,25 @@ public class UnitTests
 		Assert.Equal(rarity.OrderByDescending(r => r), rarity);
 		search(0, 0);
 		Assert.Equal(served.Length, visible().Length);
+
+		// A long press on a card whose detail the server refuses (no such unit) gives the list its taps back.
+		UICamera camera = top.NGUICamera.GetComponent<UICamera>();
+		UnitBaseController pressed = top.UIGrid.GetComponentInChildren<UnitBaseController>();
+		int id = pressed.UnitModel.unitDataId;
+		pressed.UnitModel.unitDataId = -1;
+		top.OnLongPressWithSender(pressed.gameObject);
+		Assert.True(TestGame.Run(() => camera.eventReceiverMask == 1 << Config.LAYER_DEFAULT));
+		pressed.UnitModel.unitDataId = id;
+		Assert.True(pressed.collider.enabled);
+		// A materia the server refuses to arm (none in stock) gives them back too.
+		UnitSelectedModel selected = ScriptableObject.CreateInstance<UnitSelectedModel>();
+		selected.unitModel = pressed.UnitModel;
+		Singleton<DataBase>.Instance.SetModel(selected);
+		MaterialSelectedModel materia = ScriptableObject.CreateInstance<MaterialSelectedModel>();
+		materia.selectedMaterialData = new MateriaData { materiaMstId = -1 };
+		Singleton<DataBase>.Instance.SetModel(materia);
+		TestGame.Click(top.Confirm1PopupOkButton);
+		Assert.True(TestGame.Run(() => camera.eventReceiverMask == 1 << Config.LAYER_DEFAULT));
 		UnityEngine.Object.Destroy(scene);
 	}
 
@@ -110,7 +133,7 @@ public class UnitTests
 		Assert.Equal(TestGame.Model<SerifListModel>().serifList.Select(l => l.serif), lines);
 	}
 
-	// The party edit page's prefab: five parties on a selector panel, each of five slots (a frame controller with its status and a change button).
+	// The party edit page's prefab: five parties on a selector panel, each of five slots (a frame controller with its status, its card's holder and a change button).
 	internal static void PartyEditPrefab(PartyEditPageController page)
 	{
 		page.Panel.AddComponent<SelectorPanel>();
@@ -129,6 +152,7 @@ public class UnitTests
 				GameObject frame = new GameObject("Unit_Sprite_BG", typeof(BoxCollider));
 				frame.transform.parent = slot;
 				TestGame.PartySlot(frame);
+				TestGame.Child(frame, "Unit");
 			}
 		}
 	}
@@ -144,8 +168,26 @@ public class UnitTests
 		Transform frame = page.Parties[0].transform.GetChild(0).GetChild(slot).GetChild(0);
 		Assert.True(TestGame.Run(() => frame.GetComponent<UISprite>().spriteName != null));
 
+		// A leader change or unit change tapped while input is blocked is ignored and blocks no later tap: the leader change then opens
+		// (its cancel shown; a second tap on it ignored too), and once cancelled the unit change below goes on.
+		TestGame.Run(() => false, 0.2);	// past the page's look for its leader's slot, 0.1 s after it loads
+		UICamera camera = page.MainCamera;
+		GameObject change = frame.GetComponent<PartySelectBaseController>().ChangeUnit.transform.GetChild(0).gameObject;
+		camera.eventReceiverMask = 1 << Config.LAYER_NONE;
+		page.OnLeaderChangeButtonClicked();
+		page.OnChangeUnitButtonClicked(change);
+		camera.eventReceiverMask = 1 << Config.LAYER_DEFAULT;
+		page.OnLeaderChangeButtonClicked();
+		Assert.False(page.LeaderChangeButton.activeSelf);
+		Assert.True(page.LeaderCancellButton.activeSelf);
+		Assert.True(TestGame.Run(() => camera.eventReceiverMask == 1 << Config.LAYER_DEFAULT));
+		page.OnLeaderChangeButtonClicked();	// a second tap on the open leader change, ignored as well
+		Assert.True(TestGame.Run(() => camera.eventReceiverMask == 1 << Config.LAYER_DEFAULT));
+		TestGame.Click(page.LeaderCancellButton);
+		Assert.True(TestGame.Run(() => camera.eventReceiverMask == 1 << Config.LAYER_DEFAULT));
+
 		// The slot's change button opens the unit list, where the unit is chosen; back on the edit page it stands in the slot.
-		page.OnChangeUnitButtonClicked(frame.GetComponent<PartySelectBaseController>().ChangeUnit.transform.GetChild(0).gameObject);
+		page.OnChangeUnitButtonClicked(change);
 		Assert.True(TestGame.Run(() => FooterMenuRuntimeModel.Get().PageName == "unit_top_page" && !Singleton<PageSwitchManager>.Instance.IsPageSwitching()));
 		page.gameObject.SetActive(false);	// suspended by the switch
 		UnitBaseController card = TestGame.Card();
@@ -199,8 +241,21 @@ public class UnitTests
 		UnityEngine.Object.Destroy(bases.gameObject);
 		UserDataModel user = TestGame.ReadUser();
 
-		// Its Plus button previews one level more: growth points to the level's exp in the table, and gold, and the stats it gives.
+		// Its help, opened and closed, leaves Minus off at the unit's own level.
 		EnhancementPageController page = EnhancementPage();
+		TestGame.Click(page.HelpButton);
+		TestGame.Click(page.HelpCloseButton);
+		Assert.False(page.MinusButton.collider.enabled);
+		// A power-up the server refuses (its growth points gone meanwhile) gives the page its taps back.
+		UICamera camera = page.NGUICamera.GetComponent<UICamera>();
+		TestGame.Click(page.PlusButton);
+		TestGame.Server.User.unitGrowthPoint = 0;
+		TestGame.Click(page.EnhanceButton);
+		bool restored = TestGame.Run(() => camera.eventReceiverMask == 1 << Config.LAYER_DEFAULT);
+		TestGame.Server.User.unitGrowthPoint = user.unitGrowthPoint;
+		Assert.True(restored);
+
+		// Its Plus button previews one level more: growth points to the level's exp in the table, and gold, and the stats it gives.
 		TestGame.Click(page.PlusButton);
 		int points = TestGame.Model<LevelMstListModel>().GetExpByRankLevel(unit.unitMst.unitLevelRank, unit.unitLevel + 1) - unit.unitExp;
 		Assert.Equal("消費強化 [feb00a]" + points + "[-]Pt", page.LabelConsumePoint.text);
@@ -474,20 +529,26 @@ public class UnitTests
 
 		// The list page as its root opens it after the pretask (Init): a card for each unit, from the grid's pooled cards.
 		UnitListModel units = TestGame.Model<UnitListModel>();
-		UnitListPageController list = TestGame.Prefab<UnitListPageController>(l => {
+		Func<bool, UnitListPageController> open = pooled => TestGame.Prefab<UnitListPageController>(l => {
 			l.UnitBase = TestGame.Card().gameObject;
 			foreach (Component part in new Component[] { l.UnitCounter, l.UnitListConfirmPopup, l.UnitDetail }) TestGame.Fill(part);
 			l.UnitCounter.LblTitle = TestGame.Parts<UILabel>(l.UnitCounter, "LblTitle", UnitListProperties.UnitCounterTitles.Length);
 			l.UIGrid.transform.parent = TestGame.Child(l.gameObject, "Panel", typeof(UIPanel), typeof(UIDraggablePanel)).transform;
 			l.UIGrid.AddComponent<UIGrid>().cellHeight = 10;
 			l.UIGrid.AddComponent<UIWrapContent>();
-			foreach (UnitSimpleModel u in units.unitList) NGUITools.AddChild(l.UIGrid, l.UnitBase).SetActive(true);
+			if (pooled) foreach (UnitSimpleModel u in units.unitList) NGUITools.AddChild(l.UIGrid, l.UnitBase).SetActive(true);
 		});
+		UnitListPageController list = open(true);
 		list.Init();
 		Assert.Equal("ユニット統合", list.Title.text);
 		UnitBaseController[] cards = list.UIGrid.GetComponentsInChildren<UnitBaseController>();
 		Assert.Equal(units.unitList.Where(u => u.isVisible).Select(u => u.unitDataId), cards.Select(c => c.UnitModel.unitDataId));
 		Assert.True(cards.Length > 1);
+		UnityEngine.Object.Destroy(list.gameObject);
+		// Opened with no pooled cards, the page makes its own, each showing its unit.
+		list = open(false);
+		list.Init();
+		Assert.Equal(units.unitList.Where(u => u.isVisible).Select(u => (int?)u.unitDataId), list.UIGrid.GetComponentsInChildren<UnitBaseController>().Select(c => c.UnitModel?.unitDataId));
 		UnityEngine.Object.Destroy(list.gameObject);
 	}
 
