@@ -246,15 +246,20 @@ public class BattleFlowTests
 		Assert.All(TestGame.Model<DayQuestDataModel[]>()[0].difficulties, d => Assert.Equal(DayQuestDifficultyModel.STATUS_CLEARED, d.status));
 	}
 
-	// The joint party edit page's prefab: its one party of four slots (a frame controller with its status and a change button).
+	// The joint party edit page's prefab: its one party, whose grid of four slots is the page's grid (each a frame controller with its
+	// status, a change button, the unit's holder and this page's leader frame name); its leader change button.
 	static void JointPartyEditPrefab(JointPartyEditPageController page)
 	{
 		page.Panel.AddComponent<SelectorPanel>();
 		page.Parties = new[] { TestGame.Child(page.gameObject, "Party_1") };
 		GameObject grid = TestGame.Child(page.Parties[0], "Units", typeof(UIGrid));
+		page.Grid = grid.GetComponent<UIGrid>();
+		page.LeaderChangeButton[0].tag = "LeaderChangeButton";
 		for (int k = 1; k <= 4; k++) {
 			GameObject frame = TestGame.Child(grid, "Unit_" + k + "/Unit_Sprite_BG", typeof(BoxCollider));
+			TestGame.Child(frame, "Unit");
 			TestGame.PartySlot(frame);
+			frame.GetComponent<PartySelectBaseController>().LeaderBG = "bg_leader";
 		}
 	}
 
@@ -288,6 +293,13 @@ public class BattleFlowTests
 		Assert.True(TestGame.Run(() => TestGame.Model<JointPartyModel[]>() != shown));
 		JointPartyModel read = TestGame.Call<JointPartyRes>(done => MsgPackDataAPI.CreateConnection("/party/edit_joint_parties", done)).partyList.First(p => p.partyDataId == party.partyDataId);
 		Assert.Equal(before.Select((id, i) => i == slot ? pick.unitDataId : id), read.partyUnit.Take(4).Select(m => m.unitDataId));
+
+		// The leader change button offers the other units; the one tapped becomes the leader in the old one's place.
+		PartySelectBaseController leader = page.Grid.GetComponentsInChildren<PartySelectBaseController>().Single(c => c.model.isLeaderUnit == 1);
+		TestGame.Click(page.LeaderChangeButton[0]);
+		TestGame.Click(frame.transform.parent.gameObject);
+		Assert.Equal(1, frame.model.isLeaderUnit);
+		Assert.Equal(0, leader.model.isLeaderUnit);
 		Object.Destroy(page.gameObject);
 		Object.Destroy(list);
 		Object.Destroy(card.gameObject);

@@ -115,7 +115,7 @@ public class BattleTests
 	}
 
 	// Stands in for what a unit prefab's animator controller and clips do, and for 2D trigger physics:
-	// the "State" parameter picks the state (an attack plays out first), the middle of an attack clip
+	// the "State" parameter picks the state (an attack plays out first, a die clip into the destory state), the middle of an attack clip
 	// switches the attack range on, bodies move by their velocity and overlapping triggers are told.
 	class PrefabMotion : MonoBehaviour
 	{
@@ -139,7 +139,10 @@ public class BattleTests
 			var info = animator.GetCurrentAnimatorStateInfo(0);
 			string current = Names.Values.Concat(new[] { "idle" }).FirstOrDefault(n => Animator.StringToHash("Base Layer." + n) == info.nameHash);
 			bool playing = current != null && Once.Contains(current) && info.normalizedTime < 1f;
-			if (current != name && (!playing || name == "damage" || name == "die")) animator.Play(name);
+			// A die clip plays out into the destory state, where the unit stays.
+			bool dying = current == "die" || info.nameHash == Animator.StringToHash("Base Layer.destory");
+			if (current == "die" && info.normalizedTime >= 1f) animator.Play("destory");
+			else if (!dying && current != name && (!playing || name == "damage" || name == "die")) animator.Play(name);
 			bool attacking = current != null && current.StartsWith("attack") && info.normalizedTime > 0.4f && info.normalizedTime < 0.6f;
 			if (attackRange != null && attackRange.activeSelf != attacking) attackRange.SetActive(attacking);
 			bool middle = info.normalizedTime > 0.4f && info.normalizedTime < 0.6f;
@@ -524,13 +527,31 @@ public class BattleTests
 		Singleton<DataBase>.Instance.DeleteModel<BattleEffectModel>();
 		Assert.Equal(context.startData.players.Count(u => u != null), context.players.Count);
 		Assert.Equal(model.partyUnit.Count(u => u.unitDataId > 0), context.players.Count); // every party member takes a slot
-		Assert.True(EngineLoop.RunUntil(() => won, 20000));
+		// Asked for a skill their prefabs hold no AI for, the fighters keep their mode and fight on; nothing the battle runs throws.
+		Assert.True(EngineLoop.RunUntil(() => context.players.All(p => p.brain.mode == BattleUnitMode.Normal), 300));
+		foreach (BattleUnitBase p in context.players) p.brain.SwitchMode(BattleUnitMode.Skill);
+		EngineLoop.RunUntil(() => false, 30);
+		Assert.All(context.players, p => Assert.True(p.brain.mode == BattleUnitMode.Normal && !p.brain.isSwitchingMode));
+		Assert.Empty(TutorialTests.Thrown(() => Assert.True(EngineLoop.RunUntil(() => won, 20000))));
 		Assert.Equal(context.startData.waveCount, context.waveNumber);
 		Assert.Empty(context.enemies);
 		Assert.True(context.endData.maxDamage > 0);
-		// The page's win handler sends the result with its pretask, whose answer lands the exp won.
-		Assert.True(TestGame.Run(() => TestGame.Model<BattleEffectModel>() != null && !Singleton<PageSwitchManager>.Instance.IsPageSwitching()));
+		// The page's win handler sends the result with its pretask, whose answer lands the exp won; the fighters, no enemy left to walk to, throw nothing.
+		Assert.Empty(TutorialTests.Thrown(() => Assert.True(TestGame.Run(() => TestGame.Model<BattleEffectModel>() != null && !Singleton<PageSwitchManager>.Instance.IsPageSwitching()))));
 		Assert.True(TestGame.Model<BattleEffectModel>().playerGainExp > 0);
+		Object.Destroy(page);
+	}
+
+	[Fact]
+	public void EnemiesWithADieAnimationLeaveTheFieldOnceItPlaysOut()
+	{
+		SelectQuest();
+		GameObject page;
+		var context = BattlePage(TestGame.StartBattle(), out page);
+		// Felled, the wave's enemies whose settings use the die animation play it out and leave the field.
+		BattleUnit[] enemies = context.enemies.OfType<BattleUnit>().ToArray();
+		foreach (BattleUnit e in enemies) e.animationSetting.useDieAnimation = true;
+		Assert.True(EngineLoop.RunUntil(() => enemies.All(e => !e.gameObject.activeSelf), 3000));
 		Object.Destroy(page);
 	}
 

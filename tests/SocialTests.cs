@@ -253,6 +253,17 @@ public class SocialTests
 		Assert.True(TestGame.Run(() => TestGame.Model<FriendListModel>().friendList.All(f => f.userData.uid != uid) && rowOf() == null));
 		TestGame.Switch("friend_list_page", new FriendListPagePretask());
 		Assert.DoesNotContain(TestGame.Model<FriendListModel>().friendList, f => f.userData.uid == uid);
+
+		// Removing a friend already removed elsewhere is refused: the page says why and its rows take taps again (the friend made again after).
+		FriendListBaseController other = page.Grid.GetComponentsInChildren<FriendListBaseController>().First(r => r.gameObject != page.FriendInfoBase);
+		int gone = other.FriendData.userData.uid;
+		Get<FriendListRes>("/friend/remove_friend?friend_uid=" + gone);
+		other.SendMessage("OnFriendCancelButtonClicked");
+		page.OnOKButtonClicked();
+		Assert.True(TestGame.Run(() => page.InfoHint.text == "not a friend"));
+		Assert.All(page.Grid.GetComponentsInChildren<Collider>(), c => Assert.True(c.enabled));
+		TestGame.Server.ApplyFrom(gone);
+		Get<FriendListRes>("/friend/apply_friend?friend_uid=" + gone);
 	}
 
 	[Fact]

@@ -16,7 +16,7 @@ public class TutorialTests
 	static bool Landed(string page) => TestGame.Run(() => Shown == page && !Pages.IsPageSwitching());
 
 	// The exceptions the game logs (the engine loop logs what a script throws and goes on) while `run` runs.
-	static List<string> Thrown(Action run)
+	internal static List<string> Thrown(Action run)
 	{
 		TextWriter console = Console.Out;
 		var log = new StringWriter();
