@@ -36,10 +36,10 @@ public class DragDropUnit : MonoBehaviour
 		mParent = mTrans.parent;
 
 		// ゲームオブジェクトを探して
-		UnityEngine.Transform unitience = this.transform.FindChild("Unit");
-		if(unitience != null)
+		UnityEngine.Transform unitChild = this.transform.FindChild("Unit");
+		if(unitChild != null)
 		{
-			LayerManager.ChangeLayerRecursively(unitience, Config.LAYER_UNIT);
+			LayerManager.ChangeLayerRecursively(unitChild, Config.LAYER_UNIT);
 		}
 
 		// 所持ユニットを編成済みユニットに移動したら編集パネルを表示する
@@ -124,12 +124,12 @@ public class DragDropUnit : MonoBehaviour
 				NGUITools.MarkParentAsChanged(gameObject);
 
 				// レイヤーを一番上に
-				UnityEngine.Transform unitience = this.transform.FindChild("Unit");
-				if(unitience != null)
+				UnityEngine.Transform unitChild = this.transform.FindChild("Unit");
+				if(unitChild != null)
 				{
-					unitience.localPosition = new Vector3(0 ,unitience.localPosition.y, unitience.localPosition.z );
+					unitChild.localPosition = new Vector3(0 ,unitChild.localPosition.y, unitChild.localPosition.z );
 					
-					LayerManager.ChangeLayerRecursively(unitience, Config.LAYER_FRONT3D);
+					LayerManager.ChangeLayerRecursively(unitChild, Config.LAYER_FRONT3D);
 				}
 
 				// 編成コピーデータ、自身を動かした時には編集させない状態にする。

@@ -319,11 +319,11 @@ public class MenuCreditPageController : UIControllerBase
 
 	private void initializeCopyrights ()
 	{
-		System.Collections.Generic.List<string> nameX = new System.Collections.Generic.List<string> ();
-		nameX.Add ("CopyrightBateItem");
-		nameX.Add ("Label_DirectionTitle");
+		System.Collections.Generic.List<string> keptNames = new System.Collections.Generic.List<string> ();
+		keptNames.Add ("CopyrightBateItem");
+		keptNames.Add ("Label_DirectionTitle");
 		
-		ClearChildrenSerch (Copyright, nameX);
+		ClearChildrenSerch (Copyright, keptNames);
 
 		CopyrightsDataModel model = Singleton<DataBase>.Instance.GetModel<CopyrightsDataModel> ();
 

@@ -1477,8 +1477,8 @@ public class PartyEditPageController : UIControllerBase
 	        Front2DCamera.eventReceiverMask = (1 << Config.LAYER_NONE);
 
 	        // With only one filled party, the clear keeps the leader, and the message says so.
-	        bool notClearLede = IsOnlyOneParty() ;
-	        if (notClearLede)
+	        bool keepLeader = IsOnlyOneParty() ;
+	        if (keepLeader)
 	        {
 	            ClearLabel.text = string.Format("パーティが１つしか編成されていないため、{0}リーダー以外のユニットをクリアします。{1}よろしいでしょうか？", System.Environment.NewLine, System.Environment.NewLine);
 	        }
@@ -1528,7 +1528,7 @@ public class PartyEditPageController : UIControllerBase
             selectIndex = 0;
         }
 
-        bool notClearLeder = IsOnlyOneParty();
+        bool keepLeader = IsOnlyOneParty();
 
         for (; i < 5; i++)
         {
@@ -1538,7 +1538,7 @@ public class PartyEditPageController : UIControllerBase
 
             // If this is the only filled party, its leader is kept so one leader always remains.
             // Partners are never cleared.
-            if (notClearLeder == true && model.isLeaderUnit == 1){
+            if (keepLeader == true && model.isLeaderUnit == 1){
                 party_model[selectIndex].partyUnit[i] = model;
                 continue;
             }else if (model.isPartnerUnit == 1){

@@ -803,12 +803,12 @@ public class QuestSelectionPageController : UIControllerBase
 				{
 				case EquestType.MainStory:
 				{
-					GameObject gameObject2 = NGUITools.AddChild(QuestUIGrid.gameObject, MainStoryBase);
-					MainStoryBaseController component = gameObject2.GetComponent<MainStoryBaseController>();
-					component.QuestData = quest;
-					gameObject2.name = num + "_" + gameObject2.name;
-					RegistUIButton(gameObject2, "OnQuestClicked", UIButtonMessage.Trigger.OnClick);
-					component.Init();
+					GameObject card = NGUITools.AddChild(QuestUIGrid.gameObject, MainStoryBase);
+					MainStoryBaseController cardController = card.GetComponent<MainStoryBaseController>();
+					cardController.QuestData = quest;
+					card.name = num + "_" + card.name;
+					RegistUIButton(card, "OnQuestClicked", UIButtonMessage.Trigger.OnClick);
+					cardController.Init();
 					num++;
 					break;
 				}
@@ -824,12 +824,12 @@ public class QuestSelectionPageController : UIControllerBase
 					{
 						continue;
 					}
-					GameObject gameObject2 = NGUITools.AddChild(QuestUIGrid.gameObject, MainStoryBase);
-					MainStoryBaseController component = gameObject2.GetComponent<MainStoryBaseController>();
-					component.QuestData = quest;
-					gameObject2.name = num + "_" + gameObject2.name;
-					RegistUIButton(gameObject2, "OnQuestClicked", UIButtonMessage.Trigger.OnClick);
-					component.Init();
+					GameObject card = NGUITools.AddChild(QuestUIGrid.gameObject, MainStoryBase);
+					MainStoryBaseController cardController = card.GetComponent<MainStoryBaseController>();
+					cardController.QuestData = quest;
+					card.name = num + "_" + card.name;
+					RegistUIButton(card, "OnQuestClicked", UIButtonMessage.Trigger.OnClick);
+					cardController.Init();
 					num++;
 					break;
 				}
@@ -843,13 +843,13 @@ public class QuestSelectionPageController : UIControllerBase
 					{
 						continue;
 					}
-					GameObject gameObject = NGUITools.AddChild(QuestUIGrid.gameObject, FreeQuestBase);
-					FreeQuestBaseController component2 = gameObject.GetComponent<FreeQuestBaseController>();
-					component2.QuestData = quest;
-					gameObject.name = num + "_" + gameObject.name;
-					RegistUIButton(gameObject, "OnQuestClicked", UIButtonMessage.Trigger.OnClick);
+					GameObject card = NGUITools.AddChild(QuestUIGrid.gameObject, FreeQuestBase);
+					FreeQuestBaseController cardController = card.GetComponent<FreeQuestBaseController>();
+					cardController.QuestData = quest;
+					card.name = num + "_" + card.name;
+					RegistUIButton(card, "OnQuestClicked", UIButtonMessage.Trigger.OnClick);
 					num++;
-					component2.Init();
+					cardController.Init();
 					break;
 				}
 				case EquestType.EventStory:
@@ -862,12 +862,12 @@ public class QuestSelectionPageController : UIControllerBase
 					{
 						continue;
 					}
-					GameObject gameObject2 = NGUITools.AddChild(QuestUIGrid.gameObject, FreeEventQuestBase);
-					MainStoryBaseController component = gameObject2.GetComponent<MainStoryBaseController>();
-					component.QuestData = quest;
-					gameObject2.name = num + "_" + gameObject2.name;
-					RegistUIButton(gameObject2, "OnQuestClicked", UIButtonMessage.Trigger.OnClick);
-					component.Init();
+					GameObject card = NGUITools.AddChild(QuestUIGrid.gameObject, FreeEventQuestBase);
+					MainStoryBaseController cardController = card.GetComponent<MainStoryBaseController>();
+					cardController.QuestData = quest;
+					card.name = num + "_" + card.name;
+					RegistUIButton(card, "OnQuestClicked", UIButtonMessage.Trigger.OnClick);
+					cardController.Init();
 					num++;
 					break;
 				}
@@ -964,22 +964,22 @@ public class QuestSelectionPageController : UIControllerBase
 				num++;
 				continue;
 			}
-			GameObject gameObject = NGUITools.AddChild(SubQuestUIGrid.gameObject, SubQuestBase);
-			SubQuestBaseController component = gameObject.GetComponent<SubQuestBaseController>();
-			component.StepData = questStepDataModel;
+			GameObject card = NGUITools.AddChild(SubQuestUIGrid.gameObject, SubQuestBase);
+			SubQuestBaseController cardController = card.GetComponent<SubQuestBaseController>();
+			cardController.StepData = questStepDataModel;
 			// Numbering is added only to non-free quests with more than one step.
 			if (questDataModel.eQuestType != EquestType.FreeQuest && questDataModel.steps.Length > 1)
 			{
-				component.StoryName = questName + subquest_num[num];
+				cardController.StoryName = questName + subquest_num[num];
 			}
 			else
 			{
-				component.StoryName = questName;
+				cardController.StoryName = questName;
 			}
-			component.eQuestType = questDataModel.eQuestType;
-			component._init = false;
-			component.Init();
-			gameObject.name += num;
+			cardController.eQuestType = questDataModel.eQuestType;
+			cardController._init = false;
+			cardController.Init();
+			card.name += num;
 			num++;
 			if (questStepDataModel.stepStatus != 3)
 			{
@@ -1291,12 +1291,12 @@ public class QuestSelectionPageController : UIControllerBase
 		}
 		messageLabel.text = string.Format(format, Environment.NewLine, battleData.questName, text);
 		GameObjectUtility.ClearChildren(itemIconRoot.gameObject);
-		GameObject gameObject = GameObjectUtility.AddChild(itemIconRoot.gameObject, itemIconPrefab);
-		ItemIconController component = gameObject.GetComponent<ItemIconController>();
-		component.CategoryId = battleEffectData.clearCompReward.itemType;
-		component.ObjectId = battleEffectData.clearCompReward.itemId;
-		component.CardImg = battleEffectData.clearCompReward.unitImg;
-		component.Init();
+		GameObject icon = GameObjectUtility.AddChild(itemIconRoot.gameObject, itemIconPrefab);
+		ItemIconController iconController = icon.GetComponent<ItemIconController>();
+		iconController.CategoryId = battleEffectData.clearCompReward.itemType;
+		iconController.ObjectId = battleEffectData.clearCompReward.itemId;
+		iconController.CardImg = battleEffectData.clearCompReward.unitImg;
+		iconController.Init();
 		// The reward is cleared and stored back so it is shown only once.
 		battleEffectData.clearCompReward = null;
 		Singleton<DataBase>.Instance.SetModel(battleEffectData);

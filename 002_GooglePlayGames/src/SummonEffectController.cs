@@ -56,7 +56,7 @@ public class SummonEffectController : UIControllerBase
 	/// <summary>
 	/// ユニットアニメーションのテンプレート.
 	/// </summary>
-	private GameObject UnitnimationTemp;
+	private GameObject unitAnimationInstance;
 #endregion
 
 #region Jewel And Point Animation
@@ -255,10 +255,10 @@ public class SummonEffectController : UIControllerBase
 
 		ClearSummonItemObject();
 		
-		if (UnitnimationTemp != null)
+		if (unitAnimationInstance != null)
 		{
 			// すでに生成されているユニットのオブジェクトは消しておく.
-			Destroy(UnitnimationTemp);
+			Destroy(unitAnimationInstance);
 		}
 
 		foreach (Transform child in ResoultRoot.transform)
@@ -512,7 +512,7 @@ public class SummonEffectController : UIControllerBase
 			
 		reraSterUnitAnimation.SetActive(true);
 		// The instance is kept so that the next unit reveal or Init can destroy it.
-		UnitnimationTemp = reraSterUnitAnimation;
+		unitAnimationInstance = reraSterUnitAnimation;
 
 		if(SummonSelected.type == SummonTopPageController.SummonType.RareX10)
 		{
@@ -617,10 +617,10 @@ public class SummonEffectController : UIControllerBase
 			// 残りユニット数が 0 以上なら次を再生.
 			if (UnitItemCount > 0)
 			{
-				if (UnitnimationTemp != null)
+				if (unitAnimationInstance != null)
 				{
 					// すでに生成されているユニットのオブジェクトは消しておく.
-					Destroy(UnitnimationTemp);
+					Destroy(unitAnimationInstance);
 				}
 
 				// レア度演出.

@@ -1116,14 +1116,14 @@ public class UnitTopPageController : UIControllerBase
 		}
 		else if(UnitTopPageController.PageSettings == SUMMON_SETTINGS)
 		{
-			UnitDetailPageParamModel automid = Singleton<DataBase>.Instance.GetModel<UnitDetailPageParamModel>();
-			if(automid == null)
+			UnitDetailPageParamModel detailParam = Singleton<DataBase>.Instance.GetModel<UnitDetailPageParamModel>();
+			if(detailParam == null)
 			{
-				automid = ScriptableObject.CreateInstance<UnitDetailPageParamModel>();
+				detailParam = ScriptableObject.CreateInstance<UnitDetailPageParamModel>();
 			}
 			// Detail opened from summon results returns to the summon top page.
-			automid.returnTo = PageName.summon_top_page;
-			Singleton<DataBase>.Instance.SetModel<UnitDetailPageParamModel>(automid);
+			detailParam.returnTo = PageName.summon_top_page;
+			Singleton<DataBase>.Instance.SetModel<UnitDetailPageParamModel>(detailParam);
 			Singleton<PageSwitchManager>.Instance.SwitchPage (
 				"unit_detail_page",
 				PageSwitchManager.Effect.Loading,

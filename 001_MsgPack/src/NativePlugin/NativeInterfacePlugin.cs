@@ -234,8 +234,8 @@ namespace NativePlugin
 		{
 			// int.Parse throws FormatException on a non-numeric status, and then the UI is not
 			// notified.
-			var test1 = int.Parse(callbackStatus);
-			NativeInterfacePlugin.androidLoginStatus = test1;
+			var status = int.Parse(callbackStatus);
+			NativeInterfacePlugin.androidLoginStatus = status;
 			
 			// Callbacks are dropped silently when no UIController is assigned.
 			if(this.UIController != null){
@@ -256,8 +256,8 @@ namespace NativePlugin
 		// Logininfo Error Callback
 		private void androidLoginInfoErrorCallback(string callbackStatus)
 		{
-			var test1 = int.Parse(callbackStatus);
-			NativeInterfacePlugin.androidLoginInfoStatus = test1;
+			var status = int.Parse(callbackStatus);
+			NativeInterfacePlugin.androidLoginInfoStatus = status;
 			
 			if(this.UIController != null){
 				this.UIController.SendMessage ("LoginInfo Failed", "Unknown Error");
