@@ -336,7 +336,7 @@ public class TutorialStoryTests
 				foreach (GameObject b in new[] { p.serihuFrame, p.Step7button, p.Step9button, p.Step12button, p.Step21button }) b.AddComponent<BoxCollider>();
 				p.PopupFinger.AddComponent<TweenPosition>();
 			});
-			int popupOnly = 1 << LayerMask.NameToLayer("2dPOPUP");
+			int popupOnly = 1 << Config.LAYER_2DPOPUP;
 			Assert.True(TestGame.Run(() => {
 				if (Shown("pentagram_page")) return true;
 				if (Pages.IsPageSwitching()) return false;

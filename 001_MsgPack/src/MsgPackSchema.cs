@@ -6,8 +6,8 @@ public static class MsgPackSchema
 	// BattleEffectModel.rewardKind
 	public static class RewardKind
 	{
-		public const int None = 0;
-		public const int QuestClear = 1;
+		public const int None = BattleEffectModel.rewardKindNone;
+		public const int QuestClear = BattleEffectModel.rewardKindClear;
 	}
 
 	// itemType of rewards; 3 to 7 are the kinds shown with a count.

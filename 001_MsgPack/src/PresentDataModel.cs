@@ -9,11 +9,8 @@ public class PresentDataModel : ScriptableObject
 	public int objectId;
 	public int presentDataId;
 
-	/// <summary>
-	/// Category 1 is a unit.
-	/// </summary>
 	public bool IsUnit()
 	{
-		return categoryId == 1;
+		return categoryId == ItemIconUtility.CATEGORY_UNIT;
 	}
 }

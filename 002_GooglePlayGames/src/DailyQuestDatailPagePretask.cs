@@ -52,9 +52,9 @@ public class DailyQuestDatailPagePretask : ConnectionTask
 		var materialImages = new HashSet<string>();
 		foreach (DayQuestDifficultyModel difficulty in quest.difficulties) {
 			foreach (RewardDataModel reward in difficulty.obtainableItem) {
-				// Unit rewards (itemType 1) are png icons, material rewards (itemType 8) jpg.
-				if (reward.itemType == 1) unitImages.Add(reward.unitImg + ".png");
-				else if (reward.itemType == 8) materialImages.Add(reward.unitImg + ".jpg");
+				// Unit rewards are png icons, material rewards jpg.
+				if (reward.itemType == ItemIconUtility.CATEGORY_UNIT) unitImages.Add(reward.unitImg + ".png");
+				else if (reward.itemType == ItemIconUtility.CATEGORY_MATERIA) materialImages.Add(reward.unitImg + ".jpg");
 			}
 		}
 		AddTextureList("unit/icon", new List<string>(unitImages), false);
