@@ -17,7 +17,7 @@ public partial class GameServer
 	{
 		provided["MenuDataModel"] = () => new MenuDataModel { inviteEnabled = true, inviteConfig = InviteConfig() };
 		provided["InviteDataModel"] = () => new InviteDataModel { inviteConfig = InviteConfig(), inviteId = user.inviteId, inviteCount = 0, receivedReward = inviteRewards };
-		provided["CreditDataModel"] = () => Deep(new CreditDataModel { positionsList = new[] { "Producer", "Programming" }, projectManager = new[] { "Staff A" }, direction = new[] { "Staff B" } }, 0);
+		provided["CreditDataModel"] = () => FillBlanks(new CreditDataModel { positionsList = new[] { "Producer", "Programming" }, projectManager = new[] { "Staff A" }, direction = new[] { "Staff B" } }, 0);
 		provided["CopyrightsDataModel"] = () => new CopyrightsDataModel { list = new[] { "Music" }, transform = new[] { "0" }, contents = new[] { "(C) Staff C" } };
 	}
 
@@ -89,7 +89,7 @@ public partial class GameServer
 	{
 		int id = c.Int("quest_id");
 		string name = quests.Where(q => q.questId == id).Select(q => q.questName).Concat(masters.Keys.SelectMany(m => Stories(m)).Where(s => s.questId == id && s.userQuestState == 3).Select(s => s.title)).FirstOrDefault() ?? throw new Fail(STATUS_BAD, "no quest " + id);
-		return One(new SerifListModel { serifList = Enumerable.Range(1, 3).Select(i => Deep(new SerifDetailModel {
+		return One(new SerifListModel { serifList = Enumerable.Range(1, 3).Select(i => FillBlanks(new SerifDetailModel {
 			serifId = 20000 + id * 100, serifOrder = i, serifGoto = i == 3 ? -1 : i + 1, speaker = "Unit101", serif = name + ", line " + i, fontSize = 24,
 			backgroundImg = "bg_" + id, bgm = "bgm_story", charaLeftImg = "unit_101", charaLeftFaceImg = "unit_101_face", charaLeftStatus = 1
 		}, 0)).ToArray() });

@@ -36,7 +36,7 @@ public partial class GameServer
 		foreach (AreaMapDataModel a in areaMaps.Where(a => a.areaId >= 18)) { a.fieldId = 2; a.worldId = 0; }
 		areaMaps.First(a => a.areaId == 18).nextAreas[0].roadOpenFlag = 0;
 		string end = DateTime.Today.AddDays(7).ToString("yyyy-MM-dd HH:mm:ss");
-		dayQuests = new[] { Deep(new DayQuestDataModel {
+		dayQuests = new[] { FillBlanks(new DayQuestDataModel {
 			dayQuestId = 1, dayQuestName = "Materia trial", dayQuestType = 8, rewardKind = 1, endDate = end,
 			clearCompReward = new RewardItemEffectModel { itemType = ItemIconUtility.CATEGORY_MATERIA, itemId = 11, unitImg = "materia_11", name = "Water materia" },
 			difficulties = new[] { 1, 2, 3 }.Select(d => new DayQuestDifficultyModel { dayQuestDifficulty = d, enemyLevel = 5 * d, useStamina = 5 * d, rank = string.Empty,
@@ -206,7 +206,7 @@ public partial class GameServer
 		bool known = quests.Any(q => q.questId == questId && q.steps.Any(s => s.questStepId == stepId));
 		SerifListModel tutorial = known && quests.Any(q => q.questId == questId && q.eQuestType == EquestType.MainStory) ? TutorialStory(c) : null;
 		if (tutorial != null) return One(tutorial);
-		return One(new SerifListModel { serifList = Enumerable.Range(1, known ? 3 : 0).Select(i => Deep(new SerifDetailModel {
+		return One(new SerifListModel { serifList = Enumerable.Range(1, known ? 3 : 0).Select(i => FillBlanks(new SerifDetailModel {
 			serifId = 20000 + questId * 100 + stepId, serifOrder = i, serifGoto = i == 3 ? -1 : i + 1, speaker = "Unit101", serif = "Quest " + questId + ", line " + i, fontSize = 24,
 			backgroundImg = "bg_" + questId, bgm = "bgm_story", charaLeftImg = "unit_101", charaLeftFaceImg = "unit_101_face", charaLeftStatus = 1
 		}, 0)).ToArray() });

@@ -134,7 +134,7 @@ public partial class GameServer
 		// The collection: every unit owned, among all masters.
 		provided["CollectionListModel"] = () => new CollectionListModel {
 			unitMstSortList = masters.Keys.OrderBy(id => id).Select(id => new UnitMstSortModel { collectionSort = id }).ToArray(),
-			collectionList = units.Select(u => masters[u.unitMstId]).Distinct().OrderBy(m => m.unitMstId).Select(m => new CollectionDetailModel { unitDetail = Deep(new UnitDetailModel {
+			collectionList = units.Select(u => masters[u.unitMstId]).Distinct().OrderBy(m => m.unitMstId).Select(m => new CollectionDetailModel { unitDetail = FillBlanks(new UnitDetailModel {
 				unitMstId = m.unitMstId, collectionSort = m.unitMstId, name = m.name, img = m.img, assetName = m.assetName, rarity = m.rarity, attribute = m.attribute, deckCost = m.deckCost, unitLevel = 1,
 				defaultMaxLevel = m.unitStatusMst.defaultMaxLevel, hp = m.unitStatusMst.defaultHp, attack = m.unitStatusMst.defaultAttack, defense = m.unitStatusMst.defaultDefense,
 				defaultHp = m.unitStatusMst.defaultHp, defaultAttack = m.unitStatusMst.defaultAttack, defaultDefense = m.unitStatusMst.defaultDefense }, 0) }).ToArray()
@@ -182,7 +182,7 @@ public partial class GameServer
 			u.extendPoint += fed.Sum(m => unionMst.unionExp[m.unitMst.rarity] * (m.limitBreakLevel + 1));
 			u.limitBreakLevel = Math.Max(u.limitBreakLevel, Math.Min(4, u.limitBreakLevel + fed.Count(m => m.unitMst.unitUniqueId == u.unitMst.unitUniqueId)));
 			Stats(u);
-			return One(new UnitUnionResultModel { afterBaseUnitData = u, successFactor = new SuccessFactorModel { eType = SuccessFactorModel.Type.SUCCESS }, dividedSkillValue = Deep(new DividedSkillValueModel(), 1) });
+			return One(new UnitUnionResultModel { afterBaseUnitData = u, successFactor = new SuccessFactorModel { eType = SuccessFactorModel.Type.SUCCESS }, dividedSkillValue = FillBlanks(new DividedSkillValueModel(), 1) });
 		});
 		On<UnitDivideExtendPointRes>("/unit/devide_extend_point_into_status", c => {
 			UnitSimpleModel u = Unit(c.Int("unit_data_id"));
@@ -419,7 +419,7 @@ public partial class GameServer
 	UnitStoryMstModel[] Stories(int mst)
 	{
 		int level = units.Where(u => u.unitMstId == mst).Select(u => u.unitLevel).DefaultIfEmpty(0).Max();
-		return new[] { 1, 5 }.Select((need, i) => Deep(new UnitStoryMstModel { questId = 9000 + mst * 10 + i, title = "Story " + (i + 1), openConditionType1 = 1, openConditionDetail1 = need, userQuestState = level >= need ? 3 : 0 }, 0)).ToArray();
+		return new[] { 1, 5 }.Select((need, i) => FillBlanks(new UnitStoryMstModel { questId = 9000 + mst * 10 + i, title = "Story " + (i + 1), openConditionType1 = 1, openConditionDetail1 = need, userQuestState = level >= need ? 3 : 0 }, 0)).ToArray();
 	}
 
 	// The parties with each slot showing its unit as it is now (level, evolution).
@@ -527,13 +527,13 @@ public partial class GameServer
 	object[] MissionReward(Call c, MissionInfoModel info)
 	{
 		bool lump = c.Query["mission_id"] == null;
-		MissionDataModel[] done = info.missionDataList.Where(m => m.condition.status == 1 && (lump || m.missionMst.missionId == c.Int("mission_id"))).ToArray();
+		MissionDataModel[] done = info.missionDataList.Where(m => m.condition.status == (int)MissionCondition.CLEAR && (lump || m.missionMst.missionId == c.Int("mission_id"))).ToArray();
 		// The pages read a refusal other than a full box as the error dialog's (status ERROR_API_STATUS and up).
 		if (done.Length == 0) throw new Fail(NetUIErrorController.ERROR_API_STATUS, "There is no reward to receive.");
 		if (presents.Count >= PRESENT_MAX) throw new Fail(STATUS_PRESENT_BOX_FULL, "The present box is full.");
 		MissionRewardModel[] rewards = done.SelectMany(m => m.rewardList).ToArray();
-		foreach (MissionDataModel m in done) m.condition.status = 2;
-		bool complete = info.missionDataList.All(m => m.condition.status == 2);
+		foreach (MissionDataModel m in done) m.condition.status = (int)MissionCondition.COMPLETE;
+		bool complete = info.missionDataList.All(m => m.condition.status == (int)MissionCondition.COMPLETE);
 		foreach (MissionRewardModel r in complete ? rewards.Concat(info.compRewardList) : rewards) presents.Add(new PresentDataModel { presentDataId = ++nextId, categoryId = r.rewardType, objectId = r.dataId, num = r.num, message = "Mission reward", detail = new PresentDetailModel { img = r.img, name = r.itemName } });
 		return One(new MissionRewardReceiveModel { missionRewardReceivedList = rewards, isLumpGet = lump, isComplete = complete });
 	}

@@ -68,7 +68,7 @@ public partial class GameServer
 		// the party guide has put in the party.
 		int[][] mst = { new[] { 101, 3, 1, 102 }, new[] { 102, 4, 1, 0 }, new[] { 201, 3, 2, 0 }, new[] { 301, 3, 3, 0 }, new[] { 401, 4, 4, 0 }, new[] { 501, 5, 5, 0 }, new[] { 791, 4, 3, 0 }, new[] { 50001, 3, 1, 0 } };
 		foreach (int[] m in mst) {
-			UnitMstModel u = Deep(new UnitMstModel {
+			UnitMstModel u = FillBlanks(new UnitMstModel {
 				unitMstId = m[0], name = "Unit" + m[0], shortName = "U" + m[0], rarity = m[1], attribute = m[2], evolutionUnitId = m[3], unitUniqueId = m[0] / 100, battleType = (m[0] / 100 - 1) % 4 + 1,
 				evolutionLevel = m[0] % 100 - 1, evolutionableLevel = 3, unitLevelRank = m[1], deckCost = m[1] * 3, img = "unit_" + m[0], assetName = "unit_" + m[0],
 				unitStatusMst = new UnitStatusMstModel { defaultHp = 300 * m[1], defaultAttack = 100 * m[1], defaultDefense = 50 * m[1], addHp = 30, addAttack = 10, addDefense = 5, defaultMaxLevel = UNIT_MAX_LEVEL, addLevel = UNIT_ADD_LEVEL, limitBreakLimit = 4, maxHp = 9999, maxAttack = 9999, maxDefense = 9999, growthFactor = 1.2, growthLimitLevel = UNIT_TOP_LEVEL }
@@ -195,12 +195,12 @@ public partial class GameServer
 	}
 
 	// Null class fields of a master record become blank records, so nested reads find something.
-	static T Deep<T>(T o, int depth)
+	static T FillBlanks<T>(T o, int depth)
 	{
 		foreach (FieldInfo f in o.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance)) {
 			if (f.GetValue(o) != null || f.FieldType.Assembly != game && !f.FieldType.IsArray && f.FieldType != typeof(string)) continue;
 			object v = Blank(f.FieldType);
-			if (v != null && depth > 0 && !f.FieldType.IsArray && f.FieldType != typeof(string)) Deep(v, depth - 1);
+			if (v != null && depth > 0 && !f.FieldType.IsArray && f.FieldType != typeof(string)) FillBlanks(v, depth - 1);
 			f.SetValue(o, v);
 		}
 		return o;
@@ -224,7 +224,7 @@ public partial class GameServer
 	static int Grown(int min, int max, int add, UnitSimpleModel u)
 	{
 		UnitStatusMstModel s = u.unitMst.unitStatusMst;
-		return (int)(((max - min) * UnityEngine.Mathf.Pow((float)(u.unitLevel - 1) / (float)(s.growthLimitLevel - 1), (float)s.growthFactor)) + (float)min + add * u.limitBreakLevel);
+		return (int)(((max - min) * UnityEngine.Mathf.Pow((float)(u.unitLevel - 1) / (s.growthLimitLevel - 1), (float)s.growthFactor)) + min + add * u.limitBreakLevel);
 	}
 
 	// Level from exp up to the max level, stats (with the union's per extend level) and sale price from the master.
@@ -303,7 +303,7 @@ public partial class GameServer
 	void Achieve(int missionId)
 	{
 		foreach (MissionDataModel m in missions.normalMission[0].missionDataList) {
-			if (m.missionMst.missionId == missionId && m.condition.status == 0) m.condition.status = 1;
+			if (m.missionMst.missionId == missionId && m.condition.status == (int)MissionCondition.NONE) m.condition.status = (int)MissionCondition.CLEAR;
 		}
 	}
 
