@@ -124,7 +124,7 @@ public class SummonShopTests
 
 		// The effect page sees the error and goes back to the summon top page.
 		Singleton<DataBase>.Instance.DeleteModel<AreaSummonInfoModel>();
-		SummonEffectController effect = TestGame.Prefab<SummonEffectController>(Hide);
+		TestGame.Prefab<SummonEffectController>(Hide);
 		Assert.True(TestGame.Run(() => Idle() && TestGame.Model<AreaSummonInfoModel>() != null));
 		error.willShowMessage = false;	// as the summon top page does once it has shown it
 

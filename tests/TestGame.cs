@@ -36,7 +36,7 @@ public static class TestGame
 	// summon's, shown and kept by the summon page) is not this test's: the next page would take its error path instead of going on.
 	public static void Start()
 	{
-		GameServer s = Server;
+		_ = Server;
 		if (GameObject.Find("GameStart") != null && !Run(Ready, 5)) {
 			foreach (GameObject go in UnityEngine.Object.FindObjectsOfType<GameObject>()) {
 				if (go.transform.parent == null) UnityEngine.Object.DestroyImmediate(go);

@@ -117,9 +117,8 @@ public class ConnectionTaskManager : Singleton<ConnectionTaskManager>
 		textureDoneNum = 0;
 		state = State.WaitDownloadTexture;
 		foreach (TextureModel model in list) {
-			TextureModel target = model;
-			Singleton<APIManager>.Instance.StartConnection(TextureAPI.CreateConnection(target.GetLoadUrl(), null, (res, url) => {
-				target.SetTexture(res.texture);
+			Singleton<APIManager>.Instance.StartConnection(TextureAPI.CreateConnection(model.GetLoadUrl(), null, (res, url) => {
+				model.SetTexture(res.texture);
 				textureDoneNum++;
 			}));
 		}
@@ -139,10 +138,9 @@ public class ConnectionTaskManager : Singleton<ConnectionTaskManager>
 	private void startReadyAssetBundles()
 	{
 		foreach (AssetbundleModel model in waitingBundles.FindAll(m => !m.IsShouldResolveDependency())) {
-			AssetbundleModel target = model;
-			if (!waitingBundles.Remove(target)) continue;
-			Singleton<APIManager>.Instance.StartConnection(AssetBundleAPI.CreateConnection(target.GetServerPath(), (bundle, data) => {
-				target.SetAssetbundle(bundle);
+			if (!waitingBundles.Remove(model)) continue;
+			Singleton<APIManager>.Instance.StartConnection(AssetBundleAPI.CreateConnection(model.GetServerPath(), (bundle, data) => {
+				model.SetAssetbundle(bundle);
 				assetBundleDoneNum++;
 				startReadyAssetBundles();
 			}));
