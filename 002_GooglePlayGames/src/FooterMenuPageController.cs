@@ -155,7 +155,7 @@ public class FooterMenuPageController : UIControllerBase
         SetAtlasTexture();
         nextStoryDataModel = Singleton<DataBase>.Instance.GetModel<NextStoryDataModel>();
 
-        // [NOTE] #16674 新規追加 UserDataModelの更新で　summonボタンのピカピカを変えるように修正。
+        // [NOTE] 新規追加 UserDataModelの更新で　summonボタンのピカピカを変えるように修正。
         {
             UserDataModel user = Singleton<DataBase>.Instance.GetModel<UserDataModel>();
             bool isEventCampaign = false;
@@ -652,7 +652,7 @@ public class FooterMenuPageController : UIControllerBase
             if (!OpenButton.activeSelf)
             {
                 OpenButton.SetActive(true);
-                // #18706 open -> Eventcampaign end : change to disable, but button must be enable.
+                // open -> Eventcampaign end : change to disable, but button must be enable.
                 if (FooterMenuRuntime.FooterOpenButton)
                 {
                     RegistUIButton(OpenButton, "OnOpenButtonClicked");
@@ -683,7 +683,7 @@ public class FooterMenuPageController : UIControllerBase
             if (!CloseButton.activeSelf)
             {
                 CloseButton.SetActive(true);
-                // #18706 close is enable。close -> Eventcampaign end : change to disable
+                // close is enable。close -> Eventcampaign end : change to disable
                 if (FooterMenuRuntime.FooterCloseButton)
                 {
                     RegistUIButton(CloseButton, "OnCloseButtonClicked");
@@ -1602,7 +1602,7 @@ public class FooterMenuPageController : UIControllerBase
             {
                 Singleton<PageSwitchManager>.Instance.SwitchPage("menu_migration_publication_page",
                     PageSwitchManager.Effect.Loading, PageSwitchManager.LoadType.Clean, new MenuMigrationPublicationPretask());
-                MenuMigrationEnterPageController.IS_FROM_TOP_PAGE = false; // #18575
+                MenuMigrationEnterPageController.IS_FROM_TOP_PAGE = false;
             }
             else if (sendButton == getOtherSubMenuButton(FooterMenuUtility.OtherButtonType.Story))
             {
@@ -1637,7 +1637,6 @@ public class FooterMenuPageController : UIControllerBase
                     // page reads them.
                     PentagramPageController.PageSettings = 2;
                     PentagramPageController.pentagramBGMToPlay = 0;
-                    // refactoring #17055
                     Singleton<PageSwitchManager>.Instance.SwitchPage("pentagram_page", 
                         PageSwitchManager.Effect.Loading, PageSwitchManager.LoadType.Clean, new PentagramPagePretask());
                 }

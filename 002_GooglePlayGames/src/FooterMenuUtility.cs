@@ -5,7 +5,7 @@ using UnityEngine;
 /// Enum values are implicitly sequential from Home = 0, so inserting a member shifts every later
 /// value; append new types to keep stored or serialized values stable.
 /// </summary>
-public static partial class FooterMenuUtility
+public static class FooterMenuUtility
 {
 	public enum FooterType
 	{
