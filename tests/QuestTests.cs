@@ -178,7 +178,7 @@ public class QuestTests
 		// On stamina lent by the test, not the other tests'.
 		TestGame.Start();
 		UserDataModel user = TestGame.Server.User;
-		int lent = user.stamina;
+		int staminaBefore = user.stamina;
 		user.stamina = user.staminaMax;
 		BattleSelectedModel.Get().fieldId = 1;
 		TestGame.Switch("area_page", new AreaPagePretask(1, 1));
@@ -230,7 +230,7 @@ public class QuestTests
 		Assert.Equal((int)BattleType.Mass, battle.battleType);
 		Assert.Equal(13, battle.massId);
 		Assert.Equal(user.staminaMax - TestGame.Model<MassBattlePopupModel>().useStamina, user.stamina);
-		user.stamina = lent;
+		user.stamina = staminaBefore;
 		BattleResultModel result = ScriptableObject.CreateInstance<BattleResultModel>();
 		result.battleId = battle.battleId;
 		result.massId = 13;

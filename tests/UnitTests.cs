@@ -282,9 +282,9 @@ public class UnitTests
 	public void LimitBreakRaisesTheMaxLevelByItsAddLevelAndTheUnitLevelsPastItsOldCap()
 	{
 		// Growth points and gold lent for the levels, given back at the end.
-		UserDataModel lender = TestGame.Server.User;
-		int growth = lender.unitGrowthPoint, money = lender.virtualMoney;
-		lender.unitGrowthPoint = lender.virtualMoney = 10000000;
+		UserDataModel user = TestGame.Server.User;
+		int growth = user.unitGrowthPoint, money = user.virtualMoney;
+		user.unitGrowthPoint = user.virtualMoney = 10000000;
 		try {
 			UnitSimpleModel unit = TestGame.Units().First(u => !u.includeParty && u.limitBreakLevel == 0 && u.limitMateriaCount == 0);
 			int cap = unit.unitStatusMst.defaultMaxLevel, add = unit.unitStatusMst.addLevel;
@@ -330,8 +330,8 @@ public class UnitTests
 			UnityEngine.Object.Destroy(page.gameObject);
 			Assert.Equal(cap + 1, TestGame.Units().Single(u => u.unitDataId == unit.unitDataId).unitLevel);
 		} finally {
-			lender.unitGrowthPoint = growth;
-			lender.virtualMoney = money;
+			user.unitGrowthPoint = growth;
+			user.virtualMoney = money;
 		}
 	}
 
