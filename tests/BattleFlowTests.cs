@@ -274,6 +274,14 @@ public class BattleFlowTests
 		JointPartyEditPageController page = TestGame.Prefab<JointPartyEditPageController>(JointPartyEditPrefab);
 		PartySelectBaseController frame = page.Parties[0].transform.GetChild(0).GetChild(slot).GetChild(0).GetComponent<PartySelectBaseController>();
 
+		// The leader change button offers the other units; the one tapped becomes the leader in the old one's place.
+		PartySelectBaseController leader = page.Grid.GetComponentsInChildren<PartySelectBaseController>().Single(c => c.model.isLeaderUnit == 1);
+		PartySelectBaseController other = page.Grid.GetComponentsInChildren<PartySelectBaseController>().First(c => c.model.unitMstId > 0 && c.model.isLeaderUnit == 0 && c.model.isPartnerUnit == 0);
+		TestGame.Click(page.LeaderChangeButton[0]);
+		TestGame.Click(other.transform.parent.gameObject);
+		Assert.Equal(1, other.model.isLeaderUnit);
+		Assert.Equal(0, leader.model.isLeaderUnit);
+
 		// The slot's change button opens the unit list, whose unit button brings the unit back to this page (edit mode 3) into the slot.
 		TestGame.Click(frame.ChangeUnit.transform.GetChild(0).gameObject);
 		Assert.True(TestGame.Run(() => FooterMenuRuntimeModel.Get().PageName == "party_card_selection_page" && !Singleton<PageSwitchManager>.Instance.IsPageSwitching()));
@@ -294,12 +302,6 @@ public class BattleFlowTests
 		JointPartyModel read = TestGame.Call<JointPartyRes>(done => MsgPackDataAPI.CreateConnection("/party/edit_joint_parties", done)).partyList.First(p => p.partyDataId == party.partyDataId);
 		Assert.Equal(before.Select((id, i) => i == slot ? pick.unitDataId : id), read.partyUnit.Take(4).Select(m => m.unitDataId));
 
-		// The leader change button offers the other units; the one tapped becomes the leader in the old one's place.
-		PartySelectBaseController leader = page.Grid.GetComponentsInChildren<PartySelectBaseController>().Single(c => c.model.isLeaderUnit == 1);
-		TestGame.Click(page.LeaderChangeButton[0]);
-		TestGame.Click(frame.transform.parent.gameObject);
-		Assert.Equal(1, frame.model.isLeaderUnit);
-		Assert.Equal(0, leader.model.isLeaderUnit);
 		Object.Destroy(page.gameObject);
 		Object.Destroy(list);
 		Object.Destroy(card.gameObject);
