@@ -257,11 +257,6 @@ public class FriendSearchResultPageController : UIControllerBase
 				break;
 			}
 
-			// Entries with uid 0 or marked disabled do not use up a row slot.
-			if (data.userData.uid == 0 || data.isDisable) { 
-				continue;
-			}
-
 			GameObject obj = CreateScrollItem ();
 			onInitializeScrollItem (obj, -1, j);
 			j++;

@@ -383,11 +383,8 @@ public class UnitListPageController : UIControllerBase
 			// filling and enable/disable steps only act on cached objects.
 			newObject = NGUITools.AddChild(UIGrid.gameObject, UnitBase);
 			UnitBaseController newController = newObject.GetComponent<UnitBaseController>();
-			if (newController != null && !cachedUnitObject.ContainsKey(newObject))
-			{
-				cachedUnitController.Add(newController);
-				cachedUnitObject.Add(newObject, newController);
-			}
+			cachedUnitController.Add(newController);
+			cachedUnitObject.Add(newObject, newController);
 		}
 
 		return newObject;

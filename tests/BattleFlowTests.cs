@@ -301,7 +301,6 @@ public class BattleFlowTests
 		Assert.True(TestGame.Run(() => TestGame.Model<JointPartyModel[]>() != shown));
 		JointPartyModel read = TestGame.Call<JointPartyRes>(done => MsgPackDataAPI.CreateConnection("/party/edit_joint_parties", done)).partyList.First(p => p.partyDataId == party.partyDataId);
 		Assert.Equal(before.Select((id, i) => i == slot ? pick.unitDataId : id), read.partyUnit.Take(4).Select(m => m.unitDataId));
-
 		Object.Destroy(page.gameObject);
 		Object.Destroy(list);
 		Object.Destroy(card.gameObject);
