@@ -103,8 +103,5 @@ public class BossPartAI : MonoBehaviour
         boss.helper.PlayDieSpriteAnimation(part.dieAnimationType, part.dieAnimationEraseTime, part.dieAnimationWaitTime, part.spriteList);
 
         bossContext.aliveParts.Remove(part);
-
-        // Runs directly after the death state, so the boss animator ends in INACTIVE.
-        boss.helper.SetAnimatorState(BossAnimatorState.INACTIVE);
     }
 }
