@@ -396,10 +396,10 @@ public static class FooterMenuUtility
         getFooterController();
         if (FooterController != null)
         {
-            // PrefabRoot非表示状態なら表示
-            if (!FooterController.PrefabRoot.activeSelf)
+            // PrefabRoot表示状態なら非表示
+            if (FooterController.PrefabRoot.activeSelf)
             {
-                FooterController.PrefabRoot.SetActive(true);
+                FooterController.PrefabRoot.SetActive(false);
             }
         }
     }
