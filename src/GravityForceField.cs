@@ -31,7 +31,7 @@ public class GravityForceField : BattleFieldComponent
         foreach(var each in GetTargetUnits())
         {
             // Saved per unit so the exact value is restored; a unit that joins the target set
-            // after init has no entry, and the lookup in OnFinish would throw for it.
+            // after init has no entry and keeps its own mass.
             _originalMass[each] = each.rigidbody2D.mass;
             // Example: mass 2 with factor 1.5 becomes 3.
             each.rigidbody2D.mass *= _forceFactor;
@@ -42,7 +42,11 @@ public class GravityForceField : BattleFieldComponent
     {
         foreach (var each in GetTargetUnits())
         {
-            each.rigidbody2D.mass = _originalMass[each];
+            float mass;
+            if (_originalMass.TryGetValue(each, out mass))
+            {
+                each.rigidbody2D.mass = mass;
+            }
         }
     }
 }
