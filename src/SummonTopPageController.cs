@@ -743,6 +743,9 @@ public class SummonTopPageController : UIControllerBase
     public void OnUnitPresentPopupCancelButtonClicked()
     {
         UnitPresentPopup.SetActive(false);
+        // A popup opened from the result list has no tab tween to take the flag, so it is dropped
+        // here.
+        isStartPopup = false;
         NGUICamera.GetComponent<UICamera>().eventReceiverMask = 1 << Config.LAYER_DEFAULT;
 		FooterMenuUtility.SetFooterMenuLayer(Config.LAYER_FOOTERMENU);
         StartPage(true);
