@@ -372,7 +372,7 @@ public class UnitEffect : UnitBaseBehaviour
     {
         gameObject.SetActive(true);
 
-        var effects = GetComponentsInChildren<EffectLoader>();
+        var effects = GetComponentsInChildren<EffectLoader>(true);
         foreach (var effect in effects)
         {
             effect.PrepareApply();
