@@ -263,6 +263,11 @@ public class QuestResultScoreController : QuestResultStepController
     {
         if (!_isPlayingAnimation) return;
 
+        // The clear bonus is banked first; the bonuses below count up on top of it.
+        _totalScore += _effectModel.basicScore;
+        clearBonusLabel.text = _effectModel.basicScore.ToString();
+        totalScoreLabel.text = _totalScore.ToString();
+
         if (_effectModel.comboScore == 0)
         {
             StartOugiFinishBonusIncrement();
@@ -553,7 +558,6 @@ public class QuestResultScoreController : QuestResultStepController
 
         CalcUpdateClearTime(_effectModel.clearTime);
 
-        // The clear bonus is set only here; the animated path leaves it at "0".
         clearBonusLabel.text = _effectModel.basicScore.ToString();
         comboBonusLabel.text = _effectModel.comboScore.ToString();
 
