@@ -822,6 +822,8 @@ public class SummonTopPageController : UIControllerBase
 	public void OnPopupErrorCloseButtonClicked()
 	{
 		PopupError.SetActive(false);
+		// Shown on a return to the result list, it has no tab tween to take the flag either.
+		isStartPopup = false;
 		NGUICamera.GetComponent<UICamera>().eventReceiverMask = 1 << Config.LAYER_DEFAULT;
 		FooterMenuUtility.SetFooterMenuLayer(Config.LAYER_FOOTERMENU);
 		StartPage(true);
