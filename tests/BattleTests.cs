@@ -275,13 +275,15 @@ public class BattleTests
 
 	// Stands in for what a giant boss prefab's animator controller and clips do, and for 2D trigger physics on its parts: an attack that
 	// the "State" parameter asks plays on the "Attack" layer (its range on mid-clip) and goes back to neutral at its end; each part's
-	// body and the triggers it overlaps are told.
+	// body and the triggers it overlaps are told. It keeps the "State" values it saw: the controller plays a part's die clip only if it sees
+	// that part's die state.
 	class BossMotion : MonoBehaviour
 	{
 		static readonly FieldInfo Params = typeof(Animator).GetField("parameters", BindingFlags.NonPublic | BindingFlags.Instance);
 		static readonly Dictionary<int, string> Attacks = new[] { "left", "center", "right", "all" }.SelectMany((n, i) => Enumerable.Range(0, 3).Select(k => new { state = new[] { 10, 20, 30, 70 }[i] + k, name = n + "_attack" + k })).ToDictionary(a => a.state, a => "Attack." + a.name);
 		static readonly int Neutral = Animator.StringToHash("Attack.neutral");
 		public GameObject attackRange;
+		public readonly HashSet<int> seen = new HashSet<int>();
 		readonly HashSet<KeyValuePair<Collider2D, Collider2D>> inside = new HashSet<KeyValuePair<Collider2D, Collider2D>>();
 
 		void LateUpdate()
@@ -289,6 +291,7 @@ public class BattleTests
 			var animator = GetComponent<Animator>();
 			object value;
 			int state = ((Dictionary<int, object>)Params.GetValue(animator)).TryGetValue(Animator.StringToHash("State"), out value) ? (int)value : 0;
+			seen.Add(state);
 			AnimatorStateInfo info = animator.GetCurrentAnimatorStateInfo(1);
 			string attack;
 			if (info.nameHash == Neutral || info.normalizedTime >= 1f) animator.Play(Attacks.TryGetValue(state, out attack) ? attack : "Attack.neutral", 1);
@@ -532,6 +535,16 @@ public class BattleTests
 		foreach (BattleUnitBase p in context.players) p.brain.SwitchMode(BattleUnitMode.Skill);
 		EngineLoop.RunUntil(() => false, 30);
 		Assert.All(context.players, p => Assert.True(p.brain.mode == BattleUnitMode.Normal && !p.brain.isSwitchingMode));
+		// A black hole on both sides, left on its unit as an ultra skill leaves it, weighs the units down; the next wave's enemies join its
+		// targets, and its finish gives the party back its mass and leaves the newcomers theirs.
+		Dictionary<BattleUnitBase, float> mass = context.players.ToDictionary(p => p, p => p.rigidbody2D.mass);
+		var blackHole = context.players.First().gameObject.AddComponent<GravityForceField>();
+		blackHole.Init(context, 60f, FieldTargetType.Both, 2f);
+		Assert.All(context.players, p => Assert.Equal(mass[p] * 2f, p.rigidbody2D.mass));
+		Assert.Empty(TutorialTests.Thrown(() => Assert.True(EngineLoop.RunUntil(() => context.waveNumber == 2 && context.enemies.Count > 0, 20000))));
+		foreach (BattleUnitBase e in context.enemies) mass[e] = e.rigidbody2D.mass;
+		blackHole.Finish();
+		Assert.All(context.all, u => Assert.Equal(mass[u], u.rigidbody2D.mass));
 		Assert.Empty(TutorialTests.Thrown(() => Assert.True(EngineLoop.RunUntil(() => won, 20000))));
 		Assert.Equal(context.startData.waveCount, context.waveNumber);
 		Assert.Empty(context.enemies);
@@ -635,6 +648,8 @@ public class BattleTests
 		Assert.True(EngineLoop.RunUntil(() => boss.brain.mode == BattleUnitMode.Normal, 300));
 		Assert.True(EngineLoop.RunUntil(() => won, 20000));
 		Assert.Empty(boss.bossContext.aliveParts);
+		// Each part's fall asked the animator for that part's die clip.
+		Assert.Superset(new HashSet<int> { (int)BossAnimatorState.LeftDie, (int)BossAnimatorState.CenterDie, (int)BossAnimatorState.RightDie }, boss.GetComponent<BossMotion>().seen);
 		Assert.False(boss.gameObject.activeSelf);
 		Assert.Contains(context.players, p => p.unitContext.parameter.hp < p.unitContext.initialParameter.hp);
 		// The page's win handler sends the result: the boss's exp and its drop are won.
