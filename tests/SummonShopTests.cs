@@ -70,6 +70,32 @@ public class SummonShopTests
 		TestGame.Switch("unit_list_page", new UnitListPretask());
 		Assert.Contains(TestGame.Model<UnitListModel>().unitList, u => u.unitDataId == got.sellInfo.unitDataId && u.unitMstId == got.unitMstId);
 		Assert.Contains(TestGame.Model<UnitListModel>().unitList, u => u.unitDataId == medal.sellInfo.unitDataId);
+
+		// Back on the summon page (its pretask drops the result), shown (its tabs, its result grid in its panel, its camera, its field
+		// selector, its tab marker): its first tab's web view loads and the page takes taps.
+		TestGame.Switch("summon_top_page", new SummonTopPagePretask());
+		foreach (GameObject tab in new[] { top.Button1, top.Button2, top.Button3, top.Button4 }) tab.AddComponent<UIToggle>();
+		top.UIGrid.transform.parent = TestGame.Child(top.gameObject, "Result/Panel").transform;
+		top.NGUICamera.gameObject.AddComponent<Camera>();
+		top.FieldSelectorController = selector;
+		top.ButtonMark.SetActive(true);
+		top.gameObject.SetActive(true);
+		Func<bool> shown = () => top.NetUICon.IsNetUIActive(NetUIController.NetUIType.Webview_Type) && top.NGUICamera.eventReceiverMask == 1 << Config.LAYER_DEFAULT;
+		Assert.True(TestGame.Run(shown, 1));
+
+		// A present tapped in the result list opens its popup over the hidden web view; its close button, then the normal summon tab: once
+		// the tab's marker has moved, the web view is back and the page takes taps again.
+		UnitBaseController tile = TestGame.Card();
+		tile.UnitMstModel = medal;
+		top.OnPresentUnitButtonClicked(tile.gameObject);
+		Assert.True(top.UnitPresentPopup.activeSelf);
+		Assert.False(shown());
+		top.OnUnitPresentPopupCancelButtonClicked();
+		top.OnButton3Clicked();
+		TestGame.Run(shown, 1);
+		Assert.Equal(1 << Config.LAYER_DEFAULT, (int)top.NGUICamera.eventReceiverMask);
+		Assert.True(top.NetUICon.IsNetUIActive(NetUIController.NetUIType.Webview_Type));
+		UnityEngine.Object.Destroy(top.gameObject);
 	}
 
 	[Fact]
