@@ -389,7 +389,18 @@ public class QuestTests
 		result.win = true;
 		result.clearTime = 30;
 		TestGame.Switch("battle_scene_pages/quest_result_page", new BattleEndPreTask(result));
-		Assert.Equal("S", TestGame.Model<BattleEffectModel>().scoreRank);
+		BattleEffectModel effect = TestGame.Model<BattleEffectModel>();
+		Assert.Equal("S", effect.scoreRank);
+		// The result's score panel (a daily battle's), as its prefab holds it, counts up untapped from its open animation's end to the
+		// no-damage stamp, whose end shows the rank: its clear bonus shows the win's basic score and its total ends at the score.
+		QuestResultScoreController score = TestGame.Prefab<QuestResultScoreController>(s => s.panelTween = s.gameObject.AddComponent<TweenScale>());
+		EngineLoop.RunFrame();
+		score.OnFinishOpenAnimation();
+		Assert.True(TestGame.Run(() => score.noInjuredOnSprite.activeSelf));
+		score.OnFinishNoInjureIconAnimation();
+		Assert.Equal("icon_rank_s", score.rankSprite.spriteName);
+		Assert.Equal(new[] { effect.basicScore, effect.score }.Select(s => s.ToString()), new[] { score.clearBonusLabel.text, score.totalScoreLabel.text });
+		Object.Destroy(score.gameObject);
 		Singleton<DataBase>.Instance.SetModel<DayQuestDataModel>(null);
 		TestGame.Switch("events/daily_quest_detail_page", new DailyQuestDatailPagePretask());
 		page = DailyDetail();
