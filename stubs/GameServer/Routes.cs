@@ -771,10 +771,11 @@ public partial class GameServer
 			}
 			Achieve(2);
 		}
-		long score = r.win ? 1000 + r.combo * 10 + Math.Max(0, 600 - (long)r.clearTime) * 5 + (r.damage == 0 ? 500 : 0) : 0;
+		long clearTimeScore = r.win ? Math.Max(0, 600 - (long)r.clearTime) * 5 : 0, noInjuryScore = r.win && r.damage == 0 ? 500 : 0;
+		long score = r.win ? 1000 + r.combo * 10 + clearTimeScore + noInjuryScore : 0;
 		bestScores[ScoreKey(b.questId, b.questStepId, b.dayQuestId, b.dayQuestDifficulty)] = Math.Max(score, BestScore(ScoreKey(b.questId, b.questStepId, b.dayQuestId, b.dayQuestDifficulty)));
 		return One(new BattleEffectModel {
-			scoreRank = scoreRank, score = score, basicScore = r.win ? 1000 : 0, comboScore = r.combo * 10, clearTimeScore = r.win ? Math.Max(0, 600 - (long)r.clearTime) * 5 : 0, noInjuryScore = r.win && r.damage == 0 ? 500 : 0, noInjury = r.damage == 0, combo = r.combo, clearTime = r.clearTime,
+			scoreRank = scoreRank, score = score, basicScore = r.win ? 1000 : 0, comboScore = r.combo * 10, clearTimeScore = clearTimeScore, noInjuryScore = noInjuryScore, noInjury = r.damage == 0, combo = r.combo, clearTime = r.clearTime,
 			playerGainExp = playerExp, playerGainExpBoost = playerBoost, strengthenPoint = r.win ? b.strengthenPoint : 0, gold = r.win ? b.gainGold : 0, scoreRankBonus = bonus, nextExp = user.playerParameterMst.nextExp,
 			playerBefore = before, playerAfter = PlayerEffect(), playerMaxLevel = user.playerParameterMst.maxLevel, unitEffect = unitEffects.ToArray(), obtainedItems = drops.ToArray(),
 			compAchievementEffect = new CompAchievementEffectModel[0], unitStoryMst = new UnitStoryMstModel[0], rankingData = new CompetitionRankModel[0], isFinishedByEsoteric = r.isFinishedByEsoteric,
